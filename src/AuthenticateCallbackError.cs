@@ -1,0 +1,13 @@
+/// <summary>
+/// Both values are set only here and never change afterwards.
+/// </summary>
+public class AuthenticateCallbackError
+{
+    public AuthErrorCode ErrorCode { get; private set; }
+    public string ErrorMessage { get; private set; }
+    public AuthenticateCallbackError(AuthErrorCode errorCode, string errorMessage)
+    {
+        this.ErrorCode = errorCode;
+        this.ErrorMessage = errorMessage;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// A view filled from one PerformanceData and removed through DestroyItem.
+/// </summary>
+public interface IPerformaceItem
+{
+    void FillData(PerformanceData greenPerfomanceData);
+    void DestroyItem();
+}

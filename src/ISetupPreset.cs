@@ -1,0 +1,7 @@
+public interface ISetupPreset
+{
+    /// <summary>
+    /// Presets are looked up and removed by this name.
+    /// </summary>
+    string PresetName { get; }
+}
