@@ -86,6 +86,24 @@ namespace UnityEngine
         public void Release() { }
     }
 
+    /// <summary>Reads a file:// URL (the app reads StreamingAssets through it).</summary>
+    public class WWW : CustomYieldInstruction, System.IDisposable
+    {
+        public WWW(string url)
+        {
+            this.url = url;
+            try { bytes = File.ReadAllBytes(new System.Uri(url).LocalPath); }
+            catch (System.Exception e) when (e is IOException || e is System.UriFormatException || e is System.UnauthorizedAccessException) { error = e.Message; bytes = new byte[0]; }
+        }
+        public string url { get; }
+        public byte[] bytes { get; }
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
+        public string error { get; }
+        public bool isDone => true;
+        public override bool keepWaiting => false;
+        public void Dispose() { }
+    }
+
     public static class ImageConversion
     {
         public static byte[] EncodeToPNG(this Texture2D tex) => tex.EncodeToPNG();
