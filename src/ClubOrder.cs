@@ -1,7 +1,7 @@
 /// <summary>
 /// Declaration order runs from Driver down to Putter, so numeric comparison follows that order.
 /// </summary>
-public enum ClubNamesOrder
+public enum ClubOrder
 {
     /// <summary>
     /// Undefined is 0, so it is the default value.
@@ -48,7 +48,7 @@ public enum ClubNamesOrder
     W54,
     W56,
     W58,
-    W60,
+    PW60,
     W64,
 
     Putter
