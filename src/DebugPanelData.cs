@@ -297,7 +297,7 @@ public class DebugPanelData
     }
 	/// <summary>
 	/// Several toggle names do not match the flag they show, for example ProfileClubsToggle shows
-	/// Profile_About and SkyTrakFlag76Toggle shows Settings_Watch_Me. SaveMMSFromPanelTo uses the
+	/// Profile_About and DalviRelFlag76Toggle shows Settings_Watch_Me. SaveMMSFromPanelTo uses the
 	/// same pairing, so any change must be made in both methods.
 	/// </summary>
 	private void SetMMSDataValues(MMSDataStructForInspector mms)
@@ -379,42 +379,42 @@ public class DebugPanelData
 		Ui.MMSDataToggles.CoursePlayTBD3Toggle.isOn = mms.mFeatureFlags.CoursePlay_TBD_2;
 		Ui.MMSDataToggles.CoursePlayTBD4Toggle.isOn = mms.mFeatureFlags.CoursePlay_TBD_3;
 		Ui.MMSDataToggles.ModuleClubCompareToggle.isOn = mms.mFeatureFlags.Module_ClubCompare;
-		Ui.MMSDataToggles.SkyTrakFlag76Toggle.isOn = mms.mFeatureFlags.Settings_Watch_Me;
-		Ui.MMSDataToggles.SkyTrakFlag77Toggle.isOn = mms.mFeatureFlags.Settings_PracticeGreen;
-		Ui.MMSDataToggles.SkyTrakFlag78Toggle.isOn = mms.mFeatureFlags.GameImprovement_SkillsAssessment;
-		Ui.MMSDataToggles.SkyTrakFlag79Toggle.isOn = mms.mFeatureFlags.Settings_SkillsAssessmentExportEnabled;
-		Ui.MMSDataToggles.SkyTrakFlag80Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_One_Time_Fee;
-		Ui.MMSDataToggles.SkyTrakFlag81Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set1;
-		Ui.MMSDataToggles.SkyTrakFlag82Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set2;
-		Ui.MMSDataToggles.SkyTrakFlag83Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set3;
-		Ui.MMSDataToggles.SkyTrakFlag84Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set4;
-		Ui.MMSDataToggles.SkyTrakFlag85Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set5;
-		Ui.MMSDataToggles.SkyTrakFlag86Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set6;
-		Ui.MMSDataToggles.SkyTrakFlag87Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set7;
-		Ui.MMSDataToggles.SkyTrakFlag88Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set8;
-		Ui.MMSDataToggles.SkyTrakFlag89Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set9;
-		Ui.MMSDataToggles.SkyTrakFlag90Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set10;
-		Ui.MMSDataToggles.SkyTrakFlag91Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_Annual_Fee;
-		Ui.MMSDataToggles.SkyTrakFlag92Toggle.isOn = mms.mFeatureFlags.FitnessGolf_Flag;
-		Ui.MMSDataToggles.SkyTrakFlag93Toggle.isOn = mms.mFeatureFlags.V1_Interactive_Data_Integration;
-		Ui.MMSDataToggles.SkyTrakFlag94Toggle.isOn = mms.mFeatureFlags.V1_Interactive_FutureFlag1;
-		Ui.MMSDataToggles.SkyTrakFlag95Toggle.isOn = mms.mFeatureFlags.V1_Interactive_FutureFlag2;
-		Ui.MMSDataToggles.SkyTrakFlag96Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag96;
-		Ui.MMSDataToggles.SkyTrakFlag97Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag97;
-		Ui.MMSDataToggles.SkyTrakFlag98Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag98;
-		Ui.MMSDataToggles.SkyTrakFlag99Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag99;
-		Ui.MMSDataToggles.SkyTrakFlag100Toggle.isOn = mms.mFeatureFlags.GameImprovement_BagMapping;
-		Ui.MMSDataToggles.SkyTrakFlag101Toggle.isOn = mms.mFeatureFlags.Settings_DispersionCircles;
-		Ui.MMSDataToggles.SkyTrakFlag102Toggle.isOn = mms.mFeatureFlags.Settings_CameraAngleOffset;
-		Ui.MMSDataToggles.SkyTrakFlag103Toggle.isOn = mms.mFeatureFlags.Settings_Temperature;
-		Ui.MMSDataToggles.SkyTrakFlag104Toggle.isOn = mms.mFeatureFlags.Settings_DeviceLeveling_AlignmentMode;
-		Ui.MMSDataToggles.SkyTrakFlag105Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag105;
-		Ui.MMSDataToggles.SkyTrakFlag106Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag106;
-		Ui.MMSDataToggles.SkyTrakFlag107Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag107;
-		Ui.MMSDataToggles.SkyTrakFlag108Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag108;
-		Ui.MMSDataToggles.SkyTrakFlag109Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag109;
-		Ui.MMSDataToggles.SkyTrakFlag110Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag110;
-		Ui.MMSDataToggles.SkyTrakFlag111Toggle.isOn = mms.mFeatureFlags.SkyTrakFlag111;
+		Ui.MMSDataToggles.DalviRelFlag76Toggle.isOn = mms.mFeatureFlags.Settings_Watch_Me;
+		Ui.MMSDataToggles.DalviRelFlag77Toggle.isOn = mms.mFeatureFlags.Settings_PracticeGreen;
+		Ui.MMSDataToggles.DalviRelFlag78Toggle.isOn = mms.mFeatureFlags.GameImprovement_SkillsAssessment;
+		Ui.MMSDataToggles.DalviRelFlag79Toggle.isOn = mms.mFeatureFlags.Settings_SkillsAssessmentExportEnabled;
+		Ui.MMSDataToggles.DalviRelFlag80Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_One_Time_Fee;
+		Ui.MMSDataToggles.DalviRelFlag81Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set1;
+		Ui.MMSDataToggles.DalviRelFlag82Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set2;
+		Ui.MMSDataToggles.DalviRelFlag83Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set3;
+		Ui.MMSDataToggles.DalviRelFlag84Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set4;
+		Ui.MMSDataToggles.DalviRelFlag85Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set5;
+		Ui.MMSDataToggles.DalviRelFlag86Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set6;
+		Ui.MMSDataToggles.DalviRelFlag87Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set7;
+		Ui.MMSDataToggles.DalviRelFlag88Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set8;
+		Ui.MMSDataToggles.DalviRelFlag89Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set9;
+		Ui.MMSDataToggles.DalviRelFlag90Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set10;
+		Ui.MMSDataToggles.DalviRelFlag91Toggle.isOn = mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_Annual_Fee;
+		Ui.MMSDataToggles.DalviRelFlag92Toggle.isOn = mms.mFeatureFlags.FitnessGolf_Flag;
+		Ui.MMSDataToggles.DalviRelFlag93Toggle.isOn = mms.mFeatureFlags.V1_Interactive_Data_Integration;
+		Ui.MMSDataToggles.DalviRelFlag94Toggle.isOn = mms.mFeatureFlags.V1_Interactive_FutureFlag1;
+		Ui.MMSDataToggles.DalviRelFlag95Toggle.isOn = mms.mFeatureFlags.V1_Interactive_FutureFlag2;
+		Ui.MMSDataToggles.DalviRelFlag96Toggle.isOn = mms.mFeatureFlags.DalviRelFlag96;
+		Ui.MMSDataToggles.DalviRelFlag97Toggle.isOn = mms.mFeatureFlags.DalviRelFlag97;
+		Ui.MMSDataToggles.DalviRelFlag98Toggle.isOn = mms.mFeatureFlags.DalviRelFlag98;
+		Ui.MMSDataToggles.DalviRelFlag99Toggle.isOn = mms.mFeatureFlags.DalviRelFlag99;
+		Ui.MMSDataToggles.DalviRelFlag100Toggle.isOn = mms.mFeatureFlags.GameImprovement_BagMapping;
+		Ui.MMSDataToggles.DalviRelFlag101Toggle.isOn = mms.mFeatureFlags.Settings_DispersionCircles;
+		Ui.MMSDataToggles.DalviRelFlag102Toggle.isOn = mms.mFeatureFlags.Settings_CameraAngleOffset;
+		Ui.MMSDataToggles.DalviRelFlag103Toggle.isOn = mms.mFeatureFlags.Settings_Temperature;
+		Ui.MMSDataToggles.DalviRelFlag104Toggle.isOn = mms.mFeatureFlags.Settings_DeviceLeveling_AlignmentMode;
+		Ui.MMSDataToggles.DalviRelFlag105Toggle.isOn = mms.mFeatureFlags.DalviRelFlag105;
+		Ui.MMSDataToggles.DalviRelFlag106Toggle.isOn = mms.mFeatureFlags.DalviRelFlag106;
+		Ui.MMSDataToggles.DalviRelFlag107Toggle.isOn = mms.mFeatureFlags.DalviRelFlag107;
+		Ui.MMSDataToggles.DalviRelFlag108Toggle.isOn = mms.mFeatureFlags.DalviRelFlag108;
+		Ui.MMSDataToggles.DalviRelFlag109Toggle.isOn = mms.mFeatureFlags.DalviRelFlag109;
+		Ui.MMSDataToggles.DalviRelFlag110Toggle.isOn = mms.mFeatureFlags.DalviRelFlag110;
+		Ui.MMSDataToggles.DalviRelFlag111Toggle.isOn = mms.mFeatureFlags.DalviRelFlag111;
 		Ui.MMSDataToggles.RegisteredToggle.isOn = mms.Registered;
 		Ui.MMSDataToggles.NewUnitToggle.isOn = mms.NewUnit;
 
@@ -520,42 +520,42 @@ public class DebugPanelData
 		mms.mFeatureFlags.CoursePlay_TBD_2 = Ui.MMSDataToggles.CoursePlayTBD3Toggle.isOn;
 		mms.mFeatureFlags.CoursePlay_TBD_3 = Ui.MMSDataToggles.CoursePlayTBD4Toggle.isOn;
 		mms.mFeatureFlags.Module_ClubCompare = Ui.MMSDataToggles.ModuleClubCompareToggle.isOn;
-		mms.mFeatureFlags.Settings_Watch_Me = Ui.MMSDataToggles.SkyTrakFlag76Toggle.isOn;
-		mms.mFeatureFlags.Settings_PracticeGreen = Ui.MMSDataToggles.SkyTrakFlag77Toggle.isOn;
-		mms.mFeatureFlags.GameImprovement_SkillsAssessment = Ui.MMSDataToggles.SkyTrakFlag78Toggle.isOn;
-		mms.mFeatureFlags.Settings_SkillsAssessmentExportEnabled = Ui.MMSDataToggles.SkyTrakFlag79Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_One_Time_Fee = Ui.MMSDataToggles.SkyTrakFlag80Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set1 = Ui.MMSDataToggles.SkyTrakFlag81Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set2 = Ui.MMSDataToggles.SkyTrakFlag82Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set3 = Ui.MMSDataToggles.SkyTrakFlag83Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set4 = Ui.MMSDataToggles.SkyTrakFlag84Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set5 = Ui.MMSDataToggles.SkyTrakFlag85Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set6 = Ui.MMSDataToggles.SkyTrakFlag86Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set7 = Ui.MMSDataToggles.SkyTrakFlag87Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set8 = Ui.MMSDataToggles.SkyTrakFlag88Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set9 = Ui.MMSDataToggles.SkyTrakFlag89Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set10 = Ui.MMSDataToggles.SkyTrakFlag90Toggle.isOn;
-		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_Annual_Fee = Ui.MMSDataToggles.SkyTrakFlag91Toggle.isOn;
-		mms.mFeatureFlags.FitnessGolf_Flag = Ui.MMSDataToggles.SkyTrakFlag92Toggle.isOn;
-		mms.mFeatureFlags.V1_Interactive_Data_Integration = Ui.MMSDataToggles.SkyTrakFlag93Toggle.isOn;
-		mms.mFeatureFlags.V1_Interactive_FutureFlag1 = Ui.MMSDataToggles.SkyTrakFlag94Toggle.isOn;
-		mms.mFeatureFlags.V1_Interactive_FutureFlag2 = Ui.MMSDataToggles.SkyTrakFlag95Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag96 = Ui.MMSDataToggles.SkyTrakFlag96Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag97 = Ui.MMSDataToggles.SkyTrakFlag97Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag98 = Ui.MMSDataToggles.SkyTrakFlag98Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag99 = Ui.MMSDataToggles.SkyTrakFlag99Toggle.isOn;
-		mms.mFeatureFlags.GameImprovement_BagMapping = Ui.MMSDataToggles.SkyTrakFlag100Toggle.isOn;
-		mms.mFeatureFlags.Settings_DispersionCircles = Ui.MMSDataToggles.SkyTrakFlag101Toggle.isOn;
-		mms.mFeatureFlags.Settings_CameraAngleOffset = Ui.MMSDataToggles.SkyTrakFlag102Toggle.isOn;
-		mms.mFeatureFlags.Settings_Temperature = Ui.MMSDataToggles.SkyTrakFlag103Toggle.isOn;
-		mms.mFeatureFlags.Settings_DeviceLeveling_AlignmentMode = Ui.MMSDataToggles.SkyTrakFlag104Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag105 = Ui.MMSDataToggles.SkyTrakFlag105Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag106 = Ui.MMSDataToggles.SkyTrakFlag106Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag107 = Ui.MMSDataToggles.SkyTrakFlag107Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag108 = Ui.MMSDataToggles.SkyTrakFlag108Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag109 = Ui.MMSDataToggles.SkyTrakFlag109Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag110 = Ui.MMSDataToggles.SkyTrakFlag110Toggle.isOn;
-		mms.mFeatureFlags.SkyTrakFlag111 = Ui.MMSDataToggles.SkyTrakFlag111Toggle.isOn;
+		mms.mFeatureFlags.Settings_Watch_Me = Ui.MMSDataToggles.DalviRelFlag76Toggle.isOn;
+		mms.mFeatureFlags.Settings_PracticeGreen = Ui.MMSDataToggles.DalviRelFlag77Toggle.isOn;
+		mms.mFeatureFlags.GameImprovement_SkillsAssessment = Ui.MMSDataToggles.DalviRelFlag78Toggle.isOn;
+		mms.mFeatureFlags.Settings_SkillsAssessmentExportEnabled = Ui.MMSDataToggles.DalviRelFlag79Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_One_Time_Fee = Ui.MMSDataToggles.DalviRelFlag80Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set1 = Ui.MMSDataToggles.DalviRelFlag81Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set2 = Ui.MMSDataToggles.DalviRelFlag82Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set3 = Ui.MMSDataToggles.DalviRelFlag83Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set4 = Ui.MMSDataToggles.DalviRelFlag84Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set5 = Ui.MMSDataToggles.DalviRelFlag85Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set6 = Ui.MMSDataToggles.DalviRelFlag86Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set7 = Ui.MMSDataToggles.DalviRelFlag87Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set8 = Ui.MMSDataToggles.DalviRelFlag88Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set9 = Ui.MMSDataToggles.DalviRelFlag89Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Set10 = Ui.MMSDataToggles.DalviRelFlag90Toggle.isOn;
+		mms.mFeatureFlags.CoursePlay_CreativeGolf3D_Basic_Annual_Fee = Ui.MMSDataToggles.DalviRelFlag91Toggle.isOn;
+		mms.mFeatureFlags.FitnessGolf_Flag = Ui.MMSDataToggles.DalviRelFlag92Toggle.isOn;
+		mms.mFeatureFlags.V1_Interactive_Data_Integration = Ui.MMSDataToggles.DalviRelFlag93Toggle.isOn;
+		mms.mFeatureFlags.V1_Interactive_FutureFlag1 = Ui.MMSDataToggles.DalviRelFlag94Toggle.isOn;
+		mms.mFeatureFlags.V1_Interactive_FutureFlag2 = Ui.MMSDataToggles.DalviRelFlag95Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag96 = Ui.MMSDataToggles.DalviRelFlag96Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag97 = Ui.MMSDataToggles.DalviRelFlag97Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag98 = Ui.MMSDataToggles.DalviRelFlag98Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag99 = Ui.MMSDataToggles.DalviRelFlag99Toggle.isOn;
+		mms.mFeatureFlags.GameImprovement_BagMapping = Ui.MMSDataToggles.DalviRelFlag100Toggle.isOn;
+		mms.mFeatureFlags.Settings_DispersionCircles = Ui.MMSDataToggles.DalviRelFlag101Toggle.isOn;
+		mms.mFeatureFlags.Settings_CameraAngleOffset = Ui.MMSDataToggles.DalviRelFlag102Toggle.isOn;
+		mms.mFeatureFlags.Settings_Temperature = Ui.MMSDataToggles.DalviRelFlag103Toggle.isOn;
+		mms.mFeatureFlags.Settings_DeviceLeveling_AlignmentMode = Ui.MMSDataToggles.DalviRelFlag104Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag105 = Ui.MMSDataToggles.DalviRelFlag105Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag106 = Ui.MMSDataToggles.DalviRelFlag106Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag107 = Ui.MMSDataToggles.DalviRelFlag107Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag108 = Ui.MMSDataToggles.DalviRelFlag108Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag109 = Ui.MMSDataToggles.DalviRelFlag109Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag110 = Ui.MMSDataToggles.DalviRelFlag110Toggle.isOn;
+		mms.mFeatureFlags.DalviRelFlag111 = Ui.MMSDataToggles.DalviRelFlag111Toggle.isOn;
 		mms.Registered = Ui.MMSDataToggles.RegisteredToggle.isOn;
 		mms.NewUnit = Ui.MMSDataToggles.NewUnitToggle.isOn;
 
@@ -737,14 +737,14 @@ public class DebugPanelData
         // The int overload of Random.Range never returns the max value. When min equals max it
         // returns that value, so the default 45/45 speed and 15/15 launch angle always give 45 and
         // 15.
-        var dspp = new SkyTrakWrapper.RIPESpeedParamsType
+        var dspp = new DalviRelWrapper.RIPESpeedParamsType
         {
             horizontalAngle = UnityEngine.Random.Range(minHorizontalAngle, maxHorizontalAngle),
             launchAngle = UnityEngine.Random.Range(minLaunchAngle, maxLaunchAngle),
             totalSpeed = UnityEngine.Random.Range(minShotSpeed, maxShotSpeed)
         };
 
-        var sppp = new SkyTrakWrapper.RIPESpinParamsType
+        var sppp = new DalviRelWrapper.RIPESpinParamsType
         {
             backSpin = UnityEngine.Random.Range(minBackSpin, maxBackSpin),
             sideSpin = UnityEngine.Random.Range(minSideSpin, maxSideSpin),
@@ -753,7 +753,7 @@ public class DebugPanelData
         };
 
         // Carry and max height are passed as zero.
-        var playerShotData = new SkyTrakWrapper.RIPEFlightParamsType
+        var playerShotData = new DalviRelWrapper.RIPEFlightParamsType
         {
             carry = 0f,
             maxHeight = 0f

@@ -138,8 +138,8 @@ public static class ShotsEmulatorController
 
         string path = MonoSingleton<UIData>.Singleton.mDebugPanelData.GetInputPath();
 
-        // Forward slashes become backslashes before the existence check and the read.
-        path = path.Replace("/", @"\");
+        // Slashes become the system's directory separator before the existence check and the read.
+        path = path.Replace('/', Path.DirectorySeparatorChar);
 
         // A missing file is logged and then thrown, so no shots are launched.
         if (!File.Exists(path))

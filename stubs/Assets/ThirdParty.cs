@@ -71,16 +71,18 @@ public class UnityMainThreadDispatcher : UnityEngine.MonoBehaviour
     void Update() { while (_queue.TryDequeue(out var a)) a(); }
 }
 
-// Namespaces the app's files name in a using directive without using anything from them.
-namespace CRF.MenuManagement.Views { }
-namespace DG.Tweening { }
-namespace I2.Loc { }
-namespace Network { }
-namespace Platform { }
-namespace Prime31.ZestKit { }
-namespace RedBjorn.Utils { }
-namespace SwingFramework.Units { }
-namespace TOUI.Components { }
-namespace XPOne { }
-namespace com.mordritch.SAJ { }
-namespace www.DalviRel.com { }
+// Namespaces the app's files name in a using directive without using anything from them. A namespace
+// reaches another assembly only through a type in it, so each holds an empty internal one.
+namespace CRF.MenuManagement { internal static class NamespaceMarker { } }
+namespace CRF.MenuManagement.Views { internal static class NamespaceMarker { } }
+namespace DG.Tweening { internal static class NamespaceMarker { } }
+namespace I2.Loc { internal static class NamespaceMarker { } }
+namespace Network { internal static class NamespaceMarker { } }
+namespace Platform { internal static class NamespaceMarker { } }
+namespace Prime31.ZestKit { internal static class NamespaceMarker { } }
+namespace RedBjorn.Utils { internal static class NamespaceMarker { } }
+namespace SwingFramework.Units { internal static class NamespaceMarker { } }
+namespace TOUI.Components { internal static class NamespaceMarker { } }
+namespace XPOne { internal static class NamespaceMarker { } }
+namespace com.mordritch.SAJ { internal static class NamespaceMarker { } }
+namespace www.DalviRel.com { internal static class NamespaceMarker { } }

@@ -50,11 +50,12 @@ namespace UnityEngine
 
         public static void Step() => Step(FrameTime);
 
-        /// <summary>One frame: Start for new scripts, Update, coroutines and Invoke, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>One frame: Start for new scripts, FixedUpdate (one physics step a frame), Update, coroutines and Invoke, LateUpdate, end of frame, Destroy.</summary>
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
             RunPendingStarts();
+            foreach (var b in Active()) { if (b._started && b.isActiveAndEnabled) Lifecycle.Call(b, "FixedUpdate"); }
             foreach (var b in Active()) { if (b._started && b.isActiveAndEnabled) Lifecycle.Call(b, "Update"); }
             RunInvocations();
             ResumeCoroutines(y => !(y is WaitForEndOfFrame));

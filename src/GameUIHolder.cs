@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// The main canvas: holds the scene's views for the game manager to hand out.
+/// </summary>
+public class GameUIHolder : MonoBehaviour
+{
+    public LeaderboardMenuView ChallengesGameView;
+    public GameSettings GameSettings;
+    public TracerManager TracerManager;
+    public GameObject PauseMenuObj;
+}
