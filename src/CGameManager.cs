@@ -61,12 +61,12 @@ public class CGameManager : MonoBehaviour
                 if (simulation.ballLaunched)
                 {
                     isReplayReady = false;
-                    SecurityWrapperService.Instance.DisarmBox();
+                    SecurityWrapperService.Instance?.DisarmBox();
                     gameSubState = GAME_SUBSTATE.WATCH_SHOT;
                     OnShotStarted?.Invoke();
                     break;
                 }
-                SecurityWrapperService.Instance.ArmBox();
+                SecurityWrapperService.Instance?.ArmBox();
                 isReplayReady = CFlightDataStorage.instance.ShotsCount > 0;
                 break;
             case GAME_SUBSTATE.WATCH_SHOT:
