@@ -9,9 +9,8 @@ public class LineGraphManager : MonoBehaviour
 {
     private readonly List<TFlightData> _lines = new List<TFlightData>();
     private bool _showAllLines;
-
-    public TFlightData ReplayCurve { get; private set; }
-    public int DrawnLines { get; private set; }
+    private TFlightData _replayCurve;
+    private int _drawnLines;
 
     public void Initialize(bool showAllLines)
     {
@@ -20,7 +19,7 @@ public class LineGraphManager : MonoBehaviour
 
     public void CreateLineGraph(TFlightData flightData, bool isReplay)
     {
-        ReplayCurve = flightData;
+        _replayCurve = flightData;
         if (!isReplay && !_lines.Contains(flightData))
             _lines.Add(flightData);
     }
@@ -30,28 +29,28 @@ public class LineGraphManager : MonoBehaviour
     /// </summary>
     public void DrawLines(int count)
     {
-        DrawnLines = Mathf.Clamp(_showAllLines ? count : Mathf.Min(count, 1), 0, _lines.Count);
+        _drawnLines = Mathf.Clamp(_showAllLines ? count : Mathf.Min(count, 1), 0, _lines.Count);
     }
 
     public void DeleteLineFor(TFlightData flightData)
     {
         _lines.Remove(flightData);
-        DrawnLines = Mathf.Min(DrawnLines, _lines.Count);
+        _drawnLines = Mathf.Min(_drawnLines, _lines.Count);
     }
 
     public void DeleteLines()
     {
         _lines.Clear();
-        DrawnLines = 0;
+        _drawnLines = 0;
     }
 
     public void DisableAllLines()
     {
-        DrawnLines = 0;
+        _drawnLines = 0;
     }
 
     public void ResetReplayCurve()
     {
-        ReplayCurve = null;
+        _replayCurve = null;
     }
 }

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class TracerManager : MonoBehaviour
 {
-    public int SelectedShot { get; private set; }
+    private int _selectedShot;
 
     public void UpdateSelection(int shotNumber)
     {
-        SelectedShot = shotNumber;
+        _selectedShot = shotNumber;
     }
 }
