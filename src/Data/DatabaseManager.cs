@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Data.Sqlite;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Data
+{
+    /// <summary>
+    /// The local store: a SQLite file under Application.persistentDataPath. Each [DataTable] entry
+    /// class is a table whose columns are its [DataColumn] properties (an entry-typed property is
+    /// stored as the entry's id); DBQueries' CREATE statements make the other tables.
+    /// </summary>
+    public static class DatabaseManager
+    {
+        const string FileName = "database.db";
+        static SqliteConnection _connection;
+        static string _path;
+
+        /// <summary>
+        /// The open connection to the file of the current persistent data path; a new path opens
+        /// that file (making its tables) and drops the entries of the old one.
+        /// </summary>
+        internal static SqliteConnection Connection
+        {
+            get
+            {
+                var path = Path.Combine(Application.persistentDataPath, FileName);
+                if (_connection != null && path == _path)
+                    return _connection;
+
+                _connection?.Dispose();
+                DataEntry.ClearInstances();
+                Directory.CreateDirectory(Application.persistentDataPath);
+                _path = path;
+                _connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
+                _connection.Open();
+                CreateTables();
+                return _connection;
+            }
+        }
+
+        static void CreateTables()
+        {
+            foreach (var field in typeof(DBQueries).GetFields().Where(f => f.IsLiteral && ((string)f.GetValue(null)).StartsWith("CREATE", StringComparison.OrdinalIgnoreCase)))
+                Execute((string)field.GetValue(null));
+
+            foreach (var type in typeof(DataEntry).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(DataEntry)) && GetTable(t) != null))
+            {
+                var columns = GetColumns(type).Select(c =>
+                {
+                    var attribute = GetColumnAttribute(c.Value);
+                    return string.Format("[{0}] {1}{2}{3}{4}", c.Key, GetSqlType(c.Value.PropertyType),
+                        attribute.IsPrimaryKey ? " PRIMARY KEY" : "", attribute.IsAutoincrement ? " AUTOINCREMENT" : "",
+                        attribute.DefaultValue != null ? " DEFAULT " + Convert.ToString(attribute.DefaultValue, CultureInfo.InvariantCulture) : "");
+                });
+                Execute(string.Format("CREATE TABLE if not exists [{0}] ({1})", GetTable(type), string.Join(", ", columns)));
+            }
+        }
+
+        static string GetSqlType(Type type)
+        {
+            if (type == typeof(float) || type == typeof(double))
+                return "REAL";
+            if (type.IsPrimitive || type.IsEnum || type.IsSubclassOf(typeof(DataEntry)))
+                return "INTEGER";
+            return "TEXT";
+        }
+
+        internal static string GetTable(Type type)
+        {
+            return ((DataTableAttribute)Attribute.GetCustomAttribute(type, typeof(DataTableAttribute)))?.Name;
+        }
+
+        static DataColumnAttribute GetColumnAttribute(PropertyInfo property)
+        {
+            return (DataColumnAttribute)Attribute.GetCustomAttribute(property, typeof(DataColumnAttribute), true);
+        }
+
+        /// <summary>
+        /// The type's columns by name, the primary key first.
+        /// </summary>
+        internal static Dictionary<string, PropertyInfo> GetColumns(Type type)
+        {
+            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => GetColumnAttribute(p) != null)
+                .OrderBy(p => GetColumnAttribute(p).IsPrimaryKey ? 0 : 1)
+                .ToDictionary(p => GetColumnAttribute(p).Name, p => p);
+        }
+
+        /// <summary>
+        /// A property's value as it is stored: an entry as its id, a date as round-trip text, other
+        /// objects as JSON.
+        /// </summary>
+        internal static object ToDbValue(object value)
+        {
+            if (value == null)
+                return null;
+            if (value is DataEntry entry)
+                return entry.Id;
+            if (value is DateTime date)
+                return date.ToString("o", CultureInfo.InvariantCulture);
+            if (value is Enum)
+                return Convert.ToInt64(value);
+            if (value is string || value.GetType().IsPrimitive)
+                return value;
+            return JsonConvert.SerializeObject(value);
+        }
+
+        internal static object FromDbValue(object value, Type type)
+        {
+            if (value == null || value is DBNull)
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            if (type.IsSubclassOf(typeof(DataEntry)))
+                return DataEntry.GetInstance(type, Convert.ToInt32(value));
+            if (type == typeof(DateTime))
+                return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            if (type.IsEnum)
+                return Enum.ToObject(type, Convert.ToInt64(value));
+            if (type == typeof(string) || type.IsPrimitive)
+                return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            return JsonConvert.DeserializeObject(value.ToString(), type);
+        }
+
+        static SqliteCommand Command(string sql, params object[] values)
+        {
+            var command = Connection.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < values.Length; i++)
+                command.Parameters.AddWithValue("@p" + i, ToDbValue(values[i]) ?? DBNull.Value);
+            return command;
+        }
+
+        static void Execute(string sql, params object[] values)
+        {
+            using (var command = Command(sql, values))
+                command.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// Fills the entry's properties from its row, if it has one.
+        /// </summary>
+        internal static void Load(DataEntry entry)
+        {
+            var columns = GetColumns(entry.GetType());
+            var row = new Dictionary<string, object>();
+            using (var command = Command(string.Format("SELECT * FROM [{0}] WHERE [{1}] = @p0", GetTable(entry.GetType()), columns.Keys.First()), entry.Id))
+            using (var reader = command.ExecuteReader())
+                if (reader.Read())
+                    for (int i = 0; i < reader.FieldCount; i++)
+                        row[reader.GetName(i)] = reader.GetValue(i);
+            foreach (var value in row)
+            {
+                PropertyInfo property;
+                if (columns.TryGetValue(value.Key, out property) && property.CanWrite)
+                    property.SetValue(entry, FromDbValue(value.Value, property.PropertyType));
+            }
+        }
+
+        /// <summary>
+        /// The entries of T whose rows match the condition (SQL with @p0, @p1... for the values).
+        /// </summary>
+        internal static List<T> Select<T>(string condition, params object[] values) where T : DataEntry
+        {
+            var ids = new List<int>();
+            using (var command = Command(string.Format("SELECT [{0}] FROM [{1}] WHERE {2}", GetColumns(typeof(T)).Keys.First(), GetTable(typeof(T)), condition), values))
+            using (var reader = command.ExecuteReader())
+                while (reader.Read())
+                    ids.Add(reader.GetInt32(0));
+            return ids.Select(DataEntry.GetInstance<T>).ToList();
+        }
+
+        public static void InsertOrUpdate<T>(T entry) where T : DataEntry
+        {
+            var columns = GetColumns(entry.GetType());
+            Execute(string.Format("INSERT OR REPLACE INTO [{0}] ([{1}]) VALUES ({2})", GetTable(entry.GetType()), string.Join("], [", columns.Keys),
+                string.Join(", ", columns.Keys.Select((c, i) => "@p" + i))), columns.Values.Select(p => p.GetValue(entry)).ToArray());
+        }
+
+        /// <summary>
+        /// Writes the entry's columns to its stored row; an entry not stored yet is left unstored.
+        /// </summary>
+        public static void Update<T>(T entry) where T : DataEntry
+        {
+            var columns = GetColumns(entry.GetType());
+            Execute(string.Format("UPDATE [{0}] SET {1} WHERE [{2}] = @p0", GetTable(entry.GetType()),
+                string.Join(", ", columns.Keys.Skip(1).Select((c, i) => string.Format("[{0}] = @p{1}", c, i + 1))), columns.Keys.First()),
+                columns.Values.Select(p => p.GetValue(entry)).ToArray());
+        }
+
+        /// <summary>
+        /// The id after the highest stored id of T.
+        /// </summary>
+        public static int GetAvailableId<T>() where T : DataEntry
+        {
+            using (var command = Command(string.Format("SELECT IFNULL(MAX([{0}]), 0) + 1 FROM [{1}]", GetColumns(typeof(T)).Keys.First(), GetTable(typeof(T)))))
+                return Convert.ToInt32(command.ExecuteScalar());
+        }
+    }
+}
