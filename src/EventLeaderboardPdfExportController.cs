@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using PracticeRanges.OfflineMode.Database;
+using Data;
 using UnityEngine;
 
 /// <summary>

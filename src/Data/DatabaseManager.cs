@@ -64,6 +64,7 @@ namespace Data
 
         static string GetSqlType(Type type)
         {
+            type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(float) || type == typeof(double))
                 return "REAL";
             if (type.IsPrimitive || type.IsEnum || type.IsSubclassOf(typeof(DataEntry)))
@@ -115,6 +116,7 @@ namespace Data
         {
             if (value == null || value is DBNull)
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
+            type = Nullable.GetUnderlyingType(type) ?? type;
             if (type.IsSubclassOf(typeof(DataEntry)))
                 return DataEntry.GetInstance(type, Convert.ToInt32(value));
             if (type == typeof(DateTime))

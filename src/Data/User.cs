@@ -74,7 +74,9 @@ namespace Data
             const string ColorSettingsPath = "Configs/ScriptableObjects/ColorSettings";
 
             public bool IsLefty;
+            public LocalizationManager.Localization Localization;
             public InGameSettings IngameSettings = new InGameSettings();
+            public BagMappingSettings BMSettings = new BagMappingSettings();
             public Dictionary<string, int> UserColors = new Dictionary<string, int>();
 
             static List<Color> Palette
@@ -124,6 +126,11 @@ namespace Data
         public class InGameSettings
         {
             public int SelectedBag;
+        }
+
+        public class BagMappingSettings
+        {
+            public BagMappingSetupPreset LastGameSettings;
         }
     }
 }

@@ -1,0 +1,159 @@
+using System;
+
+namespace Data
+{
+    /// <summary>
+    /// One stored shot of an activity: the measured and simulated flight, the club (as JSON) and
+    /// what the game modes add (score, target, event player).
+    /// </summary>
+    [DataTable("Shot")]
+    public class Shot : DataEntry
+    {
+        private Shot(int id) : base(id)
+        {
+        }
+
+        [DataColumn("activityId")]
+        public Activity Activity { get; set; }
+
+        [DataColumn("shotDate")]
+        public DateTime ShotDate { get; set; }
+
+        [DataColumn("clubInfo")]
+        public ClubInfo ClubInfo { get; set; }
+
+        [DataColumn("ballSpeed")]
+        public float BallSpeed { get; set; }
+
+        [DataColumn("verticalLaunchAngle")]
+        public float VerticalLaunchAngle { get; set; }
+
+        [DataColumn("horizontalLaunchAngle")]
+        public float HorizontalLaunchAngle { get; set; }
+
+        [DataColumn("backSpin")]
+        public float BackSpin { get; set; }
+
+        [DataColumn("sideSpin")]
+        public float SideSpin { get; set; }
+
+        [DataColumn("descentAngle")]
+        public float DescentAngle { get; set; }
+
+        [DataColumn("clubHeadSpeed")]
+        public float ClubHeadSpeed { get; set; }
+
+        [DataColumn("carryDistance")]
+        public float CarryDistance { get; set; }
+
+        [DataColumn("rollDistance")]
+        public float RollDistance { get; set; }
+
+        [DataColumn("totalDistance")]
+        public int TotalDistance { get; set; }
+
+        [DataColumn("offline")]
+        public float Offline { get; set; }
+
+        [DataColumn("altitude")]
+        public float Altitude { get; set; }
+
+        [DataColumn("flightTime")]
+        public float FlightTime { get; set; }
+
+        [DataColumn("smashFactor")]
+        public float SmashFactor { get; set; }
+
+        [DataColumn("angleOfAttack")]
+        public float AngleOfAttack { get; set; }
+
+        [DataColumn("dynamicLoft")]
+        public float DynamicLoft { get; set; }
+
+        [DataColumn("faceAngle")]
+        public float FaceAngle { get; set; }
+
+        [DataColumn("swingPath")]
+        public float SwingPath { get; set; }
+
+        [DataColumn("swingLength")]
+        public float SwingLength { get; set; }
+
+        [DataColumn("dexterity")]
+        public string Dexterity { get; set; }
+
+        [DataColumn("unitOfMeasure")]
+        public string UnitOfMeasure { get; set; }
+
+        [DataColumn("holeNumber")]
+        public int HoleNumber { get; set; }
+
+        [DataColumn("isFavorite")]
+        public bool IsFavorite { get; set; }
+
+        [DataColumn("gameXStart")]
+        public float GameXStart { get; set; }
+
+        [DataColumn("gameYStart")]
+        public float GameYStart { get; set; }
+
+        [DataColumn("carryPosX")]
+        public float CarryPosX { get; set; }
+
+        [DataColumn("carryPosY")]
+        public float CarryPosY { get; set; }
+
+        [DataColumn("totalPosX")]
+        public float TotalPosX { get; set; }
+
+        [DataColumn("totalPosY")]
+        public float TotalPosY { get; set; }
+
+        [DataColumn("courseConditionId")]
+        public int CourseConditionId { get; set; }
+
+        [DataColumn("targetDistance")]
+        public float TargetDistance { get; set; }
+
+        [DataColumn("remoteId3p")]
+        public string RemoteId3p { get; set; }
+
+        [DataColumn("partnerId3p")]
+        public string PartnerId3p { get; set; }
+
+        [DataColumn("clubHeadSpeed3p")]
+        public float? ClubHeadSpeed3p { get; set; }
+
+        [DataColumn("attackAngle3p")]
+        public float? AttackAngle3p { get; set; }
+
+        [DataColumn("dynamicLoft3p")]
+        public float? DynamicLoft3p { get; set; }
+
+        [DataColumn("swingPath3p")]
+        public float? SwingPath3p { get; set; }
+
+        [DataColumn("faceAngle3p")]
+        public float? FaceAngle3p { get; set; }
+
+        [DataColumn("weatherData")]
+        public string WeatherData { get; set; }
+
+        [DataColumn("eventPlayer")]
+        public string EventPlayer { get; set; }
+
+        [DataColumn("eventPlayerEmail")]
+        public string EventPlayerEmail { get; set; }
+
+        [DataColumn("score")]
+        public float Score { get; set; }
+
+        [DataColumn("challengeScoreDetail")]
+        public int ChallengeScoreDetail { get; set; }
+
+        public string ClubName
+        {
+            get { return ClubInfo.ClubName; }
+        }
+    }
+}
