@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Data
@@ -60,6 +62,14 @@ namespace Data
         }
 
         /// <summary>
+        /// The highest id of the instances of the type in memory, stored or not.
+        /// </summary>
+        internal static int MaxInstanceId(Type type)
+        {
+            return _instances.Keys.Where(k => k.Item1 == type).Select(k => k.Item2).DefaultIfEmpty().Max();
+        }
+
+        /// <summary>
         /// Drops the instances of the previous database.
         /// </summary>
         internal static void ClearInstances()
@@ -68,14 +78,18 @@ namespace Data
         }
 
         /// <summary>
-        /// The entry's columns as a JSON object, keyed by column name.
+        /// The entry's columns as a JSON object, keyed by column name; a column kept as JSON text
+        /// is put in as the object itself.
         /// </summary>
         public static JSONObject SerializeToJson<T>(T entry) where T : DataEntry
         {
             var json = new JObject();
             foreach (var column in DatabaseManager.GetColumns(entry.GetType()))
-                json[column.Key] = JToken.FromObject(DatabaseManager.ToDbValue(column.Value.GetValue(entry)));
-            return new JSONObject(json.ToString(Newtonsoft.Json.Formatting.None));
+            {
+                var value = DatabaseManager.ToDbValue(column.Value.GetValue(entry));
+                json[column.Key] = value == null ? JValue.CreateNull() : value is string text && DatabaseManager.IsJsonColumn(column.Value) ? JToken.Parse(text) : JToken.FromObject(value);
+            }
+            return new JSONObject(json.ToString(Formatting.None));
         }
 
         /// <summary>
@@ -85,18 +99,19 @@ namespace Data
         /// </summary>
         public static User DeserializeUserFromData(JSONObject data, int localId)
         {
-            var reply = JObject.Parse(data.ToString());
+            var settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+            var reply = JsonConvert.DeserializeObject<JObject>(data.ToString(), settings);
             var user = GetInstance<User>(localId > 0 ? localId : DatabaseManager.GetAvailableId<User>());
             var columns = DatabaseManager.GetColumns(typeof(User));
             var record = reply["dalvirel_app_settings"];
             if (record != null)
             {
-                var fields = record.Type == JTokenType.String ? JObject.Parse((string)record) : (JObject)record;
+                var fields = record.Type == JTokenType.String ? JsonConvert.DeserializeObject<JObject>((string)record, settings) : (JObject)record;
                 foreach (var field in fields.Properties())
                 {
                     PropertyInfo property;
                     if (field.Name != "id" && columns.TryGetValue(field.Name, out property) && property.CanWrite)
-                        property.SetValue(user, DatabaseManager.FromDbValue(field.Value.ToObject<object>(), property.PropertyType));
+                        property.SetValue(user, DatabaseManager.FromDbValue(field.Value is JValue value ? value.Value : field.Value.ToString(), property.PropertyType));
                 }
             }
 

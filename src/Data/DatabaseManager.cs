@@ -112,6 +112,15 @@ namespace Data
             return JsonConvert.SerializeObject(value);
         }
 
+        /// <summary>
+        /// True for a column whose values are kept as JSON text.
+        /// </summary>
+        internal static bool IsJsonColumn(PropertyInfo property)
+        {
+            var type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            return !(type == typeof(string) || type == typeof(DateTime) || type.IsPrimitive || type.IsEnum || type.IsSubclassOf(typeof(DataEntry)));
+        }
+
         internal static object FromDbValue(object value, Type type)
         {
             if (value == null || value is DBNull)
@@ -195,12 +204,12 @@ namespace Data
         }
 
         /// <summary>
-        /// The id after the highest stored id of T.
+        /// The id after the highest id of T, stored or held by an entry not stored yet.
         /// </summary>
         public static int GetAvailableId<T>() where T : DataEntry
         {
-            using (var command = Command(string.Format("SELECT IFNULL(MAX([{0}]), 0) + 1 FROM [{1}]", GetColumns(typeof(T)).Keys.First(), GetTable(typeof(T)))))
-                return Convert.ToInt32(command.ExecuteScalar());
+            using (var command = Command(string.Format("SELECT IFNULL(MAX([{0}]), 0) FROM [{1}]", GetColumns(typeof(T)).Keys.First(), GetTable(typeof(T)))))
+                return Math.Max(Convert.ToInt32(command.ExecuteScalar()), DataEntry.MaxInstanceId(typeof(T))) + 1;
         }
     }
 }

@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using Converters;
+using Data;
+
+/// <summary>
+/// The logged-in player's session: one activity for the session, and sub-activities that game
+/// modes open inside it. Each shot that lands while a session is open is saved as a Shot of the
+/// current activity, and a deleted flight marks its shot deleted.
+/// </summary>
+public class SessionAndActivityManager
+{
+    static SessionAndActivityManager _instance;
+
+    Activity _activity;
+    Activity _subActivity;
+
+    public static SessionAndActivityManager Instance
+    {
+        get { return _instance ?? (_instance = new SessionAndActivityManager()); }
+    }
+
+    public event Action OnShotWasDeleted;
+
+    /// <summary>
+    /// The open sub-activity, else the session's activity; null while no session is open.
+    /// </summary>
+    public Activity CurrentActivity
+    {
+        get { return _subActivity ?? _activity; }
+    }
+
+    /// <summary>
+    /// Opens a new session activity for the user.
+    /// </summary>
+    public void StartSession(User user)
+    {
+        _subActivity = null;
+        _activity = NewActivity(user);
+        if (CFlightDataStorage.instance != null)
+        {
+            CFlightDataStorage.instance.OnFlightWasDeleted -= OnFlightWasDeleted;
+            CFlightDataStorage.instance.OnFlightWasDeleted += OnFlightWasDeleted;
+        }
+    }
+
+    /// <summary>
+    /// A new sub-activity of the session; it is current until closed, so later shots attach to it.
+    /// </summary>
+    public Activity CreateSubActivity()
+    {
+        if (_activity == null)
+            return null;
+        _subActivity = NewActivity(_activity.User);
+        return _subActivity;
+    }
+
+    /// <summary>
+    /// Stores the sub-activity as its game mode left it and makes the session's activity current.
+    /// </summary>
+    public void CloseSubActivity()
+    {
+        if (_subActivity == null)
+            return;
+        _subActivity.EndDate = DateTime.Now;
+        _subActivity.IsDirty = true;
+        DatabaseManager.InsertOrUpdate(_subActivity);
+        _subActivity = null;
+    }
+
+    public Shot GetLastShotFromCurrentActivity()
+    {
+        return CurrentActivity == null ? null : CurrentActivity.Shots.LastOrDefault();
+    }
+
+    /// <summary>
+    /// Saves the flight that just landed as a new shot of the current activity; its id goes on the
+    /// flight as esnShotId.
+    /// </summary>
+    public void SaveShot(TFlightData flight)
+    {
+        if (CurrentActivity == null)
+            return;
+        flight.esnShotId = DatabaseManager.GetAvailableId<Shot>();
+        Shot shot = new ShotFlightDataConverter().Convert(flight);
+        shot.Activity = CurrentActivity;
+        shot.IsDirty = true;
+        DatabaseManager.InsertOrUpdate(shot);
+    }
+
+    void OnFlightWasDeleted(TFlightData flight)
+    {
+        if (_activity == null)
+            return;
+        Shot shot = DataEntry.GetInstance<Shot>(flight.esnShotId);
+        shot.IsDeleted = true;
+        shot.IsDirty = true;
+        DatabaseManager.Update(shot);
+        OnShotWasDeleted?.Invoke();
+    }
+
+    static Activity NewActivity(User user)
+    {
+        Activity activity = DataEntry.GetInstance<Activity>(DatabaseManager.GetAvailableId<Activity>());
+        activity.User = user;
+        activity.StartDate = DateTime.Now;
+        activity.IsDirty = true;
+        DatabaseManager.InsertOrUpdate(activity);
+        return activity;
+    }
+}
