@@ -31,17 +31,17 @@ public class SessionAndActivityManager
     }
 
     /// <summary>
-    /// Opens a new session activity for the user.
+    /// Opens a new session activity for the user; from now on each shot at rest is saved and each
+    /// deleted flight marks its shot deleted.
     /// </summary>
     public void StartSession(User user)
     {
         _subActivity = null;
         _activity = NewActivity(user);
-        if (CFlightDataStorage.instance != null)
-        {
-            CFlightDataStorage.instance.OnFlightWasDeleted -= OnFlightWasDeleted;
-            CFlightDataStorage.instance.OnFlightWasDeleted += OnFlightWasDeleted;
-        }
+        CGameManager.instance.OnShotEnded -= OnShotEnded;
+        CGameManager.instance.OnShotEnded += OnShotEnded;
+        CFlightDataStorage.instance.OnFlightWasDeleted -= OnFlightWasDeleted;
+        CFlightDataStorage.instance.OnFlightWasDeleted += OnFlightWasDeleted;
     }
 
     /// <summary>
@@ -74,13 +74,14 @@ public class SessionAndActivityManager
     }
 
     /// <summary>
-    /// Saves the flight that just landed as a new shot of the current activity; its id goes on the
-    /// flight as esnShotId.
+    /// Saves the flight at rest (a replay is not a new shot) as a shot of the current activity; the
+    /// shot's id goes on the flight as esnShotId.
     /// </summary>
-    public void SaveShot(TFlightData flight)
+    void OnShotEnded()
     {
-        if (CurrentActivity == null)
+        if (CGameManager.instance.IsReplay)
             return;
+        TFlightData flight = CFlightDataStorage.instance.GetMostRecentFlight();
         flight.esnShotId = DatabaseManager.GetAvailableId<Shot>();
         Shot shot = new ShotFlightDataConverter().Convert(flight);
         shot.Activity = CurrentActivity;
@@ -90,8 +91,6 @@ public class SessionAndActivityManager
 
     void OnFlightWasDeleted(TFlightData flight)
     {
-        if (_activity == null)
-            return;
         Shot shot = DataEntry.GetInstance<Shot>(flight.esnShotId);
         shot.IsDeleted = true;
         shot.IsDirty = true;

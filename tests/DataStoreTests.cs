@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using Data;
+using DalviRelWrapper;
+using Security;
+using UnityEngine;
 using Xunit;
 
 public class DataStoreTests : EngineTest
@@ -68,5 +71,52 @@ public class DataStoreTests : EngineTest
 
         Assert.Equal(("Bobby", "R", 1), (again.NickName, again.Dexterity, again.Settings.IngameSettings.SelectedBag));
         Assert.Null(DataEntry.DeserializeUserFromData(new JSONObject("{}"), 0));
+    }
+
+    /// <summary>A shot measured by the device (m/s, degrees, rpm), flown until the ball is back on the tee.</summary>
+    static TFlightData Fly(float metresPerSecond, float launch, float backSpin, float sideSpin)
+    {
+        SecurityWrapperService.Instance.MakeTestShot(
+            new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
+            new RIPESpinParamsType { backSpin = -backSpin, sideSpin = sideSpin },
+            new RIPEFlightParamsType());
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        return CFlightDataStorage.instance.GetMostRecentFlight();
+    }
+
+    [Fact]
+    public void ShotsOfTheSessionAreSavedToTheCurrentActivityAndADeleteIsKept()
+    {
+        EngineHost.CreateSceneObject<CFlightDataStorage>();
+        EngineHost.CreateSceneObject<CSimulationManager>();
+        EngineHost.CreateSceneObject<CGameManager>();
+        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h => h.gameObject.tag = "MainCanvas");
+        EngineHost.CreateSceneObject<UIData>();
+        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
+        EngineHost.Step();
+        LogInUser("{\"username\":\"cy\",\"nickname\":\"cy\"}");
+        ApplicationDataManager.instance.StartSession();
+        var session = SessionAndActivityManager.Instance.CurrentActivity;
+        int deletes = 0;
+        SessionAndActivityManager.Instance.OnShotWasDeleted += () => deletes++;
+
+        TFlightData driver = Fly(67.1f, 11f, 2700f, 300f);
+        Activity sub = SessionAndActivityManager.Instance.CreateSubActivity();
+        TFlightData wedge = Fly(40.2f, 28f, 9000f, -200f);
+        Assert.Equal(wedge.esnShotId, SessionAndActivityManager.Instance.GetLastShotFromCurrentActivity().Id);
+        SessionAndActivityManager.Instance.CloseSubActivity();
+        Assert.Equal(driver.esnShotId, SessionAndActivityManager.Instance.GetLastShotFromCurrentActivity().Id);
+        CGameManager.instance.DeleteShot(driver);
+        Assert.Equal(1, deletes);
+
+        ReopenStore();
+        Shot[] shots = DataEntry.GetInstance<Activity>(session.Id).Shots;
+        Shot wedgeShot = Assert.Single(DataEntry.GetInstance<Activity>(sub.Id).Shots);
+        Assert.True(Assert.Single(shots).IsDeleted);
+        Assert.False(wedgeShot.IsDeleted);
+        foreach (var (flight, shot) in new[] { (driver, shots[0]), (wedge, wedgeShot) })
+            Assert.Equal((flight.carry, flight.roll, flight.totalSpeedMPH, flight.launchAngle, flight.backSpin, flight.sideSpin),
+                (shot.CarryDistance, shot.RollDistance, shot.BallSpeed, shot.VerticalLaunchAngle, shot.BackSpin, shot.SideSpin));
     }
 }

@@ -44,6 +44,14 @@ namespace Data
         public string EventName { get; set; }
 
         /// <summary>
+        /// The sub-type of a challenge's activity: 200 and the rules type (Bag Mapping is 202).
+        /// </summary>
+        public static int GetChallengesSubTypeForGameRulesType(CGameManager.GAME_RULES_TYPE rulesType)
+        {
+            return 200 + (int)rulesType;
+        }
+
+        /// <summary>
         /// The stored shots of this activity, oldest first.
         /// </summary>
         public Shot[] Shots
