@@ -203,6 +203,91 @@ namespace Data
                 columns.Values.Select(p => p.GetValue(entry)).ToArray());
         }
 
+        public static UserLoginData GetUserLoginDataByNickName(string nickName)
+        {
+            return GetUserLoginData("[nickName] = @p0 COLLATE NOCASE", nickName);
+        }
+
+        public static UserLoginData GetUserLoginDataByDalvirelId(string dalviRelId)
+        {
+            return GetUserLoginData("[dalviRelId] = @p0", dalviRelId);
+        }
+
+        public static UserLoginData GetUserLoginDataByCustomerId(int customerId)
+        {
+            return GetUserLoginData("[customerId] = @p0", customerId);
+        }
+
+        static UserLoginData GetUserLoginData(string condition, object value)
+        {
+            return Select<User>(condition, value).Select(u => new UserLoginData { Id = u.Id, SessionToken = u.SessionToken }).FirstOrDefault();
+        }
+
+        public static string GetUserDexterity(int userId)
+        {
+            return Select<User>("[id] = @p0", userId).FirstOrDefault()?.Dexterity;
+        }
+
+        /// <summary>
+        /// True when the store was already marked as of version 1.8.7; marks it so. Nothing kept
+        /// by this store predates that version, so there is nothing to move.
+        /// </summary>
+        public static bool CheckMigration_1_8_7_IsDone(int customerId, string dalviRelId)
+        {
+            using (var command = Command("SELECT COUNT(*) FROM [Version] WHERE [VersionId] = @p0", "1.8.7"))
+                if (Convert.ToInt32(command.ExecuteScalar()) > 0)
+                    return true;
+            Execute("INSERT INTO [Version] ([VersionId]) VALUES (@p0)", "1.8.7");
+            return false;
+        }
+
+        public static Friend GetFriend(int masterUserId, int userId)
+        {
+            return Select<Friend>("[masterUserId] = @p0 AND [userId] = @p1", masterUserId, userId).FirstOrDefault();
+        }
+
+        public static List<Friend> GetFriendList(int masterUserId)
+        {
+            return Select<Friend>("[masterUserId] = @p0", masterUserId);
+        }
+
+        /// <summary>
+        /// The user's bags and clubs with changes not yet on the server.
+        /// </summary>
+        public static DataEntry[] GetDirtyEquipment(int userId)
+        {
+            return Select<UserBag>("[userId] = @p0 AND [isDirty] = 1", userId).Cast<DataEntry>()
+                .Concat(Select<UserClub>("[userId] = @p0 AND [isDirty] = 1", userId)).ToArray();
+        }
+
+        public static List<UserBag> GetUserBags(int userId)
+        {
+            return Select<UserBag>("[userId] = @p0 AND [isDeleted] = 0", userId);
+        }
+
+        public static List<UserClub> GetUserClubs(int userId)
+        {
+            return Select<UserClub>("[userId] = @p0 AND [isDeleted] = 0", userId);
+        }
+
+        /// <summary>
+        /// The user's club of this type id, brand and model (ignoring case; null matches empty), deleted or not.
+        /// </summary>
+        public static UserClub GetUserClub(int userId, string clubTypeId, string brand, string model)
+        {
+            return Select<UserClub>("[userId] = @p0 AND [clubTypeId] = @p1 AND IFNULL([clubBrand], '') = @p2 COLLATE NOCASE AND IFNULL([clubModel], '') = @p3 COLLATE NOCASE",
+                userId, clubTypeId, brand ?? "", model ?? "").FirstOrDefault();
+        }
+
+        public static void MarkUserClubsAsDeleted(int userId)
+        {
+            foreach (var club in Select<UserClub>("[userId] = @p0", userId))
+            {
+                club.IsDeleted = true;
+                Update(club);
+            }
+        }
+
         /// <summary>
         /// The id after the highest id of T, stored or held by an entry not stored yet.
         /// </summary>
