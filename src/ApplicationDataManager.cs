@@ -18,11 +18,13 @@ public class ApplicationDataManager
 
     public void StartSession()
     {
-        SessionAndActivityManager.Instance.StartSession(null);
+        SessionAndActivityManager.Instance.StartSession(LoginManager.CurrentUserData);
     }
 
     public bool GetPlayerHandednessIsLefty()
     {
+        if (LoginManager.IsUserLoggedIn && LoginManager.CurrentUserData != null)
+            return LoginManager.CurrentUserData.Settings.IsLefty;
         return PlayerPrefsX.GetBool(KeyConstants.KeyOfflineModeIsLefty);
     }
 

@@ -69,7 +69,7 @@ public class EditUserDialogView : MonoBehaviour
         // appears only for remembered users.
         bool isMasterUser = User == LoginManager.MasterUser;
         _deleteUserButton.gameObject.SetActive(!isMasterUser);
-        _logOutButton.gameObject.SetActive(!isMasterUser && LoginManager.IsUserRemembered(User.UserName));
+        _logOutButton.gameObject.SetActive(!isMasterUser && LoginManager.IsUserRemembered(User.NickName));
     }
 
     public void Hide()

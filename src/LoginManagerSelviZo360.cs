@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using com.mordritch.SAJ;
 using Data;
 using UnityEngine;
@@ -156,7 +157,7 @@ class LoginManagerSelviZo360
 
     public void AuthenticateUser(string username, string password, bool rememberUser, bool isHashed = false)
     {
-        if (!_userLoginProcessDictionary.ContainsKey(username))
+        if (!_userLoginProcessDictionary.ContainsKey(KeyOf(username)))
         {
             UserLoginProcess loginProcess;
             
@@ -175,7 +176,7 @@ class LoginManagerSelviZo360
 
     public void AuthenticateUserUsingSession(string username, bool rememberUser)
     {
-        if (!_userLoginProcessDictionary.ContainsKey(username))
+        if (!_userLoginProcessDictionary.ContainsKey(KeyOf(username)))
         {
             UserLoginProcess loginProcess;
             
@@ -223,7 +224,23 @@ class LoginManagerSelviZo360
 
     public bool CheckUserLoggedIn(string username)
     {
+        username = KeyOf(username);
         return _userLoginProcessDictionary.ContainsKey(username) && _userLoginProcessDictionary[username].IsSuccess;
+    }
+
+    /// <summary>
+    /// Processes are kept under the user's nickname; a user typed by nickname (any case), user name
+    /// or e-mail gives that key.
+    /// </summary>
+    private string KeyOf(string name)
+    {
+        foreach (var pair in _userLoginProcessDictionary)
+        {
+            var user = pair.Value.User;
+            if (new[] { pair.Key, user?.UserName, user?.Email }.Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
+                return pair.Key;
+        }
+        return name;
     }
 
     public void LogOut()

@@ -31,6 +31,7 @@ namespace Security
         public bool IsBoxForcedInAPMode { get { return _device.IsForcedInAPMode; } }
         public bool IsLefty { get { return _device.IsLefty; } }
         public int TotalShotsTaken { get { return _device.TotalShotsTaken; } }
+        public string Esn { get { return _device.Esn; } }
         public MMSData MMSData { get { return _device.MMSData; } }
 
         public void OnEnable()

@@ -79,7 +79,7 @@ public class SessionAndActivityManager
     /// </summary>
     void OnShotEnded()
     {
-        if (CGameManager.instance.IsReplay)
+        if (CGameManager.instance.IsReplay || !LoginManager.IsUserLoggedIn)
             return;
         TFlightData flight = CFlightDataStorage.instance.GetMostRecentFlight();
         flight.esnShotId = DatabaseManager.GetAvailableId<Shot>();

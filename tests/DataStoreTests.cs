@@ -6,16 +6,8 @@ using Security;
 using UnityEngine;
 using Xunit;
 
-public class DataStoreTests : EngineTest
+public class DataStoreTests : AccountTest
 {
-    /// <summary>Closes the store file and opens it again, so entries are read from the file.</summary>
-    protected void ReopenStore()
-    {
-        Environment.SetEnvironmentVariable("GOLF_PERSISTENT_DATA", Path.Combine(DataDir, "elsewhere"));
-        DatabaseManager.GetAvailableId<User>();
-        Environment.SetEnvironmentVariable("GOLF_PERSISTENT_DATA", DataDir);
-    }
-
     /// <summary>Makes and stores a user the way UserLoginProcess does from the server's GetInfo reply.</summary>
     protected static User LogInUser(string reply)
     {
@@ -86,7 +78,7 @@ public class DataStoreTests : EngineTest
     }
 
     [Fact]
-    public void ShotsOfTheSessionAreSavedToTheCurrentActivityAndADeleteIsKept()
+    public void ShotsOfTheSessionAreSavedToTheCurrentActivityAndADeleteIsKeptWhileAUserIsLoggedIn()
     {
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         EngineHost.CreateSceneObject<CSimulationManager>();
@@ -95,8 +87,9 @@ public class DataStoreTests : EngineTest
         EngineHost.CreateSceneObject<UIData>();
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
         EngineHost.Step();
-        LogInUser("{\"username\":\"cy\",\"nickname\":\"cy\"}");
-        ApplicationDataManager.instance.StartSession();
+        CreateAccount("cyril1", "cy@example.com");
+        LoginManager.AuthenticateUser("cyril1", Password, false);
+        Until(() => LoginManager.MasterUser != null && SessionAndActivityManager.Instance.CurrentActivity?.User == LoginManager.MasterUser);
         var session = SessionAndActivityManager.Instance.CurrentActivity;
         int deletes = 0;
         SessionAndActivityManager.Instance.OnShotWasDeleted += () => deletes++;
@@ -109,6 +102,10 @@ public class DataStoreTests : EngineTest
         Assert.Equal(driver.esnShotId, SessionAndActivityManager.Instance.GetLastShotFromCurrentActivity().Id);
         CGameManager.instance.DeleteShot(driver);
         Assert.Equal(1, deletes);
+        LoginManager.LogOut();
+        int nextShot = DatabaseManager.GetAvailableId<Shot>();
+        Fly(50f, 20f, 5000f, 0f);
+        Assert.Equal(nextShot, DatabaseManager.GetAvailableId<Shot>());
 
         ReopenStore();
         Shot[] shots = DataEntry.GetInstance<Activity>(session.Id).Shots;

@@ -50,15 +50,18 @@ namespace Data
 
         internal static DataEntry GetInstance(Type type, int id)
         {
-            var connection = DatabaseManager.Connection;
-            DataEntry entry;
-            if (_instances.TryGetValue((type, id), out entry))
-                return entry;
+            lock (DatabaseManager.Gate)
+            {
+                var connection = DatabaseManager.Connection;
+                DataEntry entry;
+                if (_instances.TryGetValue((type, id), out entry))
+                    return entry;
 
-            entry = (DataEntry)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { id }, null);
-            _instances[(type, id)] = entry;
-            DatabaseManager.Load(entry);
-            return entry;
+                entry = (DataEntry)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { id }, null);
+                _instances[(type, id)] = entry;
+                DatabaseManager.Load(entry);
+                return entry;
+            }
         }
 
         /// <summary>
@@ -93,7 +96,8 @@ namespace Data
         }
 
         /// <summary>
-        /// The user the server describes in data (its GetInfo reply): localId 0 makes a new one. The
+        /// The user the server describes in data (its GetInfo reply): localId 0 makes a new one, whose id
+        /// is the account's customer id (MasterLoginProcess and DeviceRegistration read it so). The
         /// record stored earlier through SerializeToJson comes back as dalvirel_app_settings and
         /// fills the columns the reply's own fields don't.
         /// </summary>
@@ -101,7 +105,8 @@ namespace Data
         {
             var settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
             var reply = JsonConvert.DeserializeObject<JObject>(data.ToString(), settings);
-            var user = GetInstance<User>(localId > 0 ? localId : DatabaseManager.GetAvailableId<User>());
+            int customerId = (int?)reply["customerid"] ?? 0;
+            var user = GetInstance<User>(localId > 0 ? localId : customerId > 0 ? customerId : DatabaseManager.GetAvailableId<User>());
             var columns = DatabaseManager.GetColumns(typeof(User));
             var record = reply["dalvirel_app_settings"];
             if (record != null)

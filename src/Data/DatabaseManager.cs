@@ -18,6 +18,10 @@ namespace Data
     public static class DatabaseManager
     {
         const string FileName = "database.db";
+        /// <summary>
+        /// Held while the store is used, as work run on a worker thread uses it too.
+        /// </summary>
+        internal static readonly object Gate = new object();
         static SqliteConnection _connection;
         static string _path;
 
@@ -148,6 +152,7 @@ namespace Data
 
         static void Execute(string sql, params object[] values)
         {
+            lock (Gate)
             using (var command = Command(sql, values))
                 command.ExecuteNonQuery();
         }
@@ -159,6 +164,7 @@ namespace Data
         {
             var columns = GetColumns(entry.GetType());
             var row = new Dictionary<string, object>();
+            lock (Gate)
             using (var command = Command(string.Format("SELECT * FROM [{0}] WHERE [{1}] = @p0", GetTable(entry.GetType()), columns.Keys.First()), entry.Id))
             using (var reader = command.ExecuteReader())
                 if (reader.Read())
@@ -178,6 +184,7 @@ namespace Data
         internal static List<T> Select<T>(string condition, params object[] values) where T : DataEntry
         {
             var ids = new List<int>();
+            lock (Gate)
             using (var command = Command(string.Format("SELECT [{0}] FROM [{1}] WHERE {2}", GetColumns(typeof(T)).Keys.First(), GetTable(typeof(T)), condition), values))
             using (var reader = command.ExecuteReader())
                 while (reader.Read())
@@ -234,6 +241,7 @@ namespace Data
         /// </summary>
         public static bool CheckMigration_1_8_7_IsDone(int customerId, string dalviRelId)
         {
+            lock (Gate)
             using (var command = Command("SELECT COUNT(*) FROM [Version] WHERE [VersionId] = @p0", "1.8.7"))
                 if (Convert.ToInt32(command.ExecuteScalar()) > 0)
                     return true;
@@ -293,6 +301,7 @@ namespace Data
         /// </summary>
         public static int GetAvailableId<T>() where T : DataEntry
         {
+            lock (Gate)
             using (var command = Command(string.Format("SELECT IFNULL(MAX([{0}]), 0) FROM [{1}]", GetColumns(typeof(T)).Keys.First(), GetTable(typeof(T)))))
                 return Math.Max(Convert.ToInt32(command.ExecuteScalar()), DataEntry.MaxInstanceId(typeof(T))) + 1;
         }

@@ -43,6 +43,8 @@ namespace DalviRelWrapper
         public bool IsPuttingMode { get; private set; }
         public bool IsForcedInAPMode { get; private set; }
         public int TotalShotsTaken { get; private set; }
+        /// <summary>The device's serial number (ESN), as the account server registers it.</summary>
+        public string Esn { get; set; } = "DR0000000001";
         /// <summary>Validated membership data; null, as validation always refuses.</summary>
         public MMSData MMSData { get { return null; } }
 

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Data;
+using Microsoft.Data.Sqlite;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Tests against the server stand-in, started in-process and named by the GOLF_SERVER_URL setting.
+/// An exception the engine logs (a handler that threw) fails the test.
+/// </summary>
+public abstract class AccountTest : EngineTest
+{
+    protected const string Password = "secret1";
+    protected readonly Server.StandInServer Server = new Server.StandInServer();
+    protected RegistrationView Registration;
+    protected LoginScreenView Login;
+    protected ProfileSelectionView Profiles;
+    protected UserListView Users;
+    private readonly List<string> _exceptions = new List<string>();
+
+    protected AccountTest()
+    {
+        Server.Start(0);
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", Server.BaseUrl);
+        Debug.logMessageReceived += OnLog;
+        StartApp();
+    }
+
+    public override void Dispose()
+    {
+        Debug.logMessageReceived -= OnLog;
+        StartApp();
+        Server.Dispose();
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", null);
+        base.Dispose();
+        Assert.Empty(_exceptions);
+    }
+
+    private void OnLog(string message, string stack, LogType type)
+    {
+        if (type == LogType.Exception)
+            _exceptions.Add(message);
+    }
+
+    /// <summary>A new start of the app: an empty scene, the account managers' statics as a new process has them, the store read from its file.</summary>
+    protected unsafe void StartApp()
+    {
+        EngineHost.Reset();
+        RuntimeHelpers.RunClassConstructor(typeof(LoginManager).TypeHandle);
+        ((delegate*<void>)typeof(LoginManager).TypeInitializer.MethodHandle.GetFunctionPointer())();
+        FriendManager.ResetFriendManager();
+        ReopenStore();
+    }
+
+    /// <summary>Closes the store file and opens it again, so entries are read from the file.</summary>
+    protected void ReopenStore()
+    {
+        Environment.SetEnvironmentVariable("GOLF_PERSISTENT_DATA", Path.Combine(DataDir, "elsewhere"));
+        DatabaseManager.GetAvailableId<User>();
+        Environment.SetEnvironmentVariable("GOLF_PERSISTENT_DATA", DataDir);
+    }
+
+    /// <summary>The session token stored in the store's file for the nickname, as the next start reads it.</summary>
+    protected string StoredSession(string nickName)
+    {
+        using (var db = new SqliteConnection("Data Source=" + Path.Combine(DataDir, "database.db") + ";Pooling=False"))
+        using (var command = db.CreateCommand())
+        {
+            db.Open();
+            command.CommandText = "SELECT sessionToken FROM User WHERE nickName = $n";
+            command.Parameters.AddWithValue("$n", nickName);
+            return command.ExecuteScalar() as string;
+        }
+    }
+
+    /// <summary>An account made on the server, as another device would have made it.</summary>
+    protected void CreateAccount(string nickName, string email)
+    {
+        string reply = Server.Handle("CreateAccount", new Dictionary<string, string>
+        {
+            ["username"] = nickName, ["nickname"] = nickName, ["email"] = email,
+            ["hashed_pw"] = LoginManager.CreatePasswordHash(Password), ["dexterity"] = "R"
+        });
+        Assert.Contains("\"success\":true", reply);
+    }
+
+    /// <summary>The main scene's roots and the account views, wired as the scene file wires them; then one frame.</summary>
+    protected void BuildScene()
+    {
+        EngineHost.CreateSceneObject<CFlightDataStorage>();
+        EngineHost.CreateSceneObject<CSimulationManager>();
+        EngineHost.CreateSceneObject<CGameManager>();
+        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h => h.gameObject.tag = "MainCanvas");
+        EngineHost.CreateSceneObject<UIData>();
+        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
+        Registration = Panel<RegistrationView>(v =>
+        {
+            v._regScreen2.Country.onValueChanged.AddListener(v._regScreen2.CountryValueChange);
+            v._regScreen2.State.onValueChanged.AddListener(v._regScreen2.StateValueChange);
+        });
+        EngineHost.CreateSceneObject<CreateProfileNameView>();
+        Users = Panel<UserListView>(v =>
+        {
+            Get<ScrollRect>(v, "_userListScroll").verticalScrollbar = Get<ScrollRect>(v, "_userListScroll").gameObject.AddComponent<Scrollbar>();
+            Template(Get<UserListItem>(v, "_userListItem"));
+            Get<AddUserDialogView>(v, "_addUserDialog").gameObject.SetActive(false);
+            Get<EditUserDialogView>(v, "_editUserDialog").gameObject.SetActive(false);
+            var picker = Get<ColorPickerView>(Get<EditUserDialogView>(v, "_editUserDialog"), "_colorPickerView");
+            Set(picker, "_colorSettings", Resources.Load<ColorSettings>("Configs/ScriptableObjects/ColorSettings"));
+            Get<ColorItemView>(picker, "_colorItemView").gameObject.SetActive(false);
+        });
+        Profiles = EngineHost.CreateSceneObject<ProfileSelectionView>(serialized: v => Template(Get<ProfileItemView>(v, "_profileItemView")));
+        Login = Panel<LoginScreenView>(v =>
+        {
+            foreach (var input in new[] { Get<InputField>(v, "_usernameInput"), Get<InputField>(v, "_passwordInput") })
+            {
+                input.gameObject.AddComponent<Image>();
+                var focus = input.gameObject.AddComponent<InputFieldFocusModifier>();
+                Set(focus, "_input", input);
+                Set(focus, "_placeholder", input.textComponent.gameObject);
+            }
+        });
+        EngineHost.Step();
+    }
+
+    private static T Panel<T>(Action<T> scene) where T : Component =>
+        EngineHost.CreateSceneObject<T>(serialized: v =>
+        {
+            v.gameObject.AddComponent<ShowHideAnimationHelper>();
+            scene(v);
+        });
+
+    /// <summary>A list's item template: hidden, its profile image tinting one image.</summary>
+    private static void Template(Component item)
+    {
+        var image = Get<ProfileImageView>(item, "_profileImageView");
+        Set(image, "_coloredImages", new List<Image> { image.gameObject.AddComponent<Image>() });
+        item.gameObject.SetActive(false);
+    }
+
+    /// <summary>Types the name and password into the login panel and submits them.</summary>
+    protected void Submit(string name, string password, bool remember = false)
+    {
+        Get<InputField>(Login, "_usernameInput").text = name;
+        Get<InputField>(Login, "_passwordInput").text = password;
+        Get<Toggle>(Login, "_rememberMeToggle").isOn = remember;
+        Login.Submit();
+    }
+
+    protected void LogIn(string name, bool remember = false)
+    {
+        Submit(name, Password, remember);
+        Until(() => LoginManager.IsUserLoggedIn && !Get<GameObject>(Login, "_loadingScreen").activeSelf);
+    }
+
+    protected static void Until(Func<bool> condition) => Assert.True(EngineHost.RunUntil(condition));
+
+    protected static void Click(Button button) => button.OnPointerClick(new PointerEventData(null));
+
+    protected static Color ImageColor(Component item) => Get<List<Image>>(Get<ProfileImageView>(item, "_profileImageView"), "_coloredImages")[0].color;
+
+    protected static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
+
+    protected static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+    private static FieldInfo Field(object target, string name)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null)
+                return f;
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+}

@@ -1,0 +1,240 @@
+using System.Collections.Generic;
+using System.Linq;
+using Data;
+using DalviRelWrapper.DalviRelSW;
+using Security;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The account jobs, each from its view, against the server stand-in.</summary>
+public class AccountTests : AccountTest
+{
+    [Fact]
+    public void AnAccountRegisteredOnTheThreeScreensLogsInAndIsRememberedAtTheNextStart()
+    {
+        BuildScene();
+        var (one, two, three) = (Registration._regScreen1, Registration._regScreen2, Registration._regScreen3);
+        Login.CreateAccount();
+        Assert.True(one.gameObject.activeSelf);
+
+        one.FirstName.text = "Ann";
+        one.LastName.text = "Lee Smith";
+        one.Email.text = "ann@example";
+        one.Female.isOn = one.RightHandToggle.isOn = true;
+        Registration.Registration1_Check();
+        Assert.True(Get<GameObject>(one, "_emailError").activeSelf);
+        one.Email.text = "ann@example.com";
+        one.FirstName.text = " ";
+        Registration.Registration1_Check();
+        Assert.True(Get<GameObject>(one, "_fNameError").activeSelf);
+        Assert.False(Get<GameObject>(one, "_emailError").activeSelf);
+        one.FirstName.text = "Ann";
+        Registration.Registration1_Check();
+        Until(() => two.gameObject.activeSelf);
+
+        two.Address1.text = "1 Tee Road";
+        two.City.text = "Springfield";
+        two.Country.value = two.Country.options.FindIndex(o => o.text == "United States");
+        Registration.Registration2_Check();
+        Assert.True(Get<GameObject>(two, "ZipError").activeSelf);
+        two.State.value = two.State.options.FindIndex(o => o.text == "Ohio");
+        two.Zip.text = "45500";
+        Registration.Registration2_Check();
+        Assert.True(three.gameObject.activeSelf);
+
+        three.ProfileNameInput.text = "golfer1";
+        three.RegistrationPassword.text = three.RegistrationPasswordRetype.text = Password;
+        Registration.CreateAccount();
+        Until(() => three.TOS.interactable);
+        Assert.True(Get<GameObject>(three, "_TOSError").activeSelf);
+        Assert.False(LoginManager.IsUserLoggedIn);
+        three.TOS.isOn = true;
+        Registration.CreateAccount();
+        Until(() => !Registration.GetComponent<ShowHideAnimationHelper>().IsShowed);
+        Assert.Equal(("golfer1", "Lee Smith", "F"), (LoginManager.MasterUser.NickName, LoginManager.MasterUser.LastName, LoginManager.MasterUser.Gender));
+
+        Login.LogOut();
+        Submit("ann@example.com", "wrong");
+        var feedback = Get<Text>(Login, "_userFeedback");
+        Until(() => feedback.gameObject.activeSelf);
+        Assert.Equal("Username or Password was not authenticated.", feedback.text);
+        Assert.False(LoginManager.IsUserLoggedIn);
+        Submit("ann@example.com", Password, remember: true);
+        Until(() => LoginManager.IsUserLoggedIn && StoredSession("golfer1") == LoginManager.TokenSelviZo360);
+
+        StartApp();
+        BuildScene();
+        Until(() => LoginManager.IsUserLoggedIn);
+        Assert.Equal("golfer1", LoginManager.MasterUser.NickName);
+        Assert.False(Login.GetComponent<ShowHideAnimationHelper>().IsShowed);
+    }
+
+    [Fact]
+    public void APasswordResetIsRecordedByTheServer()
+    {
+        CreateAccount("golfer2", "bo@example.com");
+        BuildScene();
+        var forgot = Registration._forgot_screen1;
+        Registration.ForgotPassWordStart(Login.gameObject);
+        forgot.ResetPasswordEmail.text = "nobody@example.com";
+        Registration.ResetPassword();
+        var error = Get<Text>(forgot, "_errorLabel");
+        Until(() => error.gameObject.activeSelf);
+        Assert.Equal("No account is registered with this e-mail.", error.text);
+
+        forgot.ResetPasswordEmail.text = "bo@example.com";
+        Registration.ResetPassword();
+        Until(() => Registration._forgot_screen2.gameObject.activeSelf);
+        Assert.Equal("bo@example.com", Registration._forgot_screen2.PasswordSentLabel.text);
+        Assert.Equal("golfer2", Assert.Single(Server.ResetRequests).UserName);
+    }
+
+    [Fact]
+    public void AFriendIsAddedMadeActiveRenamedColouredLoggedOutAndDeleted()
+    {
+        CreateAccount("golfer1", "ann@example.com");
+        CreateAccount("golfer2", "bo@example.com");
+        CreateAccount("golfer3", "cy@example.com");
+        BuildScene();
+        LogIn("golfer1");
+        User master = LoginManager.MasterUser;
+
+        Click(Get<Button>(Profiles, "_addUserButton"));
+        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
+        EngineHost.Step();
+        Get<InputField>(add, "_nameInputField").text = "golfer2";
+        Get<InputField>(add, "_passwordInputField").text = Password;
+        Get<Toggle>(add, "_rememberPasswordToggle").isOn = true;
+        Click(Get<Button>(add, "_loginButton"));
+        Until(() => FriendManager.FriendList.Count == 1);
+        User friend = FriendManager.FriendList[0];
+        var cards = Get<List<ProfileItemView>>(Profiles, "_currentProfiles");
+        Assert.Equal(new[] { "golfer1", "golfer2" }, cards.Select(c => c.User.NickName));
+
+        Click(Get<Button>(cards[1], "_profileButton"));
+        Assert.Same(friend, LoginManager.CurrentUserData);
+        Assert.True(Get<GameObject>(cards[1], "_activeLabel").activeSelf);
+        Assert.False(Get<GameObject>(cards[0], "_activeLabel").activeSelf);
+
+        Users.Show(true);
+        EngineHost.Step();
+        var item = Get<Dictionary<User, UserListItem>>(Users, "_userItems")[friend];
+        var edit = Get<EditUserDialogView>(Users, "_editUserDialog");
+        Click(Get<Button>(item, "_editButton"));
+        Click(Get<Button>(edit, "_editButton"));
+        var rename = Get<EditProfileNameView>(edit, "_editProfileNameView");
+        Get<InputField>(rename, "_newProfileNameInputField").text = "golfer3";
+        Get<InputField>(rename, "_passwordProfileNameInputField").text = Password;
+        Click(Get<Button>(rename, "_saveChangesButton"));
+        var renameError = Get<Text>(rename, "_errorText");
+        Until(() => renameError.text != "");
+        Assert.Equal("This profile name is already taken.", renameError.text);
+        Get<InputField>(rename, "_newProfileNameInputField").text = "golfer22";
+        Click(Get<Button>(rename, "_saveChangesButton"));
+        Until(() => friend.NickName == "golfer22");
+        Assert.Equal("GOLFER22", Get<Text>(item, "_userName").text);
+        Assert.False(rename.gameObject.activeSelf);
+
+        Click(Get<Button>(edit, "_selectColorButton"));
+        var picker = Get<ColorPickerView>(edit, "_colorPickerView");
+        var colour = Get<List<ColorItemView>>(picker, "_colorItemList").First(c => Get<Button>(c, "_button").interactable && c.ItemColor != ImageColor(item));
+        Click(Get<Button>(colour, "_button"));
+        Click(Get<Button>(picker, "_applyButton"));
+        Assert.Equal(colour.ItemColor, ImageColor(item));
+        Assert.Equal(colour.ItemColor, ImageColor(cards[1]));
+
+        var logOut = Get<Button>(edit, "_logOutButton");
+        Assert.True(logOut.gameObject.activeSelf);
+        Click(logOut);
+        Assert.Empty(LoginManager.GetUserToken("golfer22"));
+        Assert.Same(master, LoginManager.CurrentUserData);
+
+        Click(Get<Button>(item, "_editButton"));
+        Click(Get<Button>(edit, "_deleteUserButton"));
+        Click(Get<Button>(Get<DeleteUserView>(Users, "_deleteUserView"), "_yesButton"));
+        Until(() => FriendManager.FriendList.Count == 0);
+        Assert.Contains("\"friends\":[]", Server.Handle("GetFriends", new Dictionary<string, string> { ["session"] = LoginManager.GetUserToken("golfer1") }));
+
+        Login.LogOut();
+        Assert.False(LoginManager.IsUserLoggedIn);
+        Assert.Null(LoginManager.MasterUser);
+        Assert.True(Login.GetComponent<ShowHideAnimationHelper>().IsShowed);
+    }
+
+    [Fact]
+    public void APlayerAlreadyLoggedInByEMailIsNotLoggedInASecondTime()
+    {
+        CreateAccount("golfer1", "ann@example.com");
+        BuildScene();
+        Submit("Ann@Example.com", Password);
+        Until(() => LoginManager.IsUserLoggedIn);
+
+        Click(Get<Button>(Profiles, "_addUserButton"));
+        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
+        EngineHost.Step();
+        Get<InputField>(add, "_nameInputField").text = "ann@example.com";
+        Get<InputField>(add, "_passwordInputField").text = Password;
+        Click(Get<Button>(add, "_loginButton"));
+        EngineHost.RunFor(1f);
+        Assert.Equal("GetUserInfoError ann@example.com already authentificated", Get<Text>(add, "_errorText").text);
+        Assert.Empty(FriendManager.FriendList);
+    }
+
+    [Fact]
+    public void TheDeviceIsRegisteredFromTheEvaluationPeriodWindow()
+    {
+        CreateAccount("golfer1", "ann@example.com");
+        CreateAccount("golfer2", "bo@example.com");
+        BuildScene();
+        var window = UIData.Singleton.EvaluationPeriodWindowData;
+        var license = new MMSLicense { Header = "EVALUATION PERIOD", Body = "Not validated", ValidationResult = MMSLicenseValidationResult.NotValid };
+        window.Show(license, 0f);
+        Click(window.Ui.RegisterDeviceButton);
+        Assert.Equal("Please, log in first", window.Ui.WarningText.text);
+
+        LogIn("golfer1");
+        Click(window.Ui.RegisterDeviceButton);
+        Until(() => window.Ui.WarningText.text == "Device ESN does not match our records. Please try again.");
+        Server.AddKnownEsn(SecurityWrapperService.Instance.Esn);
+        Click(window.Ui.RegisterDeviceButton);
+        Until(() => !window.Ui.Root.activeSelf);
+        Assert.Equal((int)User.UserStatus.DeviceOwner, LoginManager.CurrentUserData.Status);
+
+        window.Show(license, 0f);
+        Click(window.Ui.RegisterDeviceButton);
+        Until(() => window.Ui.WarningText.text == "This device is already registered to the user logged in.");
+        Login.LogOut();
+        LogIn("golfer2");
+        Click(window.Ui.RegisterDeviceButton);
+        Until(() => window.Ui.WarningText.text == "This device is already registered to a different user.");
+        Assert.Equal((int)User.UserStatus.Guest, LoginManager.CurrentUserData.Status);
+    }
+
+    [Fact]
+    public void WithTheServerDownTheRememberedUserLogsInOfflineAndACallReportsTheConnectionError()
+    {
+        CreateAccount("golfer1", "ann@example.com");
+        BuildScene();
+        LogIn("golfer1", remember: true);
+        Until(() => StoredSession("golfer1") == LoginManager.TokenSelviZo360);
+        Server.Stop();
+
+        StartApp();
+        BuildScene();
+        Until(() => LoginManager.IsUserLoggedIn);
+        Assert.False(LoginManager.IsInternetAvailable);
+        Assert.Equal("golfer1", LoginManager.MasterUser.NickName);
+
+        var window = UIData.Singleton.EvaluationPeriodWindowData;
+        window.Show(new MMSLicense { Header = "EVALUATION PERIOD", Body = "Not validated" }, 0f);
+        Click(window.Ui.RegisterDeviceButton);
+        Until(() => window.Ui.WarningText.text == "Communication error has occurred.  Please check your connection and try again.");
+
+        Login.LogOut();
+        Submit("golfer9", Password);
+        var feedback = Get<Text>(Login, "_userFeedback");
+        Until(() => feedback.gameObject.activeSelf);
+        Assert.Equal("Account Username does not Match current Machine Username.", feedback.text);
+    }
+}
