@@ -76,7 +76,7 @@ public static class WebService
                 };
             }
         }
-        catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+        catch (Exception e)
         {
             return new WebServiceResponse { Success = false, Code = -1, Message = "Communication error: " + e.Message, Data = new JSONObject() };
         }
