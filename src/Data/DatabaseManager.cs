@@ -185,6 +185,15 @@ namespace Data
             return ids.Select(DataEntry.GetInstance<T>).ToList();
         }
 
+        /// <summary>
+        /// The activity's shots that are not deleted, as flights, oldest first.
+        /// </summary>
+        public static TFlightData[] GetHistoryShotsAsFlightData(int activityId)
+        {
+            var converter = new Converters.ShotFlightDataConverter();
+            return Select<Shot>("[activityId] = @p0 AND [isDeleted] = 0 ORDER BY [id]", activityId).Select(s => converter.Convert(s)).ToArray();
+        }
+
         public static void InsertOrUpdate<T>(T entry) where T : DataEntry
         {
             var columns = GetColumns(entry.GetType());
