@@ -76,9 +76,9 @@ public class ClubDataView : MonoBehaviour, IShowable
 
     private bool IsClubSelected
     {
-        // A club counts as selected only when it is neither the default struct nor the "UNDEFINED"
-        // placeholder; OnClubWasChanged uses this to show the blocking window.
-        get { return !CGameManager.instance.GetCurrentClub().Equals(default(ClubInfo)) && !CGameManager.instance.GetCurrentClub().Equals("UNDEFINED"); }
+        // A club counts as selected only when it is neither the default struct nor the undefined
+        // club; OnClubWasChanged uses this to show the blocking window.
+        get { return !CGameManager.instance.GetCurrentClub().Equals(default(ClubInfo)) && !CGameManager.instance.GetCurrentClub().Equals(Club.UndefinedClubInfo); }
     }
 
     private const string DataSourceKey = "ClubDataSourceKey";
@@ -116,7 +116,7 @@ public class ClubDataView : MonoBehaviour, IShowable
         _skyProButton.onClick.AddListener(OnSkyProButtonClick);
         CGameManager.instance.UiHolder.ClubPopUpManager.OnClubWasChanged += OnClubWasChanged;
 
-        _instructionsView.RegisterDalviRelEnablingCallback(OnSkyProEnableStatusChanged);
+        _instructionsView.RegisterSkyTrakEnablingCallback(OnSkyProEnableStatusChanged);
         UpdateReadyStatus();
         _skyProButton.interactable = true;
     }

@@ -1,0 +1,10 @@
+/// <summary>
+/// Swing lengths, shortest first.
+/// </summary>
+public enum SwingTypes
+{
+    OneQuarter,
+    Half,
+    ThreeQuarters,
+    Full
+}
