@@ -186,6 +186,65 @@ namespace Data
         }
 
         /// <summary>
+        /// Practice is the range session (type 0) and the practice area (type 101); challenges and
+        /// the game-improvement modes are the other types.
+        /// </summary>
+        const string Practice = "[typeId] IN (0, 101)";
+
+        public static DataPoint[] GetReportForPractice()
+        {
+            return Report(Practice);
+        }
+
+        public static DataPoint[] GetReportForChallenge()
+        {
+            return Report("NOT " + Practice);
+        }
+
+        public static DataPoint[] GetReportForAll()
+        {
+            return Report("1");
+        }
+
+        internal static DataSummary GetActivitiesReportForPractice()
+        {
+            return Summary(Practice);
+        }
+
+        internal static DataSummary GetActivitiesReportForNonPractice()
+        {
+            return Summary("NOT " + Practice);
+        }
+
+        /// <summary>
+        /// The logged-in user's activities that match the condition, not deleted and holding shots (a
+        /// session left without a shot, or only opening a game mode's activity, is not counted).
+        /// </summary>
+        static List<Activity> UserActivities(string condition)
+        {
+            return Select<Activity>("[userId] = @p0 AND [isDeleted] = 0 AND EXISTS (SELECT 1 FROM [Shot] WHERE [Shot].[activityId] = [Activity].[id]) AND "
+                + condition, LoginManager.CurrentUserData);
+        }
+
+        static DataPoint[] Report(string condition)
+        {
+            return UserActivities(condition).Select(a => new DataPoint { Start = a.StartDate, End = a.EndDate }).ToArray();
+        }
+
+        /// <summary>
+        /// The activities' count, and their time in seconds; one not ended yet adds no time.
+        /// </summary>
+        static DataSummary Summary(string condition)
+        {
+            var activities = UserActivities(condition);
+            return new DataSummary
+            {
+                Count = activities.Count,
+                Time = (float)activities.Where(a => a.EndDate > a.StartDate).Sum(a => (a.EndDate - a.StartDate).TotalSeconds)
+            };
+        }
+
+        /// <summary>
         /// The activity's shots that are not deleted, as flights, oldest first.
         /// </summary>
         public static TFlightData[] GetHistoryShotsAsFlightData(int activityId)

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Data;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StatsAndExportTests : EngineTest
+{
+    static readonly DateTime WeekStart = DateTime.Now.StartOfWeek(DayOfWeek.Monday);
+    static readonly DateTime MonthStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+
+    readonly Server.StandInServer _server = new Server.StandInServer();
+
+    /// <summary>A player with an account on the server stand-in logs in.</summary>
+    User LogIn()
+    {
+        _server.Start(0);
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
+        _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = "ann", ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = "ann@example.org", ["nickname"] = "ann" });
+        EngineHost.RunUntil(() => LoginManager.IsInternetAvailable, 60);
+        LoginManager.AuthenticateUser("ann", "pw", false);
+        string failed = null;
+        LoginManager.OnUserLogInFail += (code, message) => failed = code + " " + message;
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!LoginManager.IsUserLoggedIn && failed == null && clock.ElapsedMilliseconds < 10000)
+        {
+            EngineHost.Step();
+            System.Threading.Thread.Sleep(2);
+        }
+        Assert.Null(failed);
+        Assert.True(LoginManager.IsUserLoggedIn);
+        return LoginManager.CurrentUserData;
+    }
+
+    public override void Dispose()
+    {
+        LoginManager.LogOut();
+        _server.Dispose();
+        base.Dispose();
+    }
+
+    /// <summary>An activity stored as the modes leave it (type 0 range, 101 practice area, 103 game improvement), with a shot unless shots is 0.</summary>
+    static Activity Played(User user, int typeId, DateTime start, double hours, int shots = 1)
+    {
+        var activity = DataEntry.GetInstance<Activity>(DatabaseManager.GetAvailableId<Activity>());
+        activity.User = user;
+        activity.TypeId = typeId;
+        activity.StartDate = start;
+        activity.EndDate = hours > 0 ? start.AddHours(hours) : default(DateTime);
+        DatabaseManager.InsertOrUpdate(activity);
+        for (int i = 0; i < shots; i++)
+            Shot(activity, "DR", 150, 230);
+        return activity;
+    }
+
+    /// <summary>A stored shot of the activity, as the shot path saves it.</summary>
+    static void Shot(Activity activity, string club, float speed, float carry, bool deleted = false)
+    {
+        var shot = DataEntry.GetInstance<Shot>(DatabaseManager.GetAvailableId<Shot>());
+        shot.Activity = activity;
+        shot.ClubInfo = Club.GetClubInfoByName(club);
+        shot.BallSpeed = speed;
+        shot.CarryDistance = carry;
+        shot.IsDeleted = deleted;
+        DatabaseManager.InsertOrUpdate(shot);
+    }
+
+    /// <summary>The stats window as the scene wires it: the slider and toggles redraw the graph.</summary>
+    static UIStatsManager StatsWindow()
+    {
+        var lengths = new Dictionary<string, int> { ["practiceLabel"] = 2, ["challengeLabels"] = 2, ["overallLabels"] = 2, ["YAxisLabels"] = 11, ["DateInfoPanels"] = 1 };
+        return EngineHost.CreateSceneObject<UIStatsManager>(arrayLengths: lengths, serialized: s =>
+        {
+            s.DateInfoPanels[0].AddComponent<Text>();
+            s.graph.gameObject.AddComponent<LineRenderer>();
+            s._sliderStatsView.onValueChanged.AddListener(_ => s.OpenStats());
+            foreach (var toggle in new[] { s.practiceToggle, s.challengeToggle, s.overallToggle })
+                toggle.onValueChanged.AddListener(_ => s.OpenStats());
+        });
+    }
+
+    /// <summary>The activities per period the graph plots (its y axis is 0 to 50 here).</summary>
+    static int[] Plotted(UIStatsManager stats)
+    {
+        var line = stats.graph.GetComponent<LineRenderer>();
+        return Enumerable.Range(0, line.positionCount).Select(i => Mathf.RoundToInt(line.GetPosition(i).y * 50 / 862f)).ToArray();
+    }
+
+    static string[] Labels(Text[] labels) => labels.Select(l => l.text).ToArray();
+
+    [Fact]
+    public void StatsWindowShowsCountsHoursAndActivitiesPerWeekThenPerMonth()
+    {
+        var user = LogIn();
+        var played = new[] { WeekStart.AddDays(-7).AddHours(9), WeekStart.AddDays(-14).AddHours(9), WeekStart.AddDays(-21).AddHours(9) };
+        Played(user, 0, played[0], 2);
+        Played(user, 101, played[1], 1.4);
+        Played(user, 103, played[2], 0.6);
+
+        var stats = StatsWindow();
+        stats.ShowWindow(true);
+
+        Assert.Equal(new[] { "2", "3" }, Labels(stats.practiceLabel));
+        Assert.Equal(new[] { "1", "1" }, Labels(stats.challengeLabels));
+        Assert.Equal(new[] { "3", "4" }, Labels(stats.overallLabels));
+        Assert.Equal(new[] { 0, 1, 1, 1, 0 }, Plotted(stats));
+        Assert.Equal(WeekStart.AddDays(-7).ToString("MMM d", CultureInfo.InvariantCulture), stats.DateInfoPanels[1].GetComponentInChildren<Text>().text);
+        Assert.Equal("10", stats.YAxisLabels[2].text);
+
+        stats._sliderStatsView.value = 1;
+        var months = Enumerable.Range(0, 8).Select(i => MonthStart.AddMonths(-i)).ToArray();
+        Assert.Equal(months.Select(m => played.Count(d => d.Year == m.Year && d.Month == m.Month)), Plotted(stats));
+        Assert.Equal(months[7].ToString("MMM yyyy", CultureInfo.InvariantCulture), stats.DateInfoPanels[7].GetComponentInChildren<Text>().text);
+    }
+
+    [Fact]
+    public void WeeksStartOnMondayAndTheTogglesChooseTheActivities()
+    {
+        var user = LogIn();
+        Played(user, 0, WeekStart, 1);
+        Played(user, 101, WeekStart.AddTicks(-1), 1);
+        Played(user, 0, WeekStart.AddDays(-14), 0);
+        Played(user, 0, WeekStart, 1, shots: 0);
+        Played(user, 103, WeekStart.AddDays(-7), 1);
+        Played(DataEntry.GetInstance<User>(DatabaseManager.GetAvailableId<User>()), 0, WeekStart, 1);
+        var deleted = Played(user, 0, WeekStart, 1);
+        deleted.IsDeleted = true;
+        DatabaseManager.Update(deleted);
+
+        var stats = StatsWindow();
+        stats.ShowWindow(true);
+        Assert.Equal(new[] { "3", "2" }, Labels(stats.practiceLabel));
+        Assert.Equal(new[] { 1, 2, 1, 0, 0 }, Plotted(stats));
+
+        stats.challengeToggle.isOn = true;
+        Assert.Equal(new[] { 0, 1, 0, 0, 0 }, Plotted(stats));
+        stats.practiceToggle.isOn = true;
+        Assert.Equal(new[] { 1, 1, 1, 0, 0 }, Plotted(stats));
+    }
+
+    [Fact]
+    public void MonthsStartOnTheFirstAndEightAreShown()
+    {
+        var user = LogIn();
+        foreach (var start in new[] { MonthStart, MonthStart.AddTicks(-1), MonthStart.AddMonths(-7), MonthStart.AddMonths(-8).AddDays(27) })
+            Played(user, 101, start, 1);
+
+        var stats = StatsWindow();
+        stats._sliderStatsView.value = 1;
+        stats.ShowWindow(true);
+        Assert.Equal(new[] { 1, 1, 0, 0, 0, 0, 0, 1 }, Plotted(stats));
+        Assert.Equal(new[] { "4", "4" }, Labels(stats.practiceLabel));
+    }
+}
