@@ -49,8 +49,10 @@ public abstract class ExportController
         // Ensuring the filepath uses backwards slashes
         fullPath = fullPath.Replace("/", "\\");
 
-        // Opening the explorer with the directory selected
-        Process.Start("explorer.exe", "/select," + fullPath);
+        // Opening the explorer with the directory selected, where there is one: the export is
+        // written either way
+        try { Process.Start("explorer.exe", "/select," + fullPath); }
+        catch (System.ComponentModel.Win32Exception e) { AppLog.LogException(e); }
     }
     #endregion
 }

@@ -8,6 +8,8 @@ using UnityEngine;
 public class GameSettings : MonoBehaviour
 {
     private const string SpinAxisKey = "SpinAxisActive";
+    private const string DispersionCirclesKey = "DispersionCirclesEnabled";
+    private const string DispersionDistanceTotalKey = "DispersionDistanceTotal";
 
     public Action<bool> OnMainDistanceSettingChanged;
     public Action<bool> OnBallSpinSettingChanged;
@@ -15,6 +17,26 @@ public class GameSettings : MonoBehaviour
     public bool IsSpinAxisActive
     {
         get { return PlayerPrefs.GetInt(SpinAxisKey, 0) == 1; }
+    }
+
+    public bool DispersionCirclesEnabled
+    {
+        get { return PlayerPrefs.GetInt(DispersionCirclesKey, 1) == 1; }
+    }
+
+    public bool IsDispersionDistanceTotal
+    {
+        get { return PlayerPrefs.GetInt(DispersionDistanceTotalKey, 0) == 1; }
+    }
+
+    /// <summary>
+    /// The golfer's orientation the game modes play with.
+    /// </summary>
+    public bool IsHandnessLefty { get; private set; }
+
+    public void UpdateHandnessValue(bool isLefty)
+    {
+        IsHandnessLefty = isLefty;
     }
 
     public void SetSpinAxisOption(bool isSpinAxis)

@@ -9,14 +9,6 @@ using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
 /// <summary>
-/// Empty MonoBehaviour that gives the static controller a GameObject to host its coroutines, since
-/// a static class cannot start one.
-/// </summary>
-public class CoroutinesTool : MonoBehaviour
-{
-}
-
-/// <summary>
 /// All state is static, so preset index and flags carry over between calls.
 /// </summary>
 public static class ShotsEmulatorController

@@ -82,7 +82,7 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
                 foreach(var fileName in fileNames)
                 {
                     reader = new PdfReader(fileName);
-                    copy.AddDocument(reader);
+                    for (var page = 1; page <= reader.NumberOfPages; page++) copy.AddPage(copy.GetImportedPage(reader, page));
                     reader.Close();
                 }
             }
@@ -231,7 +231,7 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
                         var positions = stamper.AcroFields.GetFieldPositions(txtFieldNames[i]);
                         var position = positions[0];
 
-                        var pb = new PushbuttonField(stamper.Writer, position.position, txtFieldNames[i]);
+                        var pb = new PushbuttonField(stamper.Writer, new Rectangle(positions[1], positions[2], positions[3], positions[4]), txtFieldNames[i]);
                         pb.Layout = PushbuttonField.LAYOUT_ICON_ONLY;
 
                         // Textures are matched to field names by index, so the texture array must
@@ -351,7 +351,8 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
         yield return behaviour.StartCoroutine(ReadFileFromStreamingAssets(templateName, PdfFolder, (pathToTemplate) =>
         {
             var reader = new PdfReader(pathToTemplate);
-            var stamper = new PdfStamper(reader, new FileStream(destinationPath, FileMode.Create));
+            using var output = new FileStream(destinationPath, FileMode.Create); // the served port leaves it open
+            var stamper = new PdfStamper(reader, output);
 
             var formFieldMap = stamper.AcroFields;
 
