@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Data;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,9 +23,9 @@ public class StatsAndExportTests : EngineTest
         Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
         _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = "ann", ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = "ann@example.org", ["nickname"] = "ann" });
         EngineHost.RunUntil(() => LoginManager.IsInternetAvailable, 60);
-        LoginManager.AuthenticateUser("ann", "pw", false);
         string failed = null;
         LoginManager.OnUserLogInFail += (code, message) => failed = code + " " + message;
+        LoginManager.AuthenticateUser("ann", "pw", false);
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!LoginManager.IsUserLoggedIn && failed == null && clock.ElapsedMilliseconds < 10000)
         {
@@ -153,5 +155,56 @@ public class StatsAndExportTests : EngineTest
         stats.ShowWindow(true);
         Assert.Equal(new[] { 1, 1, 0, 0, 0, 0, 0, 1 }, Plotted(stats));
         Assert.Equal(new[] { "4", "4" }, Labels(stats.practiceLabel));
+    }
+
+    /// <summary>The export view as the scene holds it: its format switch is a slider flipped by a click trigger.</summary>
+    static ShotsHistoryExportView ExportView()
+    {
+        return EngineHost.CreateSceneObject<ShotsHistoryExportView>(serialized: v =>
+            v.transform.Find("_exportTypeToggle").gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry()));
+    }
+
+    static T Part<T>(ShotsHistoryExportView view, string field) where T : Component => view.transform.Find(field).GetComponent<T>();
+
+    [Fact]
+    public void ExportViewWritesTheShotsAsCsvThenAsPdfAndRemembersTheFormat()
+    {
+        var activity = Played(LogIn(), 0, DateTime.Now.AddHours(-1), 0.5, shots: 0);
+        Shot(activity, "DR", 150, 230);
+        Shot(activity, "7i", 110, 150);
+        Shot(activity, "DR", 148.5f, 225);
+        Shot(activity, "7i", 100, 140, deleted: true);
+        var groups = DatabaseManager.GetHistoryShotsAsFlightData(activity.Id).GroupBy(f => f.ClubInfo).Select(g =>
+        {
+            var group = new SessionDataSort(g.Key, Color.white, SwingTypes.Full, null);
+            group.dataListTFlightData.AddRange(g);
+            return group;
+        }).ToList();
+        var export = Path.Combine(DataDir, "Export");
+
+        var view = ExportView();
+        Part<EventTrigger>(view, "_exportTypeToggle").OnPointerClick(new PointerEventData(null));
+        view.Show("PRACTICE", "01/02/2025 10:00", "ANN", groups);
+        Part<InputField>(view, "_notesInput").Type("windy, wet");
+        view.StartExport();
+        var csv = File.ReadAllLines(Directory.GetFiles(export, "*.csv").Single());
+        Assert.Equal("NOTES,\"WINDY, WET\"", csv[3]);
+        Assert.Equal(new[] { "Driver,1,150", "Driver,2,148.5", "7 Iron,1,110" }, csv.Skip(6).Select(l => string.Join(",", l.Split(',').Take(3))));
+        EngineHost.RunFor(2);
+        Assert.False(view.gameObject.activeSelf);
+
+        view = ExportView();
+        Assert.Equal(1f, Part<Slider>(view, "_exportTypeToggle").value);
+        Part<EventTrigger>(view, "_exportTypeToggle").OnPointerClick(new PointerEventData(null));
+        view.Show("PRACTICE", "01/02/2025 10:00", "ANN", groups);
+        view.StartExport();
+        EngineHost.RunFor(2);
+        using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(export, "*.pdf").Single()))
+        {
+            var text = string.Concat(pdf.GetPages().Select(p => p.Text));
+            Assert.Contains("Driver", text);
+            Assert.Contains("7 Iron", text);
+            Assert.Contains("148.5", text);
+        }
     }
 }
