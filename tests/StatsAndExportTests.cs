@@ -44,12 +44,14 @@ public class StatsAndExportTests : EngineTest
         base.Dispose();
     }
 
-    /// <summary>An activity stored as the modes leave it (type 0 range, 101 practice area, 103 game improvement), with a shot unless shots is 0.</summary>
-    static Activity Played(User user, int typeId, DateTime start, double hours, int shots = 1)
+    static readonly (int, int) Range = (0, 0), PracticeArea = (101, 204), ClosestToPin = (0, 205), BagMapping = (103, 202);
+
+    /// <summary>An activity (type, sub-type) stored as the modes leave it, with a shot unless shots is 0; no end if hours is 0.</summary>
+    static Activity Played(User user, (int, int) type, DateTime start, double hours, int shots = 1)
     {
         var activity = DataEntry.GetInstance<Activity>(DatabaseManager.GetAvailableId<Activity>());
         activity.User = user;
-        activity.TypeId = typeId;
+        (activity.TypeId, activity.SubTypeId) = type;
         activity.StartDate = start;
         activity.EndDate = hours > 0 ? start.AddHours(hours) : default(DateTime);
         DatabaseManager.InsertOrUpdate(activity);
@@ -98,9 +100,9 @@ public class StatsAndExportTests : EngineTest
     {
         var user = LogIn();
         var played = new[] { WeekStart.AddDays(-7).AddHours(9), WeekStart.AddDays(-14).AddHours(9), WeekStart.AddDays(-21).AddHours(9) };
-        Played(user, 0, played[0], 2);
-        Played(user, 101, played[1], 1.4);
-        Played(user, 103, played[2], 0.6);
+        Played(user, Range, played[0], 2);
+        Played(user, PracticeArea, played[1], 1.4);
+        Played(user, ClosestToPin, played[2], 0.6);
 
         var stats = StatsWindow();
         stats.ShowWindow(true);
@@ -122,13 +124,13 @@ public class StatsAndExportTests : EngineTest
     public void WeeksStartOnMondayAndTheTogglesChooseTheActivities()
     {
         var user = LogIn();
-        Played(user, 0, WeekStart, 1);
-        Played(user, 101, WeekStart.AddTicks(-1), 1);
-        Played(user, 0, WeekStart.AddDays(-14), 0);
-        Played(user, 0, WeekStart, 1, shots: 0);
-        Played(user, 103, WeekStart.AddDays(-7), 1);
-        Played(DataEntry.GetInstance<User>(DatabaseManager.GetAvailableId<User>()), 0, WeekStart, 1);
-        var deleted = Played(user, 0, WeekStart, 1);
+        Played(user, Range, WeekStart, 1);
+        Played(user, PracticeArea, WeekStart.AddTicks(-1), 1);
+        Played(user, Range, WeekStart.AddDays(-14), 0);
+        Played(user, Range, WeekStart, 1, shots: 0);
+        Played(user, BagMapping, WeekStart.AddDays(-7), 1);
+        Played(DataEntry.GetInstance<User>(DatabaseManager.GetAvailableId<User>()), Range, WeekStart, 1);
+        var deleted = Played(user, Range, WeekStart, 1);
         deleted.IsDeleted = true;
         DatabaseManager.Update(deleted);
 
@@ -148,7 +150,7 @@ public class StatsAndExportTests : EngineTest
     {
         var user = LogIn();
         foreach (var start in new[] { MonthStart, MonthStart.AddTicks(-1), MonthStart.AddMonths(-7), MonthStart.AddMonths(-8).AddDays(27) })
-            Played(user, 101, start, 1);
+            Played(user, PracticeArea, start, 1);
 
         var stats = StatsWindow();
         stats._sliderStatsView.value = 1;
@@ -169,7 +171,7 @@ public class StatsAndExportTests : EngineTest
     [Fact]
     public void ExportViewWritesTheShotsAsCsvThenAsPdfAndRemembersTheFormat()
     {
-        var activity = Played(LogIn(), 0, DateTime.Now.AddHours(-1), 0.5, shots: 0);
+        var activity = Played(LogIn(), Range, DateTime.Now.AddHours(-1), 0.5, shots: 0);
         Shot(activity, "DR", 150, 230);
         Shot(activity, "7i", 110, 150);
         Shot(activity, "DR", 148.5f, 225);

@@ -186,10 +186,10 @@ namespace Data
         }
 
         /// <summary>
-        /// Practice is the range session (type 0) and the practice area (type 101); challenges and
-        /// the game-improvement modes are the other types.
+        /// Practice is the range session and the practice area (type 101); a challenge's or a
+        /// game-improvement mode's activity has sub-type 200 and up (200 and its rules type).
         /// </summary>
-        const string Practice = "[typeId] IN (0, 101)";
+        const string Practice = "([typeId] = 101 OR [subTypeId] < 200)";
 
         public static DataPoint[] GetReportForPractice()
         {
