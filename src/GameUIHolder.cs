@@ -9,4 +9,6 @@ public class GameUIHolder : MonoBehaviour
     public GameSettings GameSettings;
     public TracerManager TracerManager;
     public GameObject PauseMenuObj;
+    public GameExitPanelView GameExitPanel;
+    public BagMappingHudView BagMappingHudView;
 }
