@@ -1,9 +1,6 @@
-using System;
-
 /// <summary>
-/// A user's club as the equipment API describes it.
+/// A club as the newer equipment API describes it.
 /// </summary>
-[Serializable]
 public class UserClubApiModel
 {
     public string club_type_id { get; set; }
