@@ -52,6 +52,7 @@ public class CGameManager : MonoBehaviour
         CSimulationManager simulation = CSimulationManager.instance;
         if (gameState == GAMESTATE.INIT)
         {
+            UiHolder.NumericDisplays.SetPanels();
             gameState = GAMESTATE.RUNNING;
             gameSubState = GAME_SUBSTATE.TAKE_SHOT;
         }
@@ -75,6 +76,10 @@ public class CGameManager : MonoBehaviour
                     _watchBallTimer.Reset();
                     gameSubState = GAME_SUBSTATE.POST_SHOT;
                     OnShotEnded?.Invoke();
+                    if (IsReplay)
+                        UiHolder.NumericDisplays.ResetDialsAfterReplay();
+                    else
+                        UiHolder.NumericDisplays.AnimateData();
                 }
                 break;
             case GAME_SUBSTATE.POST_SHOT:
@@ -90,14 +95,22 @@ public class CGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Flies the last shot again, when one is ready to be replayed.
+    /// Flies the shot selected on the numeric displays again, when one is ready to be replayed.
     /// </summary>
     public void RequestShotReplay()
     {
         if (gameSubState != GAME_SUBSTATE.TAKE_SHOT || !isReplayReady)
             return;
         IsReplay = true;
-        CSimulationManager.instance.ReplayFlight(CFlightDataStorage.instance.GetMostRecentFlight());
+        CSimulationManager.instance.ReplayFlight(CFlightDataStorage.instance.GetFlightData(UiHolder.NumericDisplays.SelectedShot - 1));
+    }
+
+    /// <summary>
+    /// The club chosen in the club pop-up: the club of the next shot.
+    /// </summary>
+    public ClubInfo GetCurrentClub()
+    {
+        return UiHolder.ClubPopUpManager.CurrentClub;
     }
 
     public void DeleteShot(TFlightData flightData)
@@ -105,5 +118,7 @@ public class CGameManager : MonoBehaviour
         if (flightData == null)
             return;
         CFlightDataStorage.instance.DeleteFlight(flightData.timeOfHit);
+        UiHolder.NumericDisplaysStatic.DeleteLineFor(flightData);
+        UiHolder.NumericDisplays.ResetDisplayAfterDeleteShot();
     }
 }

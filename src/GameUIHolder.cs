@@ -5,6 +5,10 @@ using UnityEngine;
 /// </summary>
 public class GameUIHolder : MonoBehaviour
 {
+    public NumericDisplays NumericDisplays;
+    public NumericDisplayStatic NumericDisplaysStatic;
+    public ClubDataView ClubDataView;
+    public ClubPopUpManager ClubPopUpManager;
     public LeaderboardMenuView ChallengesGameView;
     public GameSettings GameSettings;
     public TracerManager TracerManager;

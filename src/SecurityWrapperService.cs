@@ -20,7 +20,7 @@ namespace Security
         public SecurityWrapperService()
         {
             Instance = this;
-            _device = new DalviRelDevice(new DefaultSWExternalInterface(), new DefaultSWLogger(), new DefaultInternetVerifier());
+            _device = new DalviRelDevice(new SWExternalInterface(), new DefaultSWLogger(), new DefaultInternetVerifier());
             _device.ShotMeasured += OnShotMeasured;
         }
 
@@ -91,7 +91,7 @@ namespace Security
                 isValid = speed.totalSpeed > 0f,
                 isLefty = _device.IsLefty,
                 IsFlightDataComplete = true,
-                ClubInfo = Club.UndefinedClubInfo,
+                ClubInfo = CGameManager.instance.GetCurrentClub(),
                 totalSpeedMPH = speed.totalSpeed / MetresPerSecondPerMph,
                 launchAngle = speed.launchAngle,
                 horizontalAngle = speed.horizontalAngle,

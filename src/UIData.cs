@@ -4,12 +4,24 @@
 /// </summary>
 public class UIData : MonoSingleton<UIData>
 {
+    public DebugPanelData mDebugPanelData;
+    public BatteryPanelData BatteryPanelData;
     public EvaluationPeriodWindowData EvaluationPeriodWindowData;
     public MenuPopupData MenuPopupData;
     public UpgradeRequiredWindowData UpgradeRequiredWindowData;
 
+    protected override void Awake()
+    {
+        base.Awake();
+        mDebugPanelData.SignOnEvents();
+        mDebugPanelData.LoadSavedSettings();
+        mDebugPanelData.LoadEmulatorValues();
+    }
+
     private void Update()
     {
+        mDebugPanelData.Update();
+        BatteryPanelData.Update();
         MenuPopupData.Update();
         UpgradeRequiredWindowData.Update();
     }

@@ -11,13 +11,7 @@ public class ShotPathTests : EngineTest
 
     public ShotPathTests()
     {
-        EngineHost.CreateSceneObject<CFlightDataStorage>();
-        EngineHost.CreateSceneObject<CSimulationManager>();
-        EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h => h.gameObject.tag = "MainCanvas");
-        EngineHost.CreateSceneObject<UIData>();
-        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
-        EngineHost.Step();
+        MainScene.Build();
         CGameManager.instance.OnShotStarted += () => _started++;
         CGameManager.instance.OnShotEnded += () => _ended++;
     }

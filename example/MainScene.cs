@@ -1,0 +1,82 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Unity's part for the main scene: its root objects as the scene file holds them (windows
+/// hidden), woken in scene order, and what a user sees of and does with its views.
+/// </summary>
+public static class MainScene
+{
+    public static void Build()
+    {
+        EngineHost.CreateSceneObject<CFlightDataStorage>();
+        EngineHost.CreateSceneObject<CSimulationManager>();
+        EngineHost.CreateSceneObject<CGameManager>();
+        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h =>
+        {
+            h.gameObject.tag = "MainCanvas";
+            SkyProInstructionsView skyPro = h.ClubDataView.GetComponentInChildren<SkyProInstructionsView>();
+            skyPro.GetComponentInChildren<Slider>().gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
+            skyPro.gameObject.SetActive(false);
+        });
+        EngineHost.CreateSceneObject<UIData>(serialized: u =>
+        {
+            u.mDebugPanelData.Ui.Panel.SetActive(false);
+            u.EvaluationPeriodWindowData.Ui.Root.SetActive(false);
+            u.MenuPopupData.Root.SetActive(false);
+            u.UpgradeRequiredWindowData.Root.SetActive(false);
+        });
+        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
+        EngineHost.Step();
+    }
+
+    public static void Click(Button button)
+    {
+        button.OnPointerClick(new PointerEventData(null));
+    }
+
+    /// <summary>
+    /// The number a dial shows.
+    /// </summary>
+    public static string Shown(NumericData dial)
+    {
+        return dial.transform.Find("dataAmount").GetComponent<Text>().text;
+    }
+
+    /// <summary>
+    /// The number a dial shows with its unit, and the side (R or L) its fill or arrow shows for a
+    /// number not 0; a centred value shows as the dial's label.
+    /// </summary>
+    public static string ShownWithSide(NumericData dial, string unit)
+    {
+        string shown = Shown(dial);
+        if (!int.TryParse(shown, out int value))
+            return shown;
+        shown += " " + unit;
+        if (value == 0)
+            return shown;
+        Image right = dial.transform.Find("filledSpriteR").GetComponent<Image>();
+        Image left = dial.transform.Find("filledSpriteL").GetComponent<Image>();
+        bool isRight = right.fillAmount != left.fillAmount
+            ? right.fillAmount > left.fillAmount
+            : dial.transform.Find("arrowSprite").localEulerAngles.z > 90f;
+        return shown + (isRight ? " R" : " L");
+    }
+
+    /// <summary>
+    /// What the numeric displays show for the selected shot.
+    /// </summary>
+    public static string DisplayLine()
+    {
+        NumericDisplays d = CGameManager.instance.UiHolder.NumericDisplays;
+        NumericData offline = d.transform.Find("practiceOffline").GetComponent<NumericData>();
+        string speed = UnitsConverter.CurrentSpeedUnits, distance = UnitsConverter.CurrentDistanceUnitsShort;
+        return $"shot {d.SelectedShot}: ball speed {Shown(d.ballSpeed)} {speed}, launch {Shown(d.launchAngle)} deg, " +
+               $"back spin {Shown(d.backSpin)} rpm, side spin {ShownWithSide(d.sideSpin, "rpm")}, " +
+               $"carry {Shown(d.secondaryDistanceDisplay)} {distance}, total {Shown(d.mainDistanceDisplay)} {distance}, " +
+               $"offline {ShownWithSide(offline, distance)}, " +
+               $"height {Shown(d.transform.Find("_shotHeight").GetComponent<NumericData>())} {distance}, " +
+               $"descent {Shown(d.transform.Find("_shotDescentAngle").GetComponent<NumericData>())} deg";
+    }
+}

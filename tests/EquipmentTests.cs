@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Linq;
+using Data;
+using DalviRelWrapper;
+using Security;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Club choice, club data, the bag popup and the swing sensor, in the main scene.</summary>
+public class EquipmentTests : EngineTest
+{
+    private readonly ClubSelectionPopup _popup;
+
+    public EquipmentTests()
+    {
+        // The popup as the scene holds it: one toggle group, each toggle a button with its circle.
+        EngineHost.CreateSceneObject<ClubSelectionToggleGroup>();
+        _popup = EngineHost.CreateSceneObject<ClubSelectionPopup>(arrayLengths: new Dictionary<string, int>
+            { ["_clubToggles"] = Club.ClubInfoList.Count, ["_clubCompareToggles"] = 5, ["_userBagClubItems"] = 14 }, serialized: p =>
+        {
+            foreach (var toggle in p.GetComponentsInChildren<ClubSelectionToggle>())
+            {
+                toggle.gameObject.AddComponent<Button>();
+                var background = new GameObject("Background");
+                background.transform.SetParent(toggle.transform, false);
+                new GameObject("Circle").transform.SetParent(background.transform, false);
+            }
+        });
+        MainScene.Build();
+    }
+
+    private static T Child<T>(Component view, string name) where T : Component => view.transform.Find(name).GetComponent<T>();
+
+    private void Choose(string clubName)
+    {
+        _popup.Show(true);
+        var toggle = _popup.GetComponentsInChildren<ClubSelectionToggle>().First(t => t.ClubInfo.ClubName == clubName);
+        MainScene.Click(toggle.GetComponent<Button>());
+    }
+
+    private static TFlightData Fly(float metresPerSecond, float launch, float backSpin)
+    {
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
+            new RIPESpinParamsType { backSpin = -backSpin }, new RIPEFlightParamsType());
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        return CFlightDataStorage.instance.GetMostRecentFlight();
+    }
+
+    [Fact]
+    public void TheChosenClubIsOnTheNextShotAndCompareIsRefused()
+    {
+        Choose("7i");
+        Assert.Equal("7i", CGameManager.instance.GetCurrentClub().ClubName);
+        Assert.False(_popup.gameObject.activeSelf);
+        Assert.Equal("7i", Fly(45f, 16f, 7000f).ClubInfo.ClubName);
+
+        _popup.Show(true);
+        Button compare = Child<Button>(_popup, "_compareButton");
+        Assert.True(compare.interactable);
+        MainScene.Click(compare);
+        Assert.True(UIData.Singleton.UpgradeRequiredWindowData.Root.activeSelf);
+        Assert.Equal(0, CGameManager.instance.UiHolder.ClubPopUpManager.ClubCompareIdx);
+    }
+
+    [Fact]
+    public void ClubDataShowsTheLastShotAndDeletesIt()
+    {
+        ClubDataView view = CGameManager.instance.UiHolder.ClubDataView;
+        Assert.True(Child<Transform>(view, "_blockWindow").gameObject.activeSelf);
+        Choose("DR");
+        Assert.False(Child<Transform>(view, "_blockWindow").gameObject.activeSelf);
+        TFlightData shot = Fly(67.1f, 11f, 2700f);
+        view.Show();
+        EngineHost.RunFor(2.5f);
+        Assert.Equal(Mathf.RoundToInt(shot.carry).ToString(), Child<Text>(view, "_carry").text);
+        Assert.Equal((Mathf.RoundToInt(shot.carry) + Mathf.RoundToInt(shot.roll)).ToString(), Child<Text>(view, "_total").text);
+
+        Button delete = Child<Button>(view, "_deleteShotButton");
+        Assert.True(delete.gameObject.activeSelf);
+        MainScene.Click(delete);
+        Assert.Equal(0, CFlightDataStorage.instance.ShotsCount);
+        Assert.Equal("0", Child<Text>(view, "_carry").text);
+    }
+
+    [Fact]
+    public void ASwingFromTheSensorReachesClubDataInDegreesAndMph()
+    {
+        ClubDataView view = CGameManager.instance.UiHolder.ClubDataView;
+        MainScene.Click(Child<Button>(view, "_skyProButton"));
+        var instructions = view.GetComponentInChildren<SkyProInstructionsView>();
+        EngineHost.Step();
+        Child<EventTrigger>(instructions, "_skyProSlider").OnPointerClick(new PointerEventData(null));
+        EngineHost.RunFor(0.05f);
+        Assert.True(SkyProBLEManager.IsRunning && SkyProBLEManager.IsReady);
+        Assert.True(Child<Transform>(instructions, "_conectionIndicator").gameObject.activeSelf);
+
+        Choose("7i");
+        Fly(45f, 16f, 7000f);
+        view.Show();
+        BLEInterface.Swing(new BLEValue { guid = "609a13a2-86bc-4f0d-8ed2-a152c2b73acb", val = -0.07f },
+            new BLEValue { guid = "79DF503E-4D36-4B26-A70B-6CDF51B50816", val = 35f },
+            new BLEValue { guid = "725E1740-FC83-11E7-8450-FEA9AA178066", val = 0.5f });
+        EngineHost.RunFor(2.5f);
+
+        TFlightData shot = CFlightDataStorage.instance.GetMostRecentFlight();
+        Assert.Equal(-4.01f, shot.attackAngle3p.Value, 2);
+        Assert.Equal(78.29f, shot.clubHeadSpeed3p.Value, 2);
+        Assert.Equal("4.0", Child<Text>(view, "_angleOfAttackValue").text);
+        Assert.Equal("28.6", Child<Text>(view, "_dynamicLoftValue").text);
+        Assert.Equal("78", Child<Text>(view, "_clubSpeed").text);
+        Club.OptimalShotRanges ranges = Club.GetClubOptimalShotRanges(shot.ClubInfo.ClubId, shot.totalSpeedMPH);
+        Assert.Equal($"{ranges.MinLaunch:F0}-{ranges.MaxLaunch:F0}", Child<Text>(view, "_launchAngleOptimalRange").text);
+        Assert.Equal((Color)new Color32(130, 183, 2, 255), Child<Image>(view, "_launchAngleBg").color);
+        Assert.Equal((Color)new Color32(184, 45, 45, 255), Child<Image>(view, "_descentAngleBg").color);
+        SkyProBLEManager.StopService();
+    }
+
+    [Fact]
+    public void TheEditPopupReportsTheEditedClubAndKeepsABagClub()
+    {
+        UserClub club = DataEntry.GetInstance<UserClub>(1), spare = DataEntry.GetInstance<UserClub>(2);
+        club.ClubName = spare.ClubName = "7i";
+        club.Brand = "Ping";
+        club.Model = "i230";
+        UserBag bag = DataEntry.GetInstance<UserBag>(1);
+        bag.Clubs.Add(new UserClubInBag { Club = club, cellNum = 1 });
+        var popup = EngineHost.CreateSceneObject<EditClubPopupView>();
+        (UserClub club, string brand, string model) edited = default;
+        popup.OnClubWasEdited = (c, b, m) => edited = (c, b, m);
+
+        popup.Show(club, bag);
+        Assert.False(Child<Button>(popup, "_deleteClubButton").interactable);
+        Assert.Equal("Ping", Child<Dropdown>(popup, "_clubBrandDropdown").captionText.text);
+        Assert.Equal("7i", Child<Dropdown>(popup, "_clubNameDropdown").captionText.text);
+        Child<InputField>(popup, "_clubModelInput").Type(" Tour");
+        Dropdown brand = Child<Dropdown>(popup, "_clubBrandDropdown");
+        brand.Choose(brand.options.Count - 1);
+        Assert.False(Child<Button>(popup, "_saveEditsButton").interactable);
+        Child<InputField>(popup, "_clubBrandInput").Type("Acme");
+        MainScene.Click(Child<Button>(popup, "_saveEditsButton"));
+        Assert.Equal((club, "Acme", "i230 Tour"), edited);
+        Assert.False(popup.gameObject.activeSelf);
+
+        popup.Show(spare, bag);
+        Assert.True(Child<Button>(popup, "_deleteClubButton").interactable);
+    }
+}
