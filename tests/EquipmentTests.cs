@@ -109,6 +109,7 @@ public class EquipmentTests : EngineTest
         Assert.Equal(-4.01f, shot.attackAngle3p.Value, 2);
         Assert.Equal(78.29f, shot.clubHeadSpeed3p.Value, 2);
         Assert.Equal("4.0", Child<Text>(view, "_angleOfAttackValue").text);
+        Assert.Equal("DOWNWARD", Child<Text>(view, "_attackOfAngleStringValue").text);
         Assert.Equal("28.6", Child<Text>(view, "_dynamicLoftValue").text);
         Assert.Equal("78", Child<Text>(view, "_clubSpeed").text);
         Club.OptimalShotRanges ranges = Club.GetClubOptimalShotRanges(shot.ClubInfo.ClubId, shot.totalSpeedMPH);
