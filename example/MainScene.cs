@@ -11,6 +11,7 @@ public static class MainScene
     public static void Build()
     {
         EngineHost.CreateSceneObject<CFlightDataStorage>();
+        new GameObject("Tee").tag = "Tee";
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
         EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h =>
@@ -19,6 +20,18 @@ public static class MainScene
             SkyProInstructionsView skyPro = h.ClubDataView.GetComponentInChildren<SkyProInstructionsView>();
             skyPro.GetComponentInChildren<Slider>().gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
             skyPro.gameObject.SetActive(false);
+            h.gameObject.AddComponent<Canvas>().worldCamera = EngineHost.CreateSceneObject<WidgetScreenshotUGUI>("CameraUI", serialized: c =>
+            {
+                c.tag = "CameraUI";
+                c.transform.position = new Vector3(0f, 0f, -1000f);
+            }).GetComponent<Camera>();
+            h.BagMappingHudView.gameObject.AddComponent<Animator>();
+            foreach (Button button in h.GameExitPanel.GetComponentsInChildren<Button>())
+            {
+                new GameObject("Icon", typeof(Image)).transform.SetParent(button.transform, false);
+                new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
+            }
+            h.GameExitPanel.gameObject.SetActive(false);
         });
         EngineHost.CreateSceneObject<UIData>(serialized: u =>
         {

@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// A game type the game manager drives each frame: TakeShot until the ball is launched, WatchShot
 /// until it has rested for the watch time, then PostShot once. Holds the scene's tee and ball, the
-/// settings and exit panel, and the activity its shots are saved to. A game ends by asking for a
-/// shutdown; the game manager then cleans it up and drops it.
+/// club pop-up, settings and exit panel, and the activity its shots are saved to. A game ends by
+/// asking for a shutdown; the game manager then cleans it up and drops it.
 /// </summary>
 public abstract class BaseGameBehaviour
 {
@@ -14,6 +14,7 @@ public abstract class BaseGameBehaviour
     protected GameObject tee;
     protected CBall currentBall;
     protected GameSettings gameSettings;
+    protected ClubPopUpManager clubPopUpManager;
     protected GameExitPanelView _gameExitPanel;
     protected Activity activity;
 
@@ -21,6 +22,7 @@ public abstract class BaseGameBehaviour
     {
         GameUIHolder uiHolder = CGameManager.instance.UiHolder;
         gameSettings = uiHolder.GameSettings;
+        clubPopUpManager = uiHolder.ClubPopUpManager;
         _gameExitPanel = uiHolder.GameExitPanel;
         tee = GameObject.FindGameObjectWithTag("Tee");
         currentBall = Object.FindObjectOfType<CBall>();

@@ -5,7 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The main scene's shot loop. In TAKE_SHOT the device is armed; a launched ball starts WATCH_SHOT
 /// (OnShotStarted); the ball at rest starts POST_SHOT (OnShotEnded), which after the watch time
-/// resets the ball and returns to TAKE_SHOT.
+/// resets the ball and returns to TAKE_SHOT. The game chosen in CGameSelectManager is created on the
+/// first frame and then arms the device, watches the ball (with the watch time) and takes each shot
+/// in POST_SHOT, until it asks to shut down.
 /// </summary>
 public class CGameManager : MonoBehaviour
 {
@@ -23,6 +25,7 @@ public class CGameManager : MonoBehaviour
 
     private GameUIHolder _uiHolder;
     private CKitchenTimer _watchBallTimer;
+    private BaseGameBehaviour _game;
 
     public event Action OnShotStarted;
     public event Action OnShotEnded;
@@ -50,16 +53,25 @@ public class CGameManager : MonoBehaviour
     private void Update()
     {
         CSimulationManager simulation = CSimulationManager.instance;
+        if (_game != null && _game.IsShutDownRequested)
+        {
+            _game.ShutDownCleanUp();
+            _game = null;
+            currentGameType = GAME_RULES_TYPE.Practice;
+        }
         if (gameState == GAMESTATE.INIT)
         {
             UiHolder.NumericDisplays.SetPanels();
+            currentGameType = CGameSelectManager.GameSelected;
+            if (currentGameType == GAME_RULES_TYPE.BagMapping)
+                _game = new BagMappingGameType(timeWatchBall);
             gameState = GAMESTATE.RUNNING;
             gameSubState = GAME_SUBSTATE.TAKE_SHOT;
         }
         switch (gameSubState)
         {
             case GAME_SUBSTATE.TAKE_SHOT:
-                if (simulation.ballLaunched)
+                if (_game != null ? _game.TakeShot() : simulation.ballLaunched)
                 {
                     isReplayReady = false;
                     SecurityWrapperService.Instance?.DisarmBox();
@@ -67,11 +79,12 @@ public class CGameManager : MonoBehaviour
                     OnShotStarted?.Invoke();
                     break;
                 }
-                SecurityWrapperService.Instance?.ArmBox();
+                if (_game == null)
+                    SecurityWrapperService.Instance?.ArmBox();
                 isReplayReady = CFlightDataStorage.instance.ShotsCount > 0;
                 break;
             case GAME_SUBSTATE.WATCH_SHOT:
-                if (simulation.isSimulationComplete)
+                if (_game != null ? _game.WatchShot() : simulation.isSimulationComplete)
                 {
                     _watchBallTimer.Reset();
                     gameSubState = GAME_SUBSTATE.POST_SHOT;
@@ -80,11 +93,12 @@ public class CGameManager : MonoBehaviour
                         UiHolder.NumericDisplays.ResetDialsAfterReplay();
                     else
                         UiHolder.NumericDisplays.AnimateData();
+                    _game?.PostShot();
                 }
                 break;
             case GAME_SUBSTATE.POST_SHOT:
                 _watchBallTimer.UpdateDeltaTime();
-                if (_watchBallTimer.isDone)
+                if (_game != null || _watchBallTimer.isDone)
                 {
                     simulation.ResetScene();
                     IsReplay = false;

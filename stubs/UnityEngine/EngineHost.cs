@@ -50,7 +50,7 @@ namespace UnityEngine
 
         public static void Step() => Step(FrameTime);
 
-        /// <summary>One frame: Start for new scripts, FixedUpdate (one physics step a frame), Update, coroutines and Invoke, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>One frame: Start for new scripts, FixedUpdate (one physics step a frame), Update, coroutines and Invoke, LateUpdate, OnPostRender of camera scripts, end of frame, Destroy.</summary>
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -60,6 +60,7 @@ namespace UnityEngine
             RunInvocations();
             ResumeCoroutines(y => !(y is WaitForEndOfFrame));
             foreach (var b in Active()) { if (b._started && b.isActiveAndEnabled) Lifecycle.Call(b, "LateUpdate"); }
+            foreach (var b in Active()) { if (b._started && b.isActiveAndEnabled && b.GetComponent<Camera>()?.isActiveAndEnabled == true && Lifecycle.Call(b, "OnPostRender") is IEnumerator e) b.StartCoroutine(e); }
             ResumeCoroutines(y => y is WaitForEndOfFrame);
             FlushDestroyed();
         }

@@ -75,7 +75,7 @@ namespace UnityEngine
                     }
                     else if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (value as Object == null) f.SetValue(target, Make(ft, owner, f.Name, depth));
+                        if (value as Object == null) f.SetValue(target, Make(ft, owner, f.Name, depth, arrays));
                     }
                     else if (value == null && ft.IsClass && ft != typeof(string))
                         f.SetValue(target, NewPlain(ft, owner, depth));
@@ -94,7 +94,7 @@ namespace UnityEngine
             return o;
         }
 
-        static object Make(Type t, Transform owner, string name, int depth)
+        static object Make(Type t, Transform owner, string name, int depth, IDictionary<string, int> arrays = null)
         {
             if (depth >= MaxDepth) return null;
             if (t == typeof(GameObject)) return Child(owner, name, false).gameObject;
@@ -110,7 +110,8 @@ namespace UnityEngine
                 }
                 var tr = Child(owner, name, IsUi(type) || owner is RectTransform);
                 var c = tr.gameObject.AddComponent(type);
-                Fill(c, null, depth + 1);
+                // An array inside it has the length given for "name.array".
+                Fill(c, arrays?.Where(a => a.Key.StartsWith(name + ".")).ToDictionary(a => a.Key.Substring(name.Length + 1), a => a.Value), depth + 1);
                 return c;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
@@ -141,7 +142,8 @@ namespace UnityEngine
             return _types[name] = t;
         }
 
-        /// <summary>Builds a prefab asset from a description: {"component": type, "components": [...], "arrays": {field: n}, "fields": {field: value}}.</summary>
+        /// <summary>Builds a prefab asset from a description: {"component": type, "components": [...], "arrays": {"field" or "field.field": n}, "fields": {field: value},
+        /// "add": {"field.field/child": [type, ...]}} ("add" puts components on the object a field path holds, or on new children of it).</summary>
         internal static GameObject BuildPrefab(string path, string json)
         {
             var d = JObject.Parse(json);
@@ -152,6 +154,19 @@ namespace UnityEngine
             foreach (var extra in d["components"]?.ToObject<string[]>() ?? new string[0])
                 Fill(go.AddComponent(FindType(extra)), arrays, 0);
             if (d["fields"] is JObject fields) SetFields(root, fields);
+            foreach (var p in (d["add"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+                foreach (var extra in p.Value.ToObject<string[]>()) Fill(At(root, p.Name).AddComponent(FindType(extra)), arrays, 0);
+            return go;
+        }
+
+        /// <summary>The object a serialized field path ("_view._image") holds, then a new child per "/name".</summary>
+        static GameObject At(object root, string path)
+        {
+            var parts = path.Split('/');
+            object o = root;
+            foreach (var name in parts[0].Split('.')) o = Fields(o.GetType(), true).First(x => x.Name == name).GetValue(o);
+            var go = o as GameObject ?? ((Component)o).gameObject;
+            foreach (var child in parts.Skip(1)) { var c = new GameObject(child, go.transform is RectTransform) { _isAsset = go._isAsset }; c.transform.SetParent(go.transform, false); go = c; }
             return go;
         }
 

@@ -62,7 +62,9 @@ namespace UnityEngine.UI
         [SerializeField] protected Color m_Color = Color.white;
         CanvasRenderer _canvasRenderer;
         public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
-        public virtual Material material { get; set; }
+        Material _material;
+        /// <summary>The default material until one is set.</summary>
+        public virtual Material material { get => _material ?? (_material = new Material()); set => _material = value; }
         public virtual Material materialForRendering => material;
         public virtual Texture mainTexture => null;
         public bool raycastTarget { get; set; } = true;

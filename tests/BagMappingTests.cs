@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DalviRelWrapper;
+using Security;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Bag Mapping chosen as the main scene starts: setup, shots through the device, the point popup, results and export.</summary>
+public class BagMappingTests : EngineTest
+{
+    public BagMappingTests()
+    {
+        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.BagMapping;
+        MainScene.Build();
+    }
+
+    public override void Dispose()
+    {
+        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
+        base.Dispose();
+    }
+
+    private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+    private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
+    private static void Click(Component root, string path) => MainScene.Click(Find<Button>(root, path));
+
+    /// <summary>Chooses the clubs (catalogue names) for the first slots and the counts, then presses start.</summary>
+    private static void SetUp(string[] clubs, int shots, int best, float gap, float tolerance, bool lefty = false)
+    {
+        BagMappingSetupView setup = Shown<BagMappingSetupView>();
+        for (int i = 0; i < 13; i++)
+            Find<Dropdown>(setup, $"_clubDropdowns[{i}]").Choose(i < clubs.Length ? Club.ClubInfoList.FindIndex(c => c.ClubName == clubs[i]) + 1 : 0);
+        Find<Slider>(setup, "_shotsPerClubSlider").value = shots;
+        Find<Slider>(setup, "_bestShotsSlider").value = best;
+        Find<Slider>(setup, "_intendedGapSlider").value = gap;
+        Find<Slider>(setup, "_gapToleranceSlider").value = tolerance;
+        Find<Toggle>(setup, "_leftyToggle").isOn = lefty;
+        Click(setup, "_startButton");
+    }
+
+    /// <summary>A shot as the device reports it (m/s, degrees, rpm), watched until the next one is awaited.</summary>
+    private static void Hit(float metresPerSecond, float launch, float backSpin, float sideSpin = 0f)
+    {
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
+            new RIPESpinParamsType { backSpin = -backSpin, sideSpin = sideSpin }, new RIPEFlightParamsType());
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        EngineHost.Step();
+    }
+
+    private static string Text(Component root, string path) => Find<Text>(root, path).text;
+
+    [Fact]
+    public void ThreeClubsOfThreeShotsKeepTheBestTwoAndShowTheResults()
+    {
+        SetUp(new[] { "7i", "6i", "5i" }, 3, 2, 10f, 2f);
+        BagMappingPointInfoView info = Shown<BagMappingPointInfoView>();
+        Assert.Equal("CLUB 1 OF 3: 7 Iron", Text(info, "_pointInfoLine"));
+        Assert.Equal("SHOT 1 OF 3", Text(info, "_shotNumberLine"));
+
+        float[][] clubs = { new[] { 50f, 18f, 7000f }, new[] { 52.5f, 16f, 6200f }, new[] { 55f, 14f, 5400f } };
+        for (int c = 0; c < 3; c++)
+        {
+            Assert.Equal("7i 6i 5i".Split(' ')[c], CGameManager.instance.GetCurrentClub().ClubName);
+            Hit(clubs[c][0], clubs[c][1], clubs[c][2]);
+            Hit(clubs[c][0] + 0.3f, clubs[c][1], clubs[c][2], 150f);
+            Hit(clubs[c][0], clubs[c][1], clubs[c][2], 1500f);
+            if (c == 2)
+                break;
+            BagMappingNextPointPopupView popup = Shown<BagMappingNextPointPopupView>();
+            Assert.Equal($"NEXT UP: CLUB {c + 2} OF 3", Text(popup, "_clubHeader"));
+            Click(popup, "_proceedButton");
+            Assert.Equal($"CLUB {c + 2} OF 3: {"7 Iron 6 Iron 5 Iron".Split(' ').Skip(2 * c + 2).Take(2).Aggregate((a, b) => a + " " + b)}", Text(info, "_pointInfoLine"));
+        }
+
+        List<TFlightData> kept = CFlightDataStorage.instance.GetFlights();
+        Assert.Equal(6, kept.Count);
+        Assert.DoesNotContain(kept, f => f.sideSpin == 1500f);
+
+        BagMappingResultsView results = Shown<BagMappingResultsView>();
+        Assert.NotNull(results);
+        Component side = results.transform.Find("_sideFinalOverview");
+        for (int i = 0; i < 3; i++)
+        {
+            var two = kept.Where(f => f.ClubInfo.ClubName == "7i 6i 5i".Split(' ')[i]).ToList();
+            int carry = two.Sum(f => Mathf.RoundToInt(f.carry)) / 2, roll = two.Sum(f => Mathf.RoundToInt(f.roll)) / 2;
+            Assert.Equal(carry.ToString(), Text(side, $"_carryLabels[{i}]"));
+            Assert.Equal(roll.ToString(), Text(side, $"_rollLabels[{i}]"));
+            Assert.Equal((carry + roll).ToString(), Text(side, $"_totalLabels[{i}]"));
+        }
+
+        // Gaps by carry: each club page checks the gap to the next club against 10 +- 2.
+        Click(results, "_nextPointButton");
+        Click(results, "_nextPointButton");
+        Component club = results.transform.Find("_individualView");
+        for (int i = 0; i < 2; i++)
+        {
+            float gap = int.Parse(Text(side, $"_carryLabels[{i + 1}]")) - int.Parse(Text(side, $"_carryLabels[{i}]"));
+            Assert.Equal(gap.ToString("F1"), Text(club, "_gapToNextClubValue"));
+            Assert.Equal(Mathf.Abs(gap - 10f) <= 2f, club.transform.Find("_gapToNextClubImageOk").gameObject.activeSelf);
+            Assert.Equal(Mathf.Abs(gap - 10f) > 2f, club.transform.Find("_gapToNextClubImageWarn").gameObject.activeSelf);
+            Assert.Equal("FADE", Text(club, "_shotShapeTendencyLabel"));
+            Click(results, "_nextPointButton");
+        }
+
+        // Total instead of carry; the overview from above gives each club's shape and dispersion.
+        Click(results, "_prevPointButton");
+        Click(results, "_prevPointButton");
+        Click(results, "_prevPointButton");
+        Find<Toggle>(results, "_totalToggle").isOn = true;
+        Find<Toggle>(results, "_carryToggle").isOn = false;
+        Component top = results.transform.Find("_topFinalOverview");
+        Assert.True(top.gameObject.activeSelf);
+        Assert.Equal(Text(side, "_totalLabels[0]") + " yd", Text(top, "_clubViews[0]/_avgDistanceLabel"));
+        Assert.Equal("FADE", Text(top, "_tendencyLabels[2]"));
+        Assert.Equal("0", Text(top, "_dispersionLabels[2]"));
+
+        Click(results, "_exportButton");
+        Assert.True(EngineHost.RunUntil(() => !results.transform.Find("_blockPanel").gameObject.activeSelf, 3000));
+        using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(Path.Combine(DataDir, "Export"), "*.pdf").Single()))
+        {
+            Assert.Equal(5, pdf.NumberOfPages);
+            foreach (var page in pdf.GetPages())
+            {
+                Assert.Contains($"PAGE {page.Number} OF 5", page.Text);
+                Assert.Single(page.GetImages());
+            }
+        }
+    }
+}
