@@ -49,10 +49,13 @@ public class BagMappingSetupView : MonoBehaviour
         _startButton.onClick.AddListener(OnStartClick);
     }
 
+    /// <summary>
+    /// Shows the preset's settings, the default ones for none (a player who never set up).
+    /// </summary>
     public void Init(IBagMappingGameType game, BagMappingSetupPreset preset)
     {
         _game = game;
-        _preset = preset;
+        _preset = preset = preset ?? BagMappingSetupPreset.GetDefault();
 
         for (var i = 0; i < _clubDropdowns.Length; i++)
         {

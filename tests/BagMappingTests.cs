@@ -53,39 +53,43 @@ public class BagMappingTests : EngineTest
 
     private static string Text(Component root, string path) => Find<Text>(root, path).text;
 
-    [Fact]
-    public void ThreeClubsOfThreeShotsKeepTheBestTwoAndShowTheResults()
-    {
-        SetUp(new[] { "7i", "6i", "5i" }, 3, 2, 10f, 2f);
-        BagMappingPointInfoView info = Shown<BagMappingPointInfoView>();
-        Assert.Equal("CLUB 1 OF 3: 7 Iron", Text(info, "_pointInfoLine"));
-        Assert.Equal("SHOT 1 OF 3", Text(info, "_shotNumberLine"));
+    private static readonly string[] Irons = { "7i", "6i", "5i" };
 
-        float[][] clubs = { new[] { 50f, 18f, 7000f }, new[] { 52.5f, 16f, 6200f }, new[] { 55f, 14f, 5400f } };
+    /// <summary>Three irons, three shots each of which the third is sliced; the point popup leads from club to club.</summary>
+    private static BagMappingResultsView PlayThreeIrons()
+    {
+        SetUp(Irons, 3, 2, 10f, 2f);
+        BagMappingPointInfoView info = Shown<BagMappingPointInfoView>();
+        float[][] shots = { new[] { 50f, 18f, 7000f }, new[] { 52.5f, 16f, 6200f }, new[] { 55f, 14f, 5400f } };
         for (int c = 0; c < 3; c++)
         {
-            Assert.Equal("7i 6i 5i".Split(' ')[c], CGameManager.instance.GetCurrentClub().ClubName);
-            Hit(clubs[c][0], clubs[c][1], clubs[c][2]);
-            Hit(clubs[c][0] + 0.3f, clubs[c][1], clubs[c][2], 150f);
-            Hit(clubs[c][0], clubs[c][1], clubs[c][2], 1500f);
+            Assert.Equal($"CLUB {c + 1} OF 3: {Club.GetLocalizedClubName(Irons[c])}", Text(info, "_pointInfoLine"));
+            Assert.Equal(Irons[c], CGameManager.instance.GetCurrentClub().ClubName);
+            Hit(shots[c][0], shots[c][1], shots[c][2]);
+            Hit(shots[c][0] + 0.3f, shots[c][1], shots[c][2], 150f);
+            Hit(shots[c][0], shots[c][1], shots[c][2], 1500f);
             if (c == 2)
                 break;
             BagMappingNextPointPopupView popup = Shown<BagMappingNextPointPopupView>();
             Assert.Equal($"NEXT UP: CLUB {c + 2} OF 3", Text(popup, "_clubHeader"));
+            Assert.Equal(Club.GetLocalizedClubName(Irons[c + 1]), Text(popup, "_clubNameLabel"));
             Click(popup, "_proceedButton");
-            Assert.Equal($"CLUB {c + 2} OF 3: {"7 Iron 6 Iron 5 Iron".Split(' ').Skip(2 * c + 2).Take(2).Aggregate((a, b) => a + " " + b)}", Text(info, "_pointInfoLine"));
         }
+        return Shown<BagMappingResultsView>();
+    }
+
+    [Fact]
+    public void ThreeClubsOfThreeShotsKeepTheBestTwoAndShowTheResults()
+    {
+        BagMappingResultsView results = PlayThreeIrons();
 
         List<TFlightData> kept = CFlightDataStorage.instance.GetFlights();
         Assert.Equal(6, kept.Count);
         Assert.DoesNotContain(kept, f => f.sideSpin == 1500f);
-
-        BagMappingResultsView results = Shown<BagMappingResultsView>();
-        Assert.NotNull(results);
         Component side = results.transform.Find("_sideFinalOverview");
         for (int i = 0; i < 3; i++)
         {
-            var two = kept.Where(f => f.ClubInfo.ClubName == "7i 6i 5i".Split(' ')[i]).ToList();
+            var two = kept.Where(f => f.ClubInfo.ClubName == Irons[i]).ToList();
             int carry = two.Sum(f => Mathf.RoundToInt(f.carry)) / 2, roll = two.Sum(f => Mathf.RoundToInt(f.roll)) / 2;
             Assert.Equal(carry.ToString(), Text(side, $"_carryLabels[{i}]"));
             Assert.Equal(roll.ToString(), Text(side, $"_rollLabels[{i}]"));
@@ -117,7 +121,12 @@ public class BagMappingTests : EngineTest
         Assert.Equal(Text(side, "_totalLabels[0]") + " yd", Text(top, "_clubViews[0]/_avgDistanceLabel"));
         Assert.Equal("FADE", Text(top, "_tendencyLabels[2]"));
         Assert.Equal("0", Text(top, "_dispersionLabels[2]"));
+    }
 
+    [Fact]
+    public void TheResultsExportWritesOnePdfPageForEachResultsPage()
+    {
+        BagMappingResultsView results = PlayThreeIrons();
         Click(results, "_exportButton");
         Assert.True(EngineHost.RunUntil(() => !results.transform.Find("_blockPanel").gameObject.activeSelf, 3000));
         using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(Path.Combine(DataDir, "Export"), "*.pdf").Single()))
@@ -129,5 +138,84 @@ public class BagMappingTests : EngineTest
                 Assert.Single(page.GetImages());
             }
         }
+    }
+
+    [Fact]
+    public void RedoShotAndRedoPointPlayThePointAgainAndDeleteTakesTheLastShotBack()
+    {
+        SetUp(new[] { "PW", "9i" }, 2, 2, 10f, 2f);
+        BagMappingPointInfoView info = Shown<BagMappingPointInfoView>();
+        Hit(40f, 24f, 8500f);
+        Click(info, "_deleteButton");
+        Assert.Equal(0, CFlightDataStorage.instance.ShotsCount);
+        Assert.Equal("SHOT 1 OF 2", Text(info, "_shotNumberLine"));
+        Hit(40f, 24f, 8500f);
+        Hit(41f, 24f, 8500f);
+
+        Click(Shown<BagMappingNextPointPopupView>(), "_returnToPrevShotButton");
+        Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+        Assert.Equal("SHOT 2 OF 2", Text(info, "_shotNumberLine"));
+        Hit(42f, 24f, 8500f);
+
+        Click(Shown<BagMappingNextPointPopupView>(), "_redoPrevPointButton");
+        Assert.Equal("CLUB 1 OF 2: Pitching Wedge", Text(info, "_pointInfoLine"));
+        Assert.Equal("SHOT 1 OF 2", Text(info, "_shotNumberLine"));
+        Hit(39f, 24f, 8500f);
+        Hit(39.5f, 24f, 8500f);
+        Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
+        Hit(44f, 22f, 8000f);
+        Hit(44.5f, 22f, 8000f);
+
+        // The wedge's page lists the two shots played after the redo.
+        BagMappingResultsView results = Shown<BagMappingResultsView>();
+        Click(results, "_nextPointButton");
+        Click(results, "_nextPointButton");
+        Component page = results.transform.Find("_individualView");
+        Assert.Equal("Pitching Wedge", Text(page, "_clubNameLabel"));
+        var replayed = CFlightDataStorage.instance.GetFlights().Skip(2).Take(2).Select(f => Mathf.RoundToInt(f.carry).ToString());
+        Assert.Equal(replayed, new[] { Text(page, "_shotInfos[0]/Distance"), Text(page, "_shotInfos[1]/Distance") });
+        Assert.False(page.transform.Find("_shotInfos[2]").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ShotsWaitForTheSetupAndTheGolferOrientationNeedsTheLicence()
+    {
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = 40f, launchAngle = 24f },
+            new RIPESpinParamsType { backSpin = -8500f }, new RIPEFlightParamsType());
+        EngineHost.RunFor(1f);
+        Assert.Equal(0, CFlightDataStorage.instance.ShotsCount);
+
+        SetUp(new[] { "PW" }, 1, 1, 10f, 2f, lefty: true);
+        Assert.False(CGameManager.instance.UiHolder.GameSettings.IsHandnessLefty);
+        Assert.True(EngineHost.RunUntil(() => Shown<BagMappingResultsView>() != null, 1000));
+        Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+    }
+
+    [Fact]
+    public void TheExitPopupRepeatsTheGameOrLeavesBagMapping()
+    {
+        SetUp(new[] { "PW", "9i" }, 1, 1, 10f, 2f);
+        Hit(40f, 24f, 8500f);
+        Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
+        Hit(44f, 22f, 8000f);
+        Shown<BagMappingResultsView>().OnCloseButtonClicked();
+        GameExitPanelView exit = Shown<GameExitPanelView>();
+        Assert.Equal("REPEAT BAG MAPPING", Text(exit, "_repeatGameButton/Label"));
+
+        Click(exit, "_repeatGameButton");
+        Assert.Null(Shown<GameExitPanelView>());
+        Assert.Null(Shown<BagMappingResultsView>());
+        Assert.Equal("CLUB 1 OF 2: Pitching Wedge", Text(Shown<BagMappingPointInfoView>(), "_pointInfoLine"));
+        Hit(40f, 24f, 8500f);
+        Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
+        Hit(44f, 22f, 8000f);
+        Shown<BagMappingResultsView>().OnCloseButtonClicked();
+
+        Click(Shown<GameExitPanelView>(), "_exitButton");
+        EngineHost.Step();
+        Assert.Equal(CGameManager.GAME_RULES_TYPE.Practice, CGameManager.instance.currentGameType);
+        Assert.Null(Shown<BagMappingResultsView>());
+        Hit(40f, 24f, 8500f);
+        Assert.Equal(5, CFlightDataStorage.instance.ShotsCount);
     }
 }
