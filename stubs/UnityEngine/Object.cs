@@ -90,7 +90,7 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<GameObject> SceneObjects() => _all.Where(g => !g._isAsset && !g._destroyed).ToList();
-        internal static void ClearAll() { foreach (var g in _all.ToList()) g.DestroyNow(); _all.Clear(); }
+        internal static void ClearAll() { foreach (var g in Enumerable.Reverse(_all.ToList())) g.DestroyNow(); _all.Clear(); } // the newest first, as they may lean on older ones
 
         public Transform transform => _transform;
         public GameObject gameObject => this;
