@@ -62,6 +62,7 @@ public class CGameManager : MonoBehaviour
         if (gameState == GAMESTATE.INIT)
         {
             UiHolder.NumericDisplays.SetPanels();
+            SessionAndActivityManager.Instance.Attach();
             currentGameType = CGameSelectManager.GameSelected;
             if (currentGameType == GAME_RULES_TYPE.BagMapping)
                 _game = new BagMappingGameType(timeWatchBall);

@@ -38,6 +38,17 @@ public class SessionAndActivityManager
     {
         _subActivity = null;
         _activity = NewActivity(user);
+        Attach();
+    }
+
+    /// <summary>
+    /// Saves the shots of the scene's game manager and flight store to the open session, if any: at
+    /// its start, and again when a main scene loads.
+    /// </summary>
+    public void Attach()
+    {
+        if (_activity == null)
+            return;
         CGameManager.instance.OnShotEnded -= OnShotEnded;
         CGameManager.instance.OnShotEnded += OnShotEnded;
         CFlightDataStorage.instance.OnFlightWasDeleted -= OnFlightWasDeleted;
