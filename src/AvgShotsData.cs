@@ -14,7 +14,7 @@ public struct AvgShotsData
     /// </summary>
     public static AvgShotsData Get(List<TFlightData> flights)
     {
-        if (flights == null || flights.Count == 0)
+        if (flights.Count == 0)
         {
             return default(AvgShotsData);
         }

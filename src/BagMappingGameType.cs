@@ -142,6 +142,7 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
         if (isReplay)
         {
             _pointInfoView.ShowButtons(true);
+            _carryPosWasSaved = false;
             return;
         }
 

@@ -39,13 +39,20 @@ public class BagMappingPresetTests : AccountTest
         Assert.Equal(new[] { "7i", "5i" }, saved.Clubs);
         Assert.Equal(4, saved.ShotsPerPoint);
 
-        // The game's sub-activity holds the gaps, and each shot its carry and total positions.
+        // The game's sub-activity holds the gaps, and each shot its own carry and total positions, also
+        // after a replay.
         Data.Activity sub = SessionAndActivityManager.Instance.CurrentActivity;
         Assert.Equal((103, 202), (sub.TypeId, sub.SubTypeId));
         Assert.Contains("IntendedGap\\\":\\\"12", sub.AdditionalData);
         Security.SecurityWrapperService.Instance.MakeTestShot(new DalviRelWrapper.RIPESpeedParamsType { totalSpeed = 50f, launchAngle = 18f },
             new DalviRelWrapper.RIPESpinParamsType { backSpin = -7000f }, new DalviRelWrapper.RIPEFlightParamsType());
         Until(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.POST_SHOT);
+        Until(() => CGameManager.instance.isReplayReady);
+        MainScene.Click(Object.FindObjectOfType<BagMappingPointInfoView>().transform.Find("_replayButton").GetComponent<Button>());
+        Until(() => CGameManager.instance.IsReplay && CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.POST_SHOT);
+        Security.SecurityWrapperService.Instance.MakeTestShot(new DalviRelWrapper.RIPESpeedParamsType { totalSpeed = 55f, launchAngle = 14f },
+            new DalviRelWrapper.RIPESpinParamsType { backSpin = -5400f }, new DalviRelWrapper.RIPEFlightParamsType());
+        Until(() => CFlightDataStorage.instance.ShotsCount == 2 && CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.POST_SHOT);
         TFlightData flight = CFlightDataStorage.instance.GetMostRecentFlight();
         Data.Shot shot = SessionAndActivityManager.Instance.GetLastShotFromCurrentActivity();
         Assert.Equal(flight.carry, shot.CarryPosY, 0.5f);
