@@ -5,8 +5,14 @@ using UnityEngine;
 /// </summary>
 public class GameUIHolder : MonoBehaviour
 {
+    public NumericDisplays NumericDisplays;
+    public NumericDisplayStatic NumericDisplaysStatic;
+    public ClubDataView ClubDataView;
+    public ClubPopUpManager ClubPopUpManager;
     public LeaderboardMenuView ChallengesGameView;
     public GameSettings GameSettings;
     public TracerManager TracerManager;
     public GameObject PauseMenuObj;
+    public GameExitPanelView GameExitPanel;
+    public BagMappingHudView BagMappingHudView;
 }
