@@ -15,9 +15,14 @@ public class EquipmentTests : EngineTest
 
     public EquipmentTests()
     {
-        // The popup as the scene holds it: one toggle group, each toggle a button with its circle.
+        _popup = BuildScene();
+    }
+
+    /// <summary>The main scene with the club popup as the scene holds it: one toggle group, each toggle a button with its circle.</summary>
+    internal static ClubSelectionPopup BuildScene()
+    {
         EngineHost.CreateSceneObject<ClubSelectionToggleGroup>();
-        _popup = EngineHost.CreateSceneObject<ClubSelectionPopup>(arrayLengths: new Dictionary<string, int>
+        var popup = EngineHost.CreateSceneObject<ClubSelectionPopup>(arrayLengths: new Dictionary<string, int>
             { ["_clubToggles"] = Club.ClubInfoList.Count, ["_clubCompareToggles"] = 5, ["_userBagClubItems"] = 14 }, serialized: p =>
         {
             foreach (var toggle in p.GetComponentsInChildren<ClubSelectionToggle>())
@@ -29,9 +34,10 @@ public class EquipmentTests : EngineTest
             }
         });
         MainScene.Build();
+        return popup;
     }
 
-    private static T Child<T>(Component view, string name) where T : Component => view.transform.Find(name).GetComponent<T>();
+    internal static T Child<T>(Component view, string name) where T : Component => view.transform.Find(name).GetComponent<T>();
 
     private void Choose(string clubName)
     {
@@ -40,7 +46,7 @@ public class EquipmentTests : EngineTest
         MainScene.Click(toggle.GetComponent<Button>());
     }
 
-    private static TFlightData Fly(float metresPerSecond, float launch, float backSpin)
+    internal static TFlightData Fly(float metresPerSecond, float launch, float backSpin)
     {
         SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
             new RIPESpinParamsType { backSpin = -backSpin }, new RIPEFlightParamsType());

@@ -90,7 +90,8 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<GameObject> SceneObjects() => _all.Where(g => !g._isAsset && !g._destroyed).ToList();
-        internal static void ClearAll() { foreach (var g in _all.ToList()) g.DestroyNow(); _all.Clear(); }
+        /// <summary>Destroys every object, and those that teardown code makes while the others go.</summary>
+        internal static void ClearAll() { for (int i = 0; i < 10 && _all.Count > 0; i++) { var list = _all.ToList(); _all.Clear(); foreach (var g in list) g.DestroyNow(); } _all.Clear(); }
 
         public Transform transform => _transform;
         public GameObject gameObject => this;

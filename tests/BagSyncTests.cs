@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Data;
+using Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The user's bag, synced with the server stand-in when the user logs in.</summary>
+public class BagSyncTests : EngineTest
+{
+    private readonly StandInServer _server = new StandInServer();
+    private readonly string _session;
+
+    public BagSyncTests()
+    {
+        _server.Start(0);
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
+        var account = new Dictionary<string, string> { ["username"] = "ann", ["hashed_pw"] = LoginManager.CreatePasswordHash("secret"),
+            ["email"] = "ann@example.com", ["gender"] = "F", ["firstname"] = "Ann", ["lastname"] = "Lee", ["dexterity"] = "Right", ["nickname"] = "ann" };
+        _session = new JSONObject(_server.Handle("CreateAccount", account))["data"]["session-guid"].str;
+        // The bag as another device left it on the server.
+        AddToServerBag("7i", "Ping", "i230", 1);
+        AddToServerBag("DR", "Cobra", "Aerojet", 2);
+        MainScene.Build();
+        // As at a new start of the app: the login manager checks the connection, the bag is fetched at the next login.
+        typeof(LoginManager).GetMethod("CheckInternetConnection", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        ResetEquipmentSync();
+    }
+
+    public override void Dispose()
+    {
+        LogOut();
+        _server.Dispose();
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", null);
+        base.Dispose();
+    }
+
+    private void AddToServerBag(string club, string brand, string model, int slot)
+    {
+        _server.Handle("AddClubToBag", new Dictionary<string, string> { ["session"] = _session, ["type"] = Club.GetClubInfoByName(club).ClubId,
+            ["slot"] = slot.ToString(), ["brand"] = brand, ["model"] = model });
+    }
+
+    private JSONObject ServerBag() => new JSONObject(_server.Handle("GetBag", new Dictionary<string, string> { ["session"] = _session }))["data"];
+
+    /// <summary>Frames until the condition holds, the server's replies arriving in real time.</summary>
+    private static bool Wait(Func<bool> condition)
+    {
+        var end = DateTime.Now.AddSeconds(10);
+        while (!condition() && DateTime.Now < end)
+        {
+            EngineHost.Step();
+            System.Threading.Thread.Sleep(2);
+        }
+        return condition();
+    }
+
+    private static void ResetEquipmentSync() => typeof(LoginManager).Assembly.GetType("EquipmentSyncManager").GetMethod("Reset").Invoke(null, null);
+
+    /// <summary>What the log-out button does for the bag: the next login fetches it again.</summary>
+    private static void LogOut()
+    {
+        LoginManager.LogOut();
+        ResetEquipmentSync();
+    }
+
+    /// <summary>Logs in and waits for the bag synced at login.</summary>
+    private static UserBag LogIn()
+    {
+        LoginManager.AuthenticateUser("ann", "secret", false);
+        Assert.True(Wait(() => LoginManager.IsUserLoggedIn && DatabaseManager.GetUserBags(LoginManager.CurrentUserData.Id).Any()));
+        return DatabaseManager.GetUserBags(LoginManager.CurrentUserData.Id)[0];
+    }
+
+    [Fact]
+    public void TheServerBagReplacesTheLocalOneAtLogin()
+    {
+        UserBag bag = LogIn();
+        Assert.Equal("My Bag", bag.BagName);
+        Assert.Equal(new[] { "1 7i Ping i230", "2 DR Cobra Aerojet" },
+            bag.Clubs.OrderBy(c => c.cellNum).Select(c => $"{c.cellNum} {c.Club.ClubName} {c.Club.Brand} {c.Club.Model}"));
+        Assert.All(bag.Clubs, c => Assert.True(c.Club.IsSynchronized && !c.Club.IsDirty));
+    }
+
+    [Fact]
+    public void ALocalChangeIsPushedAndReadBackFromTheServer()
+    {
+        UserBag bag = LogIn();
+        UserClub wedge = DataEntry.GetInstance<UserClub>(DatabaseManager.GetAvailableId<UserClub>());
+        wedge.User = bag.User;
+        wedge.ClubName = "SW";
+        wedge.ClubType = "Wedge";
+        wedge.ClubTypeId = Club.GetClubInfoByName("SW").ClubId;
+        wedge.Brand = "Titleist";
+        wedge.Model = "SM10";
+        wedge.LastModified = DateTime.Now;
+        wedge.IsDirty = true;
+        DatabaseManager.InsertOrUpdate(wedge);
+        bag.Clubs.Add(new UserClubInBag { Club = wedge, cellNum = 3 });
+        bag.IsDirty = true;
+        DatabaseManager.Update(bag);
+
+        LogOut();
+        LogIn();
+        Assert.True(Wait(() => wedge.IsSynchronized));
+        JSONObject pushed = ServerBag()["clubs"]["2"];
+        Assert.Equal((wedge.ClubTypeId, "Titleist", "SM10", 3), (pushed["type"].str, pushed["alt_brand"].str, pushed["alt_model"].str, pushed["slot"].intgr));
+        Assert.Equal(TimeUtilities.GetDateTimeFromEposh(pushed["last_modified"].intgr) - TimeSpan.FromHours(4), wedge.LastModified);
+        Assert.False(wedge.IsDirty);
+    }
+
+    [Fact]
+    public void AClubOfTheBagTabIsOnTheNextShot()
+    {
+        LogIn();
+        // The main scene loaded anew once the user is in.
+        EngineHost.Reset();
+        ClubSelectionPopup popup = EquipmentTests.BuildScene();
+        EngineHost.Step();
+        popup.Show(true);
+        EquipmentTests.Child<Toggle>(popup, "_customBagToggle").isOn = true;
+        var driver = popup.GetComponentsInChildren<UserClubSelectionItem>().First(i => i.ClubInfo.ClubName == "DR");
+        MainScene.Click(driver.ClubToggle.GetComponent<Button>());
+
+        ClubInfo club = EquipmentTests.Fly(67.1f, 11f, 2700f).ClubInfo;
+        Assert.Equal(("DR", "Cobra", "Aerojet"), (club.ClubName, club.ClubBrand, club.ClubModel));
+        Assert.NotEqual(0, club.UserClubId);
+    }
+}
