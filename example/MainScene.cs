@@ -13,13 +13,7 @@ public static class MainScene
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h =>
-        {
-            h.gameObject.tag = "MainCanvas";
-            SkyProInstructionsView skyPro = h.ClubDataView.GetComponentInChildren<SkyProInstructionsView>();
-            skyPro.GetComponentInChildren<Slider>().gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
-            skyPro.gameObject.SetActive(false);
-        });
+        CreateUiHolder();
         EngineHost.CreateSceneObject<UIData>(serialized: u =>
         {
             u.mDebugPanelData.Ui.Panel.SetActive(false);
@@ -29,6 +23,21 @@ public static class MainScene
         });
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
         EngineHost.Step();
+    }
+
+    /// <summary>
+    /// The main canvas, tagged MainCanvas; the club data's sensor panel is closed and its slider
+    /// carries the tap trigger.
+    /// </summary>
+    public static GameUIHolder CreateUiHolder()
+    {
+        return EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h =>
+        {
+            h.gameObject.tag = "MainCanvas";
+            SkyProInstructionsView skyPro = h.ClubDataView.GetComponentInChildren<SkyProInstructionsView>();
+            skyPro.GetComponentInChildren<Slider>().gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
+            skyPro.gameObject.SetActive(false);
+        });
     }
 
     public static void Click(Button button)
