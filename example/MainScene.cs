@@ -14,7 +14,7 @@ public static class MainScene
         new GameObject("Tee").tag = "Tee";
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainCanvas);
+        CreateUiHolder();
         EngineHost.CreateSceneObject<UIData>(serialized: u =>
         {
             u.mDebugPanelData.Ui.Panel.SetActive(false);
@@ -27,8 +27,8 @@ public static class MainScene
     }
 
     /// <summary>
-    /// The main canvas as the scene file holds it: tagged, its UI camera, the SkyPro slider's tap
-    /// trigger, the Bag Mapping HUD's animator and the exit panel's button labels.
+    /// The main canvas as the scene file holds it: tagged, its UI camera, the sensor panel closed with its
+    /// slider's tap trigger, the Bag Mapping HUD's animator and the exit panel's button labels.
     /// </summary>
     public static void MainCanvas(GameUIHolder h)
     {
@@ -48,6 +48,11 @@ public static class MainScene
             new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
         }
         h.GameExitPanel.gameObject.SetActive(false);
+    }
+
+    public static GameUIHolder CreateUiHolder()
+    {
+        return EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainCanvas);
     }
 
     public static void Click(Button button)

@@ -55,6 +55,7 @@ public abstract class AccountTest : EngineTest
         RuntimeHelpers.RunClassConstructor(typeof(LoginManager).TypeHandle);
         ((delegate*<void>)typeof(LoginManager).TypeInitializer.MethodHandle.GetFunctionPointer())();
         FriendManager.ResetFriendManager();
+        typeof(LoginManager).Assembly.GetType("EquipmentSyncManager").GetMethod("Reset").Invoke(null, null);
         ReopenStore();
     }
 
@@ -96,7 +97,7 @@ public abstract class AccountTest : EngineTest
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainScene.MainCanvas);
+        MainScene.CreateUiHolder();
         EngineHost.CreateSceneObject<UIData>();
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
         Registration = Panel<RegistrationView>(v =>

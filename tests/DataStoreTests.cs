@@ -83,7 +83,7 @@ public class DataStoreTests : AccountTest
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainScene.MainCanvas);
+        MainScene.CreateUiHolder();
         EngineHost.CreateSceneObject<UIData>();
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
         EngineHost.Step();
