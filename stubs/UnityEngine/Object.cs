@@ -90,7 +90,13 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<GameObject> SceneObjects() => _all.Where(g => !g._isAsset && !g._destroyed).ToList();
-        internal static void ClearAll() { foreach (var g in _all.ToList()) g.DestroyNow(); _all.Clear(); }
+        internal static void ClearAll()
+        {
+            // As a scene unloads: every object is disabled before any is destroyed.
+            foreach (var g in _all.Where(g => g._transform.parent == null && g.activeInHierarchy).ToList()) { Lifecycle.Disable(g, true); g._activeSelf = false; }
+            foreach (var g in _all.ToList()) g.DestroyNow();
+            _all.Clear();
+        }
 
         public Transform transform => _transform;
         public GameObject gameObject => this;
