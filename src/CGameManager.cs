@@ -65,6 +65,8 @@ public class CGameManager : MonoBehaviour
             currentGameType = CGameSelectManager.GameSelected;
             if (currentGameType == GAME_RULES_TYPE.BagMapping)
                 _game = new BagMappingGameType(timeWatchBall);
+            if (currentGameType == GAME_RULES_TYPE.WedgeMatrix)
+                _game = new WedgeMatrixGameType(timeWatchBall);
             gameState = GAMESTATE.RUNNING;
             gameSubState = GAME_SUBSTATE.TAKE_SHOT;
         }

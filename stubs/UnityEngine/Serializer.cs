@@ -68,7 +68,9 @@ namespace UnityEngine
                         var list = NewList(ft, el, n);
                         for (int i = 0; i < n; i++)
                         {
-                            var item = typeof(Object).IsAssignableFrom(el) ? Make(el, owner, $"{f.Name}[{i}]", depth) : NewPlain(el, owner, depth);
+                            // An array inside each item has the length given for "field.array".
+                            var item = typeof(Object).IsAssignableFrom(el) ? Make(el, owner, $"{f.Name}[{i}]", depth,
+                                arrays?.Where(a => a.Key.StartsWith(f.Name + ".")).ToDictionary(a => $"{f.Name}[{i}]" + a.Key.Substring(f.Name.Length), a => a.Value)) : NewPlain(el, owner, depth);
                             if (ft.IsArray) ((Array)list).SetValue(item, i); else ((IList)list).Add(item);
                         }
                         f.SetValue(target, list);
@@ -142,7 +144,7 @@ namespace UnityEngine
             return _types[name] = t;
         }
 
-        /// <summary>Builds a prefab asset from a description: {"component": type, "components": [...], "arrays": {"field" or "field.field": n}, "fields": {field: value},
+        /// <summary>Builds a prefab asset from a description: {"component": type, "components": [...], "arrays": {"field" or "field.field": n}, "fields": {field: value or [{item's fields}, ...]},
         /// "add": {"field.field/child": [type, ...]}} ("add" puts components on the object a field path holds, or on new children of it).</summary>
         internal static GameObject BuildPrefab(string path, string json)
         {
@@ -178,6 +180,9 @@ namespace UnityEngine
                         ?? throw new InvalidOperationException($"{target.GetType().Name} has no field {p.Name}");
                 var current = f.GetValue(target);
                 if (p.Value is JObject nested && current != null && !(current is string)) SetFields(current, nested);
+                // the fields of each item of an array the description built
+                else if (p.Value is JArray items && current is IList list && list.Count == items.Count && list.Cast<object>().All(x => x is Object))
+                    for (int i = 0; i < items.Count; i++) SetFields(list[i], (JObject)items[i]);
                 else f.SetValue(target, p.Value.ToObject(f.FieldType, Newtonsoft.Json.JsonSerializer.Create(JsonSettings)));
             }
         }
