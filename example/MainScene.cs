@@ -14,25 +14,7 @@ public static class MainScene
         new GameObject("Tee").tag = "Tee";
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h =>
-        {
-            h.gameObject.tag = "MainCanvas";
-            SkyProInstructionsView skyPro = h.ClubDataView.GetComponentInChildren<SkyProInstructionsView>();
-            skyPro.GetComponentInChildren<Slider>().gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
-            skyPro.gameObject.SetActive(false);
-            h.gameObject.AddComponent<Canvas>().worldCamera = EngineHost.CreateSceneObject<WidgetScreenshotUGUI>("CameraUI", serialized: c =>
-            {
-                c.tag = "CameraUI";
-                c.transform.position = new Vector3(0f, 0f, -1000f);
-            }).GetComponent<Camera>();
-            h.BagMappingHudView.gameObject.AddComponent<Animator>();
-            foreach (Button button in h.GameExitPanel.GetComponentsInChildren<Button>())
-            {
-                new GameObject("Icon", typeof(Image)).transform.SetParent(button.transform, false);
-                new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
-            }
-            h.GameExitPanel.gameObject.SetActive(false);
-        });
+        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainCanvas);
         EngineHost.CreateSceneObject<UIData>(serialized: u =>
         {
             u.mDebugPanelData.Ui.Panel.SetActive(false);
@@ -42,6 +24,30 @@ public static class MainScene
         });
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
         EngineHost.Step();
+    }
+
+    /// <summary>
+    /// The main canvas as the scene file holds it: tagged, its UI camera, the SkyPro slider's tap
+    /// trigger, the Bag Mapping HUD's animator and the exit panel's button labels.
+    /// </summary>
+    public static void MainCanvas(GameUIHolder h)
+    {
+        h.gameObject.tag = "MainCanvas";
+        SkyProInstructionsView skyPro = h.ClubDataView.GetComponentInChildren<SkyProInstructionsView>();
+        skyPro.GetComponentInChildren<Slider>().gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
+        skyPro.gameObject.SetActive(false);
+        h.gameObject.AddComponent<Canvas>().worldCamera = EngineHost.CreateSceneObject<WidgetScreenshotUGUI>("CameraUI", serialized: c =>
+        {
+            c.tag = "CameraUI";
+            c.transform.position = new Vector3(0f, 0f, -1000f);
+        }).GetComponent<Camera>();
+        h.BagMappingHudView.gameObject.AddComponent<Animator>();
+        foreach (Button button in h.GameExitPanel.GetComponentsInChildren<Button>())
+        {
+            new GameObject("Icon", typeof(Image)).transform.SetParent(button.transform, false);
+            new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
+        }
+        h.GameExitPanel.gameObject.SetActive(false);
     }
 
     public static void Click(Button button)

@@ -80,7 +80,13 @@ public class DataStoreTests : AccountTest
     [Fact]
     public void ShotsOfTheSessionAreSavedToTheCurrentActivityAndADeleteIsKeptWhileAUserIsLoggedIn()
     {
-        MainScene.Build();
+        EngineHost.CreateSceneObject<CFlightDataStorage>();
+        EngineHost.CreateSceneObject<CSimulationManager>();
+        EngineHost.CreateSceneObject<CGameManager>();
+        MainScene.CreateUiHolder();
+        EngineHost.CreateSceneObject<UIData>();
+        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
+        EngineHost.Step();
         CreateAccount("cyril1", "cy@example.com");
         LoginManager.AuthenticateUser("cyril1", Password, false);
         Until(() => LoginManager.MasterUser != null && SessionAndActivityManager.Instance.CurrentActivity?.User == LoginManager.MasterUser);

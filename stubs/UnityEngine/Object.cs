@@ -90,13 +90,8 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<GameObject> SceneObjects() => _all.Where(g => !g._isAsset && !g._destroyed).ToList();
-        internal static void ClearAll()
-        {
-            // As a scene unloads: every object is disabled before any is destroyed.
-            foreach (var g in _all.Where(g => g._transform.parent == null && g.activeInHierarchy).ToList()) { Lifecycle.Disable(g, true); g._activeSelf = false; }
-            foreach (var g in _all.ToList()) g.DestroyNow();
-            _all.Clear();
-        }
+        /// <summary>Destroys every object, the newest first, and those that teardown code makes while the others go.</summary>
+        internal static void ClearAll() { for (int i = 0; i < 10 && _all.Count > 0; i++) { var list = _all.ToList(); list.Reverse(); _all.Clear(); foreach (var g in list) g.DestroyNow(); } _all.Clear(); }
 
         public Transform transform => _transform;
         public GameObject gameObject => this;
