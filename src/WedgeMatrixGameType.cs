@@ -175,6 +175,9 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
         get { return currentPoint == PointSetups.Count - 1 && ActivePoint.IsLastSwing; }
     }
 
+    /// <summary>
+    /// No user setting holds a Wedge Matrix preset: each setup opens with the default one.
+    /// </summary>
     protected override void SaveCurrentSetups()
     {
     }
