@@ -365,6 +365,33 @@ namespace Data
         }
 
         /// <summary>
+        /// The last date the app was online and the days it may be used offline since; with no date
+        /// stored yet, the count starts now.
+        /// </summary>
+        public static void GetOfflineUseInfo(out DateTime start, out int maxDays)
+        {
+            lock (Gate)
+            using (var command = Command("SELECT [lastOnlineDate], [offlineDaysTimeout] FROM [OfflineUse]"))
+            using (var reader = command.ExecuteReader())
+                if (reader.Read())
+                {
+                    start = (DateTime)FromDbValue(reader.GetValue(0), typeof(DateTime));
+                    maxDays = reader.GetInt32(1);
+                    return;
+                }
+            UpdateLastOnlineDate(DateTime.Now);
+            GetOfflineUseInfo(out start, out maxDays);
+        }
+
+        public static void UpdateLastOnlineDate(DateTime date)
+        {
+            lock (Gate)
+            using (var command = Command("UPDATE [OfflineUse] SET [lastOnlineDate] = @p0", date))
+                if (command.ExecuteNonQuery() == 0)
+                    Execute("INSERT INTO [OfflineUse] ([lastOnlineDate]) VALUES (@p0)", date);
+        }
+
+        /// <summary>
         /// The id after the highest id of T, stored or held by an entry not stored yet.
         /// </summary>
         public static int GetAvailableId<T>() where T : DataEntry

@@ -33,6 +33,8 @@ namespace DalviRelWrapper
 
         /// <summary>Raised from Update, while armed, for each shot measured.</summary>
         public event Action<RIPESpeedParamsType, RIPESpinParamsType, RIPEFlightParamsType> ShotMeasured;
+        /// <summary>The device made last, for a host to set its battery level and charging.</summary>
+        public static DalviRelDevice Current { get; private set; }
 
         public bool IsConnected { get; private set; }
         public bool IsArmed { get; private set; }
@@ -53,6 +55,7 @@ namespace DalviRelWrapper
             _app = app;
             _logger = logger;
             _internet = internet;
+            Current = this;
         }
 
         public void Connect()
