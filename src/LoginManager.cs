@@ -50,8 +50,6 @@ public static class LoginManager
     
     private static bool _autoLogInWasFailed;
     private static bool _isWaitLastActiveUser;
-    // Offline, the offline-use limit is checked once a day (at the first check offline, then each new day).
-    private static DateTime _offlineUseCheckDay = DateTime.MinValue;
 
     private static LoginManagerSelviZo360 _selviZo360LoginManager;
 
@@ -250,11 +248,8 @@ public static class LoginManager
         AppLog.Log($"*** LoginManager: check internet connection - available = {IsInternetAvailable} ***");
         if (IsInternetAvailable)
             OfflineUseController.UpdateLastOnlineDate();
-        else if (_offlineUseCheckDay != DateTime.Today)
-        {
-            _offlineUseCheckDay = DateTime.Today;
+        else
             OfflineUseController.CheckOfflineUse();
-        }
 
         if (_selviZo360LoginManager.IsLoggingIn)
         {
