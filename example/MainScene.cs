@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -8,13 +10,20 @@ using UnityEngine.UI;
 /// </summary>
 public static class MainScene
 {
+    /// <summary>
+    /// The range's tee, on the line down the middle of the fairways' dog-leg target.
+    /// </summary>
+    public static readonly Vector3 RangeTee = new Vector3(118.5399f, 0f, 0f);
+
     public static void Build()
     {
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         new GameObject("Tee").tag = "Tee";
-        EngineHost.CreateSceneObject<CSimulationManager>();
+        EngineHost.CreateSceneObject<CSimulationManager>(serialized: s => Link(s, "_teePosition", RangeTee));
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainCanvas);
+        GameUIHolder holder = EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainCanvas);
+        EngineHost.CreateSceneObject<GreensDetectService>(serialized: g =>
+            Link(g, "_dogTargetHelper", holder.FairwaysFieldView.GetComponentInChildren<DogTargetHelper>()));
         EngineHost.CreateSceneObject<UIData>(serialized: u =>
         {
             u.mDebugPanelData.Ui.Panel.SetActive(false);
@@ -28,7 +37,7 @@ public static class MainScene
 
     /// <summary>
     /// The main canvas as the scene file holds it: tagged, its UI camera, the SkyPro slider's tap
-    /// trigger, the Bag Mapping HUD's animator and the exit panel's button labels.
+    /// trigger, the Bag Mapping HUD's animator, the exit panel's button labels and the practice area.
     /// </summary>
     public static void MainCanvas(GameUIHolder h)
     {
@@ -48,6 +57,76 @@ public static class MainScene
             new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
         }
         h.GameExitPanel.gameObject.SetActive(false);
+        PracticeArea(h);
+    }
+
+    /// <summary>
+    /// The practice area: the HUD's animator; the range's dog-leg target mesh and the green target's
+    /// pin on the tee's line; the settings window (hidden) whose greens and fairways panels the holder
+    /// hands out, each with its toggle groups, distance slider and performance list.
+    /// </summary>
+    private static void PracticeArea(GameUIHolder h)
+    {
+        h.PracticeAreaHudView.gameObject.AddComponent<Animator>();
+        GameObject dogTarget = h.FairwaysFieldView.transform.Find("_dogTarget").gameObject;
+        dogTarget.AddComponent<MeshRenderer>();
+        dogTarget.AddComponent<DogTargetHelper>();
+        h.GreenTargetView.transform.Find("_drivingPin").position = RangeTee;
+        PracticeAreaSettingsView area = h.PracticeAreaSettingsView;
+        Link(h, "PracticeGreensSettingsView", area.transform.Find("_pgSettings").GetComponent<PracticeGreensSettingsView>());
+        Link(h, "FairwaysSettingsView", area.transform.Find("_fairwaySettings").GetComponent<FairwaysSettingsView>());
+        foreach (MonoBehaviour panel in new MonoBehaviour[] { h.PracticeGreensSettingsView, h.FairwaysSettingsView })
+        {
+            Link(panel, "_practiceArea", area);
+            string size = panel is FairwaysSettingsView ? "Tab" : "TargetSize";
+            Group(panel, "_settingsToggle", "_performanceToggle");
+            Group(panel, "_easy" + size + "Toggle", "_medium" + size + "Toggle", "_hard" + size + "Toggle");
+            foreach (string level in new[] { "_easy", "_med", "_hard" })
+                Group(panel, level + "1Toggle", level + "2Toggle", level + "3Toggle");
+            Slider slider = panel.transform.Find("distanceSlider").GetComponent<Slider>();
+            slider.minValue = 10f;
+            slider.maxValue = 300f;
+            slider.wholeNumbers = true;
+            foreach (EventTrigger button in slider.GetComponentsInChildren<EventTrigger>())
+                button.triggers.AddRange(new[] { new EventTrigger.Entry(), new EventTrigger.Entry() });
+            PerformanceView list = Part<PerformanceView>(panel, "_performanceContent");
+            Part<PracticeAreaPerformanceItemView>(list, "_itemViewPrefab");
+            Part<PracticeGreensPerformanceShotItem>(Part<PracticeGreensPerformanceItemRandom>(list, "_itemViewRandomPrefab"), "_shotItemPrefab");
+            panel.gameObject.SetActive(false);
+        }
+        area.gameObject.SetActive(false);
+    }
+
+    private static void Group(Component view, params string[] toggles)
+    {
+        ToggleGroup group = new GameObject("Group", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+        group.transform.SetParent(view.transform, false);
+        foreach (string toggle in toggles)
+            view.transform.Find(toggle).GetComponent<Toggle>().group = group;
+    }
+
+    /// <summary>
+    /// A serialized field set as the scene file sets it, in place of what the engine filled in.
+    /// </summary>
+    private static void Link(Component owner, string field, object value)
+    {
+        FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Component filled = f.GetValue(owner) as Component ?? (f.GetValue(owner) as GameObject)?.transform;
+        f.SetValue(owner, value is Component c && f.FieldType == typeof(GameObject) ? c.gameObject : value);
+        if (filled != null)
+            Object.DestroyImmediate(filled.gameObject);
+    }
+
+    /// <summary>
+    /// A hidden part of a view (a list, an item template) that the scene file sets in its field.
+    /// </summary>
+    private static T Part<T>(Component owner, string field) where T : Component
+    {
+        T part = EngineHost.CreateSceneObject<T>(field, owner.transform,
+            new Dictionary<string, int> { ["PGTargetIcons"] = 9, ["FairwaysTargetIcons"] = 9 });
+        Link(owner, field, part);
+        part.gameObject.SetActive(false);
+        return part;
     }
 
     public static void Click(Button button)

@@ -26,9 +26,19 @@ public class CGameManager : MonoBehaviour
     private GameUIHolder _uiHolder;
     private CKitchenTimer _watchBallTimer;
     private BaseGameBehaviour _game;
+    private IPracticeAreaController _practiceArea;
 
     public event Action OnShotStarted;
     public event Action OnShotEnded;
+
+    /// <summary>
+    /// The practice area (greens and fairways targets), set up with the scene; it follows the shots
+    /// while no game type is played.
+    /// </summary>
+    private IPracticeAreaController PracticeArea
+    {
+        get { return _game == null ? _practiceArea : null; }
+    }
 
     public GAME_TYPE GameType { get; set; } = GAME_TYPE.SINGLE_PLAYER;
     public bool IsReplay { get; private set; }
@@ -66,8 +76,11 @@ public class CGameManager : MonoBehaviour
             currentGameType = CGameSelectManager.GameSelected;
             if (currentGameType == GAME_RULES_TYPE.BagMapping)
                 _game = new BagMappingGameType(timeWatchBall);
+            _practiceArea = new PracticeAreaController();
+            _practiceArea.Setup();
             gameState = GAMESTATE.RUNNING;
             gameSubState = GAME_SUBSTATE.TAKE_SHOT;
+            PracticeArea?.BallReadyToHit();
         }
         switch (gameSubState)
         {
@@ -78,6 +91,7 @@ public class CGameManager : MonoBehaviour
                     SecurityWrapperService.Instance?.DisarmBox();
                     gameSubState = GAME_SUBSTATE.WATCH_SHOT;
                     OnShotStarted?.Invoke();
+                    PracticeArea?.BallStartedFlight();
                     break;
                 }
                 if (_game == null)
@@ -90,6 +104,7 @@ public class CGameManager : MonoBehaviour
                     _watchBallTimer.Reset();
                     gameSubState = GAME_SUBSTATE.POST_SHOT;
                     OnShotEnded?.Invoke();
+                    PracticeArea?.BallEndedFlight(FindObjectOfType<CBall>().transform);
                     if (IsReplay)
                         UiHolder.NumericDisplays.ResetDialsAfterReplay();
                     else
@@ -104,9 +119,18 @@ public class CGameManager : MonoBehaviour
                     simulation.ResetScene();
                     IsReplay = false;
                     gameSubState = GAME_SUBSTATE.TAKE_SHOT;
+                    PracticeArea?.BallReadyToHit();
                 }
                 break;
         }
+    }
+
+    /// <summary>
+    /// Leaving the scene ends the practice: its open sub-activity is closed.
+    /// </summary>
+    private void OnDestroy()
+    {
+        _practiceArea?.ShutDown();
     }
 
     /// <summary>

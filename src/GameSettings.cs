@@ -39,6 +39,28 @@ public class GameSettings : MonoBehaviour
         IsHandnessLefty = isLefty;
     }
 
+    /// <summary>
+    /// Whether the range shows its centreline.
+    /// </summary>
+    public bool IsCenterlineEnabled { get; private set; } = true;
+
+    /// <summary>
+    /// isSwitchable is whether the settings menu lets the player switch it; that menu is not among
+    /// these scripts.
+    /// </summary>
+    public void EnableCenterline(bool isSwitchable, bool isEnabled)
+    {
+        IsCenterlineEnabled = isEnabled;
+    }
+
+    /// <summary>
+    /// The grass the range shows; the simulated ground is the same under every grass.
+    /// </summary>
+    public void SetGroundConditionSuperSoft(bool isSuperSoft, GrassManager.GrassType grassType)
+    {
+        GrassManager.instance.CurrentGrassType = grassType;
+    }
+
     public void SetSpinAxisOption(bool isSpinAxis)
     {
         PlayerPrefs.SetInt(SpinAxisKey, isSpinAxis ? 1 : 0);

@@ -15,4 +15,14 @@ public class GameUIHolder : MonoBehaviour
     public GameObject PauseMenuObj;
     public GameExitPanelView GameExitPanel;
     public BagMappingHudView BagMappingHudView;
+    public PracticeAreaHudView PracticeAreaHudView;
+    public PracticeAreaSettingsView PracticeAreaSettingsView;
+    public PracticeGreensSettingsView PracticeGreensSettingsView;
+    public FairwaysSettingsView FairwaysSettingsView;
+    public GreenTargetView GreenTargetView;
+    public OfflinePanelTargetView OfflinePanelTargetView;
+    public HitMissView HitMissView;
+    public DistanceToTargetView DistanceToTargetView;
+    public GolfFieldFairwaysView FairwaysFieldView;
+    public FairwaysOfflineView FairwaysOfflineView;
 }

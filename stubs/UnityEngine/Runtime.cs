@@ -202,14 +202,15 @@ namespace UnityEngine
         public Material(Material source) { shader = source?.shader; color = source?.color ?? Color.white; mainTexture = source?.mainTexture; }
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
+        /// <summary>The "_MainTex" texture.</summary>
         public Texture mainTexture { get; set; }
         public int renderQueue { get; set; }
         public void SetColor(string name, Color value) => _values[name] = value;
         public Color GetColor(string name) => _values.TryGetValue(name, out var v) ? (Color)v : Color.white;
         public void SetFloat(string name, float value) => _values[name] = value;
         public float GetFloat(string name) => _values.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetTexture(string name, Texture value) => _values[name] = value;
-        public Texture GetTexture(string name) => _values.TryGetValue(name, out var v) ? (Texture)v : null;
+        public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; else _values[name] = value; }
+        public Texture GetTexture(string name) => name == "_MainTex" ? mainTexture : _values.TryGetValue(name, out var v) ? (Texture)v : null;
         public void SetVector(string name, Vector4 value) => _values[name] = value;
         public bool HasProperty(string name) => _values.ContainsKey(name);
     }

@@ -142,8 +142,8 @@ namespace UnityEngine
             return _types[name] = t;
         }
 
-        /// <summary>Builds a prefab asset from a description: {"component": type, "components": [...], "arrays": {"field" or "field.field": n}, "fields": {field: value},
-        /// "add": {"field.field/child": [type, ...]}} ("add" puts components on the object a field path holds, or on new children of it).</summary>
+        /// <summary>Builds a prefab asset from a description: {"component": type, "components": [type or {"type": type, "fields": {...}}, ...], "arrays": {"field" or "field.field": n},
+        /// "fields": {field: value}, "add": {"field.field/child": [type, ...]}} ("add" puts components on the object a field path holds, or on new children of it).</summary>
         internal static GameObject BuildPrefab(string path, string json)
         {
             var d = JObject.Parse(json);
@@ -151,8 +151,12 @@ namespace UnityEngine
             var arrays = d["arrays"]?.ToObject<Dictionary<string, int>>();
             var go = EngineHost.Build(type, Path.GetFileName(path), null, arrays, true);
             var root = go.GetComponent(type) ?? (Component)go.transform;
-            foreach (var extra in d["components"]?.ToObject<string[]>() ?? new string[0])
-                Fill(go.AddComponent(FindType(extra)), arrays, 0);
+            foreach (var extra in d["components"] ?? new JArray())
+            {
+                var c = go.AddComponent(FindType((string)(extra is JObject o ? o["type"] : extra)));
+                Fill(c, arrays, 0);
+                if (extra["fields"] is JObject f) SetFields(c, f);
+            }
             if (d["fields"] is JObject fields) SetFields(root, fields);
             foreach (var p in (d["add"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
                 foreach (var extra in p.Value.ToObject<string[]>()) Fill(At(root, p.Name).AddComponent(FindType(extra)), arrays, 0);
@@ -174,11 +178,19 @@ namespace UnityEngine
         {
             foreach (var p in fields.Properties())
             {
-                var f = Fields(target.GetType(), true).FirstOrDefault(x => x.Name == p.Name)
-                        ?? throw new InvalidOperationException($"{target.GetType().Name} has no field {p.Name}");
-                var current = f.GetValue(target);
+                var f = Fields(target.GetType(), true).FirstOrDefault(x => x.Name == p.Name);
+                // An engine component's state is set through its property (a collider's size, a renderer's material).
+                var prop = f == null ? target.GetType().GetProperty(p.Name) ?? throw new InvalidOperationException($"{target.GetType().Name} has no field {p.Name}") : null;
+                var type = f?.FieldType ?? prop.PropertyType;
+                var current = f != null ? f.GetValue(target) : prop.GetValue(target);
                 if (p.Value is JObject nested && current != null && !(current is string)) SetFields(current, nested);
-                else f.SetValue(target, p.Value.ToObject(f.FieldType, Newtonsoft.Json.JsonSerializer.Create(JsonSettings)));
+                else
+                {
+                    // A string for an asset reference is its path under Resources.
+                    var value = p.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(type) ? Resources.Load((string)p.Value, type)
+                        : p.Value.ToObject(type, Newtonsoft.Json.JsonSerializer.Create(JsonSettings));
+                    if (f != null) f.SetValue(target, value); else prop.SetValue(target, value);
+                }
             }
         }
         internal static readonly Newtonsoft.Json.JsonSerializerSettings JsonSettings = new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new FieldsResolver() };
@@ -355,8 +367,8 @@ namespace UnityEngine
                 var file = FindFile(path, TextExtensions);
                 return file == null ? null : new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
             }
-            // Art (sprites, textures, materials, fonts, ...) is a blank placeholder.
-            var art = (Object)Activator.CreateInstance(type, true);
+            // Art (sprites, textures, materials, fonts, ...) is a blank placeholder; a texture is a 2D one.
+            var art = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
             art.name = Path.GetFileName(path);
             return art;
         }
