@@ -61,13 +61,16 @@ public static class MainScene
     }
 
     /// <summary>
-    /// The practice area: the HUD's animator; the range's dog-leg target mesh and the green target's
+    /// The practice area: the HUD's animator and buttons; the range's dog-leg target mesh and the green target's
     /// pin on the tee's line; the settings window (hidden) whose greens and fairways panels the holder
     /// hands out, each with its toggle groups, distance slider and performance list.
     /// </summary>
     private static void PracticeArea(GameUIHolder h)
     {
-        h.PracticeAreaHudView.gameObject.AddComponent<Animator>();
+        PracticeAreaHudView hud = h.PracticeAreaHudView;
+        hud.gameObject.AddComponent<Animator>();
+        hud.transform.Find("SettingsButton").GetComponent<MultipleImageButton>().onClick.AddListener(hud.OpenSettings);
+        hud.transform.Find("_closeButton").GetComponent<Button>().onClick.AddListener(hud.CloseButtonClicked);
         GameObject dogTarget = h.FairwaysFieldView.transform.Find("_dogTarget").gameObject;
         dogTarget.AddComponent<MeshRenderer>();
         dogTarget.AddComponent<DogTargetHelper>();
@@ -83,7 +86,11 @@ public static class MainScene
             Group(panel, "_easy" + size + "Toggle", "_medium" + size + "Toggle", "_hard" + size + "Toggle");
             foreach (string level in new[] { "_easy", "_med", "_hard" })
                 Group(panel, level + "1Toggle", level + "2Toggle", level + "3Toggle");
+            // The distance slider sits in its own content, which the panels hide for a layout or mode without it.
+            Transform sliderContent = panel.transform.Find("_distanceSliderContent") ?? new GameObject("_distanceSliderContent", typeof(RectTransform)).transform;
+            sliderContent.SetParent(panel.transform, false);
             Slider slider = panel.transform.Find("distanceSlider").GetComponent<Slider>();
+            slider.transform.SetParent(sliderContent, false);
             slider.minValue = 10f;
             slider.maxValue = 300f;
             slider.wholeNumbers = true;
