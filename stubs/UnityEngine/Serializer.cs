@@ -153,9 +153,10 @@ namespace UnityEngine
             var root = go.GetComponent(type) ?? (Component)go.transform;
             foreach (var extra in d["components"] ?? new JArray())
             {
-                var c = go.AddComponent(FindType((string)(extra is JObject o ? o["type"] : extra)));
+                var o = extra as JObject;
+                var c = go.AddComponent(FindType((string)(o != null ? o["type"] : extra)));
                 Fill(c, arrays, 0);
-                if (extra["fields"] is JObject f) SetFields(c, f);
+                if (o?["fields"] is JObject f) SetFields(c, f);
             }
             if (d["fields"] is JObject fields) SetFields(root, fields);
             foreach (var p in (d["add"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
