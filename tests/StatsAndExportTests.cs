@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,8 +18,10 @@ public class StatsAndExportTests : EngineTest
     readonly Server.StandInServer _server = new Server.StandInServer();
 
     /// <summary>A player with an account on the server stand-in logs in.</summary>
-    User LogIn()
+    unsafe User LogIn()
     {
+        RuntimeHelpers.RunClassConstructor(typeof(LoginManager).TypeHandle);
+        ((delegate*<void>)typeof(LoginManager).TypeInitializer.MethodHandle.GetFunctionPointer())(); // as at a start: its internet check on this scene's scheduler
         _server.Start(0);
         Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
         _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = "ann", ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = "ann@example.org", ["nickname"] = "ann" });
