@@ -76,6 +76,8 @@ public class CGameManager : MonoBehaviour
             currentGameType = CGameSelectManager.GameSelected;
             if (currentGameType == GAME_RULES_TYPE.BagMapping)
                 _game = new BagMappingGameType(timeWatchBall);
+            else if (currentGameType == GAME_RULES_TYPE.SkillsAssessment)
+                _game = new SkillsAssessmentGameType(timeWatchBall);
             _practiceArea = new PracticeAreaController();
             _practiceArea.Setup();
             gameState = GAMESTATE.RUNNING;

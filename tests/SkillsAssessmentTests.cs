@@ -1,0 +1,148 @@
+using System.Linq;
+using DalviRelWrapper;
+using Security;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Skills Assessment chosen as the main scene starts: setup, the targets in turn, the next-target popup, the end.</summary>
+public class SkillsAssessmentTests : EngineTest
+{
+    private static readonly (float Yards, string Club)[] Targets = { (80f, "PW"), (120f, "9i"), (150f, "7i") };
+
+    public SkillsAssessmentTests()
+    {
+        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.SkillsAssessment;
+        MainScene.Build();
+    }
+
+    public override void Dispose()
+    {
+        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
+        base.Dispose();
+    }
+
+    private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+    private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
+    private static void Click(Component root, string path) => MainScene.Click(Find<Button>(root, path));
+    private static string Text(Component root, string path) => Find<Text>(root, path).text;
+
+    /// <summary>Types the first targets' distances, chooses their clubs, leaves the other rows empty and presses start.</summary>
+    private static void SetUp(int targets, int shots)
+    {
+        SkillsAssessmentSetupView setup = Shown<SkillsAssessmentSetupView>();
+        for (int i = 0; i < 10; i++)
+        {
+            Find<InputField>(setup, $"_distanceInputs[{i}]").text = i < targets ? Targets[i].Yards.ToString() : "";
+            Find<Dropdown>(setup, $"_clubDropdowns[{i}]").Choose(i < targets ? Club.ClubInfoList.FindIndex(c => c.ClubName == Targets[i].Club) + 1 : 0);
+        }
+        Find<Slider>(setup, "_shotsPerTargetSlider").value = shots;
+        Click(setup, "_startButton");
+    }
+
+    private static void MakeShot(float metresPerSecond) =>
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = 24f },
+            new RIPESpinParamsType { backSpin = -8000f }, new RIPEFlightParamsType());
+
+    /// <summary>A shot as the device reports it, watched until the next one is awaited.</summary>
+    private static void Hit(float metresPerSecond = 40f)
+    {
+        MakeShot(metresPerSecond);
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        EngineHost.Step();
+    }
+
+    /// <summary>The green lies at the target's distance down the range and the next shot is played with its club.</summary>
+    private static void AssertTarget(int index)
+    {
+        Assert.Equal(Targets[index].Yards * 0.9144f, CGameManager.instance.UiHolder.GreenTargetView.GetPosition().z, 3);
+        Assert.Equal(Targets[index].Club, CGameManager.instance.GetCurrentClub().ClubName);
+    }
+
+    /// <summary>The popup shown, announcing the target with this index.</summary>
+    private static SkillsAssessmentNextTargetPopupView Popup(int next)
+    {
+        SkillsAssessmentNextTargetPopupView popup = Shown<SkillsAssessmentNextTargetPopupView>();
+        Assert.Equal($"NEXT UP: TARGET {next + 1}", Text(popup, "_numberOfTargetLabel"));
+        Assert.Equal(Targets[next].Yards.ToString(), Text(popup, "_distanceLabel"));
+        Assert.Equal(Club.GetLocalizedClubName(Targets[next].Club), Text(popup, "_clubNameLabel"));
+        return popup;
+    }
+
+    [Fact]
+    public void ThreeTargetsOfTwoShotsArePlayedInTurnAndTheGameEndsAfterTheLast()
+    {
+        SetUp(3, 2);
+        AssertTarget(0);
+        Hit();
+        Assert.Null(Shown<SkillsAssessmentNextTargetPopupView>());
+        Hit(41f);
+        Click(Popup(1), "_proceedButton");
+        AssertTarget(1);
+        Hit(45f);
+        Hit(46f);
+
+        // Left alone, the popup counts ten seconds down and goes on by itself.
+        SkillsAssessmentNextTargetPopupView popup = Popup(2);
+        EngineHost.RunFor(4.2f);
+        Assert.Equal(":6", Text(popup, "_timerLabel"));
+        EngineHost.RunFor(6f);
+        Assert.Null(Shown<SkillsAssessmentNextTargetPopupView>());
+        AssertTarget(2);
+        Hit(50f);
+        Hit(51f);
+
+        Assert.Null(Shown<SkillsAssessmentNextTargetPopupView>());
+        Assert.Equal("REPEAT SKILLS ASSESSMENT", Text(Shown<GameExitPanelView>(), "_repeatGameButton/Label"));
+        MakeShot(40f);
+        EngineHost.RunFor(1f);
+        Assert.Equal(6, CFlightDataStorage.instance.ShotsCount);
+    }
+
+    [Fact]
+    public void RedoShotTakesTheLastShotBackAndRedoTargetPlaysTheTargetAgainFromItsFirstShot()
+    {
+        SetUp(2, 2);
+        Hit(40f);
+        Hit(41f);
+        Click(Popup(1), "_returnToPrevShotButton");
+        Assert.Null(Shown<SkillsAssessmentNextTargetPopupView>());
+        Assert.Equal(new[] { 40f }, CFlightDataStorage.instance.GetFlights().Select(f => Mathf.Round(f.totalSpeedMPH / 2.23694f)));
+        Hit(42f);
+
+        Click(Popup(1), "_redoPrevTargetButton");
+        AssertTarget(0);
+        Hit(43f);
+        Assert.Null(Shown<SkillsAssessmentNextTargetPopupView>());
+        Hit(44f);
+        Click(Popup(1), "_returnToPrevShotButton");
+        Hit(45f);
+        Click(Popup(1), "_proceedButton");
+        AssertTarget(1);
+    }
+
+    [Fact]
+    public void AtTheEndTheExitPopupRepeatsFromTheFirstTargetOrOpensTheSetup()
+    {
+        SetUp(2, 1);
+        Hit();
+        Click(Popup(1), "_proceedButton");
+        Hit();
+        Click(Shown<GameExitPanelView>(), "_repeatGameButton");
+        AssertTarget(0);
+        Hit();
+        Click(Popup(1), "_returnToPrevShotButton");
+        Hit();
+        Click(Popup(1), "_proceedButton");
+        Hit();
+
+        Click(Shown<GameExitPanelView>(), "_newGameButton");
+        Assert.Null(Shown<GameExitPanelView>());
+        SetUp(1, 1);
+        AssertTarget(0);
+        Hit();
+        Assert.NotNull(Shown<GameExitPanelView>());
+        Assert.Equal(5, CFlightDataStorage.instance.ShotsCount);
+    }
+}
