@@ -78,6 +78,8 @@ public class CGameManager : MonoBehaviour
                 _game = new BagMappingGameType(timeWatchBall);
             if (currentGameType == GAME_RULES_TYPE.WedgeMatrix)
                 _game = new WedgeMatrixGameType(timeWatchBall);
+            if (currentGameType == GAME_RULES_TYPE.SkillsAssessment)
+                _game = new SkillsAssessmentGameType(timeWatchBall);
             _practiceArea = new PracticeAreaController();
             _practiceArea.Setup();
             gameState = GAMESTATE.RUNNING;
