@@ -96,7 +96,7 @@ public abstract class AccountTest : EngineTest
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
-        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: h => h.gameObject.tag = "MainCanvas");
+        EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainScene.MainCanvas);
         EngineHost.CreateSceneObject<UIData>();
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
         Registration = Panel<RegistrationView>(v =>
