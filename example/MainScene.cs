@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -10,8 +11,33 @@ public static class MainScene
 {
     public static void Build()
     {
+        SceneManager.sceneLoaded -= Load;
+        SceneManager.sceneLoaded += Load;
+        Load(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+        EngineHost.Step();
+    }
+
+    /// <summary>
+    /// The scene's root objects, as a load of the scene (a new game, or leaving one) makes them.
+    /// </summary>
+    private static void Load(Scene scene, LoadSceneMode mode)
+    {
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         new GameObject("Tee").tag = "Tee";
+        EngineHost.CreateSceneObject<PinManager>("Pin", serialized: p =>
+        {
+            p.tag = "Pin";
+            p.transform.position = new Vector3(0f, 0f, 137.16f);
+            p.targetRings.AddComponent<MeshRenderer>();
+        });
+        EngineHost.CreateSceneObject<DistanceLineManager>("DistanceLine", serialized: d => d.tag = "DistanceLine");
+        EngineHost.CreateSceneObject<CGolfCamera>("Main Camera", serialized: c =>
+        {
+            c.tag = "MainCamera";
+            c.gameObject.AddComponent<Camera>();
+            c.transform.position = new Vector3(0f, 2f, -6f);
+        });
+        EngineHost.CreateSceneObject<GrassManager>();
         EngineHost.CreateSceneObject<CSimulationManager>();
         EngineHost.CreateSceneObject<CGameManager>();
         EngineHost.CreateSceneObject<GameUIHolder>("MainCanvas", serialized: MainCanvas);
@@ -23,12 +49,12 @@ public static class MainScene
             u.UpgradeRequiredWindowData.Root.SetActive(false);
         });
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
-        EngineHost.Step();
     }
 
     /// <summary>
     /// The main canvas as the scene file holds it: tagged, its UI camera, the SkyPro slider's tap
-    /// trigger, the Bag Mapping HUD's animator and the exit panel's button labels.
+    /// trigger, the Bag Mapping HUD's animator, the exit panel's button labels, the fairways' dog-leg
+    /// target mesh and the next-player pop-up (hidden).
     /// </summary>
     public static void MainCanvas(GameUIHolder h)
     {
@@ -48,6 +74,8 @@ public static class MainScene
             new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
         }
         h.GameExitPanel.gameObject.SetActive(false);
+        h.FairwaysFieldView.transform.Find("_dogTarget").gameObject.AddComponent<MeshRenderer>();
+        EngineHost.CreateSceneObject<NextPlayerPopUp>(parent: h.transform, serialized: p => p.transform.Find("_popUp").gameObject.SetActive(false));
     }
 
     public static void Click(Button button)

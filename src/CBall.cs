@@ -28,6 +28,7 @@ public class CBall : MonoBehaviour
     private float _time;
     private float _carryMetres;
     private bool _rolling;
+    private BallMarkerUGUI _marker;
 
     public bool HasLanded { get; private set; }
     public bool IsResting { get; private set; }
@@ -167,5 +168,31 @@ public class CBall : MonoBehaviour
             _flight.totalPosX = position.x * YardsPerMetre;
             _flight.totalPosY = position.z * YardsPerMetre;
         }
+    }
+
+    /// <summary>
+    /// The marker over the ball naming its player, on the main canvas.
+    /// </summary>
+    public void SetupMarker(string playerShortName, Color playerColor, bool isGuest)
+    {
+        if (_marker == null)
+            _marker = Instantiate(Resources.Load<BallMarkerUGUI>("Prefabs/Challenge/BallMarker"), GameObject.FindGameObjectWithTag("MainCanvas").transform);
+        _marker.SetUp(transform, playerShortName, playerColor, isGuest);
+    }
+
+    public void ShowMarker()
+    {
+        _marker.gameObject.SetActive(true);
+    }
+
+    public void HideMarker()
+    {
+        _marker.gameObject.SetActive(false);
+    }
+
+    private void OnDestroy()
+    {
+        if (_marker != null)
+            Destroy(_marker.gameObject);
     }
 }

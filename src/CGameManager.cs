@@ -1,13 +1,15 @@
 using System;
+using Data;
 using Security;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The main scene's shot loop. In TAKE_SHOT the device is armed; a launched ball starts WATCH_SHOT
 /// (OnShotStarted); the ball at rest starts POST_SHOT (OnShotEnded), which after the watch time
 /// resets the ball and returns to TAKE_SHOT. The game chosen in CGameSelectManager is created on the
 /// first frame and then arms the device, watches the ball (with the watch time) and takes each shot
-/// in POST_SHOT, until it asks to shut down.
+/// in POST_SHOT, until it asks to shut down. A challenge is driven turn by turn (UpdateChallenge).
 /// </summary>
 public class CGameManager : MonoBehaviour
 {
@@ -18,6 +20,7 @@ public class CGameManager : MonoBehaviour
     public static CGameManager instance;
 
     public float timeWatchBall = 2f;
+    public float timeWinnerScreen = 3f;
     public GAMESTATE gameState;
     public GAME_SUBSTATE gameSubState;
     public GAME_RULES_TYPE currentGameType = GAME_RULES_TYPE.Practice;
@@ -26,12 +29,20 @@ public class CGameManager : MonoBehaviour
     private GameUIHolder _uiHolder;
     private CKitchenTimer _watchBallTimer;
     private BaseGameBehaviour _game;
+    private bool _isChallengeSetUp;
+    private bool _isTeeReady;
+    private bool _hasShotEnded;
 
     public event Action OnShotStarted;
     public event Action OnShotEnded;
 
     public GAME_TYPE GameType { get; set; } = GAME_TYPE.SINGLE_PLAYER;
     public bool IsReplay { get; private set; }
+
+    public bool IsGameOver
+    {
+        get { return _game != null && _game.IsGameOver; }
+    }
 
     /// <summary>
     /// The holder of the scene's views: the object tagged MainCanvas.
@@ -52,6 +63,11 @@ public class CGameManager : MonoBehaviour
     /// </summary>
     private void Update()
     {
+        if (_game is ChallengeGameBehaviour challenge)
+        {
+            UpdateChallenge(challenge);
+            return;
+        }
         CSimulationManager simulation = CSimulationManager.instance;
         if (_game != null && _game.IsShutDownRequested)
         {
@@ -67,6 +83,8 @@ public class CGameManager : MonoBehaviour
                 _game = new BagMappingGameType(timeWatchBall);
             gameState = GAMESTATE.RUNNING;
             gameSubState = GAME_SUBSTATE.TAKE_SHOT;
+            if (CreateChallenge())
+                return;
         }
         switch (gameSubState)
         {
@@ -105,6 +123,138 @@ public class CGameManager : MonoBehaviour
                     gameSubState = GAME_SUBSTATE.TAKE_SHOT;
                 }
                 break;
+        }
+    }
+
+    /// <summary>
+    /// The challenge chosen, if one is: it shows its options, and its dials are the leaderboard
+    /// menu's.
+    /// </summary>
+    private bool CreateChallenge()
+    {
+        switch (currentGameType)
+        {
+            case GAME_RULES_TYPE.ClosestToPin:
+                _game = new ClosestToPinGameType(timeWatchBall, timeWinnerScreen);
+                break;
+            case GAME_RULES_TYPE.LongDrive:
+                _game = new LongDriveGameType(timeWatchBall, timeWinnerScreen);
+                break;
+            case GAME_RULES_TYPE.Bullseye:
+                _game = new TargetPracticeGameType(timeWatchBall, timeWinnerScreen);
+                break;
+            default:
+                return false;
+        }
+        UiHolder.NumericDisplays.SetPanels();
+        return true;
+    }
+
+    /// <summary>
+    /// Once the options are chosen the challenge is set up; then each turn: PrepareTee, TakeShot
+    /// until the ball flies, WatchShot (the shot ends, and is saved, as the ball comes to rest),
+    /// PostShot and SetNextTurn. At game over, GameOver each frame until the player chooses: play
+    /// again resets the game, a new game or leaving it starts the scene again.
+    /// </summary>
+    private void UpdateChallenge(ChallengeGameBehaviour game)
+    {
+        if (game.IsShutDownRequested || game.IsNewGame)
+        {
+            RequestShutdown(game.IsNewGame);
+            return;
+        }
+        if (game.IsPlayAgain)
+        {
+            game.ResetGame();
+            _isTeeReady = false;
+            gameSubState = GAME_SUBSTATE.TAKE_SHOT;
+        }
+        if (!_isChallengeSetUp)
+        {
+            if (!game.IsReadyForGameStart)
+                return;
+            game.SetUp();
+            _isChallengeSetUp = true;
+        }
+        if (game.IsGameOver)
+        {
+            game.GameOver();
+            return;
+        }
+        switch (gameSubState)
+        {
+            case GAME_SUBSTATE.TAKE_SHOT:
+                if (!_isTeeReady)
+                    _isTeeReady = game.PrepareTee();
+                if (!_isTeeReady || !game.TakeShot())
+                    return;
+                SecurityWrapperService.Instance?.DisarmBox();
+                _hasShotEnded = false;
+                gameSubState = GAME_SUBSTATE.WATCH_SHOT;
+                OnShotStarted?.Invoke();
+                break;
+            case GAME_SUBSTATE.WATCH_SHOT:
+                if (!_hasShotEnded && CSimulationManager.instance.isSimulationComplete)
+                {
+                    _hasShotEnded = true;
+                    OnShotEnded?.Invoke();
+                }
+                if (game.WatchShot())
+                    gameSubState = GAME_SUBSTATE.POST_SHOT;
+                break;
+            case GAME_SUBSTATE.POST_SHOT:
+                game.PostShot();
+                game.SetNextTurn();
+                _isTeeReady = false;
+                gameSubState = GAME_SUBSTATE.TAKE_SHOT;
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Ends the game being played; the scene starts again, with the same game (a restart) or the
+    /// range.
+    /// </summary>
+    public void RequestShutdown(bool isRestart)
+    {
+        _game?.ShutDownCleanUp();
+        _game = null;
+        if (!isRestart)
+            CGameSelectManager.GameSelected = GAME_RULES_TYPE.Practice;
+        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>
+    /// The game shows its exit choices (the pause menu's main menu, a finished game's leaderboard
+    /// closed).
+    /// </summary>
+    public void RequestExitGame(GameExitPanelView panel)
+    {
+        _game?.RequestExitGame();
+    }
+
+    /// <summary>
+    /// A player signed in at an event's kiosk joins the game.
+    /// </summary>
+    public void AddNewPlayerToEventGame(string name, string shortName, bool isRightHanded, bool isGuest, Color color, string email)
+    {
+        _game.AddNewPlayer(name, shortName, !isRightHanded, isGuest, null, color, email);
+    }
+
+    /// <summary>
+    /// How a challenge's games are ranked by their best shot: the least distance to the pin, the
+    /// longest drive, the most points.
+    /// </summary>
+    public static DatabaseManager.QueryAggregateFunc ConvertGameTypeToQueryAggregateFunc(GAME_RULES_TYPE rulesType)
+    {
+        switch (rulesType)
+        {
+            case GAME_RULES_TYPE.ClosestToPin:
+                return DatabaseManager.QueryAggregateFunc.MIN;
+            case GAME_RULES_TYPE.Bullseye:
+                return DatabaseManager.QueryAggregateFunc.SUM;
+            default:
+                return DatabaseManager.QueryAggregateFunc.MAX;
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Coroutine;
 using Data;
 using I2.Loc;
 using UnityEngine;
@@ -389,7 +388,7 @@ public class ChallengeLeaderboard : MonoBehaviour
         topScores = topScores.Where(score => score.Score > 0).ToArray();
 
         _scoreCard = new CGameScoreCard();
-        _scoreCard.SetUp(roundsCount, new List<PLAYER> {new PLAYER(1)}, pointsType, history.DistanceToPin);
+        _scoreCard.SetUp(roundsCount, new List<PLAYER> {new PLAYER(0, string.Empty, string.Empty, false, false)}, pointsType, history.DistanceToPin);
         SetUp(1, roundsCount, history.DistanceToPin, gameRulesType, _scoreCard, history.ScoringMode,
             GAME_TYPE.SINGLE_PLAYER);
         UpdateShots(history.AllShotScores, history.DistanceToPin, _bestScore, pointsType);

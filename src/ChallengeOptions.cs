@@ -196,7 +196,7 @@ public class ChallengeOptions : MonoBehaviour {
 
     public ChallengeScoringModes GetScoringMode()
     {
-        return _isScoringModeTopScore ? ChallengeScoringModes.TOP_SCORE : ChallengeScoringModes.AVERAGE_SCORE;
+        return _isScoringModeTopScore ? ChallengeScoringModes.TopScore : ChallengeScoringModes.Cumulative;
     }
 
     public string GetEventName()

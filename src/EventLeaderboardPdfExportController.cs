@@ -76,7 +76,7 @@ public class EventLeaderboardPdfExportController : ExportController
         SaveFinalDocument();
 
         // The helper object is destroyed one second later rather than immediately.
-        Destroy(helper.gameObject, 1);
+        UnityEngine.Object.Destroy(helper.gameObject, 1);
 
         finishAction?.Invoke();
     }

@@ -14,6 +14,8 @@ public class GameSettings : MonoBehaviour
     public Action<bool> OnMainDistanceSettingChanged;
     public Action<bool> OnBallSpinSettingChanged;
 
+    private bool _isGroundSuperSoft;
+
     public bool IsSpinAxisActive
     {
         get { return PlayerPrefs.GetInt(SpinAxisKey, 0) == 1; }
@@ -43,5 +45,15 @@ public class GameSettings : MonoBehaviour
     {
         PlayerPrefs.SetInt(SpinAxisKey, isSpinAxis ? 1 : 0);
         OnBallSpinSettingChanged?.Invoke(isSpinAxis);
+    }
+
+    /// <summary>
+    /// The ground the ball lands on: the grass, and whether it is super soft (the ball stops close
+    /// to where it lands, as on a green).
+    /// </summary>
+    public void SetGroundConditionSuperSoft(bool isSuperSoft, GrassManager.GrassType grassType)
+    {
+        _isGroundSuperSoft = isSuperSoft;
+        GrassManager.instance.CurrentGrassType = grassType;
     }
 }

@@ -15,4 +15,7 @@ public class GameUIHolder : MonoBehaviour
     public GameObject PauseMenuObj;
     public GameExitPanelView GameExitPanel;
     public BagMappingHudView BagMappingHudView;
+    public GolfFieldFairwaysView FairwaysFieldView;
+    public PreAndPostShotPillView PillPanel;
+    public PanelFade PanelFade;
 }

@@ -4,8 +4,10 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Data.Challenges;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Data
@@ -258,6 +260,85 @@ namespace Data
         {
             var converter = new Converters.ShotFlightDataConverter();
             return Select<Shot>("[activityId] = @p0 AND [isDeleted] = 0 ORDER BY [id]", activityId).Select(s => converter.Convert(s)).ToArray();
+        }
+
+        public enum QueryAggregateFunc { MIN, MAX, SUM }
+
+        /// <summary>
+        /// The logged-in player's single player games of the challenge (by its sub-type) played with
+        /// this scoring, best first: each game's score (its shots' scores aggregated), start and pin
+        /// distance.
+        /// </summary>
+        public static List<ScoreListObject> GetTopScores(int subTypeId, int count, QueryAggregateFunc func, ChallengeScoringModes scoringMode, bool isDescending)
+        {
+            return ChallengeGames(subTypeId, count, func, scoringMode, isDescending)
+                .Select(g => new ScoreListObject { date = g.Item1.StartDate, distanceToPin = g.Item1.DistanceToTarget, highScore = g.Item2 }).ToList();
+        }
+
+        public static ChallengeTopScore[] GetChallengeTopScores(int subTypeId, int count, QueryAggregateFunc func, ChallengeScoringModes scoringMode, bool isAscending)
+        {
+            return ChallengeGames(subTypeId, count, func, scoringMode, !isAscending)
+                .Select(g => new ChallengeTopScore { Score = g.Item2, Date = g.Item1.StartDate.ToString("s"), DistanceToPin = g.Item1.DistanceToTarget }).ToArray();
+        }
+
+        public static ChallengeHistory GetChallengeHistory(int activityId, int subTypeId)
+        {
+            Activity game = ChallengeGame(activityId, subTypeId);
+            return new ChallengeHistory
+            {
+                AllShotScores = GameShots(game.Id).Select(s => s.Score).ToList(), ChallengeStartTime = game.StartDate.ToString("s"),
+                ScoringMode = ScoringModeOf(game), DistanceToPin = game.DistanceToTarget
+            };
+        }
+
+        /// <summary>
+        /// The game's players (named on their shots), in the order they first played.
+        /// </summary>
+        public static ChallengeEventHistory GetChallengeEventHistory(int activityId, int subTypeId)
+        {
+            Activity game = ChallengeGame(activityId, subTypeId);
+            var players = new Dictionary<string, Tuple<PLAYER, List<float>>>();
+            foreach (Shot shot in GameShots(game.Id))
+            {
+                if (!players.TryGetValue(shot.EventPlayer, out var player))
+                    players[shot.EventPlayer] = player = Tuple.Create(new PLAYER(players.Count, shot.EventPlayer, shot.EventPlayer.Substring(0, 1), false, true, null, default(Color), shot.EventPlayerEmail), new List<float>());
+                player.Item2.Add(shot.Score);
+            }
+            return new ChallengeEventHistory { PlayersData = players, DistanceToPin = game.DistanceToTarget, ScoringMode = ScoringModeOf(game), EventName = game.EventName };
+        }
+
+        public static int GetActivityGameModeFlag(int activityId)
+        {
+            return DataEntry.GetInstance<Activity>(activityId).GameModeFlag;
+        }
+
+        static Activity ChallengeGame(int activityId, int subTypeId)
+        {
+            return Select<Activity>("[id] = @p0 AND [subTypeId] = @p1", activityId, subTypeId).First();
+        }
+
+        static List<Shot> GameShots(int activityId)
+        {
+            return Select<Shot>("[activityId] = @p0 AND [isDeleted] = 0 ORDER BY [id]", activityId);
+        }
+
+        /// <summary>
+        /// A challenge keeps its scoring mode in its activity's additional data (JSON, quotes escaped).
+        /// </summary>
+        static ChallengeScoringModes ScoringModeOf(Activity game)
+        {
+            var data = JObject.Parse(game.AdditionalData.Replace("\\\"", "\""));
+            return (ChallengeScoringModes)Enum.Parse(typeof(ChallengeScoringModes), (string)data[ChallengeGameBehaviour.ScoringModeKey]);
+        }
+
+        static IEnumerable<Tuple<Activity, float>> ChallengeGames(int subTypeId, int count, QueryAggregateFunc func, ChallengeScoringModes scoringMode, bool isDescending)
+        {
+            var games = Select<Activity>("[userId] = @p0 AND [subTypeId] = @p1 AND [gameModeFlag] = @p2 AND [isDeleted] = 0 AND [additionalData] IS NOT NULL",
+                    LoginManager.CurrentUserData, subTypeId, (int)GameModeFlags.Regular)
+                .Where(a => ScoringModeOf(a) == scoringMode)
+                .Select(a => Tuple.Create(a, GameShots(a.Id).Select(s => s.Score).ToList())).Where(g => g.Item2.Count > 0)
+                .Select(g => Tuple.Create(g.Item1, func == QueryAggregateFunc.MIN ? g.Item2.Min() : func == QueryAggregateFunc.MAX ? g.Item2.Max() : g.Item2.Sum()));
+            return (isDescending ? games.OrderByDescending(g => g.Item2) : games.OrderBy(g => g.Item2)).Take(count);
         }
 
         public static void InsertOrUpdate<T>(T entry) where T : DataEntry

@@ -75,6 +75,7 @@ public class UnityMainThreadDispatcher : UnityEngine.MonoBehaviour
 // reaches another assembly only through a type in it, so each holds an empty internal one.
 namespace CRF.MenuManagement { internal static class NamespaceMarker { } }
 namespace CRF.MenuManagement.Views { internal static class NamespaceMarker { } }
+namespace Data.Event { internal static class NamespaceMarker { } }
 namespace DG.Tweening { internal static class NamespaceMarker { } }
 namespace I2.Loc { internal static class NamespaceMarker { } }
 namespace Network { internal static class NamespaceMarker { } }

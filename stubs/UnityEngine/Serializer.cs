@@ -143,7 +143,8 @@ namespace UnityEngine
         }
 
         /// <summary>Builds a prefab asset from a description: {"component": type, "components": [...], "arrays": {"field" or "field.field": n}, "fields": {field: value},
-        /// "add": {"field.field/child": [type, ...]}} ("add" puts components on the object a field path holds, or on new children of it).</summary>
+        /// "add": {"field.field/child": [type, ...]}, "inactive": ["field.field[i]", ...]} ("add" puts components on the object a field path holds, or on new
+        /// children of it, their references to a component of that object pointing at it; "inactive" lists the objects saved inactive).</summary>
         internal static GameObject BuildPrefab(string path, string json)
         {
             var d = JObject.Parse(json);
@@ -155,7 +156,13 @@ namespace UnityEngine
                 Fill(go.AddComponent(FindType(extra)), arrays, 0);
             if (d["fields"] is JObject fields) SetFields(root, fields);
             foreach (var p in (d["add"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
-                foreach (var extra in p.Value.ToObject<string[]>()) Fill(At(root, p.Name).AddComponent(FindType(extra)), arrays, 0);
+                foreach (var extra in p.Value.ToObject<string[]>())
+                {
+                    var c = At(root, p.Name).AddComponent(FindType(extra));
+                    foreach (var f in Fields(c.GetType(), false).Where(f => typeof(Component).IsAssignableFrom(f.FieldType))) f.SetValue(c, c.GetComponent(f.FieldType));
+                    Fill(c, arrays, 0);
+                }
+            foreach (var saved in d["inactive"]?.ToObject<string[]>() ?? new string[0]) At(root, saved).SetActive(false);
             return go;
         }
 
@@ -164,7 +171,12 @@ namespace UnityEngine
         {
             var parts = path.Split('/');
             object o = root;
-            foreach (var name in parts[0].Split('.')) o = Fields(o.GetType(), true).First(x => x.Name == name).GetValue(o);
+            foreach (var name in parts[0].Split('.'))
+            {
+                var index = name.EndsWith("]") ? int.Parse(name.Substring(name.IndexOf('[') + 1).TrimEnd(']')) : -1;
+                o = Fields(o.GetType(), true).First(x => x.Name == (index < 0 ? name : name.Remove(name.IndexOf('[')))).GetValue(o);
+                if (index >= 0) o = ((IList)o)[index];
+            }
             var go = o as GameObject ?? ((Component)o).gameObject;
             foreach (var child in parts.Skip(1)) { var c = new GameObject(child, go.transform is RectTransform) { _isAsset = go._isAsset }; c.transform.SetParent(go.transform, false); go = c; }
             return go;
