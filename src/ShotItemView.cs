@@ -24,7 +24,7 @@ public class ShotItemView : MonoBehaviour
 
     public void SetShotNumber(int number, bool isTotal = false)
     {
-        _shotNumber.text = isTotal ? LocalizationManager.GetLocalizedString("ChallengesMisc_Total") : number.ToString();
+        _shotNumber.text = isTotal ? LocalizationManager.GetLocalizedString("Menu_Total") : number.ToString();
     }
 
     public void SetScore(string score, CGameScoreCard.POINTS_TYPE pointsType, bool isTotal = false)

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DalviRelWrapper;
+using Data;
+using Security;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Modified;
+using Xunit;
+
+/// <summary>The challenges chosen as the main scene starts: options, turns, scores, leaderboards, export, exit.</summary>
+public class ChallengeTests : AccountTest
+{
+    public override void Dispose()
+    {
+        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
+        base.Dispose();
+    }
+
+    private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+    private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
+    private static string Text(Component root, string path) => Find<Text>(root, path).text;
+
+    /// <summary>The main scene started with the challenge; the player logs in first if given.</summary>
+    private void Open(CGameManager.GAME_RULES_TYPE rules, string player = null)
+    {
+        CGameSelectManager.GameSelected = rules;
+        MainScene.Build();
+        if (player == null)
+            return;
+        CreateAccount(player, player + "@example.com");
+        bool done = false;
+        LoginManager.OnUserLogInComplete += () => done = true;
+        Until(() => LoginManager.IsInternetAvailable);
+        LoginManager.AuthenticateUser(player, Password, false);
+        Until(() => done);
+    }
+
+    /// <summary>Start on the last options page; then the game waits for the first shot.</summary>
+    private static void Start(ChallengeOptions options)
+    {
+        EngineHost.Step();
+        options.OnStartGameBtnClick();
+        Until(() => CGameManager.instance.IsGameOver || Object.FindObjectOfType<RoundsAndTurnsView>() != null);
+    }
+
+    /// <summary>A shot as the device reports it (m/s, degrees, rpm), watched until the next turn.</summary>
+    private static TFlightData Hit(float metresPerSecond, float sideSpin = 0f)
+    {
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = 22f },
+            new RIPESpinParamsType { backSpin = -8000f, sideSpin = sideSpin }, new RIPEFlightParamsType());
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        Until(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT);
+        EngineHost.Step();
+        return CFlightDataStorage.instance.GetMostRecentFlight();
+    }
+
+    private static string FeetAndInches(float yards) => $"{(int)(yards * 36f) / 12}'{(int)(yards * 36f) % 12}\"";
+
+    [Fact]
+    public void ClosestToPinScoresEachShotInFeetAndInchesAndTheSavedGameIsInTheHistoryNextTime()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.ClosestToPin, "golfer1");
+        Shown<ChallengeOptions>().DoSPGameOptions();
+        Start(Shown<ChallengeOptions>());
+        var pin = GameObject.FindGameObjectWithTag("Pin").transform.position;
+        var distances = new[] { 44.5f, 47f, 45.5f }.Select(v => { var f = Hit(v); return new Vector2(f.totalPosX, f.totalPosY - pin.z * 1.0936133f).magnitude; }).ToList();
+
+        ChallengeLeaderboard results = Shown<ChallengeLeaderboard>();
+        ShotItemView[] shots = results.GetComponentsInChildren<ShotItemView>();
+        Assert.Equal(distances.Select(FeetAndInches), shots.Select(s => Text(s, "_score")));
+        Assert.Equal(distances.Select(d => d == distances.Min()), shots.Select(s => s.transform.Find("_bestShotMark").gameObject.activeSelf));
+
+        // Closed, the results lead to the exit panel; a new challenge starts the scene again.
+        MainScene.Click(Find<Button>(results, "_closeBtn"));
+        GameExitPanelView exit = Shown<GameExitPanelView>();
+        Assert.Equal("NEW CHALLENGE", Text(exit, "_newGameButton/Label"));
+        CGameManager game = CGameManager.instance;
+        MainScene.Click(Find<Button>(exit, "_newGameButton"));
+        Until(() => CGameManager.instance != game && Shown<ChallengeOptions>() != null);
+        Shown<ChallengeOptions>().DoSPGameOptions();
+        Start(Shown<ChallengeOptions>());
+        MainScene.Click(Find<Button>(CGameManager.instance.UiHolder.ChallengesGameView, "_leaderboardButton"));
+        RankItemView best = Shown<ChallengeLeaderboard>().GetComponentsInChildren<RankItemView>()[1];
+        Assert.Equal(FeetAndInches(distances.Min()), Text(best, "_pinDistance"));
+        Assert.Equal("155 yd", Text(best, "_distance"));
+    }
+}
