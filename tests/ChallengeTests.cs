@@ -46,10 +46,10 @@ public class ChallengeTests : AccountTest
     }
 
     /// <summary>A shot as the device reports it (m/s, degrees, rpm), watched until the next turn.</summary>
-    private static TFlightData Hit(float metresPerSecond, float sideSpin = 0f)
+    private static TFlightData Hit(float metresPerSecond, float horizontalAngle = 0f)
     {
-        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = 22f },
-            new RIPESpinParamsType { backSpin = -8000f, sideSpin = sideSpin }, new RIPEFlightParamsType());
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = 22f, horizontalAngle = horizontalAngle },
+            new RIPESpinParamsType { backSpin = -8000f }, new RIPEFlightParamsType());
         Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
         Until(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT);
         EngineHost.Step();
@@ -85,5 +85,64 @@ public class ChallengeTests : AccountTest
         RankItemView best = Shown<ChallengeLeaderboard>().GetComponentsInChildren<RankItemView>()[1];
         Assert.Equal(FeetAndInches(distances.Min()), Text(best, "_pinDistance"));
         Assert.Equal("155 yd", Text(best, "_distance"));
+    }
+
+    /// <summary>Guests in the first slots, their handedness kept, then the settings page.</summary>
+    private static ChallengeOptions MultiPlayer(int players)
+    {
+        EngineHost.Step();
+        ChallengeOptions options = Shown<ChallengeOptions>();
+        options.DoMPGameOptions();
+        for (int i = 0; i < players; i++)
+            Find<ModifiedDropdown>(options, $"_playerSelection/_playerDropdowns[{i}]").value = 1;
+        options.NextPage();
+        options.NextPage();
+        return options;
+    }
+
+    [Fact]
+    public void LongDriveTurnsRotateAShotOffTheFairwayIsOutOfBoundsAndEqualBestsTieFirst()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.LongDrive);
+        Start(MultiPlayer(3));
+        var up = new List<string>();
+        var flights = new List<TFlightData>();
+        foreach (var (speed, angle) in new[] { (50f, 0f), (45f, 0f), (45f, 25f), (45f, 0f), (50f, 0f), (45f, 0f), (40f, 0f), (40f, 0f), (40f, 0f) })
+        {
+            up.Add(Text(NextPlayerPopUp.instance, "_playerText"));
+            flights.Add(Hit(speed, angle));
+            if (flights.Count == 3)
+            {
+                MiniScoreBoardManager board = Shown<MiniScoreBoardManager>();
+                Assert.Equal(new[] { "GUEST 1", Yards(flights[0]), "GUEST 2", Yards(flights[1]), "GUEST 3", "OB" },
+                    new[] { 1, 2, 4, 5, 7, 8 }.Select(i => Text(board, $"_cells[{i}]")));
+            }
+        }
+        Assert.Equal(Enumerable.Repeat(new[] { "GUEST 1", "GUEST 2", "GUEST 3" }, 3).SelectMany(p => p), up);
+
+        ChallengeLeaderboard results = Shown<ChallengeLeaderboard>();
+        RankItemView[] ranks = results.GetComponentsInChildren<RankItemView>().Skip(1).ToArray();
+        Assert.Equal(new[] { "T1", "T1", "3" }, ranks.Select(r => Text(r, "_rank")));
+        Assert.Equal(new[] { "GUEST 1", "GUEST 2", "GUEST 3" }, ranks.Select(r => Text(r, "_playerName")));
+        Assert.Equal(new[] { Yards(flights[0]), Yards(flights[4]), Yards(flights[5]) }, ranks.Select(r => Text(r, "_pinDistance")));
+        Assert.Equal("DRAW", Text(results, "_winnerPlayerTxt"));
+    }
+
+    private static string Yards(TFlightData f) => $"{Mathf.RoundToInt(f.carry) + Mathf.RoundToInt(f.roll)} yd";
+
+    [Fact]
+    public void TargetPracticeRingsScoreByWhereTheBallStops()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.Bullseye);
+        EngineHost.Step();
+        ChallengeOptions options = Shown<ChallengeOptions>();
+        options.DoSPGameOptions();
+        Find<CustomSwitch>(options, "_targetPracticeSettings/_roundsNumberSwitch").value = 1;
+        Start(options);
+        foreach (float speed in new[] { 47f, 44.5f, 42f, 40f })
+            Hit(speed);
+        RoundsAndTurnsView round = Shown<RoundsAndTurnsView>();
+        Assert.Equal(new[] { "100 PTS", "50 PTS", "25 PTS", "0 PTS", "", "" }, Enumerable.Range(0, 6).Select(i => Text(round, $"_scores[{i}]")));
+        Assert.Equal("ROUND 5/6", Text(round, "_round"));
     }
 }
