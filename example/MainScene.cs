@@ -54,7 +54,7 @@ public static class MainScene
     /// <summary>
     /// The main canvas as the scene file holds it: tagged, its UI camera, the SkyPro slider's tap
     /// trigger, the Bag Mapping HUD's animator, the exit panel's button labels, the fairways' dog-leg
-    /// target mesh and the next-player pop-up (hidden).
+    /// target mesh, the next-player pop-up (hidden) and the pause menu (its exit panel the canvas's).
     /// </summary>
     public static void MainCanvas(GameUIHolder h)
     {
@@ -76,6 +76,11 @@ public static class MainScene
         h.GameExitPanel.gameObject.SetActive(false);
         h.FairwaysFieldView.transform.Find("_dogTarget").gameObject.AddComponent<MeshRenderer>();
         EngineHost.CreateSceneObject<NextPlayerPopUp>(parent: h.transform, serialized: p => p.transform.Find("_popUp").gameObject.SetActive(false));
+        EngineHost.CreateSceneObject<PauseMenu>(parent: h.PauseMenuObj.transform, serialized: p =>
+        {
+            Object.DestroyImmediate(p.GameExitPanel.gameObject);
+            p.GameExitPanel = h.GameExitPanel;
+        });
     }
 
     public static void Click(Button button)

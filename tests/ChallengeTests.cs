@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -5,18 +6,26 @@ using DalviRelWrapper;
 using Data;
 using Security;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using UnityEngine.UI.Modified;
 using Xunit;
 
 /// <summary>The challenges chosen as the main scene starts: options, turns, scores, leaderboards, export, exit.</summary>
-public class ChallengeTests : AccountTest
+public class ChallengeTests : EngineTest
 {
+    private readonly Server.StandInServer _server = new Server.StandInServer();
+
     public override void Dispose()
     {
         CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
+        LoginManager.LogOut();
+        _server.Dispose();
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", null);
         base.Dispose();
     }
+
+    private static void Until(Func<bool> condition) => Assert.True(EngineHost.RunUntil(condition));
 
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
     private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
@@ -29,11 +38,13 @@ public class ChallengeTests : AccountTest
         MainScene.Build();
         if (player == null)
             return;
-        CreateAccount(player, player + "@example.com");
+        _server.Start(0);
+        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
+        _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = player, ["nickname"] = player, ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = player + "@example.com", ["dexterity"] = "R" });
         bool done = false;
         LoginManager.OnUserLogInComplete += () => done = true;
         Until(() => LoginManager.IsInternetAvailable);
-        LoginManager.AuthenticateUser(player, Password, false);
+        LoginManager.AuthenticateUser(player, "pw", false);
         Until(() => done);
     }
 
@@ -144,5 +155,100 @@ public class ChallengeTests : AccountTest
         RoundsAndTurnsView round = Shown<RoundsAndTurnsView>();
         Assert.Equal(new[] { "100 PTS", "50 PTS", "25 PTS", "0 PTS", "", "" }, Enumerable.Range(0, 6).Select(i => Text(round, $"_scores[{i}]")));
         Assert.Equal("ROUND 5/6", Text(round, "_round"));
+    }
+
+    /// <summary>A player signed up at the event's kiosk (the leaderboard shown at game over).</summary>
+    private static void SignUp(ChallengeLeaderboard kiosk, string name, string email)
+    {
+        Find<InputField>(kiosk, "_eventPlayerNameInput").text = name;
+        Find<InputField>(kiosk, "_eventPlayerEmailInput").text = email;
+        MainScene.Click(Find<Button>(kiosk, "_startNewEventPlayer"));
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void EventPlayersSignUpAtTheKioskPlayInTurnAndTheExportedLeaderboardOpens()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.ClosestToPin, "kiosk1");
+        EngineHost.Step();
+        ChallengeOptions options = Shown<ChallengeOptions>();
+        options.DoEventGameOptions();
+        Find<InputField>(options, "_inputFieldEventName").Type("Spring Open");
+        options.NextPage();
+        Find<Toggle>(options, "_toggleEventEmail").isOn = true;
+        Start(options);
+        Until(() => Shown<ChallengeLeaderboard>() != null);
+        ChallengeLeaderboard kiosk = Shown<ChallengeLeaderboard>();
+        Assert.Equal("Spring Open - CLOSEST TO PIN", Text(kiosk, "_eventHeader"));
+        SignUp(kiosk, "Ann Lee", "ann@");
+        Assert.True(kiosk.transform.Find("_emailError").gameObject.activeSelf);
+        Assert.Equal("0", Text(kiosk, "_eventCountPlayersText"));
+        SignUp(kiosk, "Ann Lee", "ann@example.com");
+        Assert.False(kiosk.IsActive);
+        foreach (float speed in new[] { 44.5f, 45.5f, 44f })
+            Hit(speed);
+        Assert.True(kiosk.IsActive);
+        SignUp(kiosk, "Bo", "bo@example.com");
+        foreach (float speed in new[] { 47f, 40f, 40f })
+            Hit(speed);
+
+        RankItemView[] rows = kiosk.GetComponentsInChildren<RankItemView>();
+        Assert.Equal(new[] { "1 Bo", "2 Ann Lee" }, rows.Select(r => Text(r, "_rank") + " " + Text(r, "_playerName")));
+        Assert.Equal("2", Text(kiosk, "_eventCountPlayersText"));
+        Button export = Find<Button>(kiosk, "_exportButton");
+        MainScene.Click(export);
+        Until(() => export.interactable);
+        using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(Path.Combine(DataDir, "Export"), "*EventLeaderboard*.pdf").Single()))
+        {
+            string page = pdf.GetPage(1).Text;
+            Assert.Equal(2, pdf.NumberOfPages);
+            foreach (string shown in new[] { "EVENT LEADERBOARD", "Players: 2", "PAGE 1 OF 2", "BO", "ANN LEE", Text(rows[0], "_pinDistance"), Text(rows[1], "_pinDistance") })
+                Assert.Contains(shown, page);
+            Assert.Contains("Ann Lee", pdf.GetPage(2).Text);
+        }
+    }
+
+    /// <summary>The pause menu's main menu, after its delay: the exit panel.</summary>
+    private static GameExitPanelView Pause()
+    {
+        Shown<PauseMenu>().LoadMainMenu();
+        EngineHost.RunFor(0.5f);
+        Assert.Null(Shown<GameExitPanelView>());
+        Until(() => Shown<GameExitPanelView>() != null);
+        return Shown<GameExitPanelView>();
+    }
+
+    [Fact]
+    public void PauseOpensTheExitPanelToPlayAgainStartANewChallengeOrQuit()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.LongDrive);
+        EngineHost.Step();
+        Shown<ChallengeOptions>().DoSPGameOptions();
+        Start(Shown<ChallengeOptions>());
+        Hit(45f);
+        RoundsAndTurnsView round = Shown<RoundsAndTurnsView>();
+        Assert.Equal("ROUND 2/3", Text(round, "_round"));
+
+        GameExitPanelView exit = Pause();
+        Assert.Equal(new[] { "NEW CHALLENGE", "REPEAT CHALLENGE", "EXIT" }, new[] { "_newGameButton", "_repeatGameButton", "_exitButton" }.Select(b => Text(exit, b + "/Label")));
+        MainScene.Click(Find<Button>(exit, "_repeatGameButton"));
+        EngineHost.Step();
+        Assert.False(exit.IsActive);
+        Assert.Equal(new[] { "ROUND 1/3", "" }, new[] { "_round", "_scores[0]" }.Select(t => Text(round, t)));
+
+        CGameManager game = CGameManager.instance;
+        MainScene.Click(Find<Button>(Pause(), "_newGameButton"));
+        Until(() => CGameManager.instance != game && Shown<ChallengeOptions>() != null);
+        Assert.Equal(CGameManager.GAME_RULES_TYPE.LongDrive, CGameManager.instance.currentGameType);
+
+        Shown<ChallengeOptions>().DoSPGameOptions();
+        Start(Shown<ChallengeOptions>());
+        game = CGameManager.instance;
+        MainScene.Click(Find<Button>(Pause(), "_exitButton"));
+        Until(() => CGameManager.instance != game && CGameManager.instance.gameState == CGameManager.GAMESTATE.RUNNING);
+        Assert.Equal(CGameManager.GAME_RULES_TYPE.Practice, CGameManager.instance.currentGameType);
+        Assert.Null(Shown<ChallengeOptions>());
+        Hit(45f);
+        Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
     }
 }
