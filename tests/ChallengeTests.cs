@@ -206,6 +206,39 @@ public class ChallengeTests : EngineTest
                 Assert.Contains(shown, page);
             Assert.Contains("Ann Lee", pdf.GetPage(2).Text);
         }
+
+        // The stored event shows again as history.
+        ChallengeLeaderboard history = ChallengeLeaderboard.Create();
+        history.ShowLeaderboardFor(SessionAndActivityManager.Instance.CurrentActivity.Id, CGameManager.GAME_RULES_TYPE.ClosestToPin);
+        Assert.Equal(rows.Select(r => Text(r, "_playerName") + Text(r, "_pinDistance")),
+            history.GetComponentsInChildren<RankItemView>().Select(r => Text(r, "_playerName") + Text(r, "_pinDistance")));
+    }
+
+    [Fact]
+    public void TheHistoryListsTheSinglePlayerGamesOfTheChallengeAndScoringBestFirst()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.Practice, "ann");
+        void Game(int subType, int flag, string scoring, params float[] scores)
+        {
+            var game = DataEntry.GetInstance<Activity>(DatabaseManager.GetAvailableId<Activity>());
+            (game.User, game.SubTypeId, game.GameModeFlag) = (LoginManager.CurrentUserData, subType, flag);
+            game.AdditionalData = $"{{\\\"ScoringMode\\\":\\\"{scoring}\\\"}}";
+            DatabaseManager.InsertOrUpdate(game);
+            foreach (float score in scores)
+            {
+                var shot = DataEntry.GetInstance<Shot>(DatabaseManager.GetAvailableId<Shot>());
+                (shot.Activity, shot.Score) = (game, score);
+                DatabaseManager.InsertOrUpdate(shot);
+            }
+        }
+        Game(205, 0, "TopScore", 3f, 1.5f);
+        Game(205, 0, "TopScore", 2f);
+        Game(205, 0, "Cumulative", 1f);
+        Game(205, 2, "TopScore", 0.5f);
+        Game(204, 0, "TopScore", 250f);
+        Assert.Equal(new[] { 1.5f, 2f }, DatabaseManager.GetTopScores(205, 8, DatabaseManager.QueryAggregateFunc.MIN, ChallengeScoringModes.TopScore, false).Select(s => s.highScore));
+        Assert.Equal(new[] { 2f, 1.5f }, DatabaseManager.GetChallengeTopScores(205, 8, DatabaseManager.QueryAggregateFunc.MIN, ChallengeScoringModes.TopScore, false).Select(s => s.Score));
+        Assert.Equal(new[] { 4.5f }, DatabaseManager.GetTopScores(205, 1, DatabaseManager.QueryAggregateFunc.SUM, ChallengeScoringModes.TopScore, true).Select(s => s.highScore));
     }
 
     /// <summary>The pause menu's main menu, after its delay: the exit panel.</summary>
