@@ -235,11 +235,12 @@ public class CGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A player signed in at an event's kiosk joins the game.
+    /// A player signed in at an event's kiosk joins the game. The kiosk's handedness switch reads as
+    /// the other handedness switches do: at its left end (0) the player is left-handed.
     /// </summary>
-    public void AddNewPlayerToEventGame(string name, string shortName, bool isRightHanded, bool isGuest, Color color, string email)
+    public void AddNewPlayerToEventGame(string name, string shortName, bool isLefty, bool isGuest, Color color, string email)
     {
-        _game.AddNewPlayer(name, shortName, !isRightHanded, isGuest, null, color, email);
+        _game.AddNewPlayer(name, shortName, isLefty, isGuest, null, color, email);
     }
 
     /// <summary>

@@ -163,7 +163,7 @@ public class ChallengeTests : EngineTest
         Find<InputField>(kiosk, "_eventPlayerNameInput").text = name;
         Find<InputField>(kiosk, "_eventPlayerEmailInput").text = email;
         MainScene.Click(Find<Button>(kiosk, "_startNewEventPlayer"));
-        EngineHost.Step();
+        EngineHost.RunFor(0.05f);
     }
 
     [Fact]
@@ -185,10 +185,13 @@ public class ChallengeTests : EngineTest
         Assert.Equal("0", Text(kiosk, "_eventCountPlayersText"));
         SignUp(kiosk, "Ann Lee", "ann@example.com");
         Assert.False(kiosk.IsActive);
+        Assert.False(CGameManager.instance.UiHolder.GameSettings.IsHandnessLefty);
         foreach (float speed in new[] { 44.5f, 45.5f, 44f })
             Hit(speed);
         Assert.True(kiosk.IsActive);
+        Find<CustomSwitch>(kiosk, "_eventPlayerHandness").value = 0f;
         SignUp(kiosk, "Bo", "bo@example.com");
+        Assert.True(CGameManager.instance.UiHolder.GameSettings.IsHandnessLefty);
         foreach (float speed in new[] { 47f, 40f, 40f })
             Hit(speed);
 
