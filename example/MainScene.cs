@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -17,8 +18,32 @@ public static class MainScene
 
     public static void Build()
     {
+        SceneManager.sceneLoaded -= Load;
+        SceneManager.sceneLoaded += Load;
+        Load(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+        EngineHost.Step();
+    }
+
+    /// <summary>
+    /// The scene's root objects, as a load of the scene (a new game, or leaving one) makes them.
+    /// </summary>
+    private static void Load(Scene scene, LoadSceneMode mode)
+    {
         EngineHost.CreateSceneObject<CFlightDataStorage>();
         new GameObject("Tee").tag = "Tee";
+        EngineHost.CreateSceneObject<PinManager>("Pin", serialized: p =>
+        {
+            p.tag = "Pin";
+            p.transform.position = new Vector3(0f, 0f, 137.16f);
+            p.targetRings.AddComponent<MeshRenderer>();
+        });
+        EngineHost.CreateSceneObject<DistanceLineManager>("DistanceLine", serialized: d => d.tag = "DistanceLine");
+        EngineHost.CreateSceneObject<CGolfCamera>("Main Camera", serialized: c =>
+        {
+            c.tag = "MainCamera";
+            c.gameObject.AddComponent<Camera>();
+            c.transform.position = new Vector3(0f, 2f, -6f);
+        });
         EngineHost.CreateSceneObject<CSimulationManager>(serialized: s => Link(s, "_teePosition", RangeTee));
         EngineHost.CreateSceneObject<CGameManager>();
         GameUIHolder holder = CreateUiHolder();
@@ -32,12 +57,12 @@ public static class MainScene
             u.UpgradeRequiredWindowData.Root.SetActive(false);
         });
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
-        EngineHost.Step();
     }
 
     /// <summary>
     /// The main canvas as the scene file holds it: tagged, its UI camera, the sensor panel closed with its
-    /// slider's tap trigger, the Bag Mapping HUD's animator, the exit panel's button labels and the practice area.
+    /// slider's tap trigger, the Bag Mapping HUD's animator, the exit panel's button labels, the next-player
+    /// pop-up (hidden), the pause menu (its exit panel the canvas's) and the practice area.
     /// </summary>
     public static void MainCanvas(GameUIHolder h)
     {
@@ -57,6 +82,12 @@ public static class MainScene
             new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
         }
         h.GameExitPanel.gameObject.SetActive(false);
+        EngineHost.CreateSceneObject<NextPlayerPopUp>(parent: h.transform, serialized: p => p.transform.Find("_popUp").gameObject.SetActive(false));
+        EngineHost.CreateSceneObject<PauseMenu>(parent: h.PauseMenuObj.transform, serialized: p =>
+        {
+            Object.DestroyImmediate(p.GameExitPanel.gameObject);
+            p.GameExitPanel = h.GameExitPanel;
+        });
         PracticeArea(h);
     }
 

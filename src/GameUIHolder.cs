@@ -25,4 +25,6 @@ public class GameUIHolder : MonoBehaviour
     public DistanceToTargetView DistanceToTargetView;
     public GolfFieldFairwaysView FairwaysFieldView;
     public FairwaysOfflineView FairwaysOfflineView;
+    public PreAndPostShotPillView PillPanel;
+    public PanelFade PanelFade;
 }
