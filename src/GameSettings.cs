@@ -14,7 +14,6 @@ public class GameSettings : MonoBehaviour
     public Action<bool> OnMainDistanceSettingChanged;
     public Action<bool> OnBallSpinSettingChanged;
 
-    private bool _isGroundSuperSoft;
 
     public bool IsSpinAxisActive
     {
@@ -69,13 +68,4 @@ public class GameSettings : MonoBehaviour
         OnBallSpinSettingChanged?.Invoke(isSpinAxis);
     }
 
-    /// <summary>
-    /// The ground the ball lands on: the grass, and whether it is super soft (the ball stops close
-    /// to where it lands, as on a green).
-    /// </summary>
-    public void SetGroundConditionSuperSoft(bool isSuperSoft, GrassManager.GrassType grassType)
-    {
-        _isGroundSuperSoft = isSuperSoft;
-        GrassManager.instance.CurrentGrassType = grassType;
-    }
 }
