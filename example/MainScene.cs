@@ -30,11 +30,12 @@ public static class MainScene
     private static void Load(Scene scene, LoadSceneMode mode)
     {
         EngineHost.CreateSceneObject<CFlightDataStorage>();
-        new GameObject("Tee").tag = "Tee";
+        GameObject tee = new GameObject("Tee") { tag = "Tee" };
+        tee.transform.position = RangeTee;
         EngineHost.CreateSceneObject<PinManager>("Pin", serialized: p =>
         {
             p.tag = "Pin";
-            p.transform.position = new Vector3(0f, 0f, 137.16f);
+            p.transform.position = RangeTee + new Vector3(0f, 0f, 137.16f);
             p.targetRings.AddComponent<MeshRenderer>();
         });
         EngineHost.CreateSceneObject<DistanceLineManager>("DistanceLine", serialized: d => d.tag = "DistanceLine");
