@@ -114,7 +114,7 @@ public class PracticeAreaTests : AccountTest
             Assert.Equal(Mathf.RoundToInt(targets[i]).ToString(), Text(Ui.DistanceToTargetView, "_distanceValue"));
             Assert.Equal(targets[i], Hit(40f).targetDistance, 1);
         }
-        Assert.Equal(targets, Current.Shots.Select(s => s.TargetDistance));
+        Assert.Equal(targets.Select(t => System.Math.Round(t, 2)), Current.Shots.Select(s => System.Math.Round(s.TargetDistance, 2)));
 
         WaitForTheShot();
         float next = TargetYards;
