@@ -229,7 +229,6 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
                         // the template leaves positions null and the exception is logged, skipping
                         // every later field in the array.
                         var positions = stamper.AcroFields.GetFieldPositions(txtFieldNames[i]);
-                        var position = positions[0];
 
                         var pb = new PushbuttonField(stamper.Writer, new Rectangle(positions[1], positions[2], positions[3], positions[4]), txtFieldNames[i]);
                         pb.Layout = PushbuttonField.LAYOUT_ICON_ONLY;
