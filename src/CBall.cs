@@ -14,6 +14,9 @@ public class CBall : MonoBehaviour
     private const float SpinDecaySeconds = 25f;
     private const float Restitution = 0.35f;
     private const float RollingFriction = 0.15f;
+    private const float SuperSoftRestitution = 0.1f;
+    private const float SuperSoftKeep = 0.25f;
+    private const float SuperSoftRollingFriction = 0.6f;
     private const float YardsPerMetre = 1.0936133f;
     private const float RpmToRadPerSecond = Mathf.PI / 30f;
     private const float StepSeconds = 0.002f;
@@ -28,6 +31,7 @@ public class CBall : MonoBehaviour
     private float _time;
     private float _carryMetres;
     private bool _rolling;
+    private bool _isGroundSuperSoft;
     private BallMarkerUGUI _marker;
 
     public bool HasLanded { get; private set; }
@@ -40,11 +44,13 @@ public class CBall : MonoBehaviour
 
     /// <summary>
     /// Sets the ball off from the tee with the flight's ball speed, launch and horizontal angles and
-    /// spins; the flight's results are written to it as the ball flies.
+    /// spins; the flight's results are written to it as the ball flies. Super-soft ground takes most
+    /// of the ball's speed at each bounce and brakes its roll harder.
     /// </summary>
-    public void Launch(TFlightData flight, Vector3 tee)
+    public void Launch(TFlightData flight, Vector3 tee, bool isGroundSuperSoft)
     {
         _flight = flight;
+        _isGroundSuperSoft = isGroundSuperSoft;
         _tee = tee;
         transform.position = tee;
         _trajectory = new TFlightTrajectory();
@@ -79,7 +85,7 @@ public class CBall : MonoBehaviour
         Vector3 position = transform.position - _tee;
         if (_rolling)
         {
-            float speed = _velocity.magnitude - RollingFriction * Gravity * dt;
+            float speed = _velocity.magnitude - (_isGroundSuperSoft ? SuperSoftRollingFriction : RollingFriction) * Gravity * dt;
             _velocity = speed > 0f ? _velocity.normalized * speed : Vector3.zero;
             IsResting = speed <= 0f;
         }
@@ -137,8 +143,8 @@ public class CBall : MonoBehaviour
             _trajectory.CarryTrajectory.AddRange(_trajectory.TotalTrajectory);
         }
         float backSpinRpm = _backSpin / RpmToRadPerSecond;
-        float keep = Mathf.Max(0f, 0.6f - 0.00006f * backSpinRpm);
-        _velocity = new Vector3(_velocity.x * keep, -_velocity.y * Restitution, _velocity.z * keep);
+        float keep = Mathf.Max(0f, 0.6f - 0.00006f * backSpinRpm) * (_isGroundSuperSoft ? SuperSoftKeep : 1f);
+        _velocity = new Vector3(_velocity.x * keep, -_velocity.y * (_isGroundSuperSoft ? SuperSoftRestitution : Restitution), _velocity.z * keep);
         _backSpin *= 0.5f;
         _sideSpin = 0f;
         if (_velocity.y < 1f)

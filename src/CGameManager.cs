@@ -113,6 +113,7 @@ public class CGameManager : MonoBehaviour
                     SecurityWrapperService.Instance?.DisarmBox();
                     gameSubState = GAME_SUBSTATE.WATCH_SHOT;
                     OnShotStarted?.Invoke();
+                    BlockButtonsDuringShot(true);
                     PracticeArea?.BallStartedFlight();
                     break;
                 }
@@ -126,6 +127,7 @@ public class CGameManager : MonoBehaviour
                     _watchBallTimer.Reset();
                     gameSubState = GAME_SUBSTATE.POST_SHOT;
                     OnShotEnded?.Invoke();
+                    BlockButtonsDuringShot(false);
                     PracticeArea?.BallEndedFlight(FindObjectOfType<CBall>().transform);
                     if (IsReplay)
                         UiHolder.NumericDisplays.ResetDialsAfterReplay();
@@ -213,12 +215,14 @@ public class CGameManager : MonoBehaviour
                 _hasShotEnded = false;
                 gameSubState = GAME_SUBSTATE.WATCH_SHOT;
                 OnShotStarted?.Invoke();
+                BlockButtonsDuringShot(true);
                 break;
             case GAME_SUBSTATE.WATCH_SHOT:
                 if (!_hasShotEnded && CSimulationManager.instance.isSimulationComplete)
                 {
                     _hasShotEnded = true;
                     OnShotEnded?.Invoke();
+                    BlockButtonsDuringShot(false);
                 }
                 if (game.WatchShot())
                     gameSubState = GAME_SUBSTATE.POST_SHOT;
@@ -246,12 +250,23 @@ public class CGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The game shows its exit choices (the pause menu's main menu, a finished game's leaderboard
-    /// closed).
+    /// The game shows its exit choices, on the scene's exit panel (the pause menu's main menu, a
+    /// finished game's leaderboard closed).
     /// </summary>
-    public void RequestExitGame(GameExitPanelView panel)
+    public void RequestExitGame()
     {
         _game?.RequestExitGame();
+    }
+
+    /// <summary>
+    /// The practice HUD's, the pause menu's and the displays' buttons can't be pressed from the
+    /// launch until the shot is over.
+    /// </summary>
+    private void BlockButtonsDuringShot(bool block)
+    {
+        UiHolder.PracticeAreaHudView.BlockButtons(block);
+        UiHolder.PauseMenuObj.GetComponentInChildren<PauseMenu>(true).BlockButtonsDuringShot(block);
+        UiHolder.NumericDisplays.BlockButtonsDuringShot(block);
     }
 
     /// <summary>

@@ -20,6 +20,10 @@ public class CSimulationManager : MonoBehaviour
     /// False from a launch until the ball rests.
     /// </summary>
     public bool isSimulationComplete { get; private set; } = true;
+    /// <summary>
+    /// Balls launched while this is on land on super-soft ground (a green's): little bounce and roll.
+    /// </summary>
+    public bool isGroundSuperSoft { get; set; }
 
     private void Awake()
     {
@@ -53,7 +57,7 @@ public class CSimulationManager : MonoBehaviour
         ballLaunched = true;
         ballHasLanded = false;
         isSimulationComplete = false;
-        _ball.Launch(flight, _teePosition);
+        _ball.Launch(flight, _teePosition, isGroundSuperSoft);
     }
 
     private void Update()

@@ -684,7 +684,7 @@ public class ChallengeLeaderboard : MonoBehaviour
         // hidden.
         if (CGameManager.instance != null && CGameManager.instance.IsGameOver)
         {
-            CGameManager.instance.RequestExitGame(CGameManager.instance.UiHolder.GameExitPanel);
+            CGameManager.instance.RequestExitGame();
         }
         else
         {

@@ -77,6 +77,10 @@ public class FairwaysController
 
         _golfFieldFairways.ShowFairways(false);
         _offlinePanelTargetView.Show(false);
+        _hitMissView.HideAll();
+        // Clears the settings so a later ApplySettings with the same values is not rejected as
+        // unchanged.
+        _settings = default(FairwaysSettings);
         // Restores the centerline state captured in ApplySettings.
         CGameManager.instance.UiHolder.GameSettings.EnableCenterline(true, _savedCenterlineSetting);
     }
@@ -90,6 +94,13 @@ public class FairwaysController
         if (_settings == settings)
         {
             return false;
+        }
+
+        // Captured before forcing the centerline off, and only while no fairway target is on, so a
+        // second target never overwrites the original state with off; ShutDown puts it back.
+        if (!_isFairwayTurnedOn)
+        {
+            _savedCenterlineSetting = CGameManager.instance.UiHolder.GameSettings.IsCenterlineEnabled;
         }
 
         _isFairwayTurnedOn = true;
@@ -106,8 +117,6 @@ public class FairwaysController
         _golfFieldFairways.ShowFairways(true);
         _offlinePanelTargetView.Show(true);
 
-        // Captured before forcing the centerline off, so ShutDown can put it back.
-        _savedCenterlineSetting = CGameManager.instance.UiHolder.GameSettings.IsCenterlineEnabled;
         CGameManager.instance.UiHolder.GameSettings.EnableCenterline(false, false);
         return true;
     }

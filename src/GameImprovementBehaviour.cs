@@ -1,4 +1,5 @@
 using Data;
+using Security;
 using UnityEngine;
 
 /// <summary>
@@ -53,7 +54,10 @@ public abstract class GameImprovementBehaviour : BaseGameBehaviour, IGameImprove
     public override bool TakeShot()
     {
         if (!IsShotAwaited)
+        {
+            SecurityWrapperService.Instance?.DisarmBox();
             return CSimulationManager.instance.ballLaunched;
+        }
         if (!base.TakeShot())
             return false;
         ShotStarted();
@@ -110,6 +114,14 @@ public abstract class GameImprovementBehaviour : BaseGameBehaviour, IGameImprove
     public virtual void RedoShot()
     {
         OnDeleteShotButtonClick();
+    }
+
+    /// <summary>
+    /// The pause menu's main menu opens the drill's exit pop-up.
+    /// </summary>
+    public override void RequestExitGame()
+    {
+        ShowExitPopup();
     }
 
     public virtual void ShowExitPopup()

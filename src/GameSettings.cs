@@ -55,11 +55,12 @@ public class GameSettings : MonoBehaviour
     }
 
     /// <summary>
-    /// The grass the range shows; the simulated ground is the same under every grass.
+    /// The grass the range shows, and whether the simulated ball lands on super-soft ground.
     /// </summary>
     public void SetGroundConditionSuperSoft(bool isSuperSoft, GrassManager.GrassType grassType)
     {
         GrassManager.instance.CurrentGrassType = grassType;
+        CSimulationManager.instance.isGroundSuperSoft = isSuperSoft;
     }
 
     public void SetSpinAxisOption(bool isSpinAxis)

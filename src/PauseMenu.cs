@@ -27,7 +27,7 @@ public class PauseMenu : MonoBehaviour, IShowable
 
     private void RequestExitGame()
     {
-        CGameManager.instance.RequestExitGame(GameExitPanel);
+        CGameManager.instance.RequestExitGame();
     }
 
     public void Show()

@@ -218,4 +218,32 @@ public class BagMappingTests : EngineTest
         Hit(40f, 24f, 8500f);
         Assert.Equal(5, CFlightDataStorage.instance.ShotsCount);
     }
+
+    private static void OpenThePauseMenusMainMenu()
+    {
+        CGameManager.instance.UiHolder.PauseMenuObj.GetComponentInChildren<PauseMenu>(true).LoadMainMenu();
+        EngineHost.RunFor(1f);
+    }
+
+    [Fact]
+    public void ThePauseMenusMainMenuOpensTheExitPopup()
+    {
+        SetUp(new[] { "PW" }, 2, 1, 10f, 2f);
+        OpenThePauseMenusMainMenu();
+        Assert.Equal("NEW BAG MAPPING", Text(Shown<GameExitPanelView>(), "_newGameButton/Label"));
+    }
+
+    [Fact]
+    public void AShotDuringTheSetupOfANewGameIsNotStored()
+    {
+        SetUp(new[] { "PW" }, 2, 1, 10f, 2f);
+        Hit(40f, 24f, 8500f);
+        OpenThePauseMenusMainMenu();
+        Click(Shown<GameExitPanelView>(), "_newGameButton");
+        EngineHost.Step();
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = 40f, launchAngle = 24f },
+            new RIPESpinParamsType { backSpin = -8500f }, new RIPEFlightParamsType());
+        EngineHost.RunFor(1f);
+        Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+    }
 }

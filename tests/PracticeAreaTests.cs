@@ -270,4 +270,33 @@ public class PracticeAreaTests : AccountTest
         Assert.Equal(("UPGRADE REQUIRED", true), (window.Title.text, window.Root.activeSelf));
         Assert.False(Ui.PracticeAreaSettingsView.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void TheSameFairwayTargetAfterACloseStartsAgainWithTheCentrelineAsItWasAndNoHitOrMissAfter()
+    {
+        LogInOnTheRange();
+        ApplyFairways("_hard", 2, 200f);
+        ApplyFairways("_easy", 1, 150f);
+        Hit(40f, 2000f);
+        Button close = Find<Button>(Ui.PracticeAreaHudView, "_closeButton");
+        MainScene.Click(close);
+        Assert.True(Ui.GameSettings.IsCenterlineEnabled);
+
+        ApplyFairways("_easy", 1, 150f);
+        Assert.Equal((101, 201), (Current.TypeId, Current.SubTypeId));
+        MainScene.Click(close);
+        Hit(40f, 2000f);
+        Assert.False(ShowsHit || Ui.HitMissView.transform.Find("_miss").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AGreensShotStopsNearWhereItLandsAndAfterThePracticeARangeShotRollsOutAsBefore()
+    {
+        LogInOnTheRange();
+        float rangeRoll = Hit(45f).roll;
+        ApplyGreens(120f);
+        Assert.InRange(Hit(45f).roll, 0f, rangeRoll / 4f);
+        MainScene.Click(Find<Button>(Ui.PracticeAreaHudView, "_closeButton"));
+        Assert.Equal(rangeRoll, Hit(45f).roll, 2);
+    }
 }

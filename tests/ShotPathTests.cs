@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DalviRelWrapper;
 using Security;
 using UnityEngine;
@@ -106,5 +107,31 @@ public class ShotPathTests : EngineTest
         Assert.Same(flight, deleted);
         Assert.Equal(0, CFlightDataStorage.instance.ShotsCount);
         Assert.False(CFlightDataStorage.instance.IsLastFlightOk);
+    }
+
+    [Fact]
+    public void DuringAFlightThePracticeHudsThePauseMenusAndTheDisplaysButtonsCantBePressed()
+    {
+        GameUIHolder ui = CGameManager.instance.UiHolder;
+        Fly(67.1f, 11f, 2700f);
+        Fly(40.2f, 28f, 9000f);
+        NumericDisplays displays = ui.NumericDisplays;
+        UnityEngine.UI.Button prev = displays.transform.Find("_prevShotButton").GetComponent<UnityEngine.UI.Button>();
+        MultipleImageButton settings = ui.PracticeAreaHudView.transform.Find("SettingsButton").GetComponent<MultipleImageButton>();
+        var others = new[] { "_historyButton", "_settingsButton", "_exitButton" }.Select(b => ui.PauseMenuObj.GetComponentInChildren<PauseMenu>(true).transform.Find(b))
+            .Append(ui.PracticeAreaHudView.transform.Find("_closeButton")).Select(b => b.GetComponent<UnityEngine.UI.Button>()).ToArray();
+
+        MakeShot(67.1f, 11f, 2700f, 0f);
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        MainScene.Click(prev);
+        settings.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Assert.Equal(3, displays.SelectedShot);
+        Assert.False(UIData.Singleton.UpgradeRequiredWindowData.Root.activeSelf);
+        Assert.All(others, b => Assert.False(b.IsInteractable()));
+
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        MainScene.Click(prev);
+        Assert.Equal(2, displays.SelectedShot);
+        Assert.All(others, b => Assert.True(b.IsInteractable()));
     }
 }
