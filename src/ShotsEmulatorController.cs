@@ -127,6 +127,7 @@ public static class ShotsEmulatorController
     {
         _storeShots = true;
         _isFirstShot = true;
+        _outputlist = new List<Dictionary<string, float>>();
 
         string path = MonoSingleton<UIData>.Singleton.mDebugPanelData.GetInputPath();
 
@@ -202,7 +203,7 @@ public static class ShotsEmulatorController
     {
         string path = MonoSingleton<UIData>.Singleton.mDebugPanelData.GetOutputPath();
 
-        path = path.Replace("/", @"\");
+        path = path.Replace('/', Path.DirectorySeparatorChar);
 
         FileStream fs;
 
@@ -327,9 +328,22 @@ public static class ShotsEmulatorController
                 yield return new WaitForSeconds(1);
             }
 
+            if (_storeShots)
+            {
+                TFlightData flightData = CFlightDataStorage.instance.GetMostRecentFlight();
+                curShot[Carry] = flightData.carry;
+                curShot[Offline] = flightData.offline;
+                _outputlist.Add(curShot);
+            }
+
             yield return new WaitForSeconds(5);
 
 
+        }
+
+        if (_storeShots)
+        {
+            SaveResult();
         }
 
         // Runs once, after the list is empty; an empty list finishes at once.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Data;
 using DalviRelWrapper;
 using UnityEngine;
@@ -66,10 +67,15 @@ public class SkillsAssessmentGameType : GameImprovementBehaviour, ISkillsAssessm
         if (_setupView == null)
         {
             _setupView = SkillsAssessmentSetupView.Create();
-            _setupView.Init(this, SkillsAssessmentSetupPreset.GetDefault());
+            _setupView.Init(this, GetSavedSetup());
         }
 
         _setupView.Show(true);
+    }
+
+    private SkillsAssessmentSetupPreset GetSavedSetup()
+    {
+        return (LoginManager.IsUserLoggedIn ? LoginManager.CurrentUserData.Settings.SASettings.LastGameSettings : null) ?? SkillsAssessmentSetupPreset.GetDefault();
     }
 
     protected override void StartGameplay()
@@ -99,6 +105,14 @@ public class SkillsAssessmentGameType : GameImprovementBehaviour, ISkillsAssessm
     public void SetBallHitResult(bool result)
     {
         AppLog.Log(string.Format("Skills Assessment shot result: {0}", result));
+        if (result)
+        {
+            CGameManager.instance.UiHolder.HitMissView.ShowHit();
+        }
+        else
+        {
+            CGameManager.instance.UiHolder.HitMissView.ShowMiss();
+        }
     }
 
     public override int GetClubColorIndex(ClubInfo club)
@@ -205,6 +219,7 @@ public class SkillsAssessmentGameType : GameImprovementBehaviour, ISkillsAssessm
     protected override void ExitGame()
     {
         _setupView.Show(false);
+        CGameManager.instance.UiHolder.HitMissView.HideAll();
         base.ExitGame();
     }
 
@@ -212,8 +227,24 @@ public class SkillsAssessmentGameType : GameImprovementBehaviour, ISkillsAssessm
     protected override string NewGameButtonName => NewGameButtonNameString;
     protected override string RestartGameButtonName => RestartGameButtonNameString;
 
+    /// <summary>
+    /// A logged-in player's confirmed setup is kept with the player and offered at the next start.
+    /// </summary>
     protected override void SaveCurrentSetups()
     {
+        if (LoginManager.IsUserLoggedIn)
+        {
+            LoginManager.CurrentUserData.Settings.SASettings.LastGameSettings = new SkillsAssessmentSetupPreset
+            {
+                PresetName = "CurrentSetup",
+                ShotsPerTarget = maxShotsPerPoint,
+                BestShotsSelected = maxBestShotsSelected,
+                IsLefty = gameSettings.IsHandnessLefty,
+                Distances = TargetSetups.Select(target => target.Distance).ToList(),
+                Clubs = TargetSetups.Select(target => target.ClubInfo.UniqueId).ToList()
+            };
+            LoginManager.UpdateUser();
+        }
     }
 
     protected override void UpdateHUDPanel()

@@ -18,6 +18,11 @@ public class WedgeMatrixGameData
     public DateTime GameStartTime { get; private set; }
 
     /// <summary>
+    /// The setup's choice of total over carry, which the results open on.
+    /// </summary>
+    public bool IsTotalSelected { get; set; }
+
+    /// <summary>
     /// The clubs from shortest to longest, by the average carry or total of their longest swing.
     /// </summary>
     public IList<WedgeMatrixPointSetup> GetSortedPoints(bool isTotal)

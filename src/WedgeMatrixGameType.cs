@@ -44,7 +44,7 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
     {
         this.maxShotsPerPoint = maxShotsPerPoint;
         this.maxBestShotsSelected = maxBestShotsSelected;
-        _gameData = new WedgeMatrixGameData(pointSetups, DateTime.Now.ToLocalTime());
+        _gameData = new WedgeMatrixGameData(pointSetups, DateTime.Now.ToLocalTime()) { IsTotalSelected = isTotal };
 
         _setupView.Show(false);
         UpdateHandedness(isLefty);
@@ -62,6 +62,8 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
         {
             PointSetups[i].ClubInfo = pointSetups[i].ClubInfo;
         }
+
+        _gameData.IsTotalSelected = isTotal;
 
         UpdateHandedness(isLefty);
         UpdateTargetInfoPanel();
@@ -155,10 +157,15 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
         if (_setupView == null)
         {
             _setupView = WedgeMatrixSetupView.Create();
-            _setupView.Init(this, WedgeMatrixSetupPreset.GetDefault());
+            _setupView.Init(this, GetSavedSetup());
         }
 
         _setupView.Show(true);
+    }
+
+    private WedgeMatrixSetupPreset GetSavedSetup()
+    {
+        return (LoginManager.IsUserLoggedIn ? LoginManager.CurrentUserData.Settings.WMSettings.LastGameSettings : null) ?? WedgeMatrixSetupPreset.GetDefault();
     }
 
     protected override void UpdateHUDPanel()
@@ -176,10 +183,24 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
     }
 
     /// <summary>
-    /// No user setting holds a Wedge Matrix preset: each setup opens with the default one.
+    /// A logged-in player's confirmed setup is kept with the player and offered at the next start.
     /// </summary>
     protected override void SaveCurrentSetups()
     {
+        if (LoginManager.IsUserLoggedIn)
+        {
+            LoginManager.CurrentUserData.Settings.WMSettings.LastGameSettings = new WedgeMatrixSetupPreset
+            {
+                PresetName = "CurrentSetup",
+                ShotsPerPoint = maxShotsPerPoint,
+                BestShotsSelected = maxBestShotsSelected,
+                IsLefty = gameSettings.IsHandnessLefty,
+                IsTotal = GameData.IsTotalSelected,
+                Clubs = PointSetups.Select(pointSetup => pointSetup.ClubInfo.UniqueId).ToList(),
+                SwingTypeList = PointSetups[0].SwingTypeList.ToList()
+            };
+            LoginManager.UpdateUser();
+        }
     }
 
     protected override void ShowFinalResult()

@@ -109,6 +109,8 @@ public class WedgeMatrixResultsView : MonoBehaviour
     {
         _controller = controller;
         _overallResults.Init(controller);
+        _totalToggle.isOn = controller.GameData.IsTotalSelected;
+        _carryToggle.isOn = !_totalToggle.isOn;
     }
 
     public void Init(WedgeMatrixGameData gameData)

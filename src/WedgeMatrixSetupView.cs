@@ -83,6 +83,17 @@ public class WedgeMatrixSetupView : MonoBehaviour
             .Select(dropdown => new WedgeMatrixPointSetup(dropdown.ClubInfo, swings)).ToList();
         if (points.Count == 0 || swings.Count == 0)
         {
+            // A club or swing chosen in any dropdown takes the markers of its kind away.
+            foreach (var dropdown in _clubDropdowns)
+            {
+                dropdown.ShowError(points.Count == 0);
+            }
+
+            foreach (var dropdown in _swingDropdowns)
+            {
+                dropdown.ShowError(swings.Count == 0);
+            }
+
             return;
         }
 

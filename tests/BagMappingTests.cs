@@ -218,4 +218,22 @@ public class BagMappingTests : EngineTest
         Hit(40f, 24f, 8500f);
         Assert.Equal(5, CFlightDataStorage.instance.ShotsCount);
     }
+
+    [Fact]
+    public void AClubToggledOffLeavesTheFinalResultsGraphUntilToggledOn()
+    {
+        SetUp(new[] { "PW", "9i" }, 1, 1, 10f, 2f);
+        Hit(40f, 24f, 8500f);
+        Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
+        Hit(44f, 22f, 8000f);
+        Component side = Shown<BagMappingResultsView>().transform.Find("_sideFinalOverview");
+        GameObject Mark(string club) => side.transform.Find("_graphTransform/" + club).gameObject;
+        Assert.True(Mark("PW").activeSelf && Mark("9i").activeSelf);
+
+        Find<Toggle>(side, "_clubViews[0]").isOn = false;
+        Assert.False(Mark("PW").activeSelf);
+        Assert.True(Mark("9i").activeSelf);
+        Find<Toggle>(side, "_clubViews[0]").isOn = true;
+        Assert.True(Mark("PW").activeSelf);
+    }
 }

@@ -145,4 +145,18 @@ public class SkillsAssessmentTests : EngineTest
         Assert.NotNull(Shown<GameExitPanelView>());
         Assert.Equal(5, CFlightDataStorage.instance.ShotsCount);
     }
+
+    [Fact]
+    public void EachShotShowsHitOrMiss()
+    {
+        GameObject View(string name) => CGameManager.instance.UiHolder.HitMissView.transform.Find(name).gameObject;
+        SetUp(1, 3);
+        // 81 yd rests on the green at 80 yd; 122 yd is beyond it.
+        Hit(31f);
+        Assert.True(View("_hit").activeSelf);
+        Assert.False(View("_miss").activeSelf);
+        Hit(40f);
+        Assert.False(View("_hit").activeSelf);
+        Assert.True(View("_miss").activeSelf);
+    }
 }

@@ -146,7 +146,8 @@ public class WedgeMatrixTests : EngineTest
         Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
         Hit(36f, 26f, 9000f);
         WedgeMatrixResultsView results = Shown<WedgeMatrixResultsView>();
-        string[] carries = CFlightDataStorage.instance.GetFlights().Select(f => f.carry.ToString("F0")).ToArray();
+        // The setup chose total, so the table shows totals.
+        string[] totals = CFlightDataStorage.instance.GetFlights().Select(f => Avg(new[] { f }, true)).ToArray();
 
         Click(results, "_exportButton");
         Assert.True(EngineHost.RunUntil(() => !results.transform.Find("_blockPanel").gameObject.activeSelf, 3000));
@@ -156,8 +157,8 @@ public class WedgeMatrixTests : EngineTest
             string table = pdf.GetPage(1).Text;
             Assert.Contains("OVERALL RESULTS", table);
             Assert.Contains("PAGE 1 OF 3", table);
-            Assert.Contains("Lob Wedge" + carries[0], table);
-            Assert.Contains("Gap Wedge" + carries[1], table);
+            Assert.Contains("Lob Wedge" + totals[0], table);
+            Assert.Contains("Gap Wedge" + totals[1], table);
             foreach (var (page, club) in new[] { (2, "Lob Wedge"), (3, "Gap Wedge") })
             {
                 Assert.Contains($"CLUB {page - 1} OF 2: {club}", pdf.GetPage(page).Text);
@@ -165,5 +166,30 @@ public class WedgeMatrixTests : EngineTest
                 Assert.Single(pdf.GetPage(page).GetImages());
             }
         }
+    }
+
+    [Fact]
+    public void TheResultsOpenOnTheSetupsTotalChoice()
+    {
+        SetUp(new[] { "SW" }, new[] { SwingTypes.Full }, 1, 1);
+        Hit(36f, 26f, 9000f);
+        WedgeMatrixResultsView results = Shown<WedgeMatrixResultsView>();
+        Assert.True(Find<Toggle>(results, "_totalToggle").isOn);
+        Assert.False(Find<Toggle>(results, "_carryToggle").isOn);
+        Assert.Equal(Avg(CFlightDataStorage.instance.GetFlights().ToArray(), true), Text(results, "_overallResults/_distanceLabels[3]"));
+    }
+
+    [Fact]
+    public void StartWithNoClubOrNoSwingShowsTheMarkersOfThatKind()
+    {
+        bool Marked(string dropdowns) => Enumerable.Range(0, 4).All(i => Shown<WedgeMatrixSetupView>().transform.Find($"{dropdowns}[{i}]/_error").gameObject.activeSelf);
+        Assert.False(Marked("_clubDropdowns") || Marked("_swingDropdowns"));
+        SetUp(new string[0], new[] { SwingTypes.Full }, 1, 1);
+        Assert.True(Marked("_clubDropdowns"));
+        Assert.False(Marked("_swingDropdowns"));
+        SetUp(new[] { "SW" }, new SwingTypes[0], 1, 1);
+        Assert.False(Marked("_clubDropdowns"));
+        Assert.True(Marked("_swingDropdowns"));
+        Assert.True(Shown<WedgeMatrixSetupView>().gameObject.activeSelf);
     }
 }

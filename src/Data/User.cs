@@ -77,6 +77,8 @@ namespace Data
             public LocalizationManager.Localization Localization;
             public InGameSettings IngameSettings = new InGameSettings();
             public BagMappingSettings BMSettings = new BagMappingSettings();
+            public WedgeMatrixSettings WMSettings = new WedgeMatrixSettings();
+            public SkillsAssessmentSettings SASettings = new SkillsAssessmentSettings();
             public Dictionary<string, int> UserColors = new Dictionary<string, int>();
 
             static List<Color> Palette
@@ -131,6 +133,16 @@ namespace Data
         public class BagMappingSettings
         {
             public BagMappingSetupPreset LastGameSettings;
+        }
+
+        public class WedgeMatrixSettings
+        {
+            public WedgeMatrixSetupPreset LastGameSettings;
+        }
+
+        public class SkillsAssessmentSettings
+        {
+            public SkillsAssessmentSetupPreset LastGameSettings;
         }
     }
 }
