@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,5 +67,56 @@ public class BagMappingPresetTests : AccountTest
         Assert.Equal(4f, Find<Slider>("_shotsPerClubSlider").value);
         Assert.Equal(3f, Find<Slider>("_bestShotsSlider").value);
         Assert.Equal(12f, Find<Slider>("_intendedGapSlider").value);
+    }
+
+    /// <summary>As StartBagMappingAs, for another drill.</summary>
+    private void StartAs(string name, CGameManager.GAME_RULES_TYPE drill)
+    {
+        MainScene.Build();
+        LoginManager.AuthenticateUser(name, Password, false);
+        Until(() => LoginManager.IsUserLoggedIn && SessionAndActivityManager.Instance.CurrentActivity != null);
+        EngineHost.Reset();
+        CGameSelectManager.GameSelected = drill;
+        MainScene.Build();
+        EngineHost.Step();
+    }
+
+    private static T In<T>(Component view, string path) where T : Component => view.transform.Find(path).GetComponent<T>();
+
+    [Fact]
+    public void WedgeMatrixAndSkillsAssessmentSetupsAreSavedAndOfferedAtTheNextStart()
+    {
+        CreateAccount("driller1", "drill@example.com");
+        StartAs("driller1", CGameManager.GAME_RULES_TYPE.WedgeMatrix);
+        WedgeMatrixSetupView wm = Object.FindObjectOfType<WedgeMatrixSetupView>();
+        ClubSelectionDropdown sand = In<ClubSelectionDropdown>(wm, "_clubDropdowns[1]");
+        sand.OnDropdownClick();
+        MainScene.Click(In<Button>(sand, "_clubSelectionPanel/_undefinedClubButton/_button"));
+        In<Toggle>(wm, "_swingToggles[3]").isOn = false;
+        In<Toggle>(wm, "_totalToggle").isOn = false;
+        In<Slider>(wm, "_shotsPerPointSlider").value = 3;
+        MainScene.Click(In<Button>(wm, "_startButton"));
+
+        StartApp();
+        StartAs("driller1", CGameManager.GAME_RULES_TYPE.SkillsAssessment);
+        SkillsAssessmentSetupView sa = Object.FindObjectOfType<SkillsAssessmentSetupView>();
+        for (int i = 0; i < 10; i++)
+            In<InputField>(sa, $"_distanceInputs[{i}]").text = i == 0 ? "95" : "";
+        In<Dropdown>(sa, "_clubDropdowns[0]").Choose(Club.ClubInfoList.FindIndex(c => c.ClubName == "7i") + 1);
+        MainScene.Click(In<Button>(sa, "_startButton"));
+
+        StartApp();
+        StartAs("driller1", CGameManager.GAME_RULES_TYPE.WedgeMatrix);
+        wm = Object.FindObjectOfType<WedgeMatrixSetupView>();
+        Assert.Equal(new[] { "LW", "GW", "PW", "Undefined" }, Enumerable.Range(0, 4).Select(i => In<ClubSelectionDropdown>(wm, $"_clubDropdowns[{i}]").ClubInfo.ClubName));
+        Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => In<Toggle>(wm, $"_swingToggles[{i}]").isOn));
+        Assert.False(In<Toggle>(wm, "_totalToggle").isOn);
+        Assert.Equal(3f, In<Slider>(wm, "_shotsPerPointSlider").value);
+
+        StartApp();
+        StartAs("driller1", CGameManager.GAME_RULES_TYPE.SkillsAssessment);
+        sa = Object.FindObjectOfType<SkillsAssessmentSetupView>();
+        Assert.Equal(new[] { "95", "" }, new[] { 0, 1 }.Select(i => In<InputField>(sa, $"_distanceInputs[{i}]").text));
+        Assert.Equal("7 Iron", In<Dropdown>(sa, "_clubDropdowns[0]").captionText.text);
     }
 }

@@ -91,4 +91,17 @@ public class StartTests : EngineTest
         foreach (STSWMMSFeatureFlagType flag in Enum.GetValues(typeof(STSWMMSFeatureFlagType)))
             Assert.False(MembershipManager.GetAccess(flag));
     }
+
+    [Fact]
+    public void AnEmulatedCsvRunWritesEachShotsCarryAndOfflineToTheOutputFile()
+    {
+        string csv = Path.Combine(DataDir, "shots.csv");
+        File.WriteAllLines(csv, new[] { "67.1,11,0,-2700,600", "40.2,28,0,-9000,0" });
+        Assert.Equal(0, Program.Main(new[] { csv }));
+
+        string[] rows = File.ReadAllLines(UIData.Singleton.mDebugPanelData.GetOutputPath());
+        Assert.Equal("TotalSpeed,LaunchAngle,HorizontalAngle,BackSpin,SideSpin,Carry,Offline", rows[0]);
+        TFlightData[] flights = CFlightDataStorage.instance.GetFlights().ToArray();
+        Assert.Equal(new[] { $"67.1,11,0,-2700,600,{flights[0].carry},{flights[0].offline}", $"40.2,28,0,-9000,0,{flights[1].carry},{flights[1].offline}" }, rows.Skip(1));
+    }
 }
