@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -56,8 +57,12 @@ public static class MainScene
             u.EvaluationPeriodWindowData.Ui.Root.SetActive(false);
             u.MenuPopupData.Root.SetActive(false);
             u.UpgradeRequiredWindowData.Root.SetActive(false);
+            Popups(u);
         });
         EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
+        Accounts(holder);
+        Statistics(holder);
+        ShotsExport(holder);
     }
 
     /// <summary>
@@ -166,6 +171,165 @@ public static class MainScene
         Link(owner, field, part);
         part.gameObject.SetActive(false);
         return part;
+    }
+
+    /// <summary>
+    /// The message pop-up's two buttons, each with its label, and the battery panel's level colours.
+    /// </summary>
+    private static void Popups(UIData u)
+    {
+        u.MenuPopupData.Buttons = new Button[2];
+        for (int i = 0; i < 2; i++)
+        {
+            u.MenuPopupData.Buttons[i] = Child(u.MenuPopupData.Root.transform, "Button" + (i + 1), typeof(Image), typeof(Button)).GetComponent<Button>();
+            Child(u.MenuPopupData.Buttons[i].transform, "Label", typeof(Text));
+        }
+        Link(u.BatteryPanelData.Ui, "_lowLevelColor", Color.red);
+        Link(u.BatteryPanelData.Ui, "_goodLevelColor", Color.green);
+    }
+
+    /// <summary>
+    /// The account windows: registration (its three screens with the terms pager, the reset screens and notes
+    /// hidden; its buttons), the profile-name dialog (hidden), the player list (its add, edit and rename dialogs and
+    /// the colour picker hidden), the profile selection (its password prompt) and the login panel (the input fields'
+    /// focus modifiers, log in and register buttons); the canvas's players and log-out buttons.
+    /// </summary>
+    private static void Accounts(GameUIHolder h)
+    {
+        Window<RegistrationView>(v =>
+        {
+            Filled<Button>(v._regScreen1, "_continueBtn").onClick.AddListener(v.Registration1_Check);
+            Filled<Button>(v._regScreen2, "_continueBtn").onClick.AddListener(v.Registration2_Check);
+            Filled<Button>(v._regScreen3, "_continueBtn").onClick.AddListener(v.CreateAccount);
+            Filled<Button>(v._regScreen2, "_backBtn").onClick.AddListener(v.MoveBackward);
+            Filled<Button>(v._regScreen3, "_backBtn").onClick.AddListener(v.MoveBackward);
+            AddButton(v._forgot_screen1, "ResetButton", v.ResetPassword);
+            v._regScreen2.Country.onValueChanged.AddListener(v._regScreen2.CountryValueChange);
+            v._regScreen2.State.onValueChanged.AddListener(v._regScreen2.StateValueChange);
+            Hide(v, "_regScreen1", "_regScreen2", "_regScreen3", "_forgot_screen1", "_forgot_screen2", "NoConnectionScreen", "EmailIsNotUniquePopup", "Loading", "CreateAccountError");
+            EngineHost.CreateSceneObject<PageControl>("TermsPager", v._regScreen3.transform, serialized: p => Link(p, "_pageWidth", 1000f));
+        });
+        EngineHost.CreateSceneObject<CreateProfileNameView>(serialized: v => v.gameObject.SetActive(false));
+        UserListView users = Window<UserListView>(v =>
+        {
+            ScrollRect scroll = Filled<ScrollRect>(v, "_userListScroll");
+            scroll.verticalScrollbar = scroll.gameObject.AddComponent<Scrollbar>();
+            Template(Filled<UserListItem>(v, "_userListItem"));
+            Filled<DeleteUserView>(v, "_deleteUserView").gameObject.AddComponent<ShowHideAnimationHelper>();
+            ColorPickerView picker = Filled<ColorPickerView>(Filled<EditUserDialogView>(v, "_editUserDialog"), "_colorPickerView");
+            Link(picker, "_colorSettings", Resources.Load<ColorSettings>("Configs/ScriptableObjects/ColorSettings"));
+            Hide(picker, "_colorItemView");
+            Hide(picker.transform.parent, "_colorPickerView", "_editProfileNameView");
+            Hide(v, "_editUserDialog", "_addUserDialog");
+        });
+        EngineHost.CreateSceneObject<ProfileSelectionView>(serialized: v =>
+        {
+            Template(Filled<ProfileItemView>(v, "_profileItemView"));
+            Filled<EnterPasswordView>(v, "_enterPasswordView").gameObject.AddComponent<ShowHideAnimationHelper>();
+            Hide(v, "_BGGameObject", "_BlurEffectGameObject", "_blockPanel", "_notLoggedErrorText");
+        });
+        LoginScreenView login = Window<LoginScreenView>(v =>
+        {
+            foreach (InputField input in new[] { Filled<InputField>(v, "_usernameInput"), Filled<InputField>(v, "_passwordInput") })
+            {
+                input.gameObject.AddComponent<Image>();
+                InputFieldFocusModifier focus = input.gameObject.AddComponent<InputFieldFocusModifier>();
+                Link(focus, "_input", input);
+                Link(focus, "_placeholder", Child(input.transform, "Placeholder", typeof(Text)));
+            }
+            AddButton(v, "LogInButton", v.Submit);
+            AddButton(v, "RegisterButton", v.CreateAccount);
+            Hide(v, "_loadingScreen", "_accountHintObject");
+        });
+        AddButton(h, "PlayersButton", () => users.Show(true));
+        AddButton(h, "LogOutButton", login.LogOut);
+    }
+
+    /// <summary>
+    /// The statistics window (hidden): its count and hours labels, the y axis, the date panel's text, the graph's
+    /// line, the three activity toggles in one group (overall on) and the week/month slider, each redrawing the
+    /// graph; the canvas's button that opens it.
+    /// </summary>
+    private static void Statistics(GameUIHolder h)
+    {
+        var lengths = new Dictionary<string, int> { ["practiceLabel"] = 2, ["challengeLabels"] = 2, ["overallLabels"] = 2, ["YAxisLabels"] = 11, ["DateInfoPanels"] = 1 };
+        UIStatsManager stats = EngineHost.CreateSceneObject<UIStatsManager>("Statistics", h.transform, lengths, s =>
+        {
+            s.gameObject.AddComponent<ShowHideAnimationHelper>();
+            s.DateInfoPanels[0].AddComponent<Text>();
+            s.graph.gameObject.AddComponent<LineRenderer>();
+            Group(s, "practiceToggle", "challengeToggle", "overallToggle");
+            s.overallToggle.isOn = true;
+            s._sliderStatsView.onValueChanged.AddListener(_ => s.OpenStats());
+            foreach (Toggle toggle in new[] { s.practiceToggle, s.challengeToggle, s.overallToggle })
+                toggle.onValueChanged.AddListener(_ => s.OpenStats());
+        });
+        AddButton(h, "StatisticsButton", () => stats.ShowWindow(true));
+    }
+
+    /// <summary>
+    /// The shot-history export view (hidden): its format switch, a slider flipped by a click trigger, and its Export
+    /// button; the canvas's button that opens it for the current activity's shots.
+    /// </summary>
+    private static void ShotsExport(GameUIHolder h)
+    {
+        ShotsHistoryExportView export = EngineHost.CreateSceneObject<ShotsHistoryExportView>(parent: h.transform, serialized: v =>
+        {
+            Filled<Slider>(v, "_exportTypeToggle").gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
+            AddButton(v, "ExportButton", v.StartExport);
+            v.gameObject.SetActive(false);
+        });
+        AddButton(h, "ExportShotsButton", export.ShowCurrentActivity);
+    }
+
+    /// <summary>
+    /// A window that slides in and out (hidden until shown), as the scene file holds it.
+    /// </summary>
+    private static T Window<T>(System.Action<T> scene) where T : Component
+    {
+        return EngineHost.CreateSceneObject<T>(serialized: v =>
+        {
+            v.gameObject.AddComponent<ShowHideAnimationHelper>();
+            scene(v);
+        });
+    }
+
+    /// <summary>
+    /// A list's item template: hidden, its profile image tinting one image.
+    /// </summary>
+    private static void Template(Component item)
+    {
+        ProfileImageView image = Filled<ProfileImageView>(item, "_profileImageView");
+        Link(image, "_coloredImages", new List<Image> { image.gameObject.AddComponent<Image>() });
+        item.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The part the engine filled in for a view's serialized field (a child named after the field).
+    /// </summary>
+    private static T Filled<T>(Component owner, string field) where T : Component
+    {
+        return owner.transform.Find(field).GetComponent<T>();
+    }
+
+    private static void Hide(Component owner, params string[] fields)
+    {
+        foreach (string field in fields)
+            owner.transform.Find(field).gameObject.SetActive(false);
+    }
+
+    private static GameObject Child(Transform parent, string name, params System.Type[] components)
+    {
+        GameObject child = new GameObject(name, components);
+        child.transform.SetParent(parent, false);
+        return child;
+    }
+
+    private static Button AddButton(Component parent, string name, UnityAction onClick)
+    {
+        Button button = Child(parent.transform, name, typeof(Image), typeof(Button)).GetComponent<Button>();
+        button.onClick.AddListener(onClick);
+        return button;
     }
 
     public static GameUIHolder CreateUiHolder()

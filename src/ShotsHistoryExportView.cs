@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -52,6 +53,23 @@ public class ShotsHistoryExportView : MonoBehaviour
 		_playerNameInput.text = playerName;
 		_sessionDataSort = sessionDataSort;
 		gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// Opens the view for the current activity's shots, one group per club.
+	/// </summary>
+	public void ShowCurrentActivity()
+	{
+		Data.Activity activity = SessionAndActivityManager.Instance.CurrentActivity;
+		if (activity == null)
+			return;
+		var groups = Data.DatabaseManager.GetHistoryShotsAsFlightData(activity.Id).GroupBy(f => f.ClubInfo).Select(shots =>
+		{
+			var group = new SessionDataSort(shots.Key, Color.white, SwingTypes.Full, null);
+			group.dataListTFlightData.AddRange(shots);
+			return group;
+		}).ToList();
+		Show(CGameManager.instance.currentGameType.ToString().ToUpper(), activity.StartDate.ToString("MM/dd/yyyy HH:mm"), activity.User.NickName.ToUpper(), groups);
 	}
 
 	/// <summary>

@@ -44,7 +44,8 @@ public abstract class AccountTest : EngineTest
 
     private void OnLog(string message, string stack, LogType type)
     {
-        if (type == LogType.Exception)
+        // An export's missing file browser is caught and logged, not thrown.
+        if (type == LogType.Exception && !message.StartsWith(typeof(System.ComponentModel.Win32Exception).FullName))
             _exceptions.Add(message);
     }
 
@@ -91,59 +92,19 @@ public abstract class AccountTest : EngineTest
         Assert.Contains("\"success\":true", reply);
     }
 
-    /// <summary>The main scene's roots and the account views, wired as the scene file wires them; then one frame.</summary>
+    /// <summary>The main scene as the start builds it, and its account windows.</summary>
     protected void BuildScene()
     {
-        EngineHost.CreateSceneObject<CFlightDataStorage>();
-        EngineHost.CreateSceneObject<CSimulationManager>();
-        EngineHost.CreateSceneObject<CGameManager>();
-        MainScene.CreateUiHolder();
-        EngineHost.CreateSceneObject<UIData>();
-        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
-        Registration = Panel<RegistrationView>(v =>
-        {
-            v._regScreen2.Country.onValueChanged.AddListener(v._regScreen2.CountryValueChange);
-            v._regScreen2.State.onValueChanged.AddListener(v._regScreen2.StateValueChange);
-        });
-        EngineHost.CreateSceneObject<CreateProfileNameView>();
-        Users = Panel<UserListView>(v =>
-        {
-            Get<ScrollRect>(v, "_userListScroll").verticalScrollbar = Get<ScrollRect>(v, "_userListScroll").gameObject.AddComponent<Scrollbar>();
-            Template(Get<UserListItem>(v, "_userListItem"));
-            Get<AddUserDialogView>(v, "_addUserDialog").gameObject.SetActive(false);
-            Get<EditUserDialogView>(v, "_editUserDialog").gameObject.SetActive(false);
-            var picker = Get<ColorPickerView>(Get<EditUserDialogView>(v, "_editUserDialog"), "_colorPickerView");
-            Set(picker, "_colorSettings", Resources.Load<ColorSettings>("Configs/ScriptableObjects/ColorSettings"));
-            Get<ColorItemView>(picker, "_colorItemView").gameObject.SetActive(false);
-        });
-        Profiles = EngineHost.CreateSceneObject<ProfileSelectionView>(serialized: v => Template(Get<ProfileItemView>(v, "_profileItemView")));
-        Login = Panel<LoginScreenView>(v =>
-        {
-            foreach (var input in new[] { Get<InputField>(v, "_usernameInput"), Get<InputField>(v, "_passwordInput") })
-            {
-                input.gameObject.AddComponent<Image>();
-                var focus = input.gameObject.AddComponent<InputFieldFocusModifier>();
-                Set(focus, "_input", input);
-                Set(focus, "_placeholder", input.textComponent.gameObject);
-            }
-        });
-        EngineHost.Step();
+        MainScene.Build();
+        Registration = UnityEngine.Object.FindObjectOfType<RegistrationView>();
+        Login = UnityEngine.Object.FindObjectOfType<LoginScreenView>();
+        Profiles = UnityEngine.Object.FindObjectOfType<ProfileSelectionView>();
+        Users = UnityEngine.Object.FindObjectOfType<UserListView>();
     }
 
-    private static T Panel<T>(Action<T> scene) where T : Component =>
-        EngineHost.CreateSceneObject<T>(serialized: v =>
-        {
-            v.gameObject.AddComponent<ShowHideAnimationHelper>();
-            scene(v);
-        });
-
-    /// <summary>A list's item template: hidden, its profile image tinting one image.</summary>
-    private static void Template(Component item)
-    {
-        var image = Get<ProfileImageView>(item, "_profileImageView");
-        Set(image, "_coloredImages", new List<Image> { image.gameObject.AddComponent<Image>() });
-        item.gameObject.SetActive(false);
-    }
+    /// <summary>A button the scene holds on the view, or on the main canvas.</summary>
+    protected static Button SceneButton(string name, Component view = null) =>
+        (view ?? CGameManager.instance.UiHolder).transform.Find(name).GetComponent<Button>();
 
     /// <summary>Types the name and password into the login panel and submits them.</summary>
     protected void Submit(string name, string password, bool remember = false)
@@ -151,7 +112,7 @@ public abstract class AccountTest : EngineTest
         Get<InputField>(Login, "_usernameInput").text = name;
         Get<InputField>(Login, "_passwordInput").text = password;
         Get<Toggle>(Login, "_rememberMeToggle").isOn = remember;
-        Login.Submit();
+        Click(SceneButton("LogInButton", Login));
     }
 
     protected void LogIn(string name, bool remember = false)

@@ -15,46 +15,46 @@ public class AccountTests : AccountTest
     {
         BuildScene();
         var (one, two, three) = (Registration._regScreen1, Registration._regScreen2, Registration._regScreen3);
-        Login.CreateAccount();
+        Click(SceneButton("RegisterButton", Login));
         Assert.True(one.gameObject.activeSelf);
 
         one.FirstName.text = "Ann";
         one.LastName.text = "Lee Smith";
         one.Email.text = "ann@example";
         one.Female.isOn = one.RightHandToggle.isOn = true;
-        Registration.Registration1_Check();
+        Click(Get<Button>(one, "_continueBtn"));
         Assert.True(Get<GameObject>(one, "_emailError").activeSelf);
         one.Email.text = "ann@example.com";
         one.FirstName.text = " ";
-        Registration.Registration1_Check();
+        Click(Get<Button>(one, "_continueBtn"));
         Assert.True(Get<GameObject>(one, "_fNameError").activeSelf);
         Assert.False(Get<GameObject>(one, "_emailError").activeSelf);
         one.FirstName.text = "Ann";
-        Registration.Registration1_Check();
-        Until(() => two.gameObject.activeSelf);
+        Click(Get<Button>(one, "_continueBtn"));
+        Until(() => two.Country.options.Count > 1);
 
         two.Address1.text = "1 Tee Road";
         two.City.text = "Springfield";
         two.Country.value = two.Country.options.FindIndex(o => o.text == "United States");
-        Registration.Registration2_Check();
+        Click(Get<Button>(two, "_continueBtn"));
         Assert.True(Get<GameObject>(two, "ZipError").activeSelf);
         two.State.value = two.State.options.FindIndex(o => o.text == "Ohio");
         two.Zip.text = "45500";
-        Registration.Registration2_Check();
+        Click(Get<Button>(two, "_continueBtn"));
         Assert.True(three.gameObject.activeSelf);
 
         three.ProfileNameInput.text = "golfer1";
         three.RegistrationPassword.text = three.RegistrationPasswordRetype.text = Password;
-        Registration.CreateAccount();
+        Click(Get<Button>(three, "_continueBtn"));
         Until(() => three.TOS.interactable);
         Assert.True(Get<GameObject>(three, "_TOSError").activeSelf);
         Assert.False(LoginManager.IsUserLoggedIn);
         three.TOS.isOn = true;
-        Registration.CreateAccount();
+        Click(Get<Button>(three, "_continueBtn"));
         Until(() => !Registration.GetComponent<ShowHideAnimationHelper>().IsShowed);
         Assert.Equal(("golfer1", "Lee Smith", "F"), (LoginManager.MasterUser.NickName, LoginManager.MasterUser.LastName, LoginManager.MasterUser.Gender));
 
-        Login.LogOut();
+        Click(SceneButton("LogOutButton"));
         Submit("ann@example.com", "wrong");
         var feedback = Get<Text>(Login, "_userFeedback");
         Until(() => feedback.gameObject.activeSelf);
@@ -73,18 +73,22 @@ public class AccountTests : AccountTest
     [Fact]
     public void APasswordResetIsRecordedByTheServer()
     {
+        CreateAccount("golfer1", "ann@example.com");
         CreateAccount("golfer2", "bo@example.com");
         BuildScene();
+        LogIn("golfer1");
+        Click(Get<Button>(Profiles, "_addUserButton"));
+        EngineHost.Step();
+        Click(Get<Button>(Get<AddUserDialogView>(Users, "_addUserDialog"), "_forgotPasswordButton"));
         var forgot = Registration._forgot_screen1;
-        Registration.ForgotPassWordStart(Login.gameObject);
         forgot.ResetPasswordEmail.text = "nobody@example.com";
-        Registration.ResetPassword();
+        Click(SceneButton("ResetButton", forgot));
         var error = Get<Text>(forgot, "_errorLabel");
         Until(() => error.gameObject.activeSelf);
         Assert.Equal("No account is registered with this e-mail.", error.text);
 
         forgot.ResetPasswordEmail.text = "bo@example.com";
-        Registration.ResetPassword();
+        Click(SceneButton("ResetButton", forgot));
         Until(() => Registration._forgot_screen2.gameObject.activeSelf);
         Assert.Equal("bo@example.com", Registration._forgot_screen2.PasswordSentLabel.text);
         Assert.Equal("golfer2", Assert.Single(Server.ResetRequests).UserName);
@@ -117,7 +121,7 @@ public class AccountTests : AccountTest
         Assert.True(Get<GameObject>(cards[1], "_activeLabel").activeSelf);
         Assert.False(Get<GameObject>(cards[0], "_activeLabel").activeSelf);
 
-        Users.Show(true);
+        Click(SceneButton("PlayersButton"));
         EngineHost.Step();
         var item = Get<Dictionary<User, UserListItem>>(Users, "_userItems")[friend];
         var edit = Get<EditUserDialogView>(Users, "_editUserDialog");
@@ -156,7 +160,7 @@ public class AccountTests : AccountTest
         Until(() => FriendManager.FriendList.Count == 0);
         Assert.Contains("\"friends\":[]", Server.Handle("GetFriends", new Dictionary<string, string> { ["session"] = LoginManager.GetUserToken("golfer1") }));
 
-        Login.LogOut();
+        Click(SceneButton("LogOutButton"));
         Assert.False(LoginManager.IsUserLoggedIn);
         Assert.Null(LoginManager.MasterUser);
         Assert.True(Login.GetComponent<ShowHideAnimationHelper>().IsShowed);
@@ -204,7 +208,7 @@ public class AccountTests : AccountTest
         window.Show(license, 0f);
         Click(window.Ui.RegisterDeviceButton);
         Until(() => window.Ui.WarningText.text == "This device is already registered to the user logged in.");
-        Login.LogOut();
+        Click(SceneButton("LogOutButton"));
         LogIn("golfer2");
         Click(window.Ui.RegisterDeviceButton);
         Until(() => window.Ui.WarningText.text == "This device is already registered to a different user.");
@@ -231,7 +235,7 @@ public class AccountTests : AccountTest
         Click(window.Ui.RegisterDeviceButton);
         Until(() => window.Ui.WarningText.text == "Communication error has occurred.  Please check your connection and try again.");
 
-        Login.LogOut();
+        Click(SceneButton("LogOutButton"));
         Submit("golfer9", Password);
         var feedback = Get<Text>(Login, "_userFeedback");
         Until(() => feedback.gameObject.activeSelf);

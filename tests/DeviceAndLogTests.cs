@@ -22,25 +22,6 @@ public class DeviceAndLogTests : AccountTest
         base.Dispose();
     }
 
-    /// <summary>The UI data (the message popup with its two buttons, hidden) and the device layer; then one frame.</summary>
-    private static void Scene()
-    {
-        EngineHost.CreateSceneObject<UIData>(serialized: u =>
-        {
-            u.mDebugPanelData.Ui.Panel.SetActive(false);
-            u.MenuPopupData.Root.SetActive(false);
-            u.MenuPopupData.Buttons = new[] { "Button1", "Button2" }.Select(n =>
-            {
-                var button = new GameObject(n, typeof(Button));
-                button.transform.SetParent(u.MenuPopupData.Root.transform, false);
-                new GameObject("Label", typeof(Text)).transform.SetParent(button.transform, false);
-                return button.GetComponent<Button>();
-            }).ToArray();
-        });
-        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
-        EngineHost.Step();
-    }
-
     private static string[] ShownButtons() =>
         Popup.Buttons.Where(b => b.gameObject.activeInHierarchy).Select(b => b.GetComponentInChildren<Text>().text).ToArray();
 
@@ -55,7 +36,7 @@ public class DeviceAndLogTests : AccountTest
     [Fact]
     public void TheBatteryGoingDownPast10PercentWarnsOnceUntilItIsAbove20()
     {
-        Scene();
+        MainScene.Build();
         BatteryPanelUI panel = UIData.Singleton.BatteryPanelData.Ui;
         Battery(30);
         EngineHost.RunFor(6f);
@@ -82,7 +63,7 @@ public class DeviceAndLogTests : AccountTest
     [Fact]
     public void ChargingHoldsTheWarningBackUntilItStops()
     {
-        Scene();
+        MainScene.Build();
         EngineHost.RunFor(6f);
         Battery(5, charging: true);
         Assert.True(UIData.Singleton.BatteryPanelData.Ui.Charging.gameObject.activeSelf);
@@ -95,7 +76,7 @@ public class DeviceAndLogTests : AccountTest
     [Fact]
     public void ADisconnectedDeviceShowsNoPanelAndNoWarning()
     {
-        Scene();
+        MainScene.Build();
         SecurityWrapperInitializer.Instance.gameObject.SetActive(false);
         Battery(5);
         EngineHost.RunFor(6f);
@@ -117,7 +98,7 @@ public class DeviceAndLogTests : AccountTest
         }
         Environment.SetEnvironmentVariable("GOLF_OFFLINE", "1");
         StartApp();
-        Scene();
+        MainScene.Build();
     }
 
     [Fact]
@@ -155,7 +136,7 @@ public class DeviceAndLogTests : AccountTest
         StartOffline(6, 5);
         Environment.SetEnvironmentVariable("GOLF_OFFLINE", null);
         StartApp();
-        Scene();
+        MainScene.Build();
         Assert.False(Popup.Root.activeSelf);
         DatabaseManager.GetOfflineUseInfo(out DateTime start, out int maxDays);
         Assert.InRange(DateTime.Now - start, TimeSpan.Zero, TimeSpan.FromMinutes(1));
@@ -206,7 +187,7 @@ public class DeviceAndLogTests : AccountTest
                 Environment.SetEnvironmentVariable("GOLF_PERSISTENT_DATA", Path.Combine(DataDir, "elsewhere"));
                 AppLog.Log("another folder");
                 Environment.SetEnvironmentVariable("GOLF_PERSISTENT_DATA", DataDir);
-                Scene();
+                MainScene.Build();
                 DebugPanelData debug = UIData.Singleton.mDebugPanelData;
                 debug.Show();
                 MainScene.Click(current ? debug.Ui.SendCurrentLogsButton : debug.Ui.SendPrevLogsButton);

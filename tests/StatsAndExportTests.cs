@@ -3,48 +3,24 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class StatsAndExportTests : EngineTest
+public class StatsAndExportTests : AccountTest
 {
     static readonly DateTime WeekStart = DateTime.Now.StartOfWeek(DayOfWeek.Monday);
     static readonly DateTime MonthStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
 
-    readonly Server.StandInServer _server = new Server.StandInServer();
-
-    /// <summary>A player with an account on the server stand-in logs in.</summary>
-    unsafe User LogIn()
+    /// <summary>A player with an account on the server stand-in logs in on the main scene.</summary>
+    User Player()
     {
-        RuntimeHelpers.RunClassConstructor(typeof(LoginManager).TypeHandle);
-        ((delegate*<void>)typeof(LoginManager).TypeInitializer.MethodHandle.GetFunctionPointer())(); // as at a start: its internet check on this scene's scheduler
-        _server.Start(0);
-        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
-        _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = "ann", ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = "ann@example.org", ["nickname"] = "ann" });
-        EngineHost.RunUntil(() => LoginManager.IsInternetAvailable, 60);
-        string failed = null;
-        LoginManager.OnUserLogInFail += (code, message) => failed = code + " " + message;
-        LoginManager.AuthenticateUser("ann", "pw", false);
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!LoginManager.IsUserLoggedIn && failed == null && clock.ElapsedMilliseconds < 10000)
-        {
-            EngineHost.Step();
-            System.Threading.Thread.Sleep(2);
-        }
-        Assert.Null(failed);
-        Assert.True(LoginManager.IsUserLoggedIn);
+        CreateAccount("ann", "ann@example.org");
+        BuildScene();
+        LogIn("ann");
         return LoginManager.CurrentUserData;
-    }
-
-    public override void Dispose()
-    {
-        LoginManager.LogOut();
-        _server.Dispose();
-        base.Dispose();
     }
 
     static readonly (int, int) Range = (0, 0), PracticeArea = (101, 204), ClosestToPin = (0, 205), BagMapping = (103, 202);
@@ -75,19 +51,7 @@ public class StatsAndExportTests : EngineTest
         DatabaseManager.InsertOrUpdate(shot);
     }
 
-    /// <summary>The stats window as the scene wires it: the slider and toggles redraw the graph.</summary>
-    static UIStatsManager StatsWindow()
-    {
-        var lengths = new Dictionary<string, int> { ["practiceLabel"] = 2, ["challengeLabels"] = 2, ["overallLabels"] = 2, ["YAxisLabels"] = 11, ["DateInfoPanels"] = 1 };
-        return EngineHost.CreateSceneObject<UIStatsManager>(arrayLengths: lengths, serialized: s =>
-        {
-            s.DateInfoPanels[0].AddComponent<Text>();
-            s.graph.gameObject.AddComponent<LineRenderer>();
-            s._sliderStatsView.onValueChanged.AddListener(_ => s.OpenStats());
-            foreach (var toggle in new[] { s.practiceToggle, s.challengeToggle, s.overallToggle })
-                toggle.onValueChanged.AddListener(_ => s.OpenStats());
-        });
-    }
+    static UIStatsManager Stats => UnityEngine.Object.FindObjectOfType<UIStatsManager>();
 
     /// <summary>The activities per period the graph plots (its y axis is 0 to 50 here).</summary>
     static int[] Plotted(UIStatsManager stats)
@@ -101,14 +65,14 @@ public class StatsAndExportTests : EngineTest
     [Fact]
     public void StatsWindowShowsCountsHoursAndActivitiesPerWeekThenPerMonth()
     {
-        var user = LogIn();
+        var user = Player();
         var played = new[] { WeekStart.AddDays(-7).AddHours(9), WeekStart.AddDays(-14).AddHours(9), WeekStart.AddDays(-21).AddHours(9) };
         Played(user, Range, played[0], 2);
         Played(user, PracticeArea, played[1], 1.4);
         Played(user, ClosestToPin, played[2], 0.6);
 
-        var stats = StatsWindow();
-        stats.ShowWindow(true);
+        var stats = Stats;
+        Click(SceneButton("StatisticsButton"));
 
         Assert.Equal(new[] { "2", "3" }, Labels(stats.practiceLabel));
         Assert.Equal(new[] { "1", "1" }, Labels(stats.challengeLabels));
@@ -126,7 +90,7 @@ public class StatsAndExportTests : EngineTest
     [Fact]
     public void WeeksStartOnMondayAndTheTogglesChooseTheActivities()
     {
-        var user = LogIn();
+        var user = Player();
         Played(user, Range, WeekStart, 1);
         Played(user, PracticeArea, WeekStart.AddTicks(-1), 1);
         Played(user, Range, WeekStart.AddDays(-14), 0);
@@ -137,8 +101,8 @@ public class StatsAndExportTests : EngineTest
         deleted.IsDeleted = true;
         DatabaseManager.Update(deleted);
 
-        var stats = StatsWindow();
-        stats.ShowWindow(true);
+        var stats = Stats;
+        Click(SceneButton("StatisticsButton"));
         Assert.Equal(new[] { "3", "2" }, Labels(stats.practiceLabel));
         Assert.Equal(new[] { 1, 2, 1, 0, 0 }, Plotted(stats));
 
@@ -151,58 +115,45 @@ public class StatsAndExportTests : EngineTest
     [Fact]
     public void MonthsStartOnTheFirstAndEightAreShown()
     {
-        var user = LogIn();
+        var user = Player();
         foreach (var start in new[] { MonthStart, MonthStart.AddTicks(-1), MonthStart.AddMonths(-7), MonthStart.AddMonths(-8).AddDays(27) })
             Played(user, PracticeArea, start, 1);
 
-        var stats = StatsWindow();
+        var stats = Stats;
         stats._sliderStatsView.value = 1;
-        stats.ShowWindow(true);
+        Click(SceneButton("StatisticsButton"));
         Assert.Equal(new[] { 1, 1, 0, 0, 0, 0, 0, 1 }, Plotted(stats));
         Assert.Equal(new[] { "4", "4" }, Labels(stats.practiceLabel));
-    }
-
-    /// <summary>The export view as the scene holds it: its format switch is a slider flipped by a click trigger.</summary>
-    static ShotsHistoryExportView ExportView()
-    {
-        return EngineHost.CreateSceneObject<ShotsHistoryExportView>(serialized: v =>
-            v.transform.Find("_exportTypeToggle").gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry()));
     }
 
     static T Part<T>(ShotsHistoryExportView view, string field) where T : Component => view.transform.Find(field).GetComponent<T>();
 
     [Fact]
-    public void ExportViewWritesTheShotsAsCsvThenAsPdfAndRemembersTheFormat()
+    public void TheCurrentActivitysShotsAreExportedAsCsvThenAsPdf()
     {
-        var activity = Played(LogIn(), Range, DateTime.Now.AddHours(-1), 0.5, shots: 0);
+        Player();
+        var activity = SessionAndActivityManager.Instance.CurrentActivity;
         Shot(activity, "DR", 150, 230);
         Shot(activity, "7i", 110, 150);
         Shot(activity, "DR", 148.5f, 225);
         Shot(activity, "7i", 100, 140, deleted: true);
-        var groups = DatabaseManager.GetHistoryShotsAsFlightData(activity.Id).GroupBy(f => f.ClubInfo).Select(g =>
-        {
-            var group = new SessionDataSort(g.Key, Color.white, SwingTypes.Full, null);
-            group.dataListTFlightData.AddRange(g);
-            return group;
-        }).ToList();
         var export = Path.Combine(DataDir, "Export");
 
-        var view = ExportView();
+        Click(SceneButton("ExportShotsButton"));
+        var view = UnityEngine.Object.FindObjectOfType<ShotsHistoryExportView>();
         Part<EventTrigger>(view, "_exportTypeToggle").OnPointerClick(new PointerEventData(null));
-        view.Show("PRACTICE", "01/02/2025 10:00", "ANN", groups);
         Part<InputField>(view, "_notesInput").Type("windy, wet");
-        view.StartExport();
+        Click(SceneButton("ExportButton", view));
         var csv = File.ReadAllLines(Directory.GetFiles(export, "*.csv").Single());
         Assert.Equal("NOTES,\"WINDY, WET\"", csv[3]);
         Assert.Equal(new[] { "Driver,1,150", "Driver,2,148.5", "7 Iron,1,110" }, csv.Skip(6).Select(l => string.Join(",", l.Split(',').Take(3))));
         EngineHost.RunFor(2);
         Assert.False(view.gameObject.activeSelf);
 
-        view = ExportView();
+        Click(SceneButton("ExportShotsButton"));
         Assert.Equal(1f, Part<Slider>(view, "_exportTypeToggle").value);
         Part<EventTrigger>(view, "_exportTypeToggle").OnPointerClick(new PointerEventData(null));
-        view.Show("PRACTICE", "01/02/2025 10:00", "ANN", groups);
-        view.StartExport();
+        Click(SceneButton("ExportButton", view));
         EngineHost.RunFor(2);
         using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(export, "*.pdf").Single()))
         {
