@@ -225,7 +225,9 @@ public static class MainScene
         EngineHost.CreateSceneObject<ProfileSelectionView>(serialized: v =>
         {
             Template(Filled<ProfileItemView>(v, "_profileItemView"));
-            Filled<EnterPasswordView>(v, "_enterPasswordView").gameObject.AddComponent<ShowHideAnimationHelper>();
+            EnterPasswordView password = Filled<EnterPasswordView>(v, "_enterPasswordView");
+            password.gameObject.AddComponent<ShowHideAnimationHelper>();
+            Hide(password, "_waitPanel");
             Hide(v, "_BGGameObject", "_BlurEffectGameObject", "_blockPanel", "_notLoggedErrorText");
         });
         LoginScreenView login = Window<LoginScreenView>(v =>

@@ -71,7 +71,7 @@ public class AccountTests : AccountTest
     }
 
     [Fact]
-    public void APasswordResetIsRecordedByTheServer()
+    public void APasswordResetFromTheAddPlayerDialogIsRecordedByTheServer()
     {
         CreateAccount("golfer1", "ann@example.com");
         CreateAccount("golfer2", "bo@example.com");
