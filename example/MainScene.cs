@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -90,6 +91,10 @@ public static class MainScene
             p.GameExitPanel = h.GameExitPanel;
         });
         PracticeArea(h);
+        PracticeSettings(h);
+        Clubs(h);
+        InGame(h);
+        GameSelection(h);
     }
 
     /// <summary>
@@ -134,6 +139,104 @@ public static class MainScene
             panel.gameObject.SetActive(false);
         }
         area.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The practice settings' buttons: greens or fairways; each panel's settings and performance tabs, its apply and
+    /// back; the fairways' difficulty and layout toggles showing the distance slider for a layout that has one.
+    /// </summary>
+    private static void PracticeSettings(GameUIHolder h)
+    {
+        PracticeAreaSettingsView area = h.PracticeAreaSettingsView;
+        NewButton(area.transform.Find("_mainContent"), "GreensButton", area.GreensClick);
+        NewButton(area.transform.Find("_mainContent"), "FairwaysButton", area.FairwaysClick);
+        PracticeGreensSettingsView greens = h.PracticeGreensSettingsView;
+        FairwaysSettingsView fairways = h.FairwaysSettingsView;
+        Tabs(greens, greens.SettingsClicked, greens.PerformanceClicked, greens.Apply, greens.BackClicked);
+        Tabs(fairways, fairways.SettingsClicked, fairways.PerformanceClicked, fairways.Apply, fairways.BackClicked);
+        foreach (string toggle in new[] { "_easyTab", "_mediumTab", "_hardTab", "_easy1", "_easy2", "_easy3", "_med1", "_med2", "_med3", "_hard1", "_hard2", "_hard3" })
+            fairways.transform.Find(toggle + "Toggle").GetComponent<Toggle>().onValueChanged.AddListener(_ => fairways.UpdateDistanceSliderVisiblity());
+    }
+
+    private static void Tabs(Component panel, UnityAction settings, UnityAction performance, UnityAction apply, UnityAction back)
+    {
+        panel.transform.Find("_settingsToggle").GetComponent<Toggle>().onValueChanged.AddListener(_ => settings());
+        panel.transform.Find("_performanceToggle").GetComponent<Toggle>().onValueChanged.AddListener(_ => performance());
+        NewButton(panel.transform, "ApplyButton", apply);
+        NewButton(panel.transform, "BackButton", back);
+    }
+
+    /// <summary>
+    /// Clubs: the club selection popup (hidden, its mode panels too) with a toggle for each club of the catalogue,
+    /// five compare slots and the bag's items, all in one toggle group, and its two tabs, the bag tab showing the
+    /// bag; the HUD buttons that open it and the club data panel.
+    /// </summary>
+    private static void Clubs(GameUIHolder h)
+    {
+        ClubSelectionPopup popup = EngineHost.CreateSceneObject<ClubSelectionPopup>("ClubSelectionPopup", h.transform, new Dictionary<string, int>
+            { ["_clubToggles"] = Club.ClubInfoList.Count, ["_clubCompareToggles"] = 5, ["_userBagClubItems"] = 14 }, p =>
+        {
+            ClubSelectionToggleGroup group = new GameObject("Group", typeof(ClubSelectionToggleGroup)).GetComponent<ClubSelectionToggleGroup>();
+            group.transform.SetParent(p.transform, false);
+            foreach (ClubSelectionToggle toggle in p.GetComponentsInChildren<ClubSelectionToggle>(true))
+            {
+                toggle.gameObject.AddComponent<Button>();
+                Transform background = new GameObject("Background").transform;
+                background.SetParent(toggle.transform, false);
+                new GameObject("Circle").transform.SetParent(background, false);
+                Link(toggle, "_togleGroup", group);
+            }
+            Transform tabs = new GameObject("Tabs", typeof(RectTransform)).transform;
+            tabs.SetParent(p.transform, false);
+            p.transform.Find("_clubMatrixTabToggle").SetParent(tabs, false);
+            p.transform.Find("_customBagToggle").SetParent(tabs, false);
+            Group(tabs, "_clubMatrixTabToggle", "_customBagToggle");
+            tabs.Find("_customBagToggle").GetComponent<Toggle>().onValueChanged.AddListener(p.OnCustomBagToggled);
+            foreach (string panel in new[] { "_popupPanel", "_saPopupPanel", "_bmPopupPanel", "_wmPopupPanel" })
+                p.transform.Find(panel).gameObject.SetActive(false);
+        });
+        popup.gameObject.SetActive(false);
+        Link(h.ClubPopUpManager, "_clubSelectionPopup", popup);
+        NewButton(h.transform, "ClubButton", () => popup.Show(true));
+        h.ClubDataView.gameObject.AddComponent<ShowHideAnimationHelper>();
+        NewButton(h.transform, "ClubDataButton", h.ClubDataView.gameObject.AddComponent<SlideInAndOutPanel>().Show);
+    }
+
+    /// <summary>
+    /// In a game: the pause menu's exit button asks to leave it; the Bag Mapping HUD's settings button opens its setup.
+    /// </summary>
+    private static void InGame(GameUIHolder h)
+    {
+        PauseMenu pause = h.PauseMenuObj.GetComponentInChildren<PauseMenu>(true);
+        pause.transform.Find("_exitButton").GetComponent<Button>().onClick.AddListener(pause.LoadMainMenu);
+        BagMappingHudView bagMapping = h.BagMappingHudView;
+        bagMapping.transform.Find("_settingsButton").GetComponent<MultipleImageButton>().onClick.AddListener(bagMapping.SetupClicked);
+    }
+
+    /// <summary>
+    /// The buttons that stand in for the game-selection menu: one for each mode the game manager starts, which
+    /// chooses it and loads the main scene anew through the loading screen.
+    /// </summary>
+    private static void GameSelection(GameUIHolder h)
+    {
+        Transform menu = new GameObject("GameSelection", typeof(RectTransform)).transform;
+        menu.SetParent(h.transform, false);
+        foreach (CGameManager.GAME_RULES_TYPE mode in System.Enum.GetValues(typeof(CGameManager.GAME_RULES_TYPE)))
+            NewButton(menu, mode.ToString(), () =>
+            {
+                CGameSelectManager.GameSelected = mode;
+                AsyncSceneLoadingView.LoadScene("MainNew", 1f);
+            });
+    }
+
+    /// <summary>
+    /// A button of the scene, its click wired to the handler.
+    /// </summary>
+    private static void NewButton(Transform parent, string name, UnityAction onClick)
+    {
+        Button button = new GameObject(name, typeof(Button)).GetComponent<Button>();
+        button.transform.SetParent(parent, false);
+        button.onClick.AddListener(onClick);
     }
 
     private static void Group(Component view, params string[] toggles)

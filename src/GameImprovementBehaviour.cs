@@ -53,7 +53,10 @@ public abstract class GameImprovementBehaviour : BaseGameBehaviour, IGameImprove
     public override bool TakeShot()
     {
         if (!IsShotAwaited)
+        {
+            Security.SecurityWrapperService.Instance?.DisarmBox();
             return CSimulationManager.instance.ballLaunched;
+        }
         if (!base.TakeShot())
             return false;
         ShotStarted();

@@ -13,14 +13,8 @@ public class BagMappingTests : EngineTest
 {
     public BagMappingTests()
     {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.BagMapping;
         MainScene.Build();
-    }
-
-    public override void Dispose()
-    {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
-        base.Dispose();
+        Play(CGameManager.GAME_RULES_TYPE.BagMapping);
     }
 
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
@@ -178,7 +172,7 @@ public class BagMappingTests : EngineTest
     }
 
     [Fact]
-    public void ShotsWaitForTheSetupAndTheGolferOrientationNeedsTheLicence()
+    public void ShotsWaitForTheSetupWhichTheHudReopensAndTheGolferOrientationNeedsTheLicence()
     {
         SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = 40f, launchAngle = 24f },
             new RIPESpinParamsType { backSpin = -8500f }, new RIPEFlightParamsType());
@@ -189,6 +183,9 @@ public class BagMappingTests : EngineTest
         Assert.False(CGameManager.instance.UiHolder.GameSettings.IsHandnessLefty);
         Assert.True(EngineHost.RunUntil(() => Shown<BagMappingResultsView>() != null, 1000));
         Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+        Assert.Null(Shown<BagMappingSetupView>());
+        Find<MultipleImageButton>(CGameManager.instance.UiHolder.BagMappingHudView, "_settingsButton").OnPointerClick(new PointerEventData(null));
+        Assert.NotNull(Shown<BagMappingSetupView>());
     }
 
     [Fact]

@@ -81,10 +81,10 @@ public class BagSyncTests : AccountTest
         LogIn();
         // The main scene loaded anew once the user is in.
         EngineHost.Reset();
-        ClubSelectionPopup popup = EquipmentTests.BuildScene();
-        EngineHost.Step();
-        popup.Show(true);
-        EquipmentTests.Child<Toggle>(popup, "_customBagToggle").isOn = true;
+        MainScene.Build();
+        ClubSelectionPopup popup = EquipmentTests.OpenClubs();
+        EquipmentTests.Child<Toggle>(popup, "Tabs/_customBagToggle").OnPointerClick(null);
+        Assert.True(popup.transform.Find("_customBagContent").gameObject.activeSelf);
         var driver = popup.GetComponentsInChildren<UserClubSelectionItem>().First(i => i.ClubInfo.ClubName == "DR");
         MainScene.Click(driver.ClubToggle.GetComponent<Button>());
 

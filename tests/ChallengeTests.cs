@@ -18,7 +18,6 @@ public class ChallengeTests : EngineTest
 
     public override void Dispose()
     {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
         LoginManager.LogOut();
         _server.Dispose();
         Environment.SetEnvironmentVariable("GOLF_SERVER_URL", null);
@@ -31,13 +30,17 @@ public class ChallengeTests : EngineTest
     private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
     private static string Text(Component root, string path) => Find<Text>(root, path).text;
 
-    /// <summary>The main scene started with the challenge; the player logs in first if given.</summary>
+    /// <summary>The challenge chosen from the main scene; the player logs in first if given.</summary>
     private void Open(CGameManager.GAME_RULES_TYPE rules, string player = null)
     {
-        CGameSelectManager.GameSelected = rules;
         MainScene.Build();
-        if (player == null)
-            return;
+        if (player != null)
+            LogIn(player);
+        Play(rules);
+    }
+
+    private void LogIn(string player)
+    {
         _server.Start(0);
         Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
         _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = player, ["nickname"] = player, ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = player + "@example.com", ["dexterity"] = "R" });
@@ -244,10 +247,10 @@ public class ChallengeTests : EngineTest
         Assert.Equal(new[] { 4.5f }, DatabaseManager.GetTopScores(205, 1, DatabaseManager.QueryAggregateFunc.SUM, ChallengeScoringModes.TopScore, true).Select(s => s.highScore));
     }
 
-    /// <summary>The pause menu's main menu, after its delay: the exit panel.</summary>
+    /// <summary>The pause menu's exit, after its delay: the exit panel.</summary>
     private static GameExitPanelView Pause()
     {
-        Shown<PauseMenu>().LoadMainMenu();
+        MainScene.Click(Find<Button>(Shown<PauseMenu>(), "_exitButton"));
         EngineHost.RunFor(0.5f);
         Assert.Null(Shown<GameExitPanelView>());
         Until(() => Shown<GameExitPanelView>() != null);

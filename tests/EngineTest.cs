@@ -21,7 +21,16 @@ public abstract class EngineTest : IDisposable
 
     public virtual void Dispose()
     {
+        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
         EngineHost.Reset();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
+    }
+
+    /// <summary>Presses the scene's button for the mode, as the game-selection menu's, and waits for the main scene loaded anew with it.</summary>
+    protected static void Play(CGameManager.GAME_RULES_TYPE mode)
+    {
+        CGameManager game = CGameManager.instance;
+        MainScene.Click(game.UiHolder.transform.Find("GameSelection/" + mode).GetComponent<UnityEngine.UI.Button>());
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance != game && CGameManager.instance.gameState == CGameManager.GAMESTATE.RUNNING));
     }
 }

@@ -11,39 +11,26 @@ using Xunit;
 /// <summary>Club choice, club data, the bag popup and the swing sensor, in the main scene.</summary>
 public class EquipmentTests : EngineTest
 {
-    private readonly ClubSelectionPopup _popup;
-
     public EquipmentTests()
     {
-        _popup = BuildScene();
-    }
-
-    /// <summary>The main scene with the club popup as the scene holds it: one toggle group, each toggle a button with its circle.</summary>
-    internal static ClubSelectionPopup BuildScene()
-    {
-        EngineHost.CreateSceneObject<ClubSelectionToggleGroup>();
-        var popup = EngineHost.CreateSceneObject<ClubSelectionPopup>(arrayLengths: new Dictionary<string, int>
-            { ["_clubToggles"] = Club.ClubInfoList.Count, ["_clubCompareToggles"] = 5, ["_userBagClubItems"] = 14 }, serialized: p =>
-        {
-            foreach (var toggle in p.GetComponentsInChildren<ClubSelectionToggle>())
-            {
-                toggle.gameObject.AddComponent<Button>();
-                var background = new GameObject("Background");
-                background.transform.SetParent(toggle.transform, false);
-                new GameObject("Circle").transform.SetParent(background.transform, false);
-            }
-        });
         MainScene.Build();
-        return popup;
     }
 
     internal static T Child<T>(Component view, string name) where T : Component => view.transform.Find(name).GetComponent<T>();
 
-    private void Choose(string clubName)
+    /// <summary>The club popup as the HUD's club button opens it.</summary>
+    internal static ClubSelectionPopup OpenClubs()
     {
-        _popup.Show(true);
-        var toggle = _popup.GetComponentsInChildren<ClubSelectionToggle>().First(t => t.ClubInfo.ClubName == clubName);
+        MainScene.Click(Child<Button>(CGameManager.instance.UiHolder, "ClubButton"));
+        return Child<ClubSelectionPopup>(CGameManager.instance.UiHolder, "ClubSelectionPopup");
+    }
+
+    internal static ClubSelectionPopup Choose(string clubName)
+    {
+        ClubSelectionPopup popup = OpenClubs();
+        var toggle = popup.GetComponentsInChildren<ClubSelectionToggle>().First(t => t.ClubInfo.ClubName == clubName);
         MainScene.Click(toggle.GetComponent<Button>());
+        return popup;
     }
 
     internal static TFlightData Fly(float metresPerSecond, float launch, float backSpin)
@@ -58,13 +45,13 @@ public class EquipmentTests : EngineTest
     [Fact]
     public void TheChosenClubIsOnTheNextShotAndCompareIsRefused()
     {
-        Choose("7i");
+        ClubSelectionPopup popup = Choose("7i");
         Assert.Equal("7i", CGameManager.instance.GetCurrentClub().ClubName);
-        Assert.False(_popup.gameObject.activeSelf);
+        Assert.False(popup.gameObject.activeSelf);
         Assert.Equal("7i", Fly(45f, 16f, 7000f).ClubInfo.ClubName);
 
-        _popup.Show(true);
-        Button compare = Child<Button>(_popup, "_compareButton");
+        OpenClubs();
+        Button compare = Child<Button>(popup, "_compareButton");
         Assert.True(compare.interactable);
         MainScene.Click(compare);
         Assert.True(UIData.Singleton.UpgradeRequiredWindowData.Root.activeSelf);
@@ -79,7 +66,7 @@ public class EquipmentTests : EngineTest
         Choose("DR");
         Assert.False(Child<Transform>(view, "_blockWindow").gameObject.activeSelf);
         TFlightData shot = Fly(67.1f, 11f, 2700f);
-        view.Show();
+        MainScene.Click(Child<Button>(CGameManager.instance.UiHolder, "ClubDataButton"));
         EngineHost.RunFor(2.5f);
         Assert.Equal(Mathf.RoundToInt(shot.carry).ToString(), Child<Text>(view, "_carry").text);
         Assert.Equal((Mathf.RoundToInt(shot.carry) + Mathf.RoundToInt(shot.roll)).ToString(), Child<Text>(view, "_total").text);
@@ -105,7 +92,7 @@ public class EquipmentTests : EngineTest
 
         Choose("7i");
         Fly(45f, 16f, 7000f);
-        view.Show();
+        MainScene.Click(Child<Button>(CGameManager.instance.UiHolder, "ClubDataButton"));
         BLEInterface.Swing(new BLEValue { guid = "609a13a2-86bc-4f0d-8ed2-a152c2b73acb", val = -0.07f },
             new BLEValue { guid = "79DF503E-4D36-4B26-A70B-6CDF51B50816", val = 35f },
             new BLEValue { guid = "725E1740-FC83-11E7-8450-FEA9AA178066", val = 0.5f });

@@ -49,13 +49,20 @@ public class PracticeAreaTests : AccountTest
     /// <summary>The green target's distance from the tee, in yards.</summary>
     private static float TargetYards => (Ui.GreenTargetView.GetPosition().z - MainScene.RangeTee.z) / 0.9144f;
 
-    /// <summary>The settings window as OpenSettings opens it past the gate, then the greens panel.</summary>
-    private static PracticeGreensSettingsView OpenGreens(string level = "_easy", string target = "_easy1Toggle")
+    /// <summary>The settings window as OpenSettings opens it past the gate (which refuses every licence), then its panel.</summary>
+    private static void OpenSettings(string panel)
     {
         WaitForTheShot();
         Ui.PracticeAreaSettingsView.Show(true);
-        Ui.PracticeAreaSettingsView.GreensClick();
+        MainScene.Click(Find<Button>(Ui.PracticeAreaSettingsView, "_mainContent/" + panel));
         EngineHost.Step();
+    }
+
+    private static void Apply(Component view) => MainScene.Click(Find<Button>(view, "ApplyButton"));
+
+    private static PracticeGreensSettingsView OpenGreens(string level = "_easy", string target = "_easy1Toggle")
+    {
+        OpenSettings("GreensButton");
         PracticeGreensSettingsView view = Ui.PracticeGreensSettingsView;
         Find<Toggle>(view, level + "TargetSizeToggle").isOn = true;
         Find<Toggle>(view, target).isOn = true;
@@ -66,7 +73,7 @@ public class PracticeAreaTests : AccountTest
     {
         PracticeGreensSettingsView view = OpenGreens(level, target);
         Find<Slider>(view, "_distanceSliderContent/distanceSlider").value = yards;
-        view.Apply();
+        Apply(view);
     }
 
     [Fact]
@@ -102,7 +109,7 @@ public class PracticeAreaTests : AccountTest
         MainScene.Click(Find<Button>(view, "_switchModeButton"));
         Find<Slider>(view, "_minDistance/_distanceSlider").value = 150f;
         Find<Slider>(view, "_maxDistance/_distanceSlider").value = 100f;
-        view.Apply();
+        Apply(view);
         Assert.Equal((209, 100f, 150f), (Current.SubTypeId, Current.MinTargetDistance, Current.MaxTargetDistance));
 
         var targets = new float[3];
@@ -142,15 +149,12 @@ public class PracticeAreaTests : AccountTest
 
     private static FairwaysSettingsView ApplyFairways(string level, int layout, float yards)
     {
-        WaitForTheShot();
-        Ui.PracticeAreaSettingsView.Show(true);
-        Ui.PracticeAreaSettingsView.FairwaysClick();
-        EngineHost.Step();
+        OpenSettings("FairwaysButton");
         FairwaysSettingsView view = Ui.FairwaysSettingsView;
         Find<Toggle>(view, level + "TabToggle").isOn = true;
         Find<Toggle>(view, (level == "_medium" ? "_med" : level) + layout + "Toggle").isOn = true;
         Find<Slider>(view, "_distanceSliderContent/distanceSlider").value = yards;
-        view.Apply();
+        Apply(view);
         return view;
     }
 
@@ -164,7 +168,8 @@ public class PracticeAreaTests : AccountTest
         for (int l = 0; l < 3; l++)
             for (int k = 0; k < 3; k++)
             {
-                ApplyFairways(levels[l], k + 1, 200f);
+                FairwaysSettingsView view = ApplyFairways(levels[l], k + 1, 200f);
+                Assert.Equal(k != 1, view.transform.Find("_distanceSliderContent").gameObject.activeSelf);
                 Assert.Equal(201 + 3 * l + k, Current.SubTypeId);
                 Assert.Equal(widths[l] * 0.9144f / 365.76f, target.GetFloat("_Width"), 4);
                 Assert.Equal(angles[k] + 0.001f, target.GetFloat("_Angle"), 4);
@@ -203,7 +208,7 @@ public class PracticeAreaTests : AccountTest
         Assert.NotEqual(default, sub.EndDate);
     }
 
-    private static void SetClub(string name) => Ui.ClubPopUpManager.SetClub(Club.ClubInfoList.First(c => c.ClubName == name));
+    private static void SetClub(string name) => EquipmentTests.Choose(name);
 
     [Fact]
     public void AClubChangeStartsANewSubActivityAtAFixedDistanceButNotInARange()
@@ -218,10 +223,15 @@ public class PracticeAreaTests : AccountTest
 
         PracticeGreensSettingsView view = OpenGreens();
         MainScene.Click(Find<Button>(view, "_switchModeButton"));
-        view.Apply();
+        Apply(view);
         Activity range = Current;
         SetClub("PW");
         Assert.Equal(range, Current);
+
+        // Back ends the practice and its sub-activity and returns to the choice of greens or fairways.
+        MainScene.Click(Find<Button>(view, "BackButton"));
+        Assert.NotEqual(default, range.EndDate);
+        Assert.True(Ui.PracticeAreaSettingsView.transform.Find("_mainContent").gameObject.activeSelf);
     }
 
     [Fact]
@@ -236,12 +246,11 @@ public class PracticeAreaTests : AccountTest
         Hit(40f);
         PracticeGreensSettingsView view = OpenGreens();
         MainScene.Click(Find<Button>(view, "_switchModeButton"));
-        view.Apply();
+        Apply(view);
         Hit(40f);
         Hit(45f);
 
-        Find<Toggle>(view, "_performanceToggle").isOn = true;
-        view.PerformanceClicked();
+        Find<Toggle>(view, "_performanceToggle").OnPointerClick(null);
         PerformanceView list = Find<PerformanceView>(view, "_performanceContent");
         Assert.True(list.gameObject.activeSelf);
         var rows = list.GetComponentsInChildren<PracticeAreaPerformanceItemView>();

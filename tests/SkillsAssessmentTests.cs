@@ -12,14 +12,8 @@ public class SkillsAssessmentTests : EngineTest
 
     public SkillsAssessmentTests()
     {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.SkillsAssessment;
         MainScene.Build();
-    }
-
-    public override void Dispose()
-    {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
-        base.Dispose();
+        Play(CGameManager.GAME_RULES_TYPE.SkillsAssessment);
     }
 
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();

@@ -11,15 +11,9 @@ public class WedgeMatrixTests : EngineTest
 {
     public WedgeMatrixTests()
     {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.WedgeMatrix;
         MainScene.Build();
+        Play(CGameManager.GAME_RULES_TYPE.WedgeMatrix);
         EngineHost.Step();
-    }
-
-    public override void Dispose()
-    {
-        CGameSelectManager.GameSelected = CGameManager.GAME_RULES_TYPE.Practice;
-        base.Dispose();
     }
 
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
