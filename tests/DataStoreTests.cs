@@ -80,13 +80,7 @@ public class DataStoreTests : AccountTest
     [Fact]
     public void ShotsOfTheSessionAreSavedToTheCurrentActivityAndADeleteIsKeptWhileAUserIsLoggedIn()
     {
-        EngineHost.CreateSceneObject<CFlightDataStorage>();
-        EngineHost.CreateSceneObject<CSimulationManager>();
-        EngineHost.CreateSceneObject<CGameManager>();
-        MainScene.CreateUiHolder();
-        EngineHost.CreateSceneObject<UIData>();
-        EngineHost.CreateSceneObject<SecurityWrapperInitializer>();
-        EngineHost.Step();
+        MainScene.Build();
         CreateAccount("cyril1", "cy@example.com");
         LoginManager.AuthenticateUser("cyril1", Password, false);
         Until(() => LoginManager.MasterUser != null && SessionAndActivityManager.Instance.CurrentActivity?.User == LoginManager.MasterUser);
