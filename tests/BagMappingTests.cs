@@ -114,8 +114,7 @@ public class BagMappingTests : EngineTest
         Click(results, "_prevPointButton");
         Click(results, "_prevPointButton");
         Click(results, "_prevPointButton");
-        Find<Toggle>(results, "_totalToggle").isOn = true;
-        Find<Toggle>(results, "_carryToggle").isOn = false;
+        Find<Toggle>(results, "_totalToggle").OnPointerClick(new PointerEventData(null));
         Component top = results.transform.Find("_topFinalOverview");
         Assert.True(top.gameObject.activeSelf);
         Assert.Equal(Text(side, "_totalLabels[0]") + " yd", Text(top, "_clubViews[0]/_avgDistanceLabel"));
@@ -198,7 +197,7 @@ public class BagMappingTests : EngineTest
         Hit(40f, 24f, 8500f);
         Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
         Hit(44f, 22f, 8000f);
-        Shown<BagMappingResultsView>().OnCloseButtonClicked();
+        Click(Shown<BagMappingResultsView>(), "CloseButton");
         GameExitPanelView exit = Shown<GameExitPanelView>();
         Assert.Equal("REPEAT BAG MAPPING", Text(exit, "_repeatGameButton/Label"));
 
@@ -209,7 +208,7 @@ public class BagMappingTests : EngineTest
         Hit(40f, 24f, 8500f);
         Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
         Hit(44f, 22f, 8000f);
-        Shown<BagMappingResultsView>().OnCloseButtonClicked();
+        Click(Shown<BagMappingResultsView>(), "CloseButton");
 
         Click(Shown<GameExitPanelView>(), "_exitButton");
         EngineHost.Step();

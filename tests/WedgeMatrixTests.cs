@@ -3,6 +3,7 @@ using System.Linq;
 using DalviRelWrapper;
 using Security;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -34,11 +35,11 @@ public class WedgeMatrixTests : EngineTest
         for (int i = 0; i < 4; i++)
         {
             ClubSelectionDropdown club = Find<ClubSelectionDropdown>(setup, $"_clubDropdowns[{i}]");
-            club.OnDropdownClick();
+            MainScene.Click(club.GetComponent<Button>());
             Click(club, i < clubs.Length ? $"_clubSelectionPanel/_wedgeClubButtons[{Club.WedgeInfos.FindIndex(c => c.ClubName == clubs[i])}]/_button" : "_clubSelectionPanel/_undefinedClubButton/_button");
             Find<Toggle>(setup, $"_swingToggles[{i}]").isOn = i < swings.Length;
             SwingSelectionDropdown swing = Find<SwingSelectionDropdown>(setup, $"_swingDropdowns[{i}]");
-            swing.OnDropdownClick();
+            MainScene.Click(swing.GetComponent<Button>());
             Click(swing, $"_selectionPanel/_swingButtons[{(i < swings.Length ? (int)swings[i] : 0)}]/_button");
         }
         Find<Slider>(setup, "_shotsPerPointSlider").value = shots;
@@ -96,8 +97,7 @@ public class WedgeMatrixTests : EngineTest
         Component overall = results.transform.Find("_overallResults");
         foreach (bool isTotal in new[] { false, true })
         {
-            Find<Toggle>(results, "_totalToggle").isOn = isTotal;
-            Find<Toggle>(results, "_carryToggle").isOn = !isTotal;
+            Find<Toggle>(results, isTotal ? "_totalToggle" : "_carryToggle").OnPointerClick(new PointerEventData(null));
             // By carry the pitching wedge comes first, by total the sand wedge.
             int[] order = isTotal ? new[] { 0, 1 } : new[] { 1, 0 };
             for (int row = 0; row < 2; row++)
@@ -165,5 +165,14 @@ public class WedgeMatrixTests : EngineTest
                 Assert.Single(pdf.GetPage(page).GetImages());
             }
         }
+    }
+
+    [Fact]
+    public void TheResultsCloseToTheExitPopup()
+    {
+        SetUp(new[] { "GW" }, new[] { SwingTypes.Full }, 1, 1);
+        Hit(38f, 26f, 9000f);
+        Click(Shown<WedgeMatrixResultsView>(), "CloseButton");
+        Assert.Equal("REPEAT WEDGE MATRIX", Text(Shown<GameExitPanelView>(), "_repeatGameButton/Label"));
     }
 }

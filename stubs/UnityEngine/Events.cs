@@ -11,16 +11,38 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
-    /// <summary>Runtime listeners (AddListener) are not copied by Instantiate, as in Unity.</summary>
+    /// <summary>A listener saved with the scene or prefab: the target's public method, taking no argument or the event's own.</summary>
+    [Serializable]
+    internal class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+    }
+
+    /// <summary>Runtime listeners (AddListener) are not copied by Instantiate, as in Unity; persistent calls are, their
+    /// targets inside the copied hierarchy pointing into the copy. Persistent calls run first.</summary>
     [Serializable]
     public abstract class UnityEventBase
     {
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         internal readonly List<Delegate> _listeners = new List<Delegate>();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
         public void RemoveAllListeners() => _listeners.Clear();
-        internal UnityEventBase CloneFor(Dictionary<object, object> map) => (UnityEventBase)Activator.CreateInstance(GetType(), true);
+        internal UnityEventBase CloneFor(Dictionary<object, object> map)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
+            copy.m_PersistentCalls = m_PersistentCalls.Select(c => new PersistentCall { m_Target = c.m_Target != null && map.TryGetValue(c.m_Target, out var t) ? (Object)t : c.m_Target, m_MethodName = c.m_MethodName }).ToList();
+            return copy;
+        }
         protected void Fire(params object[] args)
         {
+            foreach (var c in m_PersistentCalls.ToList())
+            {
+                if (c.m_Target == null) continue;
+                var method = c.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).First(m => m.Name == c.m_MethodName && m.GetParameters().Length <= args.Length);
+                try { method.Invoke(c.m_Target, args.Take(method.GetParameters().Length).ToArray()); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
             foreach (var l in _listeners.ToList())
             {
                 if (l.Target is Object o && o == null) continue;

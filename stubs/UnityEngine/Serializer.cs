@@ -145,8 +145,10 @@ namespace UnityEngine
         }
 
         /// <summary>Builds a prefab asset from a description: {"component": type, "components": [type or {"type": type, "fields": {...}}, ...], "arrays": {"field" or "field.field": n},
-        /// "fields": {field: value or [{item's fields}, ...]}, "add": {"field.field/child": [type, ...]}, "inactive": ["field.field[i]", ...]} ("add" puts components on the
-        /// object a field path holds, or on new children of it, their references to a component of that object pointing at it; "inactive" lists the objects saved inactive).</summary>
+        /// "fields": {field: value or [{item's fields}, ...]}, "add": {"field.field/child": [type or {"type": type, "fields": {...}}, ...]}, "inactive": ["field.field[i]", ...]}
+        /// ("add" puts components on the object a field path holds, or on children of it, their references to a component of that object pointing at it; "inactive" lists
+        /// the objects saved inactive). A value "#field.field/child" refers to what that path holds in this prefab ("#" the root component), as a saved reference or a
+        /// persistent listener's target ("m_OnClick": {"m_PersistentCalls": [{"m_Target": "#", "m_MethodName": "OnClick"}]}); fields are set once every component is there.</summary>
         internal static GameObject BuildPrefab(string path, string json)
         {
             var d = JObject.Parse(json);
@@ -154,38 +156,66 @@ namespace UnityEngine
             var arrays = d["arrays"]?.ToObject<Dictionary<string, int>>();
             var go = EngineHost.Build(type, Path.GetFileName(path), null, arrays, true);
             var root = go.GetComponent(type) ?? (Component)go.transform;
+            var toSet = new List<(object, JObject)>();
             foreach (var extra in d["components"] ?? new JArray())
             {
                 var o = extra as JObject;
                 var c = go.AddComponent(FindType((string)(o != null ? o["type"] : extra)));
                 Fill(c, arrays, 0);
-                if (o?["fields"] is JObject f) SetFields(c, f);
+                if (o?["fields"] is JObject f) toSet.Add((c, f));
             }
-            if (d["fields"] is JObject fields) SetFields(root, fields);
             foreach (var p in (d["add"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
-                foreach (var extra in p.Value.ToObject<string[]>())
+                foreach (var extra in p.Value)
                 {
-                    var c = At(root, p.Name).AddComponent(FindType(extra));
+                    var c = At(root, p.Name).AddComponent(FindType((string)((extra as JObject)?["type"] ?? extra)));
                     foreach (var f in Fields(c.GetType(), false).Where(f => typeof(Component).IsAssignableFrom(f.FieldType))) f.SetValue(c, c.GetComponent(f.FieldType));
                     Fill(c, arrays, 0);
+                    if ((extra as JObject)?["fields"] is JObject f2) toSet.Add((c, f2));
                 }
+            if (d["fields"] is JObject fields) toSet.Add((root, fields));
+            var outer = _prefab;
+            _prefab = root;
+            try { foreach (var (c, f) in toSet) SetFields(c, f); }
+            finally { _prefab = outer; }
             foreach (var saved in d["inactive"]?.ToObject<string[]>() ?? new string[0]) At(root, saved).SetActive(false);
             return go;
         }
 
-        /// <summary>The object a serialized field path ("_view._image") holds, then a new child per "/name".</summary>
-        static GameObject At(object root, string path)
+        [ThreadStatic] static Component _prefab;
+
+        /// <summary>A saved reference: "#path" into the prefab being built, else an asset's path under Resources.</summary>
+        static Object Reference(string path, Type type)
+        {
+            if (_prefab == null || !path.StartsWith("#")) return Resources.Load(path, type);
+            var o = Walk(_prefab, path.Substring(1));
+            if (type.IsInstanceOfType(o)) return (Object)o;
+            var go = o as GameObject ?? ((Component)o).gameObject;
+            return type == typeof(GameObject) ? go : go.GetComponent(type);
+        }
+
+        static GameObject At(object root, string path) { var o = Walk(root, path); return o as GameObject ?? ((Component)o).gameObject; }
+
+        /// <summary>What a serialized field path ("_view._image", "" the root) holds, then its child named by each "/name", made if missing.</summary>
+        static object Walk(object root, string path)
         {
             var parts = path.Split('/');
             object o = root;
-            foreach (var name in parts[0].Split('.'))
+            foreach (var name in parts[0].Split('.', StringSplitOptions.RemoveEmptyEntries))
             {
                 var index = name.EndsWith("]") ? int.Parse(name.Substring(name.IndexOf('[') + 1).TrimEnd(']')) : -1;
                 o = Fields(o.GetType(), true).First(x => x.Name == (index < 0 ? name : name.Remove(name.IndexOf('[')))).GetValue(o);
                 if (index >= 0) o = ((IList)o)[index];
             }
+            if (parts.Length == 1) return o;
             var go = o as GameObject ?? ((Component)o).gameObject;
-            foreach (var child in parts.Skip(1)) { var c = new GameObject(child, go.transform is RectTransform) { _isAsset = go._isAsset }; c.transform.SetParent(go.transform, false); go = c; }
+            foreach (var child in parts.Skip(1))
+            {
+                var found = go.transform.Find(child);
+                if (found != null) { go = found.gameObject; continue; }
+                var c = new GameObject(child, go.transform is RectTransform) { _isAsset = go._isAsset };
+                c.transform.SetParent(go.transform, false);
+                go = c;
+            }
             return go;
         }
 
@@ -200,18 +230,27 @@ namespace UnityEngine
                 var current = f != null ? f.GetValue(target) : prop.GetValue(target);
                 if (p.Value is JObject nested && current != null && !(current is string)) SetFields(current, nested);
                 // the fields of each item of an array the description built
-                else if (p.Value is JArray items && current is IList list && list.Count == items.Count && list.Cast<object>().All(x => x is Object))
+                else if (p.Value is JArray items && current is IList list && list.Count == items.Count && list.Cast<object>().All(x => x is Object) && items.All(x => x is JObject))
                     for (int i = 0; i < items.Count; i++) SetFields(list[i], (JObject)items[i]);
                 else
                 {
                     // A string for an asset reference is its path under Resources.
-                    var value = p.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(type) ? Resources.Load((string)p.Value, type)
+                    var value = p.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(type) ? Reference((string)p.Value, type)
                         : p.Value.ToObject(type, Newtonsoft.Json.JsonSerializer.Create(JsonSettings));
                     if (f != null) f.SetValue(target, value); else prop.SetValue(target, value);
                 }
             }
         }
-        internal static readonly Newtonsoft.Json.JsonSerializerSettings JsonSettings = new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new FieldsResolver() };
+        internal static readonly Newtonsoft.Json.JsonSerializerSettings JsonSettings = new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new FieldsResolver(), Converters = { new ReferenceConverter() } };
+        /// <summary>A reference inside a list or plain item ("m_Target", an array of components) is read as Reference does.</summary>
+        class ReferenceConverter : Newtonsoft.Json.JsonConverter
+        {
+            public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
+            public override bool CanWrite => false;
+            public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type t, object existing, Newtonsoft.Json.JsonSerializer serializer) =>
+                reader.TokenType == Newtonsoft.Json.JsonToken.String ? Reference((string)reader.Value, t) : Newtonsoft.Json.Linq.JToken.Load(reader).ToObject(t);
+            public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer) => throw new NotSupportedException();
+        }
         class FieldsResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
