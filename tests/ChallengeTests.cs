@@ -30,6 +30,7 @@ public class ChallengeTests : EngineTest
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
     private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
     private static string Text(Component root, string path) => Find<Text>(root, path).text;
+    private static void Click(Component root, string path) => MainScene.Click(Find<Button>(root, path));
 
     /// <summary>The main scene started with the challenge; the player logs in first if given.</summary>
     private void Open(CGameManager.GAME_RULES_TYPE rules, string player = null)
@@ -52,7 +53,7 @@ public class ChallengeTests : EngineTest
     private static void Start(ChallengeOptions options)
     {
         EngineHost.Step();
-        options.OnStartGameBtnClick();
+        Click(options, "_commonBtnsState/_startGameBtn");
         Until(() => CGameManager.instance.IsGameOver || Object.FindObjectOfType<RoundsAndTurnsView>() != null);
     }
 
@@ -73,7 +74,7 @@ public class ChallengeTests : EngineTest
     public void ClosestToPinScoresEachShotInFeetAndInchesAndTheSavedGameIsInTheHistoryNextTime()
     {
         Open(CGameManager.GAME_RULES_TYPE.ClosestToPin, "golfer1");
-        Shown<ChallengeOptions>().DoSPGameOptions();
+        Click(Shown<ChallengeOptions>(), "_playerSelectPanel/SinglePlayer");
         Start(Shown<ChallengeOptions>());
         var pin = GameObject.FindGameObjectWithTag("Pin").transform.position;
         var distances = new[] { 44.5f, 47f, 45.5f }.Select(v => { var f = Hit(v); return new Vector2(f.totalPosX, f.totalPosY - pin.z * 1.0936133f).magnitude; }).ToList();
@@ -90,7 +91,8 @@ public class ChallengeTests : EngineTest
         CGameManager game = CGameManager.instance;
         MainScene.Click(Find<Button>(exit, "_newGameButton"));
         Until(() => CGameManager.instance != game && Shown<ChallengeOptions>() != null);
-        Shown<ChallengeOptions>().DoSPGameOptions();
+        EngineHost.Step();
+        Click(Shown<ChallengeOptions>(), "_playerSelectPanel/SinglePlayer");
         Start(Shown<ChallengeOptions>());
         MainScene.Click(Find<Button>(CGameManager.instance.UiHolder.ChallengesGameView, "_leaderboardButton"));
         RankItemView best = Shown<ChallengeLeaderboard>().GetComponentsInChildren<RankItemView>()[1];
@@ -103,11 +105,12 @@ public class ChallengeTests : EngineTest
     {
         EngineHost.Step();
         ChallengeOptions options = Shown<ChallengeOptions>();
-        options.DoMPGameOptions();
+        Click(options, "_playerSelectPanel/Multiplayer");
         for (int i = 0; i < players; i++)
             Find<ModifiedDropdown>(options, $"_playerSelection/_playerDropdowns[{i}]").value = 1;
-        options.NextPage();
-        options.NextPage();
+        EngineHost.Step();
+        Click(options, "_commonBtnsState/_nextBtn");
+        Click(options, "_commonBtnsState/_nextBtn");
         return options;
     }
 
@@ -147,7 +150,7 @@ public class ChallengeTests : EngineTest
         Open(CGameManager.GAME_RULES_TYPE.Bullseye);
         EngineHost.Step();
         ChallengeOptions options = Shown<ChallengeOptions>();
-        options.DoSPGameOptions();
+        Click(options, "_playerSelectPanel/SinglePlayer");
         Find<CustomSwitch>(options, "_targetPracticeSettings/_roundsNumberSwitch").value = 1;
         Start(options);
         foreach (float speed in new[] { 47f, 44.5f, 42f, 40f })
@@ -172,9 +175,9 @@ public class ChallengeTests : EngineTest
         Open(CGameManager.GAME_RULES_TYPE.ClosestToPin, "kiosk1");
         EngineHost.Step();
         ChallengeOptions options = Shown<ChallengeOptions>();
-        options.DoEventGameOptions();
+        Click(options, "_playerSelectPanel/Event");
         Find<InputField>(options, "_inputFieldEventName").Type("Spring Open");
-        options.NextPage();
+        Click(options, "_commonBtnsState/_nextBtn");
         Find<Toggle>(options, "_toggleEventEmail").isOn = true;
         Start(options);
         Until(() => Shown<ChallengeLeaderboard>() != null);
@@ -259,7 +262,7 @@ public class ChallengeTests : EngineTest
     {
         Open(CGameManager.GAME_RULES_TYPE.LongDrive);
         EngineHost.Step();
-        Shown<ChallengeOptions>().DoSPGameOptions();
+        Click(Shown<ChallengeOptions>(), "_playerSelectPanel/SinglePlayer");
         Start(Shown<ChallengeOptions>());
         Hit(45f);
         RoundsAndTurnsView round = Shown<RoundsAndTurnsView>();
@@ -277,7 +280,8 @@ public class ChallengeTests : EngineTest
         Until(() => CGameManager.instance != game && Shown<ChallengeOptions>() != null);
         Assert.Equal(CGameManager.GAME_RULES_TYPE.LongDrive, CGameManager.instance.currentGameType);
 
-        Shown<ChallengeOptions>().DoSPGameOptions();
+        EngineHost.Step();
+        Click(Shown<ChallengeOptions>(), "_playerSelectPanel/SinglePlayer");
         Start(Shown<ChallengeOptions>());
         game = CGameManager.instance;
         MainScene.Click(Find<Button>(Pause(), "_exitButton"));
@@ -286,5 +290,38 @@ public class ChallengeTests : EngineTest
         Assert.Null(Shown<ChallengeOptions>());
         Hit(45f);
         Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+    }
+
+    [Fact]
+    public void ALongDriveSetUpOnHardCallsADriveTwelveDegreesOffLineOutOfBounds()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.LongDrive);
+        EngineHost.Step();
+        ChallengeOptions options = Shown<ChallengeOptions>();
+        Click(options, "_playerSelectPanel/SinglePlayer");
+        EngineHost.Step();
+        Find<Toggle>(options, "_longDriveSettings/_difficultyTogglesArray[2]").OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Start(options);
+        Hit(45f, 12f);
+        Assert.Equal("0 yd", Text(Shown<RoundsAndTurnsView>(), "_scores[0]"));
+    }
+
+    [Fact]
+    public void NextWaitsForTwoPlayersAndOnlyTheChosenPlayersGetAHandednessSwitch()
+    {
+        Open(CGameManager.GAME_RULES_TYPE.LongDrive);
+        EngineHost.Step();
+        ChallengeOptions options = Shown<ChallengeOptions>();
+        Click(options, "_playerSelectPanel/Multiplayer");
+        Button next = Find<Button>(options, "_commonBtnsState/_nextBtn");
+        foreach (int player in new[] { 0, 1 })
+        {
+            Find<ModifiedDropdown>(options, $"_playerSelection/_playerDropdowns[{player}]").value = 1;
+            EngineHost.Step();
+            Assert.Equal(player == 1, next.interactable);
+        }
+        MainScene.Click(next);
+        Assert.True(options.gameObject.activeSelf);
+        Assert.Equal(new[] { true, true, false, false, false, false }, Enumerable.Range(1, 6).Select(i => options.transform.Find($"_handnessPanel/Player{i}").gameObject.activeSelf));
     }
 }
