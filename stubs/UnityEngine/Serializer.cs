@@ -234,7 +234,7 @@ namespace UnityEngine
                     for (int i = 0; i < items.Count; i++) SetFields(list[i], (JObject)items[i]);
                 else
                 {
-                    // A string for an asset reference is its path under Resources.
+                    // A string for a reference is an asset's path under Resources, or "#path" into the prefab.
                     var value = p.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(type) ? Reference((string)p.Value, type)
                         : p.Value.ToObject(type, Newtonsoft.Json.JsonSerializer.Create(JsonSettings));
                     if (f != null) f.SetValue(target, value); else prop.SetValue(target, value);
