@@ -38,6 +38,7 @@ public class ChallengeTests : EngineTest
         if (player != null)
             LogIn(player);
         Play(rules);
+        EngineHost.Step();
     }
 
     private void LogIn(string player)
