@@ -90,6 +90,26 @@ public static class MainScene
             p.GameExitPanel = h.GameExitPanel;
         });
         PracticeArea(h);
+        BagView(h);
+    }
+
+    /// <summary>
+    /// The bag view, hidden, with its club item template (a button to tap, hidden) and its edit
+    /// dialog (hidden once awake); the canvas's button that opens it.
+    /// </summary>
+    private static void BagView(GameUIHolder h)
+    {
+        ClubBagView bag = EngineHost.CreateSceneObject<ClubBagView>(parent: h.transform, serialized: v =>
+        {
+            ClubStatItemView item = v.GetComponentInChildren<ClubStatItemView>();
+            item.gameObject.AddComponent<Button>();
+            item.gameObject.SetActive(false);
+        });
+        bag.GetComponentInChildren<EditClubPopupView>().Hide();
+        bag.gameObject.SetActive(false);
+        Button open = new GameObject("BagButton", typeof(Button)).GetComponent<Button>();
+        open.transform.SetParent(h.transform, false);
+        open.onClick.AddListener(bag.Show);
     }
 
     /// <summary>

@@ -63,6 +63,9 @@ public class ClubSelectionPopup : MonoBehaviour
 
     private void OnEnable()
     {
+        // A login since Init, or a bag synced since, changes what the bag tab offers.
+        if (_clubPopUpManager != null)
+            InitUserBagClubItems();
         UpdateView();
     }
 
@@ -223,6 +226,7 @@ public class ClubSelectionPopup : MonoBehaviour
 
         if (LoginManager.IsUserLoggedIn)
         {
+            _customBagToggle.interactable = true;
             var bags = DatabaseManager.GetUserBags(LoginManager.CurrentUserData.Id);
             // Only the first bag is shown; the empty panel appears when there is no bag or it has
             // no clubs.
@@ -238,7 +242,9 @@ public class ClubSelectionPopup : MonoBehaviour
                 // the index runs out of range.
                 for (int i = 0; i < clubs.Count; i++)
                 {
-                    _userBagClubItems[i].Init(clubs[i].Club.ClubInfo);
+                    // An item already showing this club keeps its toggle's colours as they are.
+                    if (!_userBagClubItems[i].ClubInfo.Equals(clubs[i].Club.ClubInfo))
+                        _userBagClubItems[i].Init(clubs[i].Club.ClubInfo);
                     _userBagClubItems[i].ClubToggle.OnClubSelected = OnClubSelected;
                     _userBagClubItems[i].ClubToggle.SetSelectionColor(Club.GetClubColorByIndex(0));
                     _userBagClubItems[i].gameObject.SetActive(true);

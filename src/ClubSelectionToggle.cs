@@ -65,8 +65,7 @@ public class ClubSelectionToggle : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds a click listener each time it runs, so calling Init again on the same toggle makes one
-    /// click fire more than once.
+    /// May run again on the same toggle (a bag item given another club); its click listener is added once.
     /// </summary>
     public void Init(ClubInfo clubInfo)
     {
@@ -74,6 +73,7 @@ public class ClubSelectionToggle : MonoBehaviour
         _clubName.text = Club.GetLocalizedClubName(ClubInfo.ClubName);
 
         _toggle = GetComponent<Button>();
+        _toggle.onClick.RemoveListener(OnToggled);
         _toggle.onClick.AddListener(OnToggled);
         _circleObj = transform.Find("Background").Find("Circle").gameObject;
 
@@ -113,7 +113,10 @@ public class ClubSelectionToggle : MonoBehaviour
 
         if (enable)
         {
-            _clubName.text = Club.GetLocalizedClubName(ClubInfo.ClubName);
+            // A compare slot's name ends in "#n", which follows the localized club name.
+            int num = ClubInfo.ClubName.IndexOf("#");
+            _clubName.text = num < 0 ? Club.GetLocalizedClubName(ClubInfo.ClubName)
+                : Club.GetLocalizedClubName(ClubInfo.ClubName.Substring(0, num)) + ClubInfo.ClubName.Substring(num);
         }
         else
         {

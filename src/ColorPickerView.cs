@@ -67,6 +67,7 @@ public class ColorPickerView : MonoBehaviour
     {
         // If no colour was clicked, this saves the user's current colour again unchanged.
         LoginManager.MasterUser.Settings.SetUserColor(_selectedUser.DalviRelId, _selectedColor);
+        LoginManager.UpdateUser(LoginManager.MasterUser);
         FriendManager.UserChangedColor();
         _onUserChangeColor?.Invoke(_selectedColor);
 

@@ -115,6 +115,7 @@ public static class EquipmentApi
         int cell = 15;
         var apiClubs = bag.Clubs.Select(c => new OldApiClubModel()
         {
+            id = c.Club.ServerId,
             type = c.Club.ClubInfo.ClubId,
             range = 0,
             slot = c.cellNum,
@@ -126,6 +127,7 @@ public static class EquipmentApi
         {
             apiClubs.Add(new OldApiClubModel()
             {
+                id = uc.ServerId,
                 type = uc.ClubInfo.ClubId,
                 range = 0,
                 slot = cell++,

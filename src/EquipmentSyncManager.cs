@@ -177,6 +177,7 @@ internal static class EquipmentSyncManager
 
                 var lastModified = club.LastModified();
                 storedClub.LastModified = lastModified;
+                storedClub.ServerId = club.id;
                 clubsUpdatedTime.Add(lastModified);
             }
 
@@ -268,6 +269,7 @@ internal static class EquipmentSyncManager
         localClub.Brand = clubModel.alt_brand;
         localClub.Model = clubModel.alt_model;
         localClub.LastModified = clubModel.LastModified();
+        localClub.ServerId = clubModel.id;
         localClub.User = _user;
 
         localClub.IsDeleted = false;
@@ -291,8 +293,8 @@ internal static class EquipmentSyncManager
         {
             var onlineClubSlot = onlineClub.slot ?? 0;
             var localClubInSameSlot = localClubsInBag.FirstOrDefault(c => c.cellNum == onlineClubSlot);
-            var localClubWithSameType = localClubsInBag.FirstOrDefault(c => c.Club.EqualsTo(onlineClub));
-            var localClubNotInBag = localClubsNotInBag.FirstOrDefault(c => c.EqualsTo(onlineClub));
+            var localClubWithSameType = FindLocal(localClubsInBag, c => c.Club, onlineClub);
+            var localClubNotInBag = FindLocal(localClubsNotInBag, c => c, onlineClub);
 
             // Same club in the same slot: the local copy is kept unchanged.
             if (localClubWithSameType != null && onlineClubSlot == localClubWithSameType.cellNum &&
@@ -410,8 +412,8 @@ internal static class EquipmentSyncManager
     {
         foreach (var onlineClub in onlineClubsNotInBag)
         {
-            var localClub= localClubsNotInBag.FirstOrDefault(c => c.EqualsTo(onlineClub));
-            var localClubInBag = localClubsInBag.FirstOrDefault(c => c.EqualsTo(onlineClub));
+            var localClub= FindLocal(localClubsNotInBag, c => c, onlineClub);
+            var localClubInBag = FindLocal(localClubsInBag, c => c, onlineClub);
             
             if (localClub == null && localClubInBag == null)
             {
@@ -421,6 +423,16 @@ internal static class EquipmentSyncManager
                     localClubsNotInBag.Add(GetUserClubFor(_user.Id, onlineClub));
             }
         }
+    }
+
+    /// <summary>
+    /// The local copy of an online club: the one that holds its server id (an edited club keeps it),
+    /// else one equal to it.
+    /// </summary>
+    private static T FindLocal<T>(List<T> localClubs, Func<T, UserClub> club, OldApiClubModel onlineClub) where T : class
+    {
+        return localClubs.FirstOrDefault(c => club(c).ServerId == onlineClub.id) ??
+               localClubs.FirstOrDefault(c => club(c).EqualsTo(onlineClub));
     }
 
     #endregion

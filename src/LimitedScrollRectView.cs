@@ -216,9 +216,7 @@ public class LimitedScrollRectView : MonoBehaviour
             {
                 _isMoveUp = true;
                 var position = _downSpawnPoint.position;
-                // Indexing with _scrollItemsCount - 1 assumes the list was filled to full
-                // capacity; a shorter collection leaves fewer views.
-                if (position.y - _scrollableRects[_scrollItemsCount - 1].Transform.position.y < 0)
+                if (position.y - _scrollableRects[_scrollableRects.Count - 1].Transform.position.y < 0)
                 {
                     var complete = SetNextItem(_index + 1);
                     if (complete)
@@ -249,7 +247,7 @@ public class LimitedScrollRectView : MonoBehaviour
             {
                 _isMoveLeft = true;
                 var position = _rightSpawnPoint.position;
-                if (position.x - _scrollableRects[_scrollItemsCount - 1].Transform.position.x > 0)
+                if (position.x - _scrollableRects[_scrollableRects.Count - 1].Transform.position.x > 0)
                 {
                     var complete = SetNextItem(_index + 1);
                     if (complete)

@@ -124,6 +124,7 @@ public static class LoginManager
         {
             PlayerPrefs.SetString(_lastActiveUserPref + MasterUser.NickName, userName);
             OnCurrentUserChanged?.Invoke();
+            ApplicationDataManager.instance.StartSession();
             SynchronizationManager.Reset();
             EquipmentSyncManager.Reset();
             EquipmentSyncManager.StartSyncEquipment();

@@ -221,13 +221,8 @@ public class RegistrationView : MonoBehaviour
     {
         if (!_regScreen3.CheckErrors())
         {
-            bool isLefthanded = false;
-            // -1 marks a key that was never stored. The bool is read only when the key exists, so
-            // the default is right-handed.
-            if (PlayerPrefs.GetInt("OfflineModeIsLefty", -1) != -1)
-            {
-                isLefthanded = PlayerPrefsX.GetBool("OfflineModeIsLefty");
-            }
+            // The hand ticked on the first screen; GenerateParameters reads it back from the pref.
+            bool isLefthanded = _regScreen1.LeftHandToggle.isOn;
 
             ApplicationDataManager.instance.SetUserHandednessFromRegistration(isLefthanded);
 

@@ -262,6 +262,16 @@ namespace Data
             return Select<Shot>("[activityId] = @p0 AND [isDeleted] = 0 ORDER BY [id]", activityId).Select(s => converter.Convert(s)).ToArray();
         }
 
+        /// <summary>
+        /// The user's shots hit with the user club that are not deleted, as flights.
+        /// </summary>
+        public static List<TFlightData> GetUserClubShotsAsFlightData(int userId, int userClubId)
+        {
+            var converter = new Converters.ShotFlightDataConverter();
+            return Select<Shot>("[isDeleted] = 0 AND [activityId] IN (SELECT [id] FROM [Activity] WHERE [userId] = @p0)", userId)
+                .Where(s => s.ClubInfo.UserClubId == userClubId).Select(s => converter.Convert(s)).ToList();
+        }
+
         public enum QueryAggregateFunc { MIN, MAX, SUM }
 
         /// <summary>
