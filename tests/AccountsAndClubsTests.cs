@@ -186,20 +186,20 @@ public class AccountsAndClubsTests : AccountTest
     }
 
     [Fact]
-    public void AListShorterThanItsViewScrollsWithoutThrowing()
+    public void AListShorterThanItsViewsCountScrollsWithoutThrowing()
     {
         var prefab = new GameObject("Item", typeof(RectTransform), typeof(WidgetTests.TestItem));
         prefab.SetActive(false);
         var view = EngineHost.CreateSceneObject<LimitedScrollRectView>(serialized: v =>
         {
-            ((RectTransform)v.transform).sizeDelta = new Vector2(100, 1000);
+            ((RectTransform)v.transform).sizeDelta = new Vector2(100, 300);
             Set(v, "_itemVerticalPrefab", prefab);
             Set(v, "_isVertical", true);
-            Get<RectTransform>(v, "_downSpawnPoint").localPosition = new Vector3(0, -500);
+            Get<RectTransform>(v, "_downSpawnPoint").localPosition = new Vector3(0, -150);
         });
         var scroll = view.GetComponent<ScrollRect>();
         view.Initialization(new Rows());
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 30; i++)
             scroll.OnDrag(new PointerEventData(null) { delta = new Vector2(0, 20) });
         Assert.Equal(Enumerable.Range(0, 6), scroll.content.GetComponentsInChildren<WidgetTests.TestItem>().Select(r => r.Index));
     }
