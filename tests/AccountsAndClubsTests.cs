@@ -86,7 +86,7 @@ public class AccountsAndClubsTests : AccountTest
         three.RegistrationPassword.text = three.RegistrationPasswordRetype.text = Password;
         three.TOS.isOn = true;
         Registration.CreateAccount();
-        Until(() => LoginManager.IsUserLoggedIn);
+        Until(() => !Registration.GetComponent<ShowHideAnimationHelper>().IsShowed);
 
         Assert.Equal("L", Info("golfer1")["dexterity"].str);
         Assert.Equal("L", LoginManager.MasterUser.Dexterity);
