@@ -99,6 +99,24 @@ public static class MainScene
         Clubs(h);
         InGame(h);
         GameSelection(h);
+        BagView(h);
+    }
+
+    /// <summary>
+    /// The bag view, hidden, with its club item template (a button to tap, hidden) and its edit
+    /// dialog (hidden once awake); the canvas's button that opens it.
+    /// </summary>
+    private static void BagView(GameUIHolder h)
+    {
+        ClubBagView bag = EngineHost.CreateSceneObject<ClubBagView>(parent: h.transform, serialized: v =>
+        {
+            ClubStatItemView item = v.GetComponentInChildren<ClubStatItemView>();
+            item.gameObject.AddComponent<Button>();
+            item.gameObject.SetActive(false);
+        });
+        bag.GetComponentInChildren<EditClubPopupView>().Hide();
+        bag.gameObject.SetActive(false);
+        AddButton(h.transform, "BagButton", bag.Show);
     }
 
     /// <summary>
@@ -152,8 +170,8 @@ public static class MainScene
     private static void PracticeSettings(GameUIHolder h)
     {
         PracticeAreaSettingsView area = h.PracticeAreaSettingsView;
-        NewButton(area.transform.Find("_mainContent"), "GreensButton", area.GreensClick);
-        NewButton(area.transform.Find("_mainContent"), "FairwaysButton", area.FairwaysClick);
+        AddButton(area.transform.Find("_mainContent"), "GreensButton", area.GreensClick);
+        AddButton(area.transform.Find("_mainContent"), "FairwaysButton", area.FairwaysClick);
         PracticeGreensSettingsView greens = h.PracticeGreensSettingsView;
         FairwaysSettingsView fairways = h.FairwaysSettingsView;
         Tabs(greens, greens.SettingsClicked, greens.PerformanceClicked, greens.Apply, greens.BackClicked);
@@ -166,8 +184,8 @@ public static class MainScene
     {
         panel.transform.Find("_settingsToggle").GetComponent<Toggle>().onValueChanged.AddListener(_ => settings());
         panel.transform.Find("_performanceToggle").GetComponent<Toggle>().onValueChanged.AddListener(_ => performance());
-        NewButton(panel.transform, "ApplyButton", apply);
-        NewButton(panel.transform, "BackButton", back);
+        AddButton(panel.transform, "ApplyButton", apply);
+        AddButton(panel.transform, "BackButton", back);
     }
 
     /// <summary>
@@ -201,9 +219,9 @@ public static class MainScene
         });
         popup.gameObject.SetActive(false);
         Link(h.ClubPopUpManager, "_clubSelectionPopup", popup);
-        NewButton(h.transform, "ClubButton", () => popup.Show(true));
+        AddButton(h.transform, "ClubButton", () => popup.Show(true));
         h.ClubDataView.gameObject.AddComponent<ShowHideAnimationHelper>();
-        NewButton(h.transform, "ClubDataButton", h.ClubDataView.gameObject.AddComponent<SlideInAndOutPanel>().Show);
+        AddButton(h.transform, "ClubDataButton", h.ClubDataView.gameObject.AddComponent<SlideInAndOutPanel>().Show);
     }
 
     /// <summary>
@@ -226,21 +244,11 @@ public static class MainScene
         Transform menu = new GameObject("GameSelection", typeof(RectTransform)).transform;
         menu.SetParent(h.transform, false);
         foreach (CGameManager.GAME_RULES_TYPE mode in System.Enum.GetValues(typeof(CGameManager.GAME_RULES_TYPE)))
-            NewButton(menu, mode.ToString(), () =>
+            AddButton(menu, mode.ToString(), () =>
             {
                 CGameSelectManager.GameSelected = mode;
                 AsyncSceneLoadingView.LoadScene("MainNew", 1f);
             });
-    }
-
-    /// <summary>
-    /// A button of the scene, its click wired to the handler.
-    /// </summary>
-    private static void NewButton(Transform parent, string name, UnityAction onClick)
-    {
-        Button button = new GameObject(name, typeof(Button)).GetComponent<Button>();
-        button.transform.SetParent(parent, false);
-        button.onClick.AddListener(onClick);
     }
 
     private static void Group(Component view, params string[] toggles)
@@ -429,6 +437,9 @@ public static class MainScene
         return child;
     }
 
+    /// <summary>
+    /// A button of the scene, its click wired to the handler.
+    /// </summary>
     private static Button AddButton(Component parent, string name, UnityAction onClick)
     {
         Button button = Child(parent.transform, name, typeof(Image), typeof(Button)).GetComponent<Button>();

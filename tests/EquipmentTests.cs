@@ -112,7 +112,7 @@ public class EquipmentTests : EngineTest
     }
 
     [Fact]
-    public void TheEditPopupReportsTheEditedClubAndKeepsABagClub()
+    public void TheEditPopupAppliesTheEditedClubAndKeepsABagClub()
     {
         UserClub club = DataEntry.GetInstance<UserClub>(1), spare = DataEntry.GetInstance<UserClub>(2);
         club.ClubName = spare.ClubName = "7i";
@@ -120,9 +120,8 @@ public class EquipmentTests : EngineTest
         club.Model = "i230";
         UserBag bag = DataEntry.GetInstance<UserBag>(1);
         bag.Clubs.Add(new UserClubInBag { Club = club, cellNum = 1 });
-        var popup = EngineHost.CreateSceneObject<EditClubPopupView>();
-        (UserClub club, string brand, string model) edited = default;
-        popup.OnClubWasEdited = (c, b, m) => edited = (c, b, m);
+        MainScene.Click(Child<Button>(CGameManager.instance.UiHolder, "BagButton"));
+        var popup = CGameManager.instance.UiHolder.GetComponentInChildren<EditClubPopupView>(true);
 
         popup.Show(club, bag);
         Assert.False(Child<Button>(popup, "_deleteClubButton").interactable);
@@ -134,7 +133,7 @@ public class EquipmentTests : EngineTest
         Assert.False(Child<Button>(popup, "_saveEditsButton").interactable);
         Child<InputField>(popup, "_clubBrandInput").Type("Acme");
         MainScene.Click(Child<Button>(popup, "_saveEditsButton"));
-        Assert.Equal((club, "Acme", "i230 Tour"), edited);
+        Assert.Equal(("Acme", "i230 Tour", true), (club.Brand, club.Model, club.IsDirty));
         Assert.False(popup.gameObject.activeSelf);
 
         popup.Show(spare, bag);
