@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Data;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -182,30 +181,5 @@ public class AccountsAndClubsTests : AccountTest
         var club = new ClubInfo(Club.GetClubInfoByName("DR")) { ClubName = "DR#2" };
         slot.EnableCompareButton(true, club, 2);
         Assert.Equal("Driver#2", Get<Text>(slot, "_clubName").text);
-    }
-
-    [Fact]
-    public void AListShorterThanItsViewsCountScrollsWithoutThrowing()
-    {
-        var prefab = new GameObject("Item", typeof(RectTransform), typeof(WidgetTests.TestItem));
-        prefab.SetActive(false);
-        var view = EngineHost.CreateSceneObject<LimitedScrollRectView>(serialized: v =>
-        {
-            ((RectTransform)v.transform).sizeDelta = new Vector2(100, 300);
-            Set(v, "_itemVerticalPrefab", prefab);
-            Set(v, "_isVertical", true);
-            Get<RectTransform>(v, "_downSpawnPoint").localPosition = new Vector3(0, -150);
-        });
-        var scroll = view.GetComponent<ScrollRect>();
-        view.Initialization(new Rows());
-        for (int i = 0; i < 30; i++)
-            scroll.OnDrag(new PointerEventData(null) { delta = new Vector2(0, 20) });
-        Assert.Equal(Enumerable.Range(0, 6), scroll.content.GetComponentsInChildren<WidgetTests.TestItem>().Select(r => r.Index));
-    }
-
-    private class Rows : IScrollRectCollection<int>
-    {
-        public int Count => 6;
-        public int GetElement(int index) => index;
     }
 }

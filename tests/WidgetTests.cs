@@ -62,12 +62,12 @@ public class WidgetTests : EngineTest
         Assert.Equal(new[] { "Yards", "Meters" }, dropdown.options.Select(o => o.text));
     }
 
-    [Fact]
-    public void ScrollViewRecyclesItsItemsAsTheContentScrolls()
+    /// <summary>A list 300 high whose items are 100 high, spawning items 150 below and above its middle.</summary>
+    static LimitedScrollRectView ScrollView()
     {
         var prefab = new GameObject("Item", typeof(RectTransform), typeof(TestItem));
         prefab.SetActive(false);
-        var view = EngineHost.CreateSceneObject<LimitedScrollRectView>(serialized: v =>
+        return EngineHost.CreateSceneObject<LimitedScrollRectView>(serialized: v =>
         {
             ((RectTransform)v.transform).sizeDelta = new Vector2(100, 300);
             Set(v, "_itemVerticalPrefab", prefab);
@@ -75,6 +75,12 @@ public class WidgetTests : EngineTest
             Get<RectTransform>(v, "_downSpawnPoint").localPosition = new Vector3(0, -150);
             Get<RectTransform>(v, "_upSpawnPoint").localPosition = new Vector3(0, 150);
         });
+    }
+
+    [Fact]
+    public void ScrollViewRecyclesItsItemsAsTheContentScrolls()
+    {
+        var view = ScrollView();
         var scroll = view.GetComponent<ScrollRect>();
         view.Initialization(new Numbers(50));
         var items = scroll.content.GetComponentsInChildren<TestItem>();
@@ -89,6 +95,17 @@ public class WidgetTests : EngineTest
         Assert.Equal(Enumerable.Range(items.Min(v => v.Index), 10), items.Select(v => v.Index).OrderBy(x => x));
         foreach (var item in items)
             Assert.Equal(-(20 + item.Index * 120f), item.transform.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void AListShorterThanItsViewsCountScrollsWithoutThrowing()
+    {
+        var view = ScrollView();
+        var scroll = view.GetComponent<ScrollRect>();
+        view.Initialization(new Numbers(6));
+        for (int i = 0; i < 30; i++)
+            scroll.OnDrag(new PointerEventData(null) { delta = new Vector2(0, 20) });
+        Assert.Equal(Enumerable.Range(0, 6), scroll.content.GetComponentsInChildren<TestItem>().Select(r => r.Index));
     }
 
     static void Set(object target, string field, object value) =>
