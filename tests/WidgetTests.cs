@@ -103,8 +103,13 @@ public class WidgetTests : EngineTest
         var view = ScrollView();
         var scroll = view.GetComponent<ScrollRect>();
         view.Initialization(new Numbers(6));
+        var thrown = new List<string>();
+        System.Action<string, string, LogType> log = (message, stack, type) => { if (type == LogType.Exception) thrown.Add(message); };
+        Debug.logMessageReceived += log;
         for (int i = 0; i < 30; i++)
             scroll.OnDrag(new PointerEventData(null) { delta = new Vector2(0, 20) });
+        Debug.logMessageReceived -= log;
+        Assert.Empty(thrown);
         Assert.Equal(Enumerable.Range(0, 6), scroll.content.GetComponentsInChildren<TestItem>().Select(r => r.Index));
     }
 
