@@ -217,7 +217,7 @@ public class BagMappingTests : EngineTest
 
     private static void OpenThePauseMenusMainMenu()
     {
-        CGameManager.instance.UiHolder.PauseMenuObj.GetComponentInChildren<PauseMenu>(true).LoadMainMenu();
+        Click(CGameManager.instance.UiHolder.PauseMenuObj.GetComponentInChildren<PauseMenu>(true), "_exitButton");
         EngineHost.RunFor(1f);
     }
 
