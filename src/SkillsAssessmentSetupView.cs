@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// Skills Assessment's setup: a distance (in the shown units) and a club for each target (a target
 /// whose distance is left empty is skipped), shots per target, best shots kept and handedness.
-/// Start sends them to the game: the first time as the setup, later as an update of the targets.
+/// Start sends them to the game: the first time as the setup, later as an update of the targets;
+/// with no target it marks the club dropdowns.
 /// </summary>
 public class SkillsAssessmentSetupView : MonoBehaviour
 {
     private const string PathToPrefab = "Prefabs/SkillsAssessment/SkillsAssessmentSetupView";
 
     [SerializeField] private InputField[] _distanceInputs;
-    [SerializeField] private Dropdown[] _clubDropdowns;
+    [SerializeField] private ClubSelectionDropdown[] _clubDropdowns;
     [SerializeField] private Slider _shotsPerTargetSlider;
     [SerializeField] private Slider _bestShotsSlider;
     [SerializeField] private Toggle _leftyToggle;
@@ -36,18 +36,11 @@ public class SkillsAssessmentSetupView : MonoBehaviour
 
     private void Awake()
     {
-        var clubNames = new List<string> { LocalizationManager.GetLocalizedString("Practice_NA") };
-        clubNames.AddRange(Club.ClubInfoList.Select(club => Club.GetLocalizedClubName(club.ClubName)));
-        foreach (var dropdown in _clubDropdowns)
-        {
-            dropdown.AddOptions(clubNames);
-        }
-
         _startButton.onClick.AddListener(OnStartClick);
     }
 
     /// <summary>
-    /// Shows the preset's settings; a club not in the catalogue shows as "N/A".
+    /// Shows the preset's settings; a club not in the catalogue shows as undefined.
     /// </summary>
     public void Init(ISkillsAssessmentGameType game, SkillsAssessmentSetupPreset preset)
     {
@@ -57,7 +50,8 @@ public class SkillsAssessmentSetupView : MonoBehaviour
         {
             var isTarget = i < preset.Distances.Count;
             _distanceInputs[i].text = isTarget ? Mathf.RoundToInt(UnitsConverter.Instance.GetDistance(preset.Distances[i])).ToString() : string.Empty;
-            _clubDropdowns[i].value = isTarget ? Club.ClubInfoList.FindIndex(club => club.UniqueId == preset.Clubs[i]) + 1 : 0;
+            var club = Club.ClubInfoList.Find(info => isTarget && info.UniqueId == preset.Clubs[i]);
+            _clubDropdowns[i].OnClubSelected(club.Equals(default(ClubInfo)) ? Club.UndefinedClubInfo : club);
         }
 
         _shotsPerTargetSlider.value = preset.ShotsPerTarget;
@@ -77,13 +71,17 @@ public class SkillsAssessmentSetupView : MonoBehaviour
         {
             if (float.TryParse(_distanceInputs[i].text, out float distance) && distance > 0)
             {
-                var club = _clubDropdowns[i].value > 0 ? Club.ClubInfoList[_clubDropdowns[i].value - 1] : Club.UndefinedClubInfo;
-                targets.Add(new SkillAssessmentTargetSetup(UnitsConverter.Instance.ConvertToYards(distance), club));
+                targets.Add(new SkillAssessmentTargetSetup(UnitsConverter.Instance.ConvertToYards(distance), _clubDropdowns[i].ClubInfo));
             }
         }
 
         if (targets.Count == 0)
         {
+            foreach (var dropdown in _clubDropdowns)
+            {
+                dropdown.ShowError(true);
+            }
+
             return;
         }
 

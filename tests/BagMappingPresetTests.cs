@@ -102,7 +102,8 @@ public class BagMappingPresetTests : AccountTest
         SkillsAssessmentSetupView sa = Object.FindObjectOfType<SkillsAssessmentSetupView>();
         for (int i = 0; i < 10; i++)
             In<InputField>(sa, $"_distanceInputs[{i}]").text = i == 0 ? "95" : "";
-        In<Dropdown>(sa, "_clubDropdowns[0]").Choose(Club.ClubInfoList.FindIndex(c => c.ClubName == "7i") + 1);
+        MainScene.Click(In<Button>(sa, "_clubDropdowns[0]"));
+        MainScene.Click(In<Button>(sa, $"_clubDropdowns[0]/_clubSelectionPanel/_ironClubButtons[{Club.IronInfos.FindIndex(c => c.ClubName == "7i")}]/_button"));
         MainScene.Click(In<Button>(sa, "_startButton"));
 
         StartApp();
@@ -117,6 +118,6 @@ public class BagMappingPresetTests : AccountTest
         StartAs("driller1", CGameManager.GAME_RULES_TYPE.SkillsAssessment);
         sa = Object.FindObjectOfType<SkillsAssessmentSetupView>();
         Assert.Equal(new[] { "95", "" }, new[] { 0, 1 }.Select(i => In<InputField>(sa, $"_distanceInputs[{i}]").text));
-        Assert.Equal("7 Iron", In<Dropdown>(sa, "_clubDropdowns[0]").captionText.text);
+        Assert.Equal("7i", In<ClubSelectionDropdown>(sa, "_clubDropdowns[0]").ClubInfo.ClubName);
     }
 }

@@ -14,12 +14,17 @@ public class SkillsAssessmentTests : EngineTest
     {
         MainScene.Build();
         Play(CGameManager.GAME_RULES_TYPE.SkillsAssessment);
+        EngineHost.Step();
     }
 
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
     private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
     private static void Click(Component root, string path) => MainScene.Click(Find<Button>(root, path));
     private static string Text(Component root, string path) => Find<Text>(root, path).text;
+
+    /// <summary>The club selection panel's button of an iron or a wedge.</summary>
+    private static string ClubButton(string club) => Club.IronInfos.FindIndex(c => c.ClubName == club) is int iron and >= 0
+        ? $"_clubSelectionPanel/_ironClubButtons[{iron}]/_button" : $"_clubSelectionPanel/_wedgeClubButtons[{Club.WedgeInfos.FindIndex(c => c.ClubName == club)}]/_button";
 
     /// <summary>Types the first targets' distances, chooses their clubs, leaves the other rows empty and presses start.</summary>
     private static void SetUp(int targets, int shots)
@@ -28,7 +33,9 @@ public class SkillsAssessmentTests : EngineTest
         for (int i = 0; i < 10; i++)
         {
             Find<InputField>(setup, $"_distanceInputs[{i}]").text = i < targets ? Targets[i].Yards.ToString() : "";
-            Find<Dropdown>(setup, $"_clubDropdowns[{i}]").Choose(i < targets ? Club.ClubInfoList.FindIndex(c => c.ClubName == Targets[i].Club) + 1 : 0);
+            ClubSelectionDropdown club = Find<ClubSelectionDropdown>(setup, $"_clubDropdowns[{i}]");
+            MainScene.Click(club.GetComponent<Button>());
+            Click(club, i < targets ? ClubButton(Targets[i].Club) : "_clubSelectionPanel/_undefinedClubButton/_button");
         }
         Find<Slider>(setup, "_shotsPerTargetSlider").value = shots;
         Click(setup, "_startButton");
@@ -152,5 +159,15 @@ public class SkillsAssessmentTests : EngineTest
         Hit(40f);
         Assert.False(View("_hit").activeSelf);
         Assert.True(View("_miss").activeSelf);
+    }
+
+    [Fact]
+    public void StartWithNoTargetShowsTheClubMarkersAndKeepsTheSetup()
+    {
+        bool Marked(int i) => Shown<SkillsAssessmentSetupView>().transform.Find($"_clubDropdowns[{i}]/_error").gameObject.activeSelf;
+        Assert.DoesNotContain(Enumerable.Range(0, 10), Marked);
+        SetUp(0, 1);
+        Assert.All(Enumerable.Range(0, 10), i => Assert.True(Marked(i)));
+        Assert.True(Shown<SkillsAssessmentSetupView>().gameObject.activeSelf);
     }
 }
