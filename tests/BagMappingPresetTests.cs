@@ -103,7 +103,7 @@ public class BagMappingPresetTests : AccountTest
         for (int i = 0; i < 10; i++)
             In<InputField>(sa, $"_distanceInputs[{i}]").text = i == 0 ? "95" : "";
         MainScene.Click(In<Button>(sa, "_clubDropdowns[0]"));
-        MainScene.Click(In<Button>(sa, $"_clubDropdowns[0]/_clubSelectionPanel/_ironClubButtons[{Club.IronInfos.FindIndex(c => c.ClubName == "7i")}]/_button"));
+        MainScene.Click(In<Button>(sa, $"_clubSelectionPanel/_ironClubButtons[{Club.IronInfos.FindIndex(c => c.ClubName == "7i")}]/_button"));
         MainScene.Click(In<Button>(sa, "_startButton"));
 
         StartApp();

@@ -35,7 +35,7 @@ public class SkillsAssessmentTests : EngineTest
             Find<InputField>(setup, $"_distanceInputs[{i}]").text = i < targets ? Targets[i].Yards.ToString() : "";
             ClubSelectionDropdown club = Find<ClubSelectionDropdown>(setup, $"_clubDropdowns[{i}]");
             MainScene.Click(club.GetComponent<Button>());
-            Click(club, i < targets ? ClubButton(Targets[i].Club) : "_clubSelectionPanel/_undefinedClubButton/_button");
+            Click(setup, i < targets ? ClubButton(Targets[i].Club) : "_clubSelectionPanel/_undefinedClubButton/_button");
         }
         Find<Slider>(setup, "_shotsPerTargetSlider").value = shots;
         Click(setup, "_startButton");
