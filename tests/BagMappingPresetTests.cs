@@ -90,7 +90,7 @@ public class BagMappingPresetTests : AccountTest
         StartAs("driller1", CGameManager.GAME_RULES_TYPE.WedgeMatrix);
         WedgeMatrixSetupView wm = Object.FindObjectOfType<WedgeMatrixSetupView>();
         ClubSelectionDropdown sand = In<ClubSelectionDropdown>(wm, "_clubDropdowns[1]");
-        sand.OnDropdownClick();
+        MainScene.Click(sand.GetComponent<Button>());
         MainScene.Click(In<Button>(sand, "_clubSelectionPanel/_undefinedClubButton/_button"));
         In<Toggle>(wm, "_swingToggles[3]").isOn = false;
         In<Toggle>(wm, "_totalToggle").isOn = false;
