@@ -318,6 +318,8 @@ public class ChallengeTests : EngineTest
         ChallengeOptions options = Shown<ChallengeOptions>();
         Click(options, "_playerSelectPanel/Multiplayer");
         Button next = Find<Button>(options, "_commonBtnsState/_nextBtn");
+        EngineHost.Step();
+        Assert.False(next.interactable);
         foreach (int player in new[] { 0, 1 })
         {
             Find<ModifiedDropdown>(options, $"_playerSelection/_playerDropdowns[{player}]").value = 1;
