@@ -102,7 +102,7 @@ public class AccountsAndClubsTests : AccountTest
         Click(Get<Button>(Get<List<ProfileItemView>>(Profiles, "_currentProfiles")[1], "_profileButton"));
         Assert.Same(friend, LoginManager.CurrentUserData);
 
-        TFlightData flight = EquipmentTests.Fly(45f, 16f, 7000f);
+        TFlightData flight = Fly(45f, 16f, 7000f);
         Assert.Same(friend, DataEntry.GetInstance<Shot>(flight.esnShotId).Activity.User);
     }
 

@@ -38,10 +38,7 @@ public class BagMappingTests : EngineTest
     /// <summary>A shot as the device reports it (m/s, degrees, rpm), watched until the next one is awaited.</summary>
     private static void Hit(float metresPerSecond, float launch, float backSpin, float sideSpin = 0f)
     {
-        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
-            new RIPESpinParamsType { backSpin = -backSpin, sideSpin = sideSpin }, new RIPEFlightParamsType());
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        Fly(metresPerSecond, launch, backSpin, sideSpin);
         EngineHost.Step();
     }
 

@@ -88,7 +88,7 @@ public class BagSyncTests : AccountTest
         var driver = popup.GetComponentsInChildren<UserClubSelectionItem>().First(i => i.ClubInfo.ClubName == "DR");
         MainScene.Click(driver.ClubToggle.GetComponent<Button>());
 
-        ClubInfo club = EquipmentTests.Fly(67.1f, 11f, 2700f).ClubInfo;
+        ClubInfo club = Fly(67.1f, 11f, 2700f).ClubInfo;
         Assert.Equal(("DR", "Cobra", "Aerojet"), (club.ClubName, club.ClubBrand, club.ClubModel));
         Assert.NotEqual(0, club.UserClubId);
     }

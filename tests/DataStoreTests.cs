@@ -65,18 +65,6 @@ public class DataStoreTests : AccountTest
         Assert.Null(DataEntry.DeserializeUserFromData(new JSONObject("{}"), 0));
     }
 
-    /// <summary>A shot measured by the device (m/s, degrees, rpm), flown until the ball is back on the tee.</summary>
-    static TFlightData Fly(float metresPerSecond, float launch, float backSpin, float sideSpin)
-    {
-        SecurityWrapperService.Instance.MakeTestShot(
-            new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
-            new RIPESpinParamsType { backSpin = -backSpin, sideSpin = sideSpin },
-            new RIPEFlightParamsType());
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
-        return CFlightDataStorage.instance.GetMostRecentFlight();
-    }
-
     [Fact]
     public void ShotsOfTheSessionAreSavedToTheCurrentActivityAndADeleteIsKeptWhileAUserIsLoggedIn()
     {

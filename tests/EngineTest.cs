@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using DalviRelWrapper;
+using Security;
 using UnityEngine;
 using Xunit;
 
@@ -32,5 +34,15 @@ public abstract class EngineTest : IDisposable
         CGameManager game = CGameManager.instance;
         MainScene.Click(game.UiHolder.transform.Find("GameSelection/" + mode).GetComponent<UnityEngine.UI.Button>());
         Assert.True(EngineHost.RunUntil(() => CGameManager.instance != game && CGameManager.instance.gameState == CGameManager.GAMESTATE.RUNNING));
+    }
+
+    /// <summary>A shot measured by the device (m/s, degrees, rpm; back spin given positive), flown until the next shot is awaited.</summary>
+    protected static TFlightData Fly(float metresPerSecond, float launch, float backSpin, float sideSpin = 0f)
+    {
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
+            new RIPESpinParamsType { backSpin = -backSpin, sideSpin = sideSpin }, new RIPEFlightParamsType());
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
+        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
+        return CFlightDataStorage.instance.GetMostRecentFlight();
     }
 }

@@ -32,15 +32,6 @@ public class EquipmentTests : EngineTest
         return popup;
     }
 
-    internal static TFlightData Fly(float metresPerSecond, float launch, float backSpin)
-    {
-        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = metresPerSecond, launchAngle = launch },
-            new RIPESpinParamsType { backSpin = -backSpin }, new RIPEFlightParamsType());
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
-        return CFlightDataStorage.instance.GetMostRecentFlight();
-    }
-
     [Fact]
     public void TheChosenClubIsOnTheNextShotAndCompareIsRefused()
     {

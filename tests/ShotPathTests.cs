@@ -26,14 +26,6 @@ public class ShotPathTests : EngineTest
             new RIPEFlightParamsType());
     }
 
-    private static TFlightData Fly(float metresPerSecond, float launch, float backSpin, float sideSpin = 0f)
-    {
-        MakeShot(metresPerSecond, launch, backSpin, sideSpin);
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.WATCH_SHOT, 100));
-        Assert.True(EngineHost.RunUntil(() => CGameManager.instance.gameSubState == CGameManager.GAME_SUBSTATE.TAKE_SHOT));
-        return CFlightDataStorage.instance.GetMostRecentFlight();
-    }
-
     [Fact]
     public void MeasuredShotsFlyWithBallFlightPhysicsAndAreStored()
     {
