@@ -12,45 +12,24 @@ using UnityEngine.UI.Modified;
 using Xunit;
 
 /// <summary>The challenges chosen as the main scene starts: options, turns, scores, leaderboards, export, exit.</summary>
-public class ChallengeTests : EngineTest
+public class ChallengeTests : AccountTest
 {
-    private readonly Server.StandInServer _server = new Server.StandInServer();
-
-    public override void Dispose()
-    {
-        LoginManager.LogOut();
-        _server.Dispose();
-        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", null);
-        base.Dispose();
-    }
-
-    private static void Until(Func<bool> condition) => Assert.True(EngineHost.RunUntil(condition));
-
     private static T Find<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
     private static T Shown<T>() where T : Component => Object.FindObjectOfType<T>();
     private static string Text(Component root, string path) => Find<Text>(root, path).text;
     private static void Click(Component root, string path) => MainScene.Click(Find<Button>(root, path));
 
-    /// <summary>The challenge chosen from the main scene; the player logs in first if given.</summary>
+    /// <summary>The challenge chosen from the main scene; the player logs in from the login panel first if given.</summary>
     private void Open(CGameManager.GAME_RULES_TYPE rules, string player = null)
     {
-        MainScene.Build();
+        BuildScene();
         if (player != null)
+        {
+            CreateAccount(player, player + "@example.com");
             LogIn(player);
+        }
         Play(rules);
         EngineHost.Step();
-    }
-
-    private void LogIn(string player)
-    {
-        _server.Start(0);
-        Environment.SetEnvironmentVariable("GOLF_SERVER_URL", _server.BaseUrl);
-        _server.Handle("CreateAccount", new Dictionary<string, string> { ["username"] = player, ["nickname"] = player, ["hashed_pw"] = LoginManager.CreatePasswordHash("pw"), ["email"] = player + "@example.com", ["dexterity"] = "R" });
-        bool done = false;
-        LoginManager.OnUserLogInComplete += () => done = true;
-        Until(() => LoginManager.IsInternetAvailable);
-        LoginManager.AuthenticateUser(player, "pw", false);
-        Until(() => done);
     }
 
     /// <summary>Start on the last options page; then the game waits for the first shot.</summary>
