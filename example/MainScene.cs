@@ -164,7 +164,7 @@ public static class MainScene
     }
 
     /// <summary>
-    /// The practice settings' buttons: greens or fairways; each panel's settings and performance tabs, its apply and
+    /// The practice settings' buttons: greens or fairways, close; each panel's settings and performance tabs, its apply and
     /// back; the fairways' difficulty and layout toggles showing the distance slider for a layout that has one.
     /// </summary>
     private static void PracticeSettings(GameUIHolder h)
@@ -172,6 +172,7 @@ public static class MainScene
         PracticeAreaSettingsView area = h.PracticeAreaSettingsView;
         AddButton(area.transform.Find("_mainContent"), "GreensButton", area.GreensClick);
         AddButton(area.transform.Find("_mainContent"), "FairwaysButton", area.FairwaysClick);
+        AddButton(area, "CloseButton", () => area.Show(false));
         PracticeGreensSettingsView greens = h.PracticeGreensSettingsView;
         FairwaysSettingsView fairways = h.FairwaysSettingsView;
         Tabs(greens, greens.SettingsClicked, greens.PerformanceClicked, greens.Apply, greens.BackClicked);
@@ -314,6 +315,8 @@ public static class MainScene
             Filled<Button>(v._regScreen2, "_backBtn").onClick.AddListener(v.MoveBackward);
             Filled<Button>(v._regScreen3, "_backBtn").onClick.AddListener(v.MoveBackward);
             AddButton(v._forgot_screen1, "ResetButton", v.ResetPassword);
+            v.ExitBtn.AddComponent<Button>().onClick.AddListener(v.UICALL_CancelForgotPassword);
+            AddButton(v.EmailIsNotUniquePopup.transform, "CloseButton", () => v.EmailIsNotUniquePopup.SetActive(false));
             v._regScreen2.Country.onValueChanged.AddListener(v._regScreen2.CountryValueChange);
             v._regScreen2.State.onValueChanged.AddListener(v._regScreen2.StateValueChange);
             Hide(v, "_regScreen1", "_regScreen2", "_regScreen3", "_forgot_screen1", "_forgot_screen2", "NoConnectionScreen", "EmailIsNotUniquePopup", "Loading", "CreateAccountError");
@@ -360,7 +363,7 @@ public static class MainScene
     /// <summary>
     /// The statistics window (hidden): its count and hours labels, the y axis, the date panel's text, the graph's
     /// line, the three activity toggles in one group (overall on) and the week/month slider, each redrawing the
-    /// graph; the canvas's button that opens it.
+    /// graph; its close button and the canvas's button that opens it.
     /// </summary>
     private static void Statistics(GameUIHolder h)
     {
@@ -377,11 +380,12 @@ public static class MainScene
                 toggle.onValueChanged.AddListener(_ => s.OpenStats());
         });
         AddButton(h, "StatisticsButton", () => stats.ShowWindow(true));
+        AddButton(stats, "CloseButton", () => stats.ShowWindow(false));
     }
 
     /// <summary>
-    /// The shot-history export view (hidden): its format switch, a slider flipped by a click trigger, and its Export
-    /// button; the canvas's button that opens it for the current activity's shots.
+    /// The shot-history export view (hidden): its format switch, a slider flipped by a click trigger, its Export
+    /// and close buttons; the canvas's button that opens it for the current activity's shots.
     /// </summary>
     private static void ShotsExport(GameUIHolder h)
     {
@@ -389,6 +393,7 @@ public static class MainScene
         {
             Filled<Slider>(v, "_exportTypeToggle").gameObject.AddComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
             AddButton(v, "ExportButton", v.StartExport);
+            AddButton(v, "CloseButton", () => v.gameObject.SetActive(false));
             v.gameObject.SetActive(false);
         });
         AddButton(h, "ExportShotsButton", export.ShowCurrentActivity);

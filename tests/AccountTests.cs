@@ -13,6 +13,7 @@ public class AccountTests : AccountTest
     [Fact]
     public void AnAccountRegisteredOnTheThreeScreensLogsInAndIsRememberedAtTheNextStart()
     {
+        CreateAccount("bo", "bo@example.com");
         BuildScene();
         var (one, two, three) = (Registration._regScreen1, Registration._regScreen2, Registration._regScreen3);
         Click(SceneButton("RegisterButton", Login));
@@ -30,6 +31,12 @@ public class AccountTests : AccountTest
         Assert.True(Get<GameObject>(one, "_fNameError").activeSelf);
         Assert.False(Get<GameObject>(one, "_emailError").activeSelf);
         one.FirstName.text = "Ann";
+        one.Email.text = "bo@example.com";
+        Click(Get<Button>(one, "_continueBtn"));
+        Until(() => Registration.EmailIsNotUniquePopup.activeSelf);
+        Click(SceneButton("CloseButton", Registration.EmailIsNotUniquePopup.transform));
+        Assert.False(Registration.EmailIsNotUniquePopup.activeSelf);
+        one.Email.text = "ann@example.com";
         Click(Get<Button>(one, "_continueBtn"));
         Until(() => two.Country.options.Count > 1);
 
@@ -92,6 +99,8 @@ public class AccountTests : AccountTest
         Until(() => Registration._forgot_screen2.gameObject.activeSelf);
         Assert.Equal("bo@example.com", Registration._forgot_screen2.PasswordSentLabel.text);
         Assert.Equal("golfer2", Assert.Single(Server.ResetRequests).UserName);
+        Click(Registration.ExitBtn.GetComponent<Button>());
+        Assert.False(Registration.GetComponent<ShowHideAnimationHelper>().IsShowed || Registration._forgot_screen2.gameObject.activeSelf);
     }
 
     [Fact]

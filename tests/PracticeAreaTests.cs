@@ -86,6 +86,8 @@ public class PracticeAreaTests : AccountTest
         Assert.Equal((101, 201), (sub.TypeId, sub.SubTypeId));
         Assert.Equal("EASY 1", Text(Ui.PracticeAreaHudView, "FieldNameLabel"));
         Assert.Equal(GrassManager.GrassType.GRASS_TYPE_GREEN, GrassManager.instance.CurrentGrassType);
+        MainScene.Click(Find<Button>(Ui.PracticeAreaSettingsView, "CloseButton"));
+        Assert.False(Ui.PracticeAreaSettingsView.gameObject.activeSelf);
 
         // 100 yd and 122 yd stop on the 50 m target at 120 yd; 181 yd is beyond it.
         Hit(35f);

@@ -85,6 +85,8 @@ public class StatsAndExportTests : AccountTest
         var months = Enumerable.Range(0, 8).Select(i => MonthStart.AddMonths(-i)).ToArray();
         Assert.Equal(months.Select(m => played.Count(d => d.Year == m.Year && d.Month == m.Month)), Plotted(stats));
         Assert.Equal(months[7].ToString("MMM yyyy", CultureInfo.InvariantCulture), stats.DateInfoPanels[7].GetComponentInChildren<Text>().text);
+        Click(SceneButton("CloseButton", stats));
+        Assert.False(stats.GetComponent<ShowHideAnimationHelper>().IsShowed);
     }
 
     [Fact]
@@ -141,6 +143,9 @@ public class StatsAndExportTests : AccountTest
 
         Click(SceneButton("ExportShotsButton"));
         var view = UnityEngine.Object.FindObjectOfType<ShotsHistoryExportView>();
+        Click(SceneButton("CloseButton", view));
+        Assert.False(view.gameObject.activeSelf);
+        Click(SceneButton("ExportShotsButton"));
         Part<EventTrigger>(view, "_exportTypeToggle").OnPointerClick(new PointerEventData(null));
         Part<InputField>(view, "_notesInput").Type("windy, wet");
         Click(SceneButton("ExportButton", view));
