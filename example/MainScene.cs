@@ -122,7 +122,7 @@ public static class MainScene
     /// <summary>
     /// The practice area: the HUD's animator and buttons; the range's dog-leg target mesh and the green target's
     /// pin on the tee's line; the settings window (hidden) whose greens and fairways panels the holder
-    /// hands out, each with its toggle groups, distance slider and performance list.
+    /// hands out, each with its toggle groups, distance slider and performance list (its row templates' target icons off).
     /// </summary>
     private static void PracticeArea(GameUIHolder h)
     {
@@ -158,6 +158,9 @@ public static class MainScene
             PerformanceView list = Part<PerformanceView>(panel, "_performanceContent");
             Part<PracticeAreaPerformanceItemView>(list, "_itemViewPrefab");
             Part<PracticeGreensPerformanceShotItem>(Part<PracticeGreensPerformanceItemRandom>(list, "_itemViewRandomPrefab"), "_shotItemPrefab");
+            foreach (Transform icon in list.GetComponentsInChildren<Transform>(true))
+                if (icon.name.Contains("TargetIcons["))
+                    icon.gameObject.SetActive(false);
             panel.gameObject.SetActive(false);
         }
         area.gameObject.SetActive(false);
@@ -165,7 +168,8 @@ public static class MainScene
 
     /// <summary>
     /// The practice settings' buttons: greens or fairways; each panel's settings and performance tabs, its apply and
-    /// back; the fairways' difficulty and layout toggles showing the distance slider for a layout that has one.
+    /// back; the greens' range choosers (hidden with the range mode's content), each opening its slider, its label
+    /// following it; the fairways' difficulty and layout toggles showing the distance slider for a layout that has one.
     /// </summary>
     private static void PracticeSettings(GameUIHolder h)
     {
@@ -176,6 +180,18 @@ public static class MainScene
         FairwaysSettingsView fairways = h.FairwaysSettingsView;
         Tabs(greens, greens.SettingsClicked, greens.PerformanceClicked, greens.Apply, greens.BackClicked);
         Tabs(fairways, fairways.SettingsClicked, fairways.PerformanceClicked, fairways.Apply, fairways.BackClicked);
+        Transform randomizer = greens.transform.Find("_randomizerContent");
+        foreach (DistanceSelectionDropdown chooser in new[] { Filled<DistanceSelectionDropdown>(greens, "_minDistance"), Filled<DistanceSelectionDropdown>(greens, "_maxDistance") })
+        {
+            chooser.transform.SetParent(randomizer, false);
+            chooser.gameObject.AddComponent<Image>();
+            chooser.gameObject.AddComponent<Button>().onClick.AddListener(chooser.OnDropdownClick);
+            Filled<Slider>(chooser, "_distanceSlider").onValueChanged.AddListener(_ => chooser.OnDistanceValueChanged());
+            foreach (string part in new[] { "_distanceSlider", "_distanceValue", "_minusBtnEvTrigger", "_plusBtnEvTrigger" })
+                chooser.transform.Find(part).SetParent(chooser.transform.Find("_distanceSelection"), false);
+            Hide(chooser, "_distanceSelection");
+        }
+        randomizer.gameObject.SetActive(false);
         foreach (string toggle in new[] { "_easyTab", "_mediumTab", "_hardTab", "_easy1", "_easy2", "_easy3", "_med1", "_med2", "_med3", "_hard1", "_hard2", "_hard3" })
             fairways.transform.Find(toggle + "Toggle").GetComponent<Toggle>().onValueChanged.AddListener(_ => fairways.UpdateDistanceSliderVisiblity());
     }
@@ -317,7 +333,12 @@ public static class MainScene
             v._regScreen2.Country.onValueChanged.AddListener(v._regScreen2.CountryValueChange);
             v._regScreen2.State.onValueChanged.AddListener(v._regScreen2.StateValueChange);
             Hide(v, "_regScreen1", "_regScreen2", "_regScreen3", "_forgot_screen1", "_forgot_screen2", "NoConnectionScreen", "EmailIsNotUniquePopup", "Loading", "CreateAccountError");
-            EngineHost.CreateSceneObject<PageControl>("TermsPager", v._regScreen3.transform, serialized: p => Link(p, "_pageWidth", 1000f));
+            EngineHost.CreateSceneObject<PageControl>("TermsPager", v._regScreen3.transform, serialized: p =>
+            {
+                Link(p, "_pageWidth", 1000f);
+                Link(p, "_activeColor", Color.white);
+                Link(p, "_inactiveColor", Color.gray);
+            });
         });
         EngineHost.CreateSceneObject<CreateProfileNameView>(serialized: v => v.gameObject.SetActive(false));
         UserListView users = Window<UserListView>(v =>
@@ -330,6 +351,9 @@ public static class MainScene
             Link(picker, "_colorSettings", Resources.Load<ColorSettings>("Configs/ScriptableObjects/ColorSettings"));
             Hide(picker, "_colorItemView");
             Hide(picker.transform.parent, "_colorPickerView", "_editProfileNameView");
+            ColorBlock error = ColorBlock.defaultColorBlock;
+            error.normalColor = error.highlightedColor = error.selectedColor = Color.red;
+            Link(Filled<AddUserDialogView>(v, "_addUserDialog"), "_errorInputColors", error);
             Hide(v, "_editUserDialog", "_addUserDialog");
         });
         EngineHost.CreateSceneObject<ProfileSelectionView>(serialized: v =>
@@ -338,6 +362,8 @@ public static class MainScene
             EnterPasswordView password = Filled<EnterPasswordView>(v, "_enterPasswordView");
             password.gameObject.AddComponent<ShowHideAnimationHelper>();
             Hide(password, "_waitPanel");
+            foreach (string part in new[] { "_profilesScrollRect", "_profileItemView", "_addUserButton" })
+                v.transform.Find(part).SetParent(v.transform.Find("_BGGameObject"), false);
             Hide(v, "_BGGameObject", "_BlurEffectGameObject", "_blockPanel", "_notLoggedErrorText");
         });
         LoginScreenView login = Window<LoginScreenView>(v =>

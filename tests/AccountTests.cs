@@ -42,6 +42,8 @@ public class AccountTests : AccountTest
         two.Zip.text = "45500";
         Click(Get<Button>(two, "_continueBtn"));
         Assert.True(three.gameObject.activeSelf);
+        var pager = three.GetComponentInChildren<PageControl>();
+        Assert.Equal((Color.white, Color.gray), (Get<Image>(pager, "_firstPageIndicator").color, Get<Image>(pager, "_secondPageIndicator").color));
 
         three.ProfileNameInput.text = "golfer1";
         three.RegistrationPassword.text = three.RegistrationPasswordRetype.text = Password;
@@ -120,6 +122,8 @@ public class AccountTests : AccountTest
         Assert.Same(friend, LoginManager.CurrentUserData);
         Assert.True(Get<GameObject>(cards[1], "_activeLabel").activeSelf);
         Assert.False(Get<GameObject>(cards[0], "_activeLabel").activeSelf);
+        EngineHost.RunFor(1f);
+        Assert.False(cards[0].gameObject.activeInHierarchy || Get<Button>(Profiles, "_addUserButton").isActiveAndEnabled);
 
         Click(SceneButton("PlayersButton"));
         EngineHost.Step();
@@ -172,12 +176,15 @@ public class AccountTests : AccountTest
         CreateAccount("golfer1", "ann@example.com");
         BuildScene();
         Submit("Ann@Example.com", Password);
-        Until(() => LoginManager.IsUserLoggedIn);
+        Until(() => Object.FindObjectOfType<CreateProfileNameView>() != null);
+        Click(Get<Button>(Object.FindObjectOfType<CreateProfileNameView>(), "_saveButton"));
 
         Click(Get<Button>(Profiles, "_addUserButton"));
         var add = Get<AddUserDialogView>(Users, "_addUserDialog");
         EngineHost.Step();
         Get<InputField>(add, "_nameInputField").text = "ann@example.com";
+        Click(Get<Button>(add, "_loginButton"));
+        Assert.Equal(Color.red, Get<InputField>(add, "_passwordInputField").colors.normalColor);
         Get<InputField>(add, "_passwordInputField").text = Password;
         Click(Get<Button>(add, "_loginButton"));
         EngineHost.RunFor(1f);

@@ -106,9 +106,12 @@ public class PracticeAreaTests : AccountTest
     {
         LogInOnTheRange();
         PracticeGreensSettingsView view = OpenGreens("_hard", "_hard3Toggle");
+        Assert.False(view.transform.Find("_randomizerContent").gameObject.activeSelf);
         MainScene.Click(Find<Button>(view, "_switchModeButton"));
-        Find<Slider>(view, "_minDistance/_distanceSlider").value = 150f;
-        Find<Slider>(view, "_maxDistance/_distanceSlider").value = 100f;
+        MainScene.Click(Find<Button>(view, "_randomizerContent/_minDistance"));
+        Find<Slider>(view, "_randomizerContent/_minDistance/_distanceSelection/_distanceSlider").value = 150f;
+        Assert.Equal("150", Text(view, "_randomizerContent/_minDistance/_selectedDistance"));
+        Find<Slider>(view, "_randomizerContent/_maxDistance/_distanceSelection/_distanceSlider").value = 100f;
         Apply(view);
         Assert.Equal((209, 100f, 150f), (Current.SubTypeId, Current.MinTargetDistance, Current.MaxTargetDistance));
 
@@ -254,6 +257,7 @@ public class PracticeAreaTests : AccountTest
         PerformanceView list = Find<PerformanceView>(view, "_performanceContent");
         Assert.True(list.gameObject.activeSelf);
         var rows = list.GetComponentsInChildren<PracticeAreaPerformanceItemView>();
+        Assert.Equal(Enumerable.Repeat("PGTargetIcons[0]", 3), list.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => n.Contains("TargetIcons[")));
         Assert.Equal(new[] { "CLUB: 7 Iron 2 1 50 120 yd", "CLUB: Pitching Wedge 1 1 100 120 yd" },
             rows.Select(r => string.Join(" ", new[] { "ClubLabel", "ShotsLabel", "HitsLabel", "AccuracyLabel", "DistanceLabel" }.Select(l => Text(r, l)))));
         PracticeGreensPerformanceItemRandom random = list.GetComponentsInChildren<PracticeGreensPerformanceItemRandom>().Single();
