@@ -209,7 +209,13 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
 
     public void SetupUpdated(List<BagMappingPointSetup> pointSetups, bool isLefty)
     {
-        // Changes the clubs mid-game, then refreshes the panel, active club and HUD to match.
+        // Changes the clubs mid-game, then refreshes the panel, active club and HUD to match. A
+        // club set to N/A drops a point: the played clubs are locked, so the unplayed points take
+        // the clubs left.
+        while (PointSetups.Count > pointSetups.Count)
+        {
+            PointSetups.RemoveAt(PointSetups.Count - 1);
+        }
         GameData.UpdateSetup(pointSetups);
 
         if (MembershipManager.GetAccess(STSWMMSFeatureFlagType.Settings_GolferOrientation))
@@ -274,6 +280,8 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
     {
         get { return currentPoint == GameData.Points.Count - 1; }
     }
+
+    protected override bool IsSetupShown => _bagMappingSetupView != null && _bagMappingSetupView.gameObject.activeSelf;
 
     protected override void SaveCurrentSetups()
     {
@@ -402,6 +410,8 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
         {
             _resultsView.Show(false);
         }
+
+        _pointInfoView.gameObject.SetActive(false);
 
         base.ExitGame();
     }

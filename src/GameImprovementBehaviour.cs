@@ -41,11 +41,12 @@ public abstract class GameImprovementBehaviour : BaseGameBehaviour, IGameImprove
     }
 
     /// <summary>
-    /// A shot counts only between the setup and the game's end, while the point is not full.
+    /// A shot counts only between the setup and the game's end, while the setup is closed and the
+    /// point is not full.
     /// </summary>
     private bool IsShotAwaited
     {
-        get { return setupCompleted && !_isGameCompleted && currentShot <= maxShotsPerPoint; }
+        get { return setupCompleted && !IsSetupShown && !_isGameCompleted && currentShot <= maxShotsPerPoint; }
     }
 
     /// <summary>
@@ -206,6 +207,7 @@ public abstract class GameImprovementBehaviour : BaseGameBehaviour, IGameImprove
     }
 
     protected abstract bool IsCurrentTargetTheLastOne { get; }
+    protected abstract bool IsSetupShown { get; }
     protected abstract string NewGameButtonName { get; }
     protected abstract string RestartGameButtonName { get; }
     protected abstract void ShotStarted();

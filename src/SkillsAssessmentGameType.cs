@@ -220,10 +220,12 @@ public class SkillsAssessmentGameType : GameImprovementBehaviour, ISkillsAssessm
     {
         _setupView.Show(false);
         CGameManager.instance.UiHolder.HitMissView.HideAll();
+        CleanupPrevPoint();
         base.ExitGame();
     }
 
     protected override bool IsCurrentTargetTheLastOne => currentPoint == _gameData.Targets.Count - 1;
+    protected override bool IsSetupShown => _setupView != null && _setupView.gameObject.activeSelf;
     protected override string NewGameButtonName => NewGameButtonNameString;
     protected override string RestartGameButtonName => RestartGameButtonNameString;
 

@@ -182,6 +182,8 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
         get { return currentPoint == PointSetups.Count - 1 && ActivePoint.IsLastSwing; }
     }
 
+    protected override bool IsSetupShown => _setupView != null && _setupView.gameObject.activeSelf;
+
     /// <summary>
     /// A logged-in player's confirmed setup is kept with the player and offered at the next start.
     /// </summary>
@@ -287,6 +289,7 @@ public class WedgeMatrixGameType : GameImprovementBehaviour, IWedgeMatrixGameTyp
     {
         _setupView?.Show(false);
         _resultsView?.Show(false);
+        _pointInfoView.gameObject.SetActive(false);
         base.ExitGame();
     }
 

@@ -185,6 +185,23 @@ public class BagMappingTests : EngineTest
     }
 
     [Fact]
+    public void TheReopenedSetupTakesNoShotAndDropsAnUnplayedClub()
+    {
+        SetUp(Irons, 1, 1, 10f, 2f);
+        Hit(50f, 18f, 7000f);
+        Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
+        Find<MultipleImageButton>(CGameManager.instance.UiHolder.BagMappingHudView, "_settingsButton").OnPointerClick(new PointerEventData(null));
+        SecurityWrapperService.Instance.MakeTestShot(new RIPESpeedParamsType { totalSpeed = 52f, launchAngle = 16f },
+            new RIPESpinParamsType { backSpin = -6200f }, new RIPEFlightParamsType());
+        EngineHost.RunFor(1f);
+        Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+
+        Find<Dropdown>(Shown<BagMappingSetupView>(), "_clubDropdowns[1]").Choose(0);
+        Click(Shown<BagMappingSetupView>(), "_startButton");
+        Assert.Equal("CLUB 2 OF 2: 5 Iron", Text(Shown<BagMappingPointInfoView>(), "_pointInfoLine"));
+    }
+
+    [Fact]
     public void TheExitPopupRepeatsTheGameOrLeavesBagMapping()
     {
         SetUp(new[] { "PW", "9i" }, 1, 1, 10f, 2f);
@@ -208,6 +225,7 @@ public class BagMappingTests : EngineTest
         EngineHost.Step();
         Assert.Equal(CGameManager.GAME_RULES_TYPE.Practice, CGameManager.instance.currentGameType);
         Assert.Null(Shown<BagMappingResultsView>());
+        Assert.Null(Shown<BagMappingPointInfoView>());
         Hit(40f, 24f, 8500f);
         Assert.Equal(5, CFlightDataStorage.instance.ShotsCount);
     }

@@ -121,6 +121,13 @@ public class SkillsAssessmentTests : EngineTest
         Hit(45f);
         Click(Popup(1), "_proceedButton");
         AssertTarget(1);
+
+        // The pause menu's main menu leads to the exit popup, whose exit takes the green away.
+        Click(CGameManager.instance.UiHolder.PauseMenuObj.GetComponentInChildren<PauseMenu>(true), "_exitButton");
+        EngineHost.RunFor(1f);
+        Click(Shown<GameExitPanelView>(), "_exitButton");
+        EngineHost.Step();
+        Assert.Null(Shown<PracticeGreensTargetView>());
     }
 
     [Fact]

@@ -191,5 +191,7 @@ public class WedgeMatrixTests : EngineTest
         Hit(38f, 26f, 9000f);
         Click(Shown<WedgeMatrixResultsView>(), "CloseButton");
         Assert.Equal("REPEAT WEDGE MATRIX", Text(Shown<GameExitPanelView>(), "_repeatGameButton/Label"));
+        Click(Shown<GameExitPanelView>(), "_exitButton");
+        Assert.Null(Shown<WedgeMatrixPointInfoView>());
     }
 }
