@@ -18,6 +18,7 @@ public class SwingSelectionPanel: MonoBehaviour
 
     private void SwingSelected(SwingTypes swing)
     {
+        gameObject.SetActive(false);
         OnSwingSelected?.Invoke(swing);
     }
 

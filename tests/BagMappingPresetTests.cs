@@ -91,6 +91,7 @@ public class BagMappingPresetTests : AccountTest
         WedgeMatrixSetupView wm = Object.FindObjectOfType<WedgeMatrixSetupView>();
         ClubSelectionDropdown sand = In<ClubSelectionDropdown>(wm, "_clubDropdowns[1]");
         MainScene.Click(sand.GetComponent<Button>());
+        EngineHost.Step();
         MainScene.Click(In<Button>(sand, "_clubSelectionPanel/_undefinedClubButton/_button"));
         In<Toggle>(wm, "_swingToggles[3]").isOn = false;
         In<Toggle>(wm, "_totalToggle").isOn = false;
@@ -103,6 +104,7 @@ public class BagMappingPresetTests : AccountTest
         for (int i = 0; i < 10; i++)
             In<InputField>(sa, $"_distanceInputs[{i}]").text = i == 0 ? "95" : "";
         MainScene.Click(In<Button>(sa, "_clubDropdowns[0]"));
+        EngineHost.Step();
         MainScene.Click(In<Button>(sa, $"_clubSelectionPanel/_ironClubButtons[{Club.IronInfos.FindIndex(c => c.ClubName == "7i")}]/_button"));
         MainScene.Click(In<Button>(sa, "_startButton"));
 

@@ -35,6 +35,7 @@ public class SkillsAssessmentTests : EngineTest
             Find<InputField>(setup, $"_distanceInputs[{i}]").text = i < targets ? Targets[i].Yards.ToString() : "";
             ClubSelectionDropdown club = Find<ClubSelectionDropdown>(setup, $"_clubDropdowns[{i}]");
             MainScene.Click(club.GetComponent<Button>());
+            EngineHost.Step();
             Click(setup, i < targets ? ClubButton(Targets[i].Club) : "_clubSelectionPanel/_undefinedClubButton/_button");
         }
         Find<Slider>(setup, "_shotsPerTargetSlider").value = shots;
@@ -166,6 +167,7 @@ public class SkillsAssessmentTests : EngineTest
     {
         bool Marked(int i) => Shown<SkillsAssessmentSetupView>().transform.Find($"_clubDropdowns[{i}]/_error").gameObject.activeSelf;
         Assert.DoesNotContain(Enumerable.Range(0, 10), Marked);
+        Assert.False(Shown<SkillsAssessmentSetupView>().transform.Find("_clubSelectionPanel").gameObject.activeSelf);
         SetUp(0, 1);
         Assert.All(Enumerable.Range(0, 10), i => Assert.True(Marked(i)));
         Assert.True(Shown<SkillsAssessmentSetupView>().gameObject.activeSelf);

@@ -30,10 +30,12 @@ public class WedgeMatrixTests : EngineTest
         {
             ClubSelectionDropdown club = Find<ClubSelectionDropdown>(setup, $"_clubDropdowns[{i}]");
             MainScene.Click(club.GetComponent<Button>());
+            EngineHost.Step();
             Click(club, i < clubs.Length ? $"_clubSelectionPanel/_wedgeClubButtons[{Club.WedgeInfos.FindIndex(c => c.ClubName == clubs[i])}]/_button" : "_clubSelectionPanel/_undefinedClubButton/_button");
             Find<Toggle>(setup, $"_swingToggles[{i}]").isOn = i < swings.Length;
             SwingSelectionDropdown swing = Find<SwingSelectionDropdown>(setup, $"_swingDropdowns[{i}]");
             MainScene.Click(swing.GetComponent<Button>());
+            EngineHost.Step();
             Click(swing, $"_selectionPanel/_swingButtons[{(i < swings.Length ? (int)swings[i] : 0)}]/_button");
         }
         Find<Slider>(setup, "_shotsPerPointSlider").value = shots;
@@ -54,6 +56,9 @@ public class WedgeMatrixTests : EngineTest
     public void TwoWedgesOfTwoSwingsKeepTheBestShotsOfEachPointAndShowTheirResultsByCarryOrTotal()
     {
         WedgeMatrixSetupView setup = Shown<WedgeMatrixSetupView>();
+        // The pickers' panels open hidden and close again after a pick.
+        bool PanelShown() => setup.GetComponentsInChildren<MonoBehaviour>(true).Any(c => (c is ClubSelectionPanel || c is SwingSelectionPanel) && c.gameObject.activeSelf);
+        Assert.False(PanelShown());
         Assert.Equal(new[] { "LW", "SW", "GW", "PW" }, Enumerable.Range(0, 4).Select(i => Find<ClubSelectionDropdown>(setup, $"_clubDropdowns[{i}]").ClubInfo.ClubName));
         Assert.Equal(new SwingTypes?[] { SwingTypes.OneQuarter, SwingTypes.Half, SwingTypes.ThreeQuarters, SwingTypes.Full },
             Enumerable.Range(0, 4).Select(i => Find<SwingSelectionDropdown>(setup, $"_swingDropdowns[{i}]").SwingType));
@@ -61,6 +66,7 @@ public class WedgeMatrixTests : EngineTest
 
         // The pitching wedge's full swing carries shorter than the sand wedge's and rolls further.
         SetUp(new[] { "SW", "PW" }, new[] { SwingTypes.Half, SwingTypes.Full }, 3, 2);
+        Assert.False(PanelShown());
         WedgeMatrixPointInfoView info = Shown<WedgeMatrixPointInfoView>();
         float[][] shots = { new[] { 25f, 30f, 9000f }, new[] { 40f, 30f, 10000f }, new[] { 28f, 18f, 2500f }, new[] { 40f, 14f, 3000f } };
         for (int p = 0; p < 4; p++)
