@@ -15,6 +15,11 @@ internal static class EquipmentSyncManager
     private const int SynchronizationTimerPeriod = 10;
     private static bool _isSyncInProgress;
     /// <summary>
+    /// A sync asked for while one is in progress runs when that one ends.
+    /// </summary>
+    private static bool _isSyncRequested;
+    private static readonly object SyncGate = new object();
+    /// <summary>
     /// Until a sync succeeds, a run fetches the bag even with no dirty entries.
     /// </summary>
     private static bool _bagWasPulled;
@@ -36,20 +41,27 @@ internal static class EquipmentSyncManager
     }
 
     /// <summary>
-    /// After this, the next run fetches the bag again even with no dirty entries.
+    /// After this, the next run fetches the bag again even with no dirty entries, also while an
+    /// earlier run is in progress.
     /// </summary>
     public static void Reset()
     {
         _bagWasPulled = false;
+        _isSyncInProgress = false;
     }
 
     private static void SyncEquipment()
     {
         // Without a token, a user or internet access, the run is skipped with no log.
-        if (_isSyncInProgress || string.IsNullOrEmpty(LoginManager.TokenSelviZo360) ||
-            LoginManager.CurrentUserData == null || !LoginManager.IsInternetAvailable)
+        lock (SyncGate)
         {
-            return;
+            _isSyncRequested = _isSyncInProgress;
+            if (_isSyncInProgress || string.IsNullOrEmpty(LoginManager.TokenSelviZo360) ||
+                LoginManager.CurrentUserData == null || !LoginManager.IsInternetAvailable)
+            {
+                return;
+            }
+            _isSyncInProgress = true;
         }
 
         // Stored in statics because the API callbacks and merge helpers read them later.
@@ -64,8 +76,22 @@ internal static class EquipmentSyncManager
                 AppLog.Log($"Sync Bag was success. Dirty data length = {dirtyData.Length}");
                 // Set only on success, so a failed run fetches the bag again next time.
                 _bagWasPulled = true;
-            }, error => { AppLog.LogError("Sync bag was failed with error: " + error); }, dirtyData);
+                EndSync();
+            }, error => { AppLog.LogError("Sync bag was failed with error: " + error); EndSync(); }, dirtyData);
         }
+        else
+            EndSync();
+    }
+
+    private static void EndSync()
+    {
+        lock (SyncGate)
+        {
+            _isSyncInProgress = false;
+            if (!_isSyncRequested)
+                return;
+        }
+        StartSyncEquipment();
     }
 
     #region Synchronize Bag And Clubs
@@ -166,11 +192,12 @@ internal static class EquipmentSyncManager
             foreach (var club in bagModel.clubs)
             {
                 // Server clubs are matched to local ones by type, brand and model; unmatched ones
-                // are skipped.
+                // are skipped, and so are ones changed since the push started (dirty again), so
+                // that the next sync pushes their newer time.
                 var storedClub = DatabaseManager.GetUserClub(localBag.User.Id, club.type,
                     club.alt_brand, club.alt_model);
 
-                if (storedClub == null)
+                if (storedClub == null || storedClub.IsDirty)
                 {
                     continue;
                 }

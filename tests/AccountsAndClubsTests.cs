@@ -131,17 +131,14 @@ public class AccountsAndClubsTests : AccountTest
         Get<InputField>(popup, "_clubModelInput").text = "T100";
         Click(Get<Button>(popup, "_saveEditsButton"));
         UserClub iron = DatabaseManager.GetUserClubs(user).Single(c => c.ClubName == "7i");
-        Until(() => ServerClubs("ann")["0"]["alt_brand"].str == "Titleist" && iron.IsSynchronized);
 
-        Assert.Equal(new[] { "Titleist T100 1", "Cobra One 15" },
-            ServerClubs("ann").list.Select(c => $"{c["alt_brand"].str} {c["alt_model"].str} {c["slot"].intgr}"));
-        Assert.Equal(new[] { "7i Titleist T100", "PW Cobra One" },
-            DatabaseManager.GetUserClubs(user).Select(c => $"{c.ClubName} {c.Brand} {c.Model}").OrderBy(c => c));
-
+        // The delete comes while the edit's push awaits its reply, and survives that sync.
+        Until(() => !iron.IsSynchronized);
         Click(Item("PW"));
         Click(Get<Button>(popup, "_deleteClubButton"));
-        Until(() => ServerClubs("ann").list.Count == 1);
-        Assert.Equal("Titleist", Assert.Single(DatabaseManager.GetUserClubs(user)).Brand);
+        Until(() => ServerClubs("ann").list.Count == 1 && iron.IsSynchronized);
+        Assert.Equal("Titleist T100 1", ServerClubs("ann").list.Select(c => $"{c["alt_brand"].str} {c["alt_model"].str} {c["slot"].intgr}").Single());
+        Assert.Equal("7i Titleist T100", DatabaseManager.GetUserClubs(user).Select(c => $"{c.ClubName} {c.Brand} {c.Model}").Single());
         Assert.Single(view.GetComponentsInChildren<ClubStatItemView>());
     }
 
