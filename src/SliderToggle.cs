@@ -10,7 +10,7 @@ public class SliderToggle : Slider
 
     public override void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
     {
-        if (!interactable)
+        if (!IsInteractable())
         {
             return;
         }
@@ -21,7 +21,7 @@ public class SliderToggle : Slider
 
     public override void OnPointerUp(UnityEngine.EventSystems.PointerEventData eventData)
     {
-        if (!interactable)
+        if (!IsInteractable())
         {
             return;
         }

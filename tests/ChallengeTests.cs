@@ -162,6 +162,10 @@ public class ChallengeTests : AccountTest
         Find<InputField>(options, "_inputFieldEventName").Type("Spring Open");
         Click(options, "_commonBtnsState/_nextBtn");
         Find<Toggle>(options, "_toggleEventEmail").isOn = true;
+        CustomSwitch order = Find<CustomSwitch>(options, "_closestToPinSettingMulti/_shotOrderSelectionView/_canvasGroup/Switch");
+        order.OnPointerDown(null);
+        order.OnPointerUp(null);
+        Assert.Equal(0f, order.value);
         Start(options);
         Until(() => Shown<ChallengeLeaderboard>() != null);
         ChallengeLeaderboard kiosk = Shown<ChallengeLeaderboard>();
