@@ -98,6 +98,10 @@ public class SessionAndActivityManager
         shot.Activity = CurrentActivity;
         shot.IsDirty = true;
         DatabaseManager.InsertOrUpdate(shot);
+        // The session's activity ends with its last shot.
+        _activity.EndDate = DateTime.Now;
+        _activity.IsDirty = true;
+        DatabaseManager.Update(_activity);
     }
 
     void OnFlightWasDeleted(TFlightData flight)

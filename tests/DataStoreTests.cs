@@ -90,7 +90,9 @@ public class DataStoreTests : AccountTest
         Assert.Equal(nextShot, DatabaseManager.GetAvailableId<Shot>());
 
         ReopenStore();
-        Shot[] shots = DataEntry.GetInstance<Activity>(session.Id).Shots;
+        Activity stored = DataEntry.GetInstance<Activity>(session.Id);
+        Assert.True(stored.EndDate > stored.StartDate);
+        Shot[] shots = stored.Shots;
         Shot wedgeShot = Assert.Single(DataEntry.GetInstance<Activity>(sub.Id).Shots);
         Assert.True(Assert.Single(shots).IsDeleted);
         Assert.False(wedgeShot.IsDeleted);
