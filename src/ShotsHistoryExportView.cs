@@ -61,7 +61,7 @@ public class ShotsHistoryExportView : MonoBehaviour
 	public void ShowCurrentActivity()
 	{
 		Data.Activity activity = SessionAndActivityManager.Instance.CurrentActivity;
-		if (activity == null)
+		if (activity == null || !LoginManager.IsUserLoggedIn)
 			return;
 		var groups = Data.DatabaseManager.GetHistoryShotsAsFlightData(activity.Id).GroupBy(f => f.ClubInfo).Select(shots =>
 		{

@@ -162,5 +162,8 @@ public class StatsAndExportTests : AccountTest
             Assert.Contains("7 Iron", text);
             Assert.Contains("148.5", text);
         }
+        Click(SceneButton("LogOutButton"));
+        Click(SceneButton("ExportShotsButton"));
+        Assert.False(view.gameObject.activeSelf);
     }
 }
