@@ -341,15 +341,16 @@ public static class ShotsEmulatorController
 
         }
 
-        if (_storeShots)
-        {
-            SaveResult();
-        }
-
-        // Runs once, after the list is empty; an empty list finishes at once.
+        // Runs once, after the list is empty (an empty list finishes at once), and before the save,
+        // so an output path that can't be written still ends the run.
         if (finishAction != null)
         {
             finishAction();
+        }
+
+        if (_storeShots)
+        {
+            SaveResult();
         }
 
     }

@@ -49,6 +49,24 @@ public class StartTests : EngineTest
     }
 
     [Fact]
+    public void AnOutputPathThatCantBeWrittenIsLoggedAndTheRunStillEnds()
+    {
+        string csv = Path.Combine(DataDir, "shots.csv"), logged = "";
+        File.WriteAllLines(csv, new[] { "67.1,11,0,-2700,0" });
+        MainScene.Build();
+        DebugPanelUI panel = UIData.Singleton.mDebugPanelData.Ui;
+        panel.EmulatorUiInput.text = csv;
+        panel.EmulatorUiOutput.text = Path.Combine(DataDir, "none", "out.csv");
+        Debug.logMessageReceived += Log;
+        MainScene.Click(panel.EmulateShotsEventListener);
+        try { Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<CoroutinesTool>() == null)); }
+        finally { Debug.logMessageReceived -= Log; }
+        Assert.Contains("DirectoryNotFoundException", logged);
+
+        void Log(string message, string stack, LogType type) => logged += message + "\n";
+    }
+
+    [Fact]
     public void TheDebugPanelsRandomShotFliesInsideItsRanges()
     {
         MainScene.Build();

@@ -185,7 +185,7 @@ namespace UnityEngine
                 var top = c.Stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); moved = false; c.Stack.Clear(); }
+                catch (Exception e) { Debug.LogException(e); break; }
                 if (!moved) { c.Stack.Pop(); if (c.Stack.Count > 0) continue; break; }
                 var y = top.Current;
                 if (y is WaitForSeconds w) w.Until = Time.time + w.Seconds;
