@@ -50,8 +50,6 @@ public class ChallengeSettingsContainer : MonoBehaviour
 
     private void OnEnable()
     {
-        // Rounds reset to the default on every enable, but the rounds switch is not reset here, so
-        // it can show the other value until it changes.
         _roundsNumber = DefRoundsNumber;
         if (_distanceSlider != null)
         {
@@ -64,6 +62,7 @@ public class ChallengeSettingsContainer : MonoBehaviour
         if (_roundsNumberSwitch != null)
         {
             _roundsNumberSwitch.onValueChanged.AddListener(OnRoundsNumberChangedEventHandler);
+            OnRoundsNumberChangedEventHandler(_roundsNumberSwitch.value);
         }
 
         if (_playerHandednessSwitch != null)

@@ -186,6 +186,8 @@ public static class LoginManager
         }
         _selviZo360LoginManager.DeleteUser(user.NickName);
         DisableAutoLoginForUser(user.NickName);
+        user.SessionToken = String.Empty;
+        DatabaseManager.InsertOrUpdate<User>(user);
     }
 
     public static void UpdateNickName(User user, string newNickName, string password)

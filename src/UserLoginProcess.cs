@@ -275,6 +275,7 @@ public class UserLoginProcess : ILoginProcess
                 user.SetUserStatus(User.UserStatus.Guest);
             }
 
+            dexterity = string.IsNullOrEmpty(dexterity) ? user.Dexterity : dexterity;
             if (!string.IsNullOrEmpty(dexterity))
             {
                 user.Dexterity = dexterity;

@@ -152,6 +152,7 @@ public class AccountTests : AccountTest
         Assert.True(logOut.gameObject.activeSelf);
         Click(logOut);
         Assert.Empty(LoginManager.GetUserToken("golfer22"));
+        Assert.Empty(StoredSession("golfer22"));
         Assert.Same(master, LoginManager.CurrentUserData);
 
         Click(Get<Button>(item, "_editButton"));

@@ -89,6 +89,7 @@ public class AccountsAndClubsTests : AccountTest
 
         Assert.Equal("L", Info("golfer1")["dexterity"].str);
         Assert.Equal("L", LoginManager.MasterUser.Dexterity);
+        Assert.True(ApplicationDataManager.instance.GetPlayerHandednessIsLefty());
     }
 
     [Fact]

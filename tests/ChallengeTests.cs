@@ -135,6 +135,8 @@ public class ChallengeTests : AccountTest
         ChallengeOptions options = Shown<ChallengeOptions>();
         Click(options, "_playerSelectPanel/SinglePlayer");
         Find<CustomSwitch>(options, "_targetPracticeSettings/_roundsNumberSwitch").value = 1;
+        Click(options, "_commonBtnsState/_backBtn");
+        Click(options, "_commonBtnsState/_nextBtn");
         Start(options);
         foreach (float speed in new[] { 47f, 44.5f, 42f, 40f })
             Hit(speed);
