@@ -136,7 +136,7 @@ public class ChallengeTests : AccountTest
         Click(options, "_playerSelectPanel/SinglePlayer");
         Find<CustomSwitch>(options, "_targetPracticeSettings/_roundsNumberSwitch").value = 1;
         Click(options, "_commonBtnsState/_backBtn");
-        Click(options, "_commonBtnsState/_nextBtn");
+        Click(options, "_playerSelectPanel/SinglePlayer");
         Start(options);
         foreach (float speed in new[] { 47f, 44.5f, 42f, 40f })
             Hit(speed);
