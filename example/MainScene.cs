@@ -317,8 +317,8 @@ public static class MainScene
 
     /// <summary>
     /// The account windows: registration (its three screens with the terms pager, the reset screens and notes
-    /// hidden; its buttons), the profile-name dialog (hidden), the player list (its add, edit and rename dialogs and
-    /// the colour picker hidden), the profile selection (its password prompt) and the login panel (the input fields'
+    /// hidden; its buttons), the profile-name dialog (hidden, its error colours), the player list (its add, edit and rename dialogs and
+    /// the colour picker hidden), the profile selection (its password prompt, the cards' border colours) and the login panel (the input fields'
     /// focus modifiers, log in and register buttons); the canvas's players and log-out buttons.
     /// </summary>
     private static void Accounts(GameUIHolder h)
@@ -343,7 +343,13 @@ public static class MainScene
                 Link(p, "_inactiveColor", Color.gray);
             });
         });
-        EngineHost.CreateSceneObject<CreateProfileNameView>(serialized: v => v.gameObject.SetActive(false));
+        ColorBlock error = ColorBlock.defaultColorBlock;
+        error.normalColor = error.highlightedColor = error.selectedColor = Color.red;
+        EngineHost.CreateSceneObject<CreateProfileNameView>(serialized: v =>
+        {
+            Link(v, "_errorInputColors", error);
+            v.gameObject.SetActive(false);
+        });
         UserListView users = Window<UserListView>(v =>
         {
             ScrollRect scroll = Filled<ScrollRect>(v, "_userListScroll");
@@ -354,14 +360,15 @@ public static class MainScene
             Link(picker, "_colorSettings", Resources.Load<ColorSettings>("Configs/ScriptableObjects/ColorSettings"));
             Hide(picker, "_colorItemView");
             Hide(picker.transform.parent, "_colorPickerView", "_editProfileNameView");
-            ColorBlock error = ColorBlock.defaultColorBlock;
-            error.normalColor = error.highlightedColor = error.selectedColor = Color.red;
             Link(Filled<AddUserDialogView>(v, "_addUserDialog"), "_errorInputColors", error);
             Hide(v, "_editUserDialog", "_addUserDialog");
         });
         EngineHost.CreateSceneObject<ProfileSelectionView>(serialized: v =>
         {
-            Template(Filled<ProfileItemView>(v, "_profileItemView"));
+            ProfileItemView card = Filled<ProfileItemView>(v, "_profileItemView");
+            Link(card, "_activeBorderColor", Color.white);
+            Link(card, "_notActiveBorderColor", Color.gray);
+            Template(card);
             EnterPasswordView password = Filled<EnterPasswordView>(v, "_enterPasswordView");
             password.gameObject.AddComponent<ShowHideAnimationHelper>();
             Hide(password, "_waitPanel");

@@ -131,6 +131,7 @@ public class AccountTests : AccountTest
         Assert.Same(friend, LoginManager.CurrentUserData);
         Assert.True(Get<GameObject>(cards[1], "_activeLabel").activeSelf);
         Assert.False(Get<GameObject>(cards[0], "_activeLabel").activeSelf);
+        Assert.NotEqual(Get<Image>(cards[0], "_borderImage").color, Get<Image>(cards[1], "_borderImage").color);
         EngineHost.RunFor(1f);
         Assert.False(cards[0].gameObject.activeInHierarchy || Get<Button>(Profiles, "_addUserButton").isActiveAndEnabled);
 
@@ -184,10 +185,18 @@ public class AccountTests : AccountTest
     public void APlayerAlreadyLoggedInByEMailIsNotLoggedInASecondTime()
     {
         CreateAccount("golfer1", "ann@example.com");
+        CreateAccount("golfer2", "bo@example.com");
         BuildScene();
         Submit("Ann@Example.com", Password);
         Until(() => Object.FindObjectOfType<CreateProfileNameView>() != null);
-        Click(Get<Button>(Object.FindObjectOfType<CreateProfileNameView>(), "_saveButton"));
+        var profileName = Object.FindObjectOfType<CreateProfileNameView>();
+        var nameInput = Get<InputField>(profileName, "_profileNameInputField");
+        nameInput.text = "golfer2";
+        Click(Get<Button>(profileName, "_saveButton"));
+        Until(() => Get<Text>(profileName, "_errorText").text != "");
+        Assert.Equal(Color.red, nameInput.colors.normalColor);
+        nameInput.text = "golfer1";
+        Click(Get<Button>(profileName, "_saveButton"));
 
         Click(Get<Button>(Profiles, "_addUserButton"));
         var add = Get<AddUserDialogView>(Users, "_addUserDialog");

@@ -164,6 +164,8 @@ public class ChallengeTests : AccountTest
         Find<InputField>(options, "_inputFieldEventName").Type("Spring Open");
         Click(options, "_commonBtnsState/_nextBtn");
         Find<Toggle>(options, "_toggleEventEmail").isOn = true;
+        foreach (string page in new[] { "_closestToPinSettingMulti", "_longDriveSettingsMulti", "_targetPracticeSettingsMulti" })
+            Assert.Null(options.transform.Find(page + "/_shotOrderSwitch"));
         CustomSwitch order = Find<CustomSwitch>(options, "_closestToPinSettingMulti/_shotOrderSelectionView/_canvasGroup/Switch");
         order.OnPointerDown(null);
         order.OnPointerUp(null);

@@ -238,6 +238,10 @@ namespace UnityEngine
                     var value = p.Value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(type) ? Reference((string)p.Value, type)
                         : p.Value.ToObject(type, Newtonsoft.Json.JsonSerializer.Create(JsonSettings));
                     if (f != null) f.SetValue(target, value); else prop.SetValue(target, value);
+                    // The object built for a field that the description points elsewhere is not left in the prefab.
+                    var built = (current as Component)?.gameObject ?? current as GameObject;
+                    if (_prefab != null && built != null && built.name == p.Name && built != ((value as Component)?.gameObject ?? value as GameObject))
+                        Object.DestroyImmediate(built);
                 }
             }
         }
