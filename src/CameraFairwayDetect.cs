@@ -43,6 +43,7 @@ public class CameraFairwayDetect : MonoBehaviour {
             pixTexture.ReadPixels(new Rect((int)(Screen.width * 0.5f) - 1, (int)(Screen.height * 0.5f) - 1, 2, 2), 0, 0);
 
             Color c = pixTexture.GetPixel(0, 0);
+            Destroy(pixTexture);
             _wasDetected = !c.Equals(Color.black);
 
             _grab = false;

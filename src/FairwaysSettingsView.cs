@@ -108,8 +108,8 @@ public class FairwaysSettingsView : MonoBehaviour
 			// Exception is thrown before any layout toggle is set.
 			practiceAreaFieldType = (PracticeAreaFieldType)Enum.Parse(typeof(PracticeAreaFieldType), PlayerPrefs.GetString(SelectedFieldKey, PracticeAreaFieldType.Easy1.ToString()));
 			fieldComexity = (FieldComplexity) Enum.Parse(typeof(FieldComplexity), PlayerPrefs.GetString(FieldComplexityKey, FieldComplexity.Easy.ToString()));
-            // The slider is set to 200 on every Show, whatever distance was saved.
-            distanceSlider.value = 200.0f;
+            // The saved distance is restored, 200 before any was saved.
+            distanceSlider.value = PlayerPrefs.GetFloat(DistanceKey, 200.0f);
 		}
 		catch (ArgumentException)
 		{

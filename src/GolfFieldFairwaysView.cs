@@ -58,7 +58,7 @@ public class GolfFieldFairwaysView : MonoBehaviour
 	}
 	public void ShowWedgeMatrix(bool show)
 	{
-		ShowFairways(true);
+		ShowFairways(show);
 	}
 
 	public void SetDogTargetParams(float widthMeters, float distanceToDogLegBendMeters, float angleDegrees)

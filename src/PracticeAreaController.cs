@@ -207,8 +207,8 @@ public class PracticeAreaController : IPracticeAreaController
         _clubPopUpManager.OnClubWasChanged -= OnSettingsWasChanged;
         _hudView.SetHeader("Practice_PracticeGreens");
 
-        // Added again on every applied change and only removed in ShutDown, so repeated applies
-        // stack handlers and recompute several times per deletion.
+        // Removed before it is added, so repeated applies keep one handler and ShutDown removes it.
+        SessionAndActivityManager.Instance.OnShotWasDeleted -= UpdateGeneralPerfomance;
         SessionAndActivityManager.Instance.OnShotWasDeleted += UpdateGeneralPerfomance;
 
         // Only a fixed distance (min and max within 4) restarts the sub-activity on a club change;
@@ -240,6 +240,7 @@ public class PracticeAreaController : IPracticeAreaController
         _clubPopUpManager.OnClubWasChanged -= OnSettingsWasChanged;
         _hudView.SetHeader("Practice_Fairways");
 
+        SessionAndActivityManager.Instance.OnShotWasDeleted -= UpdateGeneralPerfomance;
         SessionAndActivityManager.Instance.OnShotWasDeleted += UpdateGeneralPerfomance;
         // Fairways always restart the sub-activity on a club change.
         _clubPopUpManager.OnClubWasChanged += OnSettingsWasChanged;

@@ -44,6 +44,17 @@ public class PracticeAreaTests : AccountTest
         return CFlightDataStorage.instance.GetMostRecentFlight();
     }
 
+    private static string[] HudStatistics => new[] { "HitsLabel", "MissesLabel", "AccuracyLabel" }.Select(l => Text(Ui.PracticeAreaHudView, l)).ToArray();
+
+    /// <summary>Deletes the last shot with the club data view's delete button.</summary>
+    private static void DeleteTheLastShot()
+    {
+        WaitForTheShot();
+        MainScene.Click(Find<Button>(Ui, "ClubDataButton"));
+        EngineHost.RunFor(1f);
+        MainScene.Click(Find<Button>(Ui.ClubDataView, "_deleteShotButton"));
+    }
+
     private static bool ShowsHit => Ui.HitMissView.transform.Find("_hit").gameObject.activeSelf;
 
     /// <summary>The green target's distance from the tee, in yards.</summary>
@@ -232,11 +243,18 @@ public class PracticeAreaTests : AccountTest
         Activity range = Current;
         SetClub("PW");
         Assert.Equal(range, Current);
+        Hit(40f);
+        string[] hud = HudStatistics;
 
         // Back ends the practice and its sub-activity and returns to the choice of greens or fairways.
         MainScene.Click(Find<Button>(view, "BackButton"));
         Assert.NotEqual(default, range.EndDate);
         Assert.True(Ui.PracticeAreaSettingsView.transform.Find("_mainContent").gameObject.activeSelf);
+
+        // After the practice (applied twice) a deleted shot no longer touches its statistics.
+        DeleteTheLastShot();
+        Assert.True(Assert.Single(range.Shots).IsDeleted);
+        Assert.Equal(hud, HudStatistics);
     }
 
     [Fact]
@@ -296,6 +314,9 @@ public class PracticeAreaTests : AccountTest
         Button close = Find<Button>(Ui.PracticeAreaHudView, "_closeButton");
         MainScene.Click(close);
         Assert.True(Ui.GameSettings.IsCenterlineEnabled);
+        string[] hud = HudStatistics;
+        DeleteTheLastShot();
+        Assert.Equal(hud, HudStatistics);
 
         ApplyFairways("_easy", 1, 150f);
         Assert.Equal((101, 201), (Current.TypeId, Current.SubTypeId));
