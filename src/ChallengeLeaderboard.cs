@@ -172,11 +172,11 @@ public class ChallengeLeaderboard : MonoBehaviour
         switch (_scoreCard.pointsType)
         {
             case CGameScoreCard.POINTS_TYPE.YARDS:
-                return LocalizationManager.GetLocalizedString("ChallengesMisc_Distance");
+                return "ChallengesMisc_Distance";
             case CGameScoreCard.POINTS_TYPE.INCHES:
-                return LocalizationManager.GetLocalizedString("ChallengesMisc_PinDistance");
+                return "ChallengesMisc_PinDistance";
             case CGameScoreCard.POINTS_TYPE.POINTS:
-                return LocalizationManager.GetLocalizedString("ChallengesMisc_Points");
+                return "ChallengesMisc_Points";
             default:
                 return string.Empty;
         }
@@ -824,10 +824,9 @@ public class ChallengeLeaderboard : MonoBehaviour
     private abstract class CurrentGameState
     {
         /// <summary>
-        /// This is static and shared by every state, so the most recent Create call decides which
-        /// leaderboard all the states act on.
+        /// The leaderboard this state acts on, set by Create.
         /// </summary>
-        protected static ChallengeLeaderboard Leaderboard;
+        protected ChallengeLeaderboard Leaderboard;
 
         public abstract GAME_TYPE GameType { get; }
 
@@ -839,15 +838,14 @@ public class ChallengeLeaderboard : MonoBehaviour
 
         public static CurrentGameState Create(GAME_TYPE gameType, ChallengeLeaderboard leaderboard)
         {
-            Leaderboard = leaderboard;
             switch (gameType)
             {
                 case GAME_TYPE.SINGLE_PLAYER:
-                    return new SingleplayerGame();
+                    return new SingleplayerGame { Leaderboard = leaderboard };
                 case GAME_TYPE.MULTI_PLAYER:
-                    return new MultiplayerGame();
+                    return new MultiplayerGame { Leaderboard = leaderboard };
                 case GAME_TYPE.EVENT:
-                    return new EventGame();
+                    return new EventGame { Leaderboard = leaderboard };
                 default:
                     // An unknown game type throws here, before any panel is set up.
                     throw new ArgumentException(string.Format("{0} not found", gameType));
@@ -1031,13 +1029,13 @@ public class ChallengeLeaderboard : MonoBehaviour
         // Generate initials
         string initials;
         // Initials are the first letters of the first two words, or for a single word its first
-        // and last characters, e.g. "Ann" gives "An". If a word is empty, as with a leading space
-        // or a double space, Substring throws.
-        string[] nameArray = name.Split(' ');
+        // and last characters, e.g. "Ann" gives "An". Leading, trailing and doubled spaces make no
+        // words.
+        string[] nameArray = name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (nameArray.Length > 1)
             initials = nameArray[0].Substring(0, 1) + nameArray[1].Substring(0, 1);
         else
-            initials = name.Substring(0, 1) + name.Substring(name.Length - 1, 1);
+            initials = nameArray[0].Substring(0, 1) + nameArray[0].Substring(nameArray[0].Length - 1, 1);
 
         // Controls stay locked until the event state's ShowEndLeaderboard unlocks them after the
         // new player's round.

@@ -304,7 +304,7 @@ public class ChallengeOptions : MonoBehaviour {
 
     /// <summary>
     /// The login nickname replaces the localized default name. The list is built before the first
-    /// page turn, and UpdatePlayerHandedness then overwrites IsLefty from switch 0.
+    /// page turn; switch 0 takes the saved handedness first, so UpdatePlayerHandedness keeps it.
     /// </summary>
     public void DoSPGameOptions()
     {
@@ -321,6 +321,7 @@ public class ChallengeOptions : MonoBehaviour {
 
         // PlayerUser is CurrentUserData even when nobody is logged in.
         _challengePlayers = new List<ChallengePlayer>(new[] { new ChallengePlayer { PlayerName = localName, IsLefty = isLefty, PlayerUser = LoginManager.CurrentUserData} });
+        _customHandednessSwitches[0].value = isLefty ? 0f : 1f;
         UpdatePlayerHandedness();
         NextPage();
     }

@@ -54,8 +54,7 @@ public class ChallengeSettingsContainer : MonoBehaviour
         if (_distanceSlider != null)
         {
             _distance = _distanceSlider.CurrentDistance;
-            // Subscribed on every enable with no matching unsubscribe in this class, so a
-            // re-enabled object receives each distance change once per enable.
+            // Subscribed on every enable and removed again in OnDisable.
             _distanceSlider.OnDistanceChangedEvent += OnDistanceChangedEventHandler;
         }
 
@@ -119,6 +118,22 @@ public class ChallengeSettingsContainer : MonoBehaviour
         {
             _isConsecutiveShotOrder = _shotOrderSwitch.value <= 0.5f;
         }
+    }
+
+    private void OnDisable()
+    {
+        if (_distanceSlider != null)
+            _distanceSlider.OnDistanceChangedEvent -= OnDistanceChangedEventHandler;
+        if (_roundsNumberSwitch != null)
+            _roundsNumberSwitch.onValueChanged.RemoveListener(OnRoundsNumberChangedEventHandler);
+        if (_playerHandednessSwitch != null)
+            _playerHandednessSwitch.onValueChanged.RemoveListener(OnPlayerHandednessChangedEventHandler);
+        if (_shotOrderSwitch != null)
+            _shotOrderSwitch.onValueChanged.RemoveListener(OnShotOrderChangedEventHandler);
+        if (_scoringModeSwitch != null)
+            _scoringModeSwitch.onValueChanged.RemoveListener(OnScoringModeChangedEventHandler);
+        foreach (CustomDifficultyToggle difficultyToggle in _difficultyTogglesArray)
+            difficultyToggle.OnToggleValueChangedEvent -= OnDifficultyToggleValueChangedEventHandler;
     }
 
     private void OnDistanceChangedEventHandler(int newDistance)

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Data;
 using System;
+using System.Linq;
 
 /// <summary>
 /// Gives each user a distinct profile colour while any are free, and frees it again when the user
@@ -33,8 +34,12 @@ public class ChallengeUserColorSequence {
 		Color colorToRelease = _userColorsMap [username];
 		_userColorsMap.Remove(username);
 
-		int index = _colorSettings.ProfileColors.IndexOf(colorToRelease);
-		_availableColors.Insert(index, colorToRelease);
+		// The palette colour goes back among the free ones in palette order; a colour matching no
+		// palette colour was never taken from the free list.
+		int index = _colorSettings.ProfileColors.FindIndex(c => c.NearEquals(colorToRelease, 4));
+		if (index >= 0) {
+			_availableColors.Insert(_availableColors.Count(c => _colorSettings.ProfileColors.IndexOf(c) < index), _colorSettings.ProfileColors[index]);
+		}
 	}
 
 	public Color GetUserColor(string username) {

@@ -98,6 +98,8 @@ public class EventLeaderboardPdfExportController : ExportController
         // shot of a group supplies its tracer colour.
         TFlightData.SortTFlightDataListByESN(ref flightDataList);
         ApplicationDataManager.instance.AssignTracerColorsToTFlightData(ref flightDataList);
+        // Groups of an earlier export on this controller are dropped, so each export starts anew.
+        _globalSortedData.Clear();
         foreach (var flightData in flightDataList)
         {
             var eventPlayer = flightData.eventPlayer;

@@ -58,6 +58,7 @@ public class ChallengeTests : AccountTest
     {
         Open(CGameManager.GAME_RULES_TYPE.ClosestToPin, "golfer1");
         Click(Shown<ChallengeOptions>(), "_playerSelectPanel/SinglePlayer");
+        Assert.False(Shown<ChallengeOptions>().Players[0].IsLefty);
         Start(Shown<ChallengeOptions>());
         var pin = GameObject.FindGameObjectWithTag("Pin").transform.position;
         var distances = new[] { 44.5f, 47f, 45.5f }.Select(v => { var f = Hit(v); return new Vector2(f.totalPosX, f.totalPosY - pin.z * 1.0936133f).magnitude; }).ToList();
@@ -209,6 +210,13 @@ public class ChallengeTests : AccountTest
         history.ShowLeaderboardFor(SessionAndActivityManager.Instance.CurrentActivity.Id, CGameManager.GAME_RULES_TYPE.ClosestToPin);
         Assert.Equal(rows.Select(r => Text(r, "_playerName") + Text(r, "_pinDistance")),
             history.GetComponentsInChildren<RankItemView>().Select(r => Text(r, "_playerName") + Text(r, "_pinDistance")));
+
+        // The kiosk signs up a name typed with a trailing space while the history is open, and shows its round.
+        SignUp(kiosk, "Cy ", "cy@example.com");
+        Assert.False(kiosk.IsActive);
+        foreach (float speed in new[] { 44f, 44f, 44f })
+            Hit(speed);
+        Assert.Equal(new[] { "3", "2" }, new[] { kiosk, history }.Select(b => Text(b, "_eventCountPlayersText")));
     }
 
     [Fact]
