@@ -14,7 +14,8 @@ public class BallMarkersOrdering : MonoBehaviour {
         List<BallMarkerUGUI> ballMarkers = new List<BallMarkerUGUI>(transform.childCount);
         for (int i = 0; i < transform.childCount; i++) {
             BallMarkerUGUI ballMarker = transform.GetChild(i).GetComponent<BallMarkerUGUI>();
-            if (ballMarker != null) {
+            // A marker whose ball is not set yet or was destroyed has no distance to order by.
+            if (ballMarker != null && ballMarker.BallTransform != null) {
                 ballMarkers.Add(ballMarker);
             }
         }

@@ -18,6 +18,12 @@ public class CircularFillImage : MonoBehaviour
         _lastFillColor = _image.color;
     }
 
+    void OnDestroy()
+    {
+        // The copy made in Awake is this image's own.
+        Destroy(_imageMaterial);
+    }
+
     public void PlayFillAnimation(Color fillColor, AnimationCurve curve)
     {
         if (_image == null)

@@ -369,9 +369,8 @@ public class ClubDataView : MonoBehaviour, IShowable
         float dynamicLoft = data.dynamicLoft3p ?? data.dynamicLoft;
         float angleOfAttack = data.attackAngle3p ?? data.attackAngle;
         float swingPath = data.swingPath3p ?? data.swingPath;
-        // Without a third-party value this falls back to faceAngle, not a face-to-path value, yet
-        // it is shown and labelled as face-to-path.
-        float faceToPath = data.faceToPath3p ?? data.faceAngle;
+        // Without a third-party value, face-to-path is the monitor's face angle less its swing path.
+        float faceToPath = data.faceToPath3p ?? data.faceAngle - data.swingPath;
          
         // Fields taken from the third-party source are tinted with that partner's colour so the
         // user can tell which numbers came from the sensor.

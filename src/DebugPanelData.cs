@@ -4,6 +4,7 @@ using CRF.MenuManagement.Views;
 using Newtonsoft.Json.Linq;
 using Security;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -54,6 +55,13 @@ public class DebugPanelData
         // In the "MainNew" scene the keyboard shortcuts below are skipped, but the refresh above
         // still runs.
         if (SceneManager.GetActiveScene().name.Equals("MainNew"))
+        {
+            return;
+        }
+
+        // Letters typed into an input field are text, not shortcuts.
+        GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+        if (selected != null && selected.GetComponent<InputField>() != null && selected.GetComponent<InputField>().isFocused)
         {
             return;
         }

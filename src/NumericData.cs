@@ -96,8 +96,12 @@ public class NumericData : MonoBehaviour
 
         if (dataAmount != null)
         {
-            // Captured before the centered branch below sets the size to 50.
-            fontStartSize = dataAmount.fontSize;
+            // Captured on the first call only, before the centered branch below or a centered
+            // update sets the size to 50.
+            if (!initialized)
+            {
+                fontStartSize = dataAmount.fontSize;
+            }
 
             if (canCenter)
             {
@@ -222,7 +226,7 @@ public class NumericData : MonoBehaviour
         {
             dataAmount.color = textColor;
 
-            // If current amount is 0 immediately update display
+            // If current amount is 0 immediately update display, fills, needle, roll and arrow
             if (currentDataAmount == 0)
             {
                 if (canCenter)
@@ -237,9 +241,14 @@ public class NumericData : MonoBehaviour
                 }
                 else
                 {
+                    dataAmount.fontSize = fontStartSize;
                     dataAmount.ResetLocalization();
-                    dataAmount.text = "0";
+                    dataAmount.text = "0" + specialChar;
                 }
+
+                UpdateRollObject(0);
+                UpdateFilledSpriteAndNeedle(0, 0, maxAmount);
+                yield return StartCoroutine(UpdateArrowSprite(0));
             }
             else
             {

@@ -312,6 +312,9 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
             yield return wait;
         }
 
+        // FixedUpdate reassigns the field meanwhile; it is null once the last shot was deleted.
+        if (mostRecentFlight == null) { yield break; }
+
         Color32 color3p = ClubData3pSettings.GetTextColorByPartnerId(mostRecentFlight.partnerId3p);
         // Third-party club head speed wins over the monitor's club speed. Only then is the dial
         // coloured by partner id.

@@ -194,6 +194,8 @@ public class NumericDisplays : MonoBehaviour
     private IEnumerator AnimateClubData()
     {
         var wait = new WaitForSeconds(0.1f);
+        // The shot being shown now; FixedUpdate moves the field to the newest flight meanwhile.
+        TFlightData flight = mostRecentFlight;
 
         // While the club data source is the BLE device and a read is in progress, the club speed
         // dial waits, polling every 0.1 s, so it shows the finished reading.
@@ -202,11 +204,11 @@ public class NumericDisplays : MonoBehaviour
             yield return wait;
         }
 
-        var color3p = ClubData3pSettings.GetTextColorByPartnerId(mostRecentFlight.partnerId3p);
+        var color3p = ClubData3pSettings.GetTextColorByPartnerId(flight.partnerId3p);
         // A third-party club head speed takes precedence over the simulator club speed and is
         // drawn in that partner's colour; otherwise the default colour is used.
-        float clubSpd = UnitsConverter.Instance.GetSpeed(mostRecentFlight.clubHeadSpeed3p ?? mostRecentFlight.clubSpeed);
-        clubSpeed.AnimateData(clubSpd, SpeedMaxCap, mostRecentFlight.clubHeadSpeed3p != null ? color3p : defColor);
+        float clubSpd = UnitsConverter.Instance.GetSpeed(flight.clubHeadSpeed3p ?? flight.clubSpeed);
+        clubSpeed.AnimateData(clubSpd, SpeedMaxCap, flight.clubHeadSpeed3p != null ? color3p : defColor);
     }
 
     private void UpdateDistanceDisplay(TFlightData data)
@@ -422,8 +424,8 @@ public class NumericDisplays : MonoBehaviour
         totalSpin.Initialize(0, SpinMaxCap, LocalizationManager.GetLocalizedString("Practice_TotalSpin"),
             LocalizationManager.GetLocalizedString("Practice_Rpm2"));
         
-        mainDistanceDisplay.Initialize(0, maxYardage,  LocalizationManager.GetLocalizedString(sTotal)+ " " +LocalizationManager.GetLocalizedString(sDistance));
-        secondaryDistanceDisplay.Initialize(0, maxYardage, LocalizationManager.GetLocalizedString(sCarry));
+        mainDistanceDisplay.Initialize(0, maxYardage,  LocalizationManager.GetLocalizedString(isMainDistanceTotalDistance ? sTotal : sCarry)+ " " +LocalizationManager.GetLocalizedString(sDistance));
+        secondaryDistanceDisplay.Initialize(0, maxYardage, LocalizationManager.GetLocalizedString(isMainDistanceTotalDistance ? sCarry : sTotal));
         avgTotal.Initialize(0, maxYardage, LocalizationManager.GetLocalizedString(sAvgTotal), string.Empty);
         avgCarry.Initialize(0, maxYardage, LocalizationManager.GetLocalizedString(sAvgCarry), string.Empty);
         SetDisplayForAvg();

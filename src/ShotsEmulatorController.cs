@@ -3,6 +3,7 @@ using System.Linq;
 using Security;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -143,14 +144,15 @@ public static class ShotsEmulatorController
 
         var shotsList = new List<Dictionary<string, float>>();
 
-        //Read the contents of the file into a stream
-        var reader = new StreamReader(path);
+        //Read the contents of the file into a stream, closed also when a line fails to parse
+        using var reader = new StreamReader(path);
 
         string line;
 
 
         // Every line, including the first, is parsed as a shot, so the file has no header row.
         // Columns go speed, launch, horizontal, back spin, side spin; extra columns are ignored.
+        // Numbers are read with a dot as the decimal mark, whatever the machine's locale.
         while ((line = reader.ReadLine()) != null)
         {
             //Split the line into strings where there are commas
@@ -163,11 +165,11 @@ public static class ShotsEmulatorController
 
             var dict = new Dictionary<string, float>
             {
-                {TotalSpeed, Convert.ToSingle(data[0])},
-                {LaunchAngle, Convert.ToSingle(data[1])},
-                {HorizontalAngle, Convert.ToSingle(data[2])},
-                {BackSpin, Convert.ToSingle(data[3])},
-                {SideSpin, Convert.ToSingle(data[4])}
+                {TotalSpeed, Convert.ToSingle(data[0], CultureInfo.InvariantCulture)},
+                {LaunchAngle, Convert.ToSingle(data[1], CultureInfo.InvariantCulture)},
+                {HorizontalAngle, Convert.ToSingle(data[2], CultureInfo.InvariantCulture)},
+                {BackSpin, Convert.ToSingle(data[3], CultureInfo.InvariantCulture)},
+                {SideSpin, Convert.ToSingle(data[4], CultureInfo.InvariantCulture)}
             };
 
             shotsList.Add(dict);
@@ -239,7 +241,7 @@ public static class ShotsEmulatorController
         // KeyNotFoundException.
         foreach (var curShot in _outputlist)
         {
-            toBeWritten = string.Format("{0},{1},{2},{3},{4},{5},{6}",
+            toBeWritten = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6}",
                                             curShot[TotalSpeed],
                                             curShot[LaunchAngle],
                                             curShot[HorizontalAngle],

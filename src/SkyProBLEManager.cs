@@ -83,7 +83,7 @@ public class SkyProBLEManager
 			if (OnStatusChanged != null) 
 			{
 				UnityMainThreadDispatcher.Instance().Enqueue(()=>
-					OnStatusChanged(false));
+					OnStatusChanged?.Invoke(false));
 			}
 
 			AppLog.Log ("SkyPro Service Stopped");
@@ -135,7 +135,7 @@ public class SkyProBLEManager
 		if (changed && OnStatusChanged != null) 
 		{
 			UnityMainThreadDispatcher.Instance().Enqueue(()=>
-				OnStatusChanged(result));
+				OnStatusChanged?.Invoke(result));
 		}
 
 		if (!result) 
@@ -265,7 +265,7 @@ public class SkyProBLEManager
 		if (OnSkyProDataReady != null) 
 		{
 			UnityMainThreadDispatcher.Instance().Enqueue(()=>
-				OnSkyProDataReady(clubData));
+				OnSkyProDataReady?.Invoke(clubData));
 		}
 	}
 

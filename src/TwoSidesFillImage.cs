@@ -21,6 +21,12 @@ public class TwoSidesFillImage : MonoBehaviour
         _lastFillColor = _image.color;
     }
 
+    private void OnDestroy()
+    {
+        // The copy made in Awake is this image's own.
+        Destroy(_imageMaterial);
+    }
+
     public void Play()
     {
         // Linear curve from 0.5 at time 0 to 0 at time 1.

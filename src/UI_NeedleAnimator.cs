@@ -112,7 +112,9 @@ public class UI_NeedleAnimator : MonoBehaviour
 	{
 		float deltaValue = deltaAnglesEuler / 2;
 
-		Mathf.Clamp(currentValue, midPositionEuler - deltaValue, midPositionEuler + deltaValue);
+		// The needle sits currentValue degrees from the middle, so the value is kept within half the
+		// sweep either way.
+		currentValue = Mathf.Clamp(currentValue, -Mathf.Abs(deltaValue), Mathf.Abs(deltaValue));
 
 		// The ratio cancels, so the needle sits currentValue degrees below the middle. For
 		// example, middle 90 and value 30 give 60.

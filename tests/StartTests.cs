@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -33,6 +34,31 @@ public class StartTests : EngineTest
         Assert.EndsWith("L", shots[3].Groups[5].Value);
         Assert.InRange(Carry(4), 80, 140);
         Assert.True(int.Parse(shots[4].Groups[4].Value) >= Carry(4));
+
+        // The last shot has no side spin: its dial's fill leaves the earlier shot's left side for the zero slivers.
+        NumericData sideSpin = CGameManager.instance.UiHolder.NumericDisplays.sideSpin;
+        Assert.Equal(0.05f, sideSpin.transform.Find("filledSpriteL").GetComponent<UnityEngine.UI.Image>().fillAmount);
+        Assert.Equal(0.05f, sideSpin.transform.Find("filledSpriteR").GetComponent<UnityEngine.UI.Image>().fillAmount);
+    }
+
+    [Fact]
+    public void OnAMachineWhoseDecimalMarkIsACommaTheEmulatorReadsAndWritesTheCsvWithDots()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        string csv = Path.Combine(DataDir, "shots.csv");
+        File.WriteAllLines(csv, new[] { "67.1,11.5,0,-2700,600" });
+        CultureInfo.CurrentCulture = comma;
+        try { Assert.Equal(0, Program.Main(new[] { csv })); }
+        finally { CultureInfo.CurrentCulture = culture; }
+
+        TFlightData flight = CFlightDataStorage.instance.GetMostRecentFlight();
+        Assert.Equal(150f, flight.totalSpeedMPH, 0);
+        Assert.Equal(11.5f, flight.launchAngle);
+        string[] rows = File.ReadAllLines(UIData.Singleton.mDebugPanelData.GetOutputPath());
+        Assert.Equal(FormattableString.Invariant($"67.1,11.5,0,-2700,600,{flight.carry},{flight.offline}"), rows[1]);
     }
 
     [Fact]
