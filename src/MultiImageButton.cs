@@ -14,7 +14,7 @@ public class MultiImageButton : Button
 		{
 			// If unassigned, gathers all Graphics under the target graphic's parent once and
 			// caches them.
-			if (_graphics == null)
+			if (_graphics == null || _graphics.Length == 0)
 				_graphics = targetGraphic.transform.parent.GetComponentsInChildren<Graphic>();
 			return _graphics;
 		}

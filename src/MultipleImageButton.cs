@@ -70,14 +70,14 @@ public class MultipleImageButton : Selectable, IPointerClickHandler, ISubmitHand
 
 	public void OnPointerClick(PointerEventData eventData)
 	{
-		if (_isDisabled)
+		if (_isDisabled || !IsActive() || !IsInteractable())
 			return;
 		onClick.Invoke();
 	}
 
 	public void OnSubmit(BaseEventData eventData)
 	{
-		if (_isDisabled)
+		if (_isDisabled || !IsActive() || !IsInteractable())
 			return;
 		onClick.Invoke();
 	}

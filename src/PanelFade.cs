@@ -15,11 +15,15 @@ public class PanelFade : MonoBehaviour
 
 	/// <summary>
 	/// Deactivating the object stops its coroutines, so the flag is cleared here or later fades
-	/// would never start.
+	/// would never start. The groups are hidden with the tracked alpha so the two stay equal.
 	/// </summary>
 	private void OnDisable()
 	{
 		_currentAlpha = 0;
+		foreach (var panelView in _canvasGroup)
+		{
+			panelView.alpha = _currentAlpha;
+		}
 		_inProgress = false;
 	}
 

@@ -87,10 +87,18 @@ public class ShotsHistoryExportView : MonoBehaviour
 		}
 		else
 		{
-			// PDF export runs as a coroutine on this behaviour, while CSV export finishes within
-			// this call.
-			StartCoroutine(new ShotsHistoryPdfExportController().ExportShotsHistory(_activityType.text, _activityDate.text,
-				_playerNameInput.text, _notesInput.text, _sessionDataSort));
+			// PDF export runs as a coroutine on an object of its own, which this view's hiding does
+			// not stop and which goes when the export is done, while CSV export finishes within this
+			// call.
+			var host = new GameObject().AddComponent<CoroutinesTool>();
+			host.StartCoroutine(ExportPdf());
+
+			System.Collections.IEnumerator ExportPdf()
+			{
+				yield return new ShotsHistoryPdfExportController().ExportShotsHistory(_activityType.text, _activityDate.text,
+					_playerNameInput.text, _notesInput.text, _sessionDataSort);
+				Destroy(host.gameObject);
+			}
 		}
 	}
 
@@ -118,7 +126,7 @@ public class ShotsHistoryExportView : MonoBehaviour
 
 		yield return new WaitForSeconds(0.1f);
 
-		// Deactivating stops every coroutine started on this behaviour, including the PDF export.
+		// Deactivating stops every coroutine started on this behaviour; the PDF export runs elsewhere.
 		gameObject.SetActive(false);
 	}
 

@@ -29,8 +29,9 @@ public class SlideInAndOutPanel : MonoBehaviour
 
 	public void Show()
 	{
-		// Showing an already shown panel adds it again.
-		_activePanels.Add(this);
+		// A panel already shown stays in the list once.
+		if (!_activePanels.Contains(this))
+			_activePanels.Add(this);
 		if (_showable != null)
 		{
 			_showable.Show();

@@ -276,10 +276,10 @@ public class UIStatsManager : MonoBehaviour
 
         if(_sliderStatsView.value == 0)
         {
-            start = GetStartDateMonths();
+            start = GetStartDateWeeks();
         } else
         {
-            start = GetStartDateWeeks();
+            start = GetStartDateMonths();
         }
 
         var start2 = new TimeSpan();

@@ -62,8 +62,11 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
     /// <param name="fullPath"></param>
     public string SaveFinalDocument(string fullPath)
     {
-        MergePDFs(_pathList, fullPath);
-        ClearTempFiles();
+        // The pages are kept when the merge fails, so the report is not lost.
+        if (MergePDFs(_pathList, fullPath))
+        {
+            ClearTempFiles();
+        }
         
         return string.Empty;
     }
@@ -86,8 +89,9 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
                     reader.Close();
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                AppLog.LogError("Exception during MergePDFs: " + e.Message);
                 merged = false;
                 if (reader != null)
                 {
@@ -436,6 +440,8 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
 
         yield return behaviour.StartCoroutine(ReadFileFromStreamingAssets(UniFontName, FontsFolder,
             (path) => { _arialUniFontPath = path; }));
+
+        Object.Destroy(behaviour.gameObject, 1);
 
         // The font is registered so later GetFont calls can find it by the ArialUniFontName alias.
         FontFactory.Register(_arialUniFontPath);

@@ -159,6 +159,8 @@ public class StatsAndExportTests : AccountTest
         Assert.Equal(1f, Part<Slider>(view, "_exportTypeToggle").value);
         Part<EventTrigger>(view, "_exportTypeToggle").OnPointerClick(new PointerEventData(null));
         Click(SceneButton("ExportButton", view));
+        // Closed at once, the view leaves the PDF export running to its end.
+        Click(SceneButton("CloseButton", view));
         EngineHost.RunFor(2);
         using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Directory.GetFiles(export, "*.pdf").Single()))
         {

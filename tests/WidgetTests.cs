@@ -51,6 +51,31 @@ public class WidgetTests : EngineTest
     }
 
     [Fact]
+    public void AMultipleImageButtonNotInteractableTakesNoClickOrSubmit()
+    {
+        MainScene.Build();
+        EngineHost.Step();
+        PracticeAreaHudView hud = CGameManager.instance.UiHolder.PracticeAreaHudView;
+        MultipleImageButton settings = hud.transform.Find("SettingsButton").GetComponent<MultipleImageButton>();
+        GameObject upgrade = UIData.Singleton.UpgradeRequiredWindowData.Root;
+
+        settings.interactable = false;
+        settings.OnPointerClick(new PointerEventData(null));
+        settings.OnSubmit(new BaseEventData(null));
+        Assert.False(upgrade.activeSelf);
+
+        settings.interactable = true;
+        CanvasGroup group = hud.gameObject.AddComponent<CanvasGroup>();
+        group.interactable = false;
+        settings.OnPointerClick(new PointerEventData(null));
+        Assert.False(upgrade.activeSelf);
+
+        group.interactable = true;
+        settings.OnPointerClick(new PointerEventData(null));
+        Assert.True(upgrade.activeSelf);
+    }
+
+    [Fact]
     public void DropdownIsFilledFromItsTextOnStart()
     {
         var fill = EngineHost.CreateSceneObject<UIFillDropDown>();

@@ -36,7 +36,8 @@ namespace UnityEngine.UI.Extensions
         void OnTriggerExit(Collider other)
         {
             VRInputModule.PointerExit(other.gameObject);
-            currentCollider = null;
+            if (currentCollider == other)
+                currentCollider = null;
         }
     }
 }
