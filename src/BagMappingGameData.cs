@@ -129,9 +129,9 @@ public class BagMappingGameData
 		}
 	}
 
-	public string AvgTendencyString { get { return _avgTendencyString; } }
+	public string AvgTendencyString { get { CheckCalculated(); return _avgTendencyString; } }
 
-	public string AvgSideAngleString { get { return _avgSideAngleString; } }
+	public string AvgSideAngleString { get { CheckCalculated(); return _avgSideAngleString; } }
 
 	/// <summary>
 	/// This never returns null. Before any gaps exist it returns an empty gap with distance 0.
@@ -201,9 +201,9 @@ public class BagMappingGameData
 		}
 
 		// Gaps exist only between adjacent clubs, so they are averaged over Count - 1 pairs. Four
-		// clubs give 3 gaps.
-		_avgCarryGAP /= _points.Count - 1;
-		_avgTotalGAP /= _points.Count - 1;
+		// clubs give 3 gaps; a single club has none, and its average gap stays 0.
+		_avgCarryGAP /= Mathf.Max (1, _points.Count - 1);
+		_avgTotalGAP /= Mathf.Max (1, _points.Count - 1);
 		_avgTotalDispersion /= _points.Count;
 		_avgCarryDispersion /= _points.Count;
 		_avgOffline /= _points.Count;

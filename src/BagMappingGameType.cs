@@ -463,8 +463,6 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
             Clubs = PointSetups.Select(pointSetup => pointSetup.ClubInfo.UniqueId).ToList()
         };
 
-        GameData.Reset();
-
         if (_bagMappingSetupView != null)
         {
             _bagMappingSetupView.Deinit();
@@ -478,6 +476,10 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
         {
             _resultsView.Show(false);
         }
+
+        // Reset comes after the results view is hidden, since hiding puts its toggles back to
+        // carry and so recalculates the data; the repeat's results are then calculated anew.
+        GameData.Reset();
 
         _pointInfoView.ShowButtons(false);
 

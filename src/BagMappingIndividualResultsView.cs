@@ -404,7 +404,7 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		float ellipseAngle = (isTotal ? _pointSetup.TotalEllipseAngle : _pointSetup.CarryEllipseAngle);
 		// Ellipse position is centre point plus ellipse offset, moved down by half the graph
 		// height and by the low bound, so it sits in a centre-origin frame unlike the shot points.
-		Vector2 vector3 = new Vector2(num, num2) - new Vector2(0f, _graphTransform.rect.height * 0.5f) + vector2 * yardsToPixelsKoef;
+		Vector2 vector3 = new Vector2(num, num2) - new Vector2(0f, _graphTransform.rect.height * 0.5f) + new Vector2(UnitsConverter.Instance.GetDistance(vector2.x), UnitsConverter.Instance.GetDistance(vector2.y)) * yardsToPixelsKoef;
 		vector3 = new Vector2(vector3.x, vector3.y - (float)_graphYLow * yardsToPixelsKoef);
 		return new EllipseData(num3, ellipseB, ellipseAngle, vector3);
 	}

@@ -159,18 +159,22 @@ public class BagMappingPointSetup
 		}
 	}
 
-	/// <summary>
-	/// Unlike the other getters, the two dispersion values never trigger Calculate, so they return
-	/// stale or zero values until something else has calculated.
-	/// </summary>
 	public float TotalDispersion
 	{
-		get { return Mathf.Max(_totalEllipseAYards, _totalEllipseBYards) * 2; }
+		get
+		{
+			CheckCalculated();
+			return Mathf.Max(_totalEllipseAYards, _totalEllipseBYards) * 2;
+		}
 	}
 
 	public float CarryDispersion
 	{
-		get { return Mathf.Max(_carryEllipseAYards, _carryEllipseBYards) * 2; }
+		get
+		{
+			CheckCalculated();
+			return Mathf.Max(_carryEllipseAYards, _carryEllipseBYards) * 2;
+		}
 	}
 
 	public float TotalEllipseAYards
@@ -476,17 +480,19 @@ public class BagMappingPointSetup
 		SearchFarthestShots();
 		CalculateDispersionEllipse();
 
-		// The average trajectory is only rebuilt when there is at least one shot, so it keeps
-		// whatever it held before for an empty list.
+		// The average trajectory is only rebuilt when there is at least one shot; for an empty list
+		// it stays the empty trajectory that ResetLocalValues set.
 		_avgTrajectory = TFlightData.CalculateAverageTrajectory(_shots.Select(data => data.ShotFlightData).ToList(), 100);
 	}
 
 	/// <summary>
-	/// Calculates this point first if needed, through the AvgCarry getter. Gaps are absolute, so
-	/// the order of the two clubs does not matter, e.g. 150 and 138 give 12.
+	/// Calculates this point first if needed, so a later getter does not recalculate and clear the
+	/// gaps. Gaps are absolute, so the order of the two clubs does not matter, e.g. 150 and 138
+	/// give 12.
 	/// </summary>
 	public void CalculateNextPointGAPValues(BagMappingPointSetup nextPointSetup)
 	{
+		CheckCalculated();
 		_hasNextPoint = (nextPointSetup != null);
 
 		if (_hasNextPoint)
@@ -507,10 +513,11 @@ public class BagMappingPointSetup
 
 	/// <summary>
 	/// Reuses the previous point's next-gaps, so CalculateNextPointGAPValues must run on the
-	/// previous point first. Calling Calculate later clears these gaps again.
+	/// previous point first. A change to the shots later recalculates and clears these gaps again.
 	/// </summary>
 	public void SetPrevPointGapValues(BagMappingPointSetup prevPointSetup)
 	{
+		CheckCalculated();
 		_hasPrevPoint = (prevPointSetup != null);
 
 		if (_hasPrevPoint)
@@ -627,6 +634,9 @@ public class BagMappingPointSetup
 		_totalCenterPoint = _carryCenterPoint = _totalEllipseCenterPoint =
 			_carryEllipseCenterPoint = Vector2.zero;
 		_gapCarryPrevPoint = _gapTotalPrevPoint = _gapCarryNextPoint = _gapTotalNextPoint = 0;
+		_longestShotCarry = _longestShotTotal = _shortestShotCarry = _shortestShotTotal = 0;
+		_hasPrevPoint = _hasNextPoint = false;
+		_avgTrajectory = new TFlightTrajectory();
 	}
 
 	private void CalculateAvgValues()

@@ -131,10 +131,10 @@ public class BagMappingResultsView : MonoBehaviour
 
     private void OnDisable()
     {
-        _carryToggle.onValueChanged.RemoveListener(OnCarryChanged);
         // Disabling also resets the page and toggles, so the next show starts on page 1 with carry
-        // selected.
+        // selected; the listener is removed after, so the data follows the toggles back to carry.
         Deinit();
+        _carryToggle.onValueChanged.RemoveListener(OnCarryChanged);
     }
 
     private void OnCarryChanged(bool val)
@@ -262,10 +262,8 @@ public class BagMappingResultsView : MonoBehaviour
             return 0;
         }
 
-        // A completed game adds the two overview pages before the clubs, so 6 points give 8 pages.
-        // An unfinished game counts only points, so pages 1 and 2 still open the overviews and the
-        // last clubs are never reached.
-        return IsGameCompleted ? Points.Count + 2 : Points.Count;
+        // The two overview pages come before the clubs, so 6 points give 8 pages.
+        return Points.Count + 2;
     }
 
     private void ShowHideTotalCarryToggles(bool show)

@@ -230,14 +230,14 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
 
     private void SetPixel(int x, int y, Color color)
     {
-        if (x < 0 || y < 0 || x > _sizeX || y > _sizeY)
+        if (x < 0 || y < 0 || x >= _sizeX || y >= _sizeY)
         {
             return;
         }
 
         int index = x + y * _sizeX;
 
-        if (index > 0 && index < _generatedColors.Length - 1)
+        if (index >= 0 && index < _generatedColors.Length)
         {
             Color cur = _generatedColors[index];
 

@@ -235,6 +235,7 @@ public class ShotsDispersionData
     {
         _farthestTotalDistance = _farthestCarryDistance = 0;
         _farthestTotalShotIndex1 = _farthestTotalShotIndex2 = 0;
+        _farthestCarryShotIndex1 = _farthestCarryShotIndex2 = 0;
 
         // Every ordered pair is visited, so each pair is checked twice, and the strict > keeps the
         // first with index1 < index2. If all total positions coincide, no distance beats 0 and

@@ -25,7 +25,7 @@ public class SwingSelectionDropdown: MonoBehaviour
     public SwingTypes? SwingType { get; private set; }
     /// <summary>
     /// Static and shared, so a selection in any dropdown clears errors on every dropdown that has
-    /// run Start.
+    /// run Start and is not yet destroyed.
     /// </summary>
     private static Action OnValueChanged;
 
@@ -34,8 +34,17 @@ public class SwingSelectionDropdown: MonoBehaviour
 
     private void Start()
     {
-        // Handlers are added and never removed, so destroyed instances remain subscribed.
-        OnValueChanged += () => { ShowError(false); };
+        OnValueChanged += HideError;
+    }
+
+    private void OnDestroy()
+    {
+        OnValueChanged -= HideError;
+    }
+
+    private void HideError()
+    {
+        ShowError(false);
     }
 
     public void OnDropdownClick()

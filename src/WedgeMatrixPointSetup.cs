@@ -65,8 +65,8 @@ public class WedgeMatrixPointSetup
     #region public methods
 
     /// <summary>
-    /// Averages are not cleared here; they stay stale until the next shot change, when GetAvgData
-    /// recomputes them.
+    /// Averages are not cleared here; the cache is dropped, so the next GetAvgData recomputes them
+    /// from the cleared shots.
     /// </summary>
     public void Reset()
     {
@@ -81,6 +81,7 @@ public class WedgeMatrixPointSetup
         }
 
         _currentSwingNumber = 0;
+        _isCalculated = false;
     }
 
     public void RemoveShotAt(int index)

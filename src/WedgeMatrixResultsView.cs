@@ -129,12 +129,12 @@ public class WedgeMatrixResultsView : MonoBehaviour
 
         _individualResults.CleanUp();
 
-        // Throws if no view has been shown since the last Deinit, because both lists are null
-        // until UpdateView fills them.
-        _sortedPointsCarry.Clear();
+        // Both lists are null until UpdateView fills them, so a view not shown since the last
+        // Deinit has none to clear.
+        _sortedPointsCarry?.Clear();
         _sortedPointsCarry = null;
 
-        _sortedPointsTotal.Clear();
+        _sortedPointsTotal?.Clear();
         _sortedPointsTotal = null;
     }
 

@@ -22,8 +22,9 @@ public class WidgetScreenshotUGUI : MonoBehaviour
 	}
 
     /// <summary>
-    /// The texture is handed over one frame after capture. The reference is then dropped, so the
-    /// callback owns it, and the component disables itself until the next request.
+    /// The texture is handed over one frame after capture, or at the next request if that comes
+    /// first. The reference is then dropped, so the callback owns it, and the component disables
+    /// itself until the next request.
     /// </summary>
     private void LateUpdate()
     {
@@ -72,6 +73,8 @@ public class WidgetScreenshotUGUI : MonoBehaviour
 	/// </summary>
 	public void MakeScreenshotOf(RectTransform rTrans, System.Action<Texture2D> callback)
 	{
+		// A texture captured but not yet handed over goes to the request it was captured for first.
+		LateUpdate();
 		this._sourceTransform = rTrans;
 		this._callbackAction = callback;
 		this._takeScreenshot = true;

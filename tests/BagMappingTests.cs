@@ -179,6 +179,8 @@ public class BagMappingTests : EngineTest
         Assert.False(CGameManager.instance.UiHolder.GameSettings.IsHandnessLefty);
         Assert.True(EngineHost.RunUntil(() => Shown<BagMappingResultsView>() != null, 1000));
         Assert.Equal(1, CFlightDataStorage.instance.ShotsCount);
+        // A single club has no gap to average.
+        Assert.Equal("0.0", Text(Shown<BagMappingResultsView>().transform.Find("_sideFinalOverview"), "_avgGapLabel"));
         Assert.Null(Shown<BagMappingSetupView>());
         Find<MultipleImageButton>(CGameManager.instance.UiHolder.BagMappingHudView, "_settingsButton").OnPointerClick(new PointerEventData(null));
         Assert.NotNull(Shown<BagMappingSetupView>());
@@ -208,6 +210,8 @@ public class BagMappingTests : EngineTest
         Hit(40f, 24f, 8500f);
         Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
         Hit(44f, 22f, 8000f);
+        // Total chosen before the repeat: the repeated game's results open on carry, toggles and pages alike.
+        Find<Toggle>(Shown<BagMappingResultsView>(), "_totalToggle").OnPointerClick(new PointerEventData(null));
         Click(Shown<BagMappingResultsView>(), "CloseButton");
         GameExitPanelView exit = Shown<GameExitPanelView>();
         Assert.Equal("REPEAT BAG MAPPING", Text(exit, "_repeatGameButton/Label"));
@@ -219,7 +223,12 @@ public class BagMappingTests : EngineTest
         Hit(40f, 24f, 8500f);
         Click(Shown<BagMappingNextPointPopupView>(), "_proceedButton");
         Hit(44f, 22f, 8000f);
-        Click(Shown<BagMappingResultsView>(), "CloseButton");
+        BagMappingResultsView results = Shown<BagMappingResultsView>();
+        Assert.True(Find<Toggle>(results, "_carryToggle").isOn);
+        Component side = results.transform.Find("_sideFinalOverview");
+        float carryGap = int.Parse(Text(side, "_carryLabels[1]")) - int.Parse(Text(side, "_carryLabels[0]"));
+        Assert.Equal(carryGap.ToString("F1"), Text(side, "_avgGapLabel"));
+        Click(results, "CloseButton");
 
         Click(Shown<GameExitPanelView>(), "_exitButton");
         EngineHost.Step();
