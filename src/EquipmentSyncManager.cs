@@ -41,13 +41,15 @@ internal static class EquipmentSyncManager
     }
 
     /// <summary>
-    /// After this, the next run fetches the bag again even with no dirty entries, also while an
-    /// earlier run is in progress.
+    /// After this, the next run fetches the bag again even with no dirty entries. With nobody logged
+    /// in (a logout, whose replies WebService.Reset drops) a run in progress is forgotten; while a
+    /// user is, a run asked for waits for the one in progress.
     /// </summary>
     public static void Reset()
     {
         _bagWasPulled = false;
-        _isSyncInProgress = false;
+        if (LoginManager.CurrentUserData == null)
+            _isSyncInProgress = false;
     }
 
     private static void SyncEquipment()
@@ -109,9 +111,10 @@ internal static class EquipmentSyncManager
 
             var userBags = DatabaseManager.GetUserBags(_user.Id);
             // Without a stored bag a new entry with a fresh id is used; its BagId is always taken
-            // from the server.
+            // from the server, and its user is the one being synced.
             var localBag = userBags.Count <= 0 ? DataEntry.GetInstance<UserBag>(DatabaseManager.GetAvailableId<UserBag>()) : userBags[0];
             localBag.BagId = bag.id;
+            localBag.User = _user;
 
 
             var localClubs = DatabaseManager.GetUserClubs(_user.Id);
@@ -411,6 +414,7 @@ internal static class EquipmentSyncManager
                 }
                 else
                 {
+                    localClubsNotInBag.Remove(localClubNotInBag);
                     localClubsInBag.Remove(localClubInSameSlot);
                     localClubsNotInBag.Add(localClubInSameSlot.Club);
                 }
@@ -490,7 +494,7 @@ internal static class EquipmentSyncManager
         entry.IsOnServer = true;
         try
         {
-            DatabaseManager.Update(entry);
+            DatabaseManager.InsertOrUpdate(entry);
         }
         catch (Exception ex)
         {

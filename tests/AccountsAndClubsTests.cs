@@ -108,6 +108,33 @@ public class AccountsAndClubsTests : AccountTest
     }
 
     [Fact]
+    public void AFriendsClubWithNoBagYetIsPushedWhenTheFriendIsChosen()
+    {
+        CreateAccount("golfer1", "ann@example.com");
+        CreateAccount("golfer2", "bo@example.com");
+        BuildScene();
+        LogIn("golfer1");
+        Until(() => DatabaseManager.GetUserBags(LoginManager.CurrentUserData.Id).Any());
+        User friend = AddFriend("golfer2");
+        // A club of the friend's on this device, with no bag of theirs stored yet.
+        UserClub wedge = DataEntry.GetInstance<UserClub>(DatabaseManager.GetAvailableId<UserClub>());
+        wedge.User = friend;
+        wedge.ClubName = "SW";
+        wedge.ClubType = "Wedge";
+        wedge.ClubTypeId = Club.GetClubInfoByName("SW").ClubId;
+        wedge.Brand = "Titleist";
+        wedge.Model = "SM10";
+        wedge.LastModified = System.DateTime.Now;
+        wedge.IsDirty = true;
+        DatabaseManager.InsertOrUpdate(wedge);
+
+        Click(Get<Button>(Get<List<ProfileItemView>>(Profiles, "_currentProfiles")[1], "_profileButton"));
+        Until(() => wedge.IsSynchronized);
+        Assert.Equal("Titleist SM10", ServerClubs("golfer2").list.Select(c => $"{c["alt_brand"].str} {c["alt_model"].str}").Single());
+        Assert.Same(friend, DatabaseManager.GetUserBags(friend.Id).Single().User);
+    }
+
+    [Fact]
     public void AClubEditedInTheBagViewStaysOneClubAndAClubOutOfTheBagIsDeleted()
     {
         CreateAccount("ann", "ann@example.com");

@@ -76,6 +76,29 @@ public class BagSyncTests : AccountTest
     }
 
     [Fact]
+    public void AClubMovedOnTheServerIntoATakenSlotIsUploadedOnce()
+    {
+        AddToServerBag("PW", "Cobra", "One", 15);
+        UserBag bag = LogIn();
+        UserClub driver = bag.Clubs.Single(c => c.cellNum == 2).Club;
+        Until(() => DatabaseManager.GetUserClubs(bag.User.Id).Count == 3);
+        Login.LogOut();
+        // Another device moves the wedge into the iron's slot a second later; the driver is edited here.
+        System.Threading.Thread.Sleep(1000);
+        AddToServerBag("PW", "Cobra", "One", 1);
+        driver.Model = "Aerojet LS";
+        driver.LastModified = DateTime.Now;
+        driver.IsDirty = true;
+        DatabaseManager.Update(driver);
+
+        LogIn();
+        Until(() => driver.IsSynchronized);
+        Assert.Equal(new[] { "1 PW", "2 DR", "15 7i" },
+            ServerBag()["clubs"].list.Select(c => $"{c["slot"].intgr} {Club.GetClubInfoById(c["type"].str).ClubName}"));
+        Assert.Equal(new[] { "1 PW", "2 DR" }, bag.Clubs.OrderBy(c => c.cellNum).Select(c => $"{c.cellNum} {c.Club.ClubName}"));
+    }
+
+    [Fact]
     public void AClubOfTheBagTabIsOnTheNextShot()
     {
         LogIn();
