@@ -24,7 +24,7 @@ public class ClubSelectionButton : MonoBehaviour
 		normalColor = new Color32(0, 196, 66, 116),
 		highlightedColor = new Color32(128, byte.MaxValue, 0, 150),
 		pressedColor = new Color32(0, 158, 53, 190),
-		disabledColor = new Color(200f, 200f, 200f, 128f)
+		disabledColor = new Color32(200, 200, 200, 128)
 	};
 
 	private readonly ColorBlock _blueColorBlock = new ColorBlock
@@ -33,7 +33,7 @@ public class ClubSelectionButton : MonoBehaviour
 		normalColor = new Color32(0, 92, 119, 155),
 		highlightedColor = new Color32(0, 149, 193, 195),
 		pressedColor = new Color32(0, 68, 66, 222),
-		disabledColor = new Color(200f, 200f, 200f, 128f)
+		disabledColor = new Color32(200, 200, 200, 128)
 	};
 
 	/// <summary>

@@ -21,16 +21,22 @@ public class ClubSelectionDropdown : MonoBehaviour
 	
 	/// <summary>
 	/// Static, so a selection in any dropdown clears the error on every dropdown; handlers are
-	/// added in Start and never removed.
+	/// added in Start and removed when their dropdown is destroyed.
 	/// </summary>
 	private static Action OnValueChanged;
+	private Action _hideError;
 	public ClubInfo ClubInfo { get; private set; }
 	
 	public bool BlockClubSelection;
 	
 	private void Start()
 	{
-		OnValueChanged += () => ShowError(false);
+		OnValueChanged += _hideError = () => ShowError(false);
+	}
+	
+	private void OnDestroy()
+	{
+		OnValueChanged -= _hideError;
 	}
 	
 	public void OnDropdownClick()

@@ -123,7 +123,7 @@ public class ClubSelectionPopup : MonoBehaviour
         InitCompareClubToggles();
         // Set again by UpdateCompareButton on every UpdateView, so this is only the value until
         // the first refresh.
-        _compareButton.interactable = _currentSelectedToggle == null || CGameManager.instance.currentGameType == CGameManager.GAME_RULES_TYPE.Practice;
+        _compareButton.interactable = _currentSelectedToggle != null && CGameManager.instance.currentGameType == CGameManager.GAME_RULES_TYPE.Practice;
 
         InitUserBagClubItems();
 

@@ -16,7 +16,7 @@ public class ClubSelectionToggleGroup : MonoBehaviour
             return;
         }
 
-        if (_activeToggle != null)
+        if (_activeToggle != null && _activeToggle != toggle)
         {
             _activeToggle.SelectButton(false);
         }
