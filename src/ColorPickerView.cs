@@ -31,8 +31,8 @@ public class ColorPickerView : MonoBehaviour
     }
 
     /// <summary>
-    /// On opening, the user's current colour is marked as selected. Every colour that IsColorUsed
-    /// reports as taken is disabled.
+    /// On opening, the user's current colour is marked as selected. Every other colour that
+    /// IsColorUsed reports as taken is disabled.
     /// </summary>
     public void ShowForUser(Data.User user, Action<Color> onUserChangeColor)
     {
@@ -43,7 +43,7 @@ public class ColorPickerView : MonoBehaviour
         _selectedColor = _userColor;
         foreach (var colorItem in _colorItemList)
         {
-            bool used = LoginManager.MasterUser.Settings.IsColorUsed(colorItem.ItemColor);
+            bool used = colorItem.ItemColor == _userColor ? false : LoginManager.MasterUser.Settings.IsColorUsed(colorItem.ItemColor);
             colorItem.UpdateView(_userColor, used);
         }
     }

@@ -55,6 +55,7 @@ class LoginManagerSelviZo360
                 loginProcess = new UserLoginProcess();
             }
 
+            PlayerPrefs.SetString(sES2HashedOfflinePass + parameters["nickname"].ToLower(), LoginManager.CreatePasswordHash(parameters["password"]));
             loginProcess.BuildUserOnline(response.Token, response.Username, OnAuthCallback);
         }, error =>
         {
@@ -142,14 +143,14 @@ class LoginManagerSelviZo360
 
     public void UpdateUser(User user)
     {
-        if (user == null || !LoginManager.IsInternetAvailable)
+        if (user == null)
             return;
 
         DatabaseManager.InsertOrUpdate<User>(user);
 
         var loginProcess = !_userLoginProcessDictionary.ContainsKey(user.NickName) ? null : _userLoginProcessDictionary[user.NickName];
 
-        if (loginProcess != null)
+        if (loginProcess != null && LoginManager.IsInternetAvailable)
         {
             AccountApi.UpdateUser(user, "update", loginProcess.Token);
         }
@@ -205,7 +206,7 @@ class LoginManagerSelviZo360
 
     public void UpdateUserNickName(string newNickName, string oldNickName)
     {
-        if (_userLoginProcessDictionary.ContainsKey(oldNickName))
+        if (_userLoginProcessDictionary.ContainsKey(oldNickName) && newNickName != oldNickName)
         {
             _userLoginProcessDictionary.Add(newNickName, _userLoginProcessDictionary[oldNickName]);
             _userLoginProcessDictionary.Remove(oldNickName);
@@ -284,7 +285,7 @@ class LoginManagerSelviZo360
                 if (MasterUser == null)
                     break;
 
-                _userLoginProcessDictionary.Add(authenticateCallback.UserLoginProcess.AuthNickName, authenticateCallback.UserLoginProcess);
+                _userLoginProcessDictionary[authenticateCallback.UserLoginProcess.AuthNickName] = authenticateCallback.UserLoginProcess;
                 break;
             case AuthenticateCallback.CallbackType.Fail:
                 IsLoggingIn = false;

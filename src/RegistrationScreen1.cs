@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;
@@ -41,6 +42,8 @@ public class RegistrationScreen1 : MonoBehaviour
 
     [SerializeField]
     private Button _continueBtn;
+
+    private string[] _whereFindUsKeys;
 
     /// <summary>
     /// Checks every field instead of stopping at the first failure, so all faulty fields are marked
@@ -178,14 +181,14 @@ public class RegistrationScreen1 : MonoBehaviour
     }
 
     /// <summary>
-    /// Translates the option texts in place, so each option's current text is taken as the key on
-    /// every enable.
+    /// Translates the option texts in place, each from the key it held at the first enable.
     /// </summary>
     private void OnEnable()
     {
-        foreach (var option in WhereFindUs.options)
+        _whereFindUsKeys = _whereFindUsKeys ?? WhereFindUs.options.Select(option => option.text).ToArray();
+        for (int i = 0; i < _whereFindUsKeys.Length; i++)
         {
-            option.text = LocalizationManager.GetLocalizedString(option.text);
+            WhereFindUs.options[i].text = LocalizationManager.GetLocalizedString(_whereFindUsKeys[i]);
         }
     }
 }

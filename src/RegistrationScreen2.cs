@@ -145,8 +145,8 @@ public class RegistrationScreen2 : MonoBehaviour
                 hasErrors = true;
             }
 
-            // Empty state is possible because choosing another country resets the stored state to
-            // empty.
+            // Empty state is possible while no state option has been read since another country
+            // reset the stored state to empty.
             if (string.IsNullOrEmpty(_currentStateValue.Trim()) || _currentStateValue == _currentTapToSelectText)
             {
                 StateError.SetActive(true);
@@ -224,10 +224,10 @@ public class RegistrationScreen2 : MonoBehaviour
     {
         _currentCountryValue = Country.options[currentValue].text.Replace("\r", string.Empty);
         Debug.Log(Country.options[Country.value].text);
-        // This compares the raw option text, not the stripped value, so a name carrying "\r" would
-        // not enable state and zip.
-        if (Country.options[Country.value].text.Equals("United States"))
+        if (_currentCountryValue.Equals("United States"))
         {
+            // The state the dropdown still shows counts again.
+            StateValueChange(State.value);
             ZipTextError.gameObject.SetActive(true);
             ZipCaptionError.gameObject.SetActive(true);
             StateTextError.gameObject.SetActive(true);

@@ -173,11 +173,11 @@ public class RegistrationView : MonoBehaviour
                 },
                 (code, err) =>
                 {
-                    // Only ResetPasswordError is handled. Any other code leaves the screen
-                    // unchanged and logs nothing.
+                    // Every code is logged and shown on the screen.
                     switch (code)
                     {
                         case AuthErrorCode.ResetPasswordError:
+                        default:
                             {
                                 AppLog.LogError($"Password reset was fail. Reason: {err}");
                                 _forgot_screen1.ShowError(err);

@@ -53,9 +53,9 @@ public class UserListItem : MonoBehaviour {
 
     public void Init(Data.User user, UserListView friendListView)
     {
+        _friendListView = friendListView;
         gameObject.SetActive(true);
 
-        _friendListView = friendListView;
         User = user;
         _userName.text = User.NickName.ToUpper();
 

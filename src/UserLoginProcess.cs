@@ -15,6 +15,7 @@ public class UserLoginProcess : ILoginProcess
 
     protected Action<AuthenticateCallback> _actionCallback;
     public bool _rememberUser;
+    private string _hashedPassword;
 
     bool ILoginProcess.IsMaster { get { return IsMaster(); } }
 
@@ -79,14 +80,14 @@ public class UserLoginProcess : ILoginProcess
 
         if (LoginManager.IsInternetAvailable)
         {
-            if (User != null && !string.IsNullOrEmpty(User.SessionToken))
+            if (!string.IsNullOrEmpty(hashedPassword))
+            {
+                AuthenticateUserOnline(hashedPassword);
+            }
+            else if (User != null && !string.IsNullOrEmpty(User.SessionToken))
             {
                 Token = User.SessionToken;
                 BuildUserOnline();
-            }
-            else if (!string.IsNullOrEmpty(hashedPassword))
-            {
-                AuthenticateUserOnline(hashedPassword);
             }
             else
             {
@@ -112,6 +113,17 @@ public class UserLoginProcess : ILoginProcess
                             "User was not found in DB")));
                 return;
             }
+            else if (!string.IsNullOrEmpty(hashedPassword) &&
+                     hashedPassword != PlayerPrefs.GetString(LoginManagerSelviZo360.sES2HashedOfflinePass + AuthNickName, string.Empty))
+            {
+                _actionCallback(
+                    new AuthenticateCallback(
+                        AuthenticateCallback.CallbackType.Fail,
+                        this,
+                        new AuthenticateCallbackError(
+                            AuthErrorCode.AuthError,
+                            "Wrong username or password")));
+            }
             else
             {
                 RememberUser();
@@ -135,6 +147,7 @@ public class UserLoginProcess : ILoginProcess
             {"dev", "YOUR_DEV_ID" }
         };
 
+        _hashedPassword = hashedPassword;
         WebService.CallWebService(requestType, parameters, HandleAuthResponse, false);
     }
 
@@ -291,6 +304,9 @@ public class UserLoginProcess : ILoginProcess
             User = user;
             AuthNickName = user.NickName;
             IsSuccess = true;
+            // The password the server accepted, kept for the next offline login.
+            if (_hashedPassword != null)
+                PlayerPrefs.SetString(LoginManagerSelviZo360.sES2HashedOfflinePass + AuthNickName.ToLower(), _hashedPassword);
 
             DatabaseManager.InsertOrUpdate(user);
             DatabaseManager.CheckMigration_1_8_7_IsDone(user.CustomerId, user.DalviRelId);
@@ -350,6 +366,7 @@ public class UserLoginProcess : ILoginProcess
 
         User = user;
         User.NickName = AuthNickName;
+        Token = user.SessionToken;
 
         IsSuccess = true;
     }

@@ -47,6 +47,8 @@ public class AccountTests : AccountTest
         Assert.True(Get<GameObject>(two, "ZipError").activeSelf);
         two.State.value = two.State.options.FindIndex(o => o.text == "Ohio");
         two.Zip.text = "45500";
+        two.Country.value = two.Country.options.FindIndex(o => o.text == "Canada");
+        two.Country.value = two.Country.options.FindIndex(o => o.text == "United States");
         Click(Get<Button>(two, "_continueBtn"));
         Assert.True(three.gameObject.activeSelf);
         var pager = three.GetComponentInChildren<PageControl>();
@@ -140,6 +142,9 @@ public class AccountTests : AccountTest
         var item = Get<Dictionary<User, UserListItem>>(Users, "_userItems")[friend];
         var edit = Get<EditUserDialogView>(Users, "_editUserDialog");
         Click(Get<Button>(item, "_editButton"));
+        var masterItem = Get<Dictionary<User, UserListItem>>(Users, "_userItems")[master];
+        Assert.Equal((false, true), (Get<GameObject>(item, "_beginEditObject").activeSelf, Get<GameObject>(item, "_endEditObject").activeSelf));
+        Assert.Equal((true, false), (Get<GameObject>(masterItem, "_beginEditObject").activeSelf, Get<GameObject>(masterItem, "_endEditObject").activeSelf));
         Click(Get<Button>(edit, "_editButton"));
         var rename = Get<EditProfileNameView>(edit, "_editProfileNameView");
         Get<InputField>(rename, "_newProfileNameInputField").text = "golfer3";
@@ -245,9 +250,19 @@ public class AccountTests : AccountTest
     public void WithTheServerDownTheRememberedUserLogsInOfflineAndACallReportsTheConnectionError()
     {
         CreateAccount("golfer1", "ann@example.com");
+        CreateAccount("golfer2", "bo@example.com");
         BuildScene();
         LogIn("golfer1", remember: true);
         Until(() => StoredSession("golfer1") == LoginManager.TokenSelviZo360);
+        Click(Get<Button>(Profiles, "_addUserButton"));
+        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
+        EngineHost.Step();
+        Get<InputField>(add, "_nameInputField").text = "golfer2";
+        Get<InputField>(add, "_passwordInputField").text = Password;
+        Get<Toggle>(add, "_rememberPasswordToggle").isOn = true;
+        Click(Get<Button>(add, "_loginButton"));
+        Until(() => FriendManager.FriendList.Count == 1);
+        string friendSession = StoredSession("golfer2");
         Server.Stop();
 
         StartApp();
@@ -255,6 +270,9 @@ public class AccountTests : AccountTest
         Until(() => LoginManager.IsUserLoggedIn);
         Assert.False(LoginManager.IsInternetAvailable);
         Assert.Equal("golfer1", LoginManager.MasterUser.NickName);
+        Until(() => FriendManager.FriendList.Count == 1 && LoginManager.GetUserToken("golfer2") != "");
+        Assert.Equal(friendSession, LoginManager.GetUserToken("golfer2"));
+        Assert.Equal(friendSession, StoredSession("golfer2"));
 
         var window = UIData.Singleton.EvaluationPeriodWindowData;
         window.Show(new MMSLicense { Header = "EVALUATION PERIOD", Body = "Not validated" }, 0f);
@@ -266,5 +284,34 @@ public class AccountTests : AccountTest
         var feedback = Get<Text>(Login, "_userFeedback");
         Until(() => feedback.gameObject.activeSelf);
         Assert.Equal("Account Username does not Match current Machine Username.", feedback.text);
+        Submit("golfer2", "wrong");
+        Until(() => feedback.text == "Username or Password was not authenticated.");
+        Assert.False(LoginManager.IsUserLoggedIn);
+        Submit("golfer2", Password);
+        Until(() => LoginManager.IsUserLoggedIn);
+        Assert.Equal("golfer2", LoginManager.MasterUser.NickName);
+    }
+
+    [Fact]
+    public void AFriendsPasswordSentTwiceFromTheirCardLogsTheFriendIn()
+    {
+        CreateAccount("golfer1", "ann@example.com");
+        CreateAccount("golfer2", "bo@example.com");
+        string Session(string name) => new JSONObject(Server.Handle("AuthUser", new Dictionary<string, string>
+            { ["username"] = name, ["hashedpw"] = LoginManager.CreatePasswordHash(Password) }))["data"]["session-guid"].str;
+        Server.Handle("AddFriend", new Dictionary<string, string> { ["session"] = Session("golfer1"), ["friendsessionid"] = Session("golfer2") });
+        BuildScene();
+        LogIn("golfer1");
+        var cards = Get<List<ProfileItemView>>(Profiles, "_currentProfiles");
+        Until(() => cards.Count == 2 && cards[1].gameObject.activeInHierarchy);
+
+        Click(Get<Button>(cards[1], "_profileButton"));
+        var prompt = Get<EnterPasswordView>(Profiles, "_enterPasswordView");
+        Get<InputField>(prompt, "_passwordInputField").text = Password;
+        Click(Get<Button>(prompt, "_loginButton"));
+        Click(Get<Button>(prompt, "_loginButton"));
+        Until(() => LoginManager.CurrentUserData.NickName == "golfer2");
+        EngineHost.RunFor(1f);
+        Assert.NotEmpty(LoginManager.GetUserToken("golfer2"));
     }
 }

@@ -59,6 +59,11 @@ public class AccountsAndClubsTests : AccountTest
                     chosen.All(c => stored.Contains($"\"{c.Key}\":{palette.IndexOf(c.Value)}")));
 
         Click(SceneButton("LogOutButton"));
+        Submit("golfer2", "wrong");
+        var feedback = Get<Text>(Login, "_userFeedback");
+        Until(() => feedback.gameObject.activeSelf);
+        Assert.Equal("Username or Password was not authenticated.", feedback.text);
+        Assert.False(LoginManager.IsUserLoggedIn);
         LogIn("golfer1");
         Assert.All(chosen, c => Assert.Equal(c.Value, LoginManager.MasterUser.Settings.GetUserColor(c.Key)));
     }
