@@ -121,6 +121,20 @@ public abstract class AccountTest : EngineTest
         Until(() => LoginManager.IsUserLoggedIn && !Get<GameObject>(Login, "_loadingScreen").activeSelf);
     }
 
+    /// <summary>Logs the friend in from the profiles' add button, remembered.</summary>
+    protected User AddFriend(string name)
+    {
+        Click(Get<Button>(Profiles, "_addUserButton"));
+        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
+        EngineHost.Step();
+        Get<InputField>(add, "_nameInputField").text = name;
+        Get<InputField>(add, "_passwordInputField").text = Password;
+        Get<Toggle>(add, "_rememberPasswordToggle").isOn = true;
+        Click(Get<Button>(add, "_loginButton"));
+        Until(() => FriendManager.FriendList.Count == 1);
+        return FriendManager.FriendList[0];
+    }
+
     protected static void Until(Func<bool> condition) => Assert.True(EngineHost.RunUntil(condition));
 
     protected static void Click(Button button) => button.OnPointerClick(new PointerEventData(null));

@@ -117,15 +117,7 @@ public class AccountTests : AccountTest
         LogIn("golfer1");
         User master = LoginManager.MasterUser;
 
-        Click(Get<Button>(Profiles, "_addUserButton"));
-        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
-        EngineHost.Step();
-        Get<InputField>(add, "_nameInputField").text = "golfer2";
-        Get<InputField>(add, "_passwordInputField").text = Password;
-        Get<Toggle>(add, "_rememberPasswordToggle").isOn = true;
-        Click(Get<Button>(add, "_loginButton"));
-        Until(() => FriendManager.FriendList.Count == 1);
-        User friend = FriendManager.FriendList[0];
+        User friend = AddFriend("golfer2");
         var cards = Get<List<ProfileItemView>>(Profiles, "_currentProfiles");
         Assert.Equal(new[] { "golfer1", "golfer2" }, cards.Select(c => c.User.NickName));
 
@@ -254,14 +246,7 @@ public class AccountTests : AccountTest
         BuildScene();
         LogIn("golfer1", remember: true);
         Until(() => StoredSession("golfer1") == LoginManager.TokenSelviZo360);
-        Click(Get<Button>(Profiles, "_addUserButton"));
-        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
-        EngineHost.Step();
-        Get<InputField>(add, "_nameInputField").text = "golfer2";
-        Get<InputField>(add, "_passwordInputField").text = Password;
-        Get<Toggle>(add, "_rememberPasswordToggle").isOn = true;
-        Click(Get<Button>(add, "_loginButton"));
-        Until(() => FriendManager.FriendList.Count == 1);
+        AddFriend("golfer2");
         string friendSession = StoredSession("golfer2");
         Server.Stop();
 

@@ -18,20 +18,6 @@ public class AccountsAndClubsTests : AccountTest
     private JSONObject ServerClubs(string name) =>
         new JSONObject(Server.Handle("GetBag", new Dictionary<string, string> { ["session"] = Session(name) }))["data"]["clubs"];
 
-    /// <summary>Logs the friend in from the profiles' add button, remembered.</summary>
-    private User AddFriend(string name)
-    {
-        Click(Get<Button>(Profiles, "_addUserButton"));
-        var add = Get<AddUserDialogView>(Users, "_addUserDialog");
-        EngineHost.Step();
-        Get<InputField>(add, "_nameInputField").text = name;
-        Get<InputField>(add, "_passwordInputField").text = Password;
-        Get<Toggle>(add, "_rememberPasswordToggle").isOn = true;
-        Click(Get<Button>(add, "_loginButton"));
-        Until(() => FriendManager.FriendList.Count == 1);
-        return FriendManager.FriendList[0];
-    }
-
     [Fact]
     public void AppliedColoursReachTheServerAndSurviveTheNextLogin()
     {
