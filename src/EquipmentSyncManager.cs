@@ -76,8 +76,10 @@ internal static class EquipmentSyncManager
             SyncUserBag(() =>
             {
                 AppLog.Log($"Sync Bag was success. Dirty data length = {dirtyData.Length}");
-                // Set only on success, so a failed run fetches the bag again next time.
-                _bagWasPulled = true;
+                // Set only on success, and only while the synced user is still the current one, so a
+                // failed run, or a player switch during it, fetches the bag again next time.
+                if (_user == LoginManager.CurrentUserData)
+                    _bagWasPulled = true;
                 EndSync();
             }, error => { AppLog.LogError("Sync bag was failed with error: " + error); EndSync(); }, dirtyData);
         }
