@@ -83,7 +83,7 @@ public static class FriendManager
                     OnAddFriend(friend.User);
                 }
             },
-            (string onError) =>
+            (string error) =>
             {
                 if (OnErrorAddFriend == null)
                 {
@@ -91,7 +91,7 @@ public static class FriendManager
                 }
                 else
                 {
-                    OnErrorAddFriend(onError);
+                    OnErrorAddFriend(error);
                 }
             });
     }
@@ -126,9 +126,9 @@ public static class FriendManager
             CheckFreeIds();
 
             onFinishSynchronization?.Invoke();
-        }, (string onError) =>
+        }, (string error) =>
         {
-            AppLog.LogError(onError);
+            AppLog.LogError(error);
             onFinishSynchronization?.Invoke();
         });
     }
@@ -161,9 +161,9 @@ public static class FriendManager
 
     private static void CheckFreeIds()
     {
-        List<string> usedColors = FriendList.Select(x => x.DalviRelId).ToList();
-        usedColors.Add(LoginManager.MasterUser.DalviRelId);
-        LoginManager.MasterUser.Settings.CheckFreeColors(usedColors);
+        List<string> usedIds = FriendList.Select(x => x.DalviRelId).ToList();
+        usedIds.Add(LoginManager.MasterUser.DalviRelId);
+        LoginManager.MasterUser.Settings.CheckFreeColors(usedIds);
     }
 
     private static void BuildFriendListOffline()
@@ -188,7 +188,7 @@ public static class FriendManager
         }
     }
 
-    public static void DeleteFriend(User user, Action OnFinish, Action<string> onError)
+    public static void DeleteFriend(User user, Action onFinish, Action<string> onError)
     {
         Friend friend = DatabaseManager.GetFriend(LoginManager.MasterUser.Id, user.Id);
         FriendsApi.RemoveFriendOnline(friend,
@@ -203,7 +203,7 @@ public static class FriendManager
 
                 LoginManager.DeleteUser(user);
 
-                OnFinish.Invoke();
+                onFinish.Invoke();
             }, onError);
     }
 

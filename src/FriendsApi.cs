@@ -21,13 +21,13 @@ public static class FriendsApi
 
             if (!response.Success)
             {
-                string text = "ERROR: " + response.Message;
-                onError?.Invoke(text);
+                string error = "ERROR: " + response.Message;
+                onError?.Invoke(error);
                 return;
             }
 
             List<User> friends = new List<User>();
-            int id = DatabaseManager.GetAvailableId<User>();
+            int nextFreeId = DatabaseManager.GetAvailableId<User>();
 
             if (response.Data.HasField("friends"))
             {
@@ -53,7 +53,7 @@ public static class FriendsApi
                     }
 
                     UserLoginData localUser = DatabaseManager.GetUserLoginDataByDalvirelId(dalviRelId);
-                    int localId = localUser != null ? localUser.Id : id++;
+                    int localId = localUser != null ? localUser.Id : nextFreeId++;
 
                     User user = DataEntry.GetInstance<User>(localId);
                     user.DalviRelId = dalviRelId;
@@ -65,11 +65,11 @@ public static class FriendsApi
                         user.Email = email;
                     }
 
-                    string UserName = string.Empty;
+                    string userName = string.Empty;
                     if (friend.HasField("username"))
                     {
-                        friend.GetField(ref UserName, "username", null);
-                        user.UserName = UserName;
+                        friend.GetField(ref userName, "username", null);
+                        user.UserName = userName;
                     }
 
                     string firstName = string.Empty;
@@ -115,8 +115,8 @@ public static class FriendsApi
         {
             if (!response.Success)
             {
-                string text = "ERROR: " + response.Message;
-                onError?.Invoke(text);
+                string error = "ERROR: " + response.Message;
+                onError?.Invoke(error);
                 return;
             }
 
@@ -139,8 +139,8 @@ public static class FriendsApi
         {
             if (!response.Success)
             {
-                string text = "ERROR: " + response.Message;
-                onError?.Invoke(text);
+                string error = "ERROR: " + response.Message;
+                onError?.Invoke(error);
                 return;
             }
 

@@ -209,9 +209,9 @@ public static class LoginManager
             () =>
             {
                 OnUpdatedNickName(user, newNickName, user.NickName);
-            }, x =>
+            }, error =>
             {
-                OnErrorUpdateNickName?.Invoke(x);
+                OnErrorUpdateNickName?.Invoke(error);
                 return;
             });
     }

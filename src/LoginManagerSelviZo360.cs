@@ -102,8 +102,8 @@ class LoginManagerSelviZo360
                 return;
             }
 
-            var isUnique = response.Data.GetField("exists").b;
-            onFinish?.Invoke(!isUnique);
+            var emailExists = response.Data.GetField("exists").b;
+            onFinish?.Invoke(!emailExists);
         }, false);
     }
 
@@ -131,8 +131,8 @@ class LoginManagerSelviZo360
                 return;
             }
 
-            var isUnique = response.Data.GetField("doesUserExist").b;
-            onFinish?.Invoke(!isUnique);
+            var userExists = response.Data.GetField("doesUserExist").b;
+            onFinish?.Invoke(!userExists);
         }, false);
     }
 

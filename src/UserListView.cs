@@ -191,12 +191,12 @@ public class UserListView : MonoBehaviour
             OnBeginEditUser(null);
         }
 
-        _deleteUserView.Initialization(user.NickName, x => OnAnswerDeleteUser(user, x));
+        _deleteUserView.Initialization(user.NickName, confirmed => OnAnswerDeleteUser(user, confirmed));
     }
 
-    private void OnAnswerDeleteUser(User user, bool value)
+    private void OnAnswerDeleteUser(User user, bool confirmed)
     {
-        if (!value)
+        if (!confirmed)
         {
             return;
         }

@@ -159,15 +159,15 @@ public class UserLoginProcess : ILoginProcess
 
             if (string.IsNullOrEmpty(Token))
             {
-                string text = "ERROR: Unknown error - Account was not created";
-                AppLog.LogError(text);
+                string error = "ERROR: Unknown error - Account was not created";
+                AppLog.LogError(error);
                 _actionCallback(
                     new AuthenticateCallback(
                         AuthenticateCallback.CallbackType.Fail,
                         this,
                         new AuthenticateCallbackError(
                             AuthErrorCode.AuthError,
-                            text)));
+                            error)));
                 return;
             }
 
@@ -215,13 +215,13 @@ public class UserLoginProcess : ILoginProcess
             return;
         }
 
-        string correctId = string.Empty;
+        string customerIdText = string.Empty;
         if (response.Data.HasField("customerid"))
         {
-            response.Data.GetField(ref correctId, "customerid", null);
+            response.Data.GetField(ref customerIdText, "customerid", null);
         }
 
-        int customerId = string.IsNullOrEmpty(correctId) ? 0 : int.Parse(correctId);
+        int customerId = string.IsNullOrEmpty(customerIdText) ? 0 : int.Parse(customerIdText);
 
         JSONObject partnerKeys = null;
         string dalviRelId = null;
@@ -259,21 +259,21 @@ public class UserLoginProcess : ILoginProcess
         }
 
         //Find the user in local DB.
-        UserLoginData userLoginDataByNickName = userLoginDataByDalvirelId ??
-                                                DatabaseManager.GetUserLoginDataByNickName(AuthNickName);
+        UserLoginData userLoginData = userLoginDataByDalvirelId ??
+                                      DatabaseManager.GetUserLoginDataByNickName(AuthNickName);
 
-        if(userLoginDataByNickName == null && customerId > 0)
+        if(userLoginData == null && customerId > 0)
         {
-            userLoginDataByNickName = DatabaseManager.GetUserLoginDataByCustomerId(customerId);
+            userLoginData = DatabaseManager.GetUserLoginDataByCustomerId(customerId);
         }
 
         //Create the user if needed
-        int localId = userLoginDataByNickName == null ? 0 : userLoginDataByNickName.Id;
+        int localId = userLoginData == null ? 0 : userLoginData.Id;
 
         //Get dexterity
-        string dexterity = userLoginDataByNickName == null
+        string dexterity = userLoginData == null
             ? null
-            : DatabaseManager.GetUserDexterity(userLoginDataByNickName.Id);
+            : DatabaseManager.GetUserDexterity(userLoginData.Id);
 
         //Deserialize user
         User user = DataEntry.DeserializeUserFromData(response.Data, localId);
@@ -324,15 +324,15 @@ public class UserLoginProcess : ILoginProcess
         }
         else
         {
-            string text = "Error during parsing User from server.";
-            AppLog.LogError(text);
+            string error = "Error during parsing User from server.";
+            AppLog.LogError(error);
             _actionCallback(
               new AuthenticateCallback(
                   AuthenticateCallback.CallbackType.Fail,
                   this,
                   new AuthenticateCallbackError(
                       AuthErrorCode.GetUserInfoError,
-                      text)));
+                      error)));
         }
     }
 
@@ -351,7 +351,7 @@ public class UserLoginProcess : ILoginProcess
     {
         User user = DataEntry.GetInstance<User>(id);
 
-        string text = string.Format("User {0} was not found in DB", id);
+        string error = string.Format("User {0} was not found in DB", id);
         if (user == null)
         {
             _actionCallback(
@@ -360,7 +360,7 @@ public class UserLoginProcess : ILoginProcess
                    this,
                    new AuthenticateCallbackError(
                        AuthErrorCode.UserNotInDBError,
-                       text)));
+                       error)));
             return;
         }
 
