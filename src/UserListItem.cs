@@ -27,7 +27,7 @@ public class UserListItem : MonoBehaviour {
     [SerializeField]
     private GameObject _endEditObject;
 
-    private UserListView _friendListView;
+    private UserListView _userListView;
 
     public Data.User User { get; private set; }
 
@@ -51,9 +51,9 @@ public class UserListItem : MonoBehaviour {
         _editButton.onClick.AddListener(OnEditClick);
     }
 
-    public void Init(Data.User user, UserListView friendListView)
+    public void Init(Data.User user, UserListView userListView)
     {
-        _friendListView = friendListView;
+        _userListView = userListView;
         gameObject.SetActive(true);
 
         User = user;
@@ -73,7 +73,7 @@ public class UserListItem : MonoBehaviour {
         }
     }
 
-    private void _friendListView_OnBeginEditUser(UserListItem item)
+    private void UserListView_OnBeginEditUser(UserListItem item)
     {
         // Only the row being edited shows its end-edit controls; every other row switches back.
         BeginEdit(item == this);
@@ -85,7 +85,7 @@ public class UserListItem : MonoBehaviour {
 
     private void OnEditClick()
     {
-        _friendListView.OnEditUser(this);
+        _userListView.OnEditUser(this);
     }
 
     private void BeginEdit(bool value)
@@ -102,17 +102,17 @@ public class UserListItem : MonoBehaviour {
     private void OnEnable()
     {
         // This is null until Init, so no edit subscription is made before then.
-        if(_friendListView != null)
+        if(_userListView != null)
         {
-            _friendListView.OnBeginEditUser += _friendListView_OnBeginEditUser;
+            _userListView.OnBeginEditUser += UserListView_OnBeginEditUser;
         }
     }
 
     private void OnDisable()
     {
-        if (_friendListView != null)
+        if (_userListView != null)
         {
-            _friendListView.OnBeginEditUser -= _friendListView_OnBeginEditUser;
+            _userListView.OnBeginEditUser -= UserListView_OnBeginEditUser;
         }
     }
 
