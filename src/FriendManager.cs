@@ -68,8 +68,7 @@ public static class FriendManager
         friend.IsDeleted = false; //In case the friend was created before
         friend.User = user;
 
-        Friend lastFriend = friend;
-        FriendsApi.AddFriendOnline(lastFriend,
+        FriendsApi.AddFriendOnline(friend,
             () =>
             {
                 DatabaseManager.InsertOrUpdate(friend);

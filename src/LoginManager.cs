@@ -31,11 +31,7 @@ public static class LoginManager
 
     public static string Username
     {
-        get
-        {
-            var data = CurrentUserData;
-            return data?.UserName;
-        }
+        get { return CurrentUserData?.UserName; }
     }
 
     public static string TokenSelviZo360 => _selviZo360LoginManager.Token;

@@ -63,9 +63,7 @@ public class ProfileItemView : MonoBehaviour
         var newProfile = Instantiate(gameObject, transform.parent);
         newProfile.SetActive(true);
 
-        var itemView = newProfile.GetComponent<ProfileItemView>();
-
-        return itemView;
+        return newProfile.GetComponent<ProfileItemView>();
     }
 
     private void UpdateActiveLabel()

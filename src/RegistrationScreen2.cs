@@ -257,8 +257,7 @@ public class RegistrationScreen2 : MonoBehaviour
     /// </summary>
     public void StateValueChange(int curValue)
     {
-        string v = State.options[curValue].text;
-        _currentStateValue = v.Replace("\r", string.Empty);
+        _currentStateValue = State.options[curValue].text.Replace("\r", string.Empty);
     }
 
     #endregion UiControl
