@@ -7,7 +7,7 @@ public class AuthenticateCallbackError
     public string ErrorMessage { get; private set; }
     public AuthenticateCallbackError(AuthErrorCode errorCode, string errorMessage)
     {
-        this.ErrorCode = errorCode;
-        this.ErrorMessage = errorMessage;
+        ErrorCode = errorCode;
+        ErrorMessage = errorMessage;
     }
 }

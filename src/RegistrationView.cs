@@ -60,7 +60,7 @@ public class RegistrationView : MonoBehaviour
         // child screens are hidden and the background stays.
         if (showBG == false)
         {
-            this.GetComponent<ShowHideAnimationHelper>().Show(false);
+            GetComponent<ShowHideAnimationHelper>().Show(false);
             ExitBtn.SetActive(false);
         }
         else
@@ -74,7 +74,7 @@ public class RegistrationView : MonoBehaviour
     public void ForgotPassWordStart(GameObject caller)
     {
         callingScreen = caller;
-        this.GetComponent<ShowHideAnimationHelper>().Show(true);
+        GetComponent<ShowHideAnimationHelper>().Show(true);
         TurnOffAllScreens(true);
         _forgot_screen1.ResetScreen();
         _forgot_screen1.gameObject.SetActive(true);
@@ -91,7 +91,7 @@ public class RegistrationView : MonoBehaviour
     public void AccountRegistrationStart(GameObject caller)
     {
         callingScreen = caller;
-        this.GetComponent<ShowHideAnimationHelper>().Show(true);
+        GetComponent<ShowHideAnimationHelper>().Show(true);
         TurnOffAllScreens(true);
 
         if (NetworkInternetVerification.instance.VerifyInternetAvailability() == NetworkInternetVerification.NET_STATES.VERIFIED_ONLINE
@@ -296,7 +296,7 @@ public class RegistrationView : MonoBehaviour
     /// <summary>
     /// Overload that matches OnUserLogInComplete and OnAddFriend. The user argument is ignored.
     /// </summary>
-    void OnCreateAccountFinished(Data.User user) => OnCreateAccountFinished();
+    void OnCreateAccountFinished(User user) => OnCreateAccountFinished();
 
     Dictionary<string, string> GenerateParameters()
     {
