@@ -231,7 +231,7 @@ public class LoginScreenView : MonoBehaviour
             return;
         }
 
-        AppLog.Log(String.Format("Send login request"));
+        AppLog.Log("Send login request");
 
         // Slide up the Login panel;
         ShowHideAnimation(false);
