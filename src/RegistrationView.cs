@@ -58,7 +58,7 @@ public class RegistrationView : MonoBehaviour
     {
         // With showBG false the whole view and its exit button are hidden. With true, only the
         // child screens are hidden and the background stays.
-        if (showBG == false)
+        if (!showBG)
         {
             GetComponent<ShowHideAnimationHelper>().Show(false);
             ExitBtn.SetActive(false);
