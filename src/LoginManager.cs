@@ -73,9 +73,9 @@ public static class LoginManager
         _selviZo360LoginManager.CheckEmailUniqueness(email, onFinish, onError);
     }
 
-    public static void CheckUserUniqueness(string user, Action<bool> onFinish, Action<string> onError)
+    public static void CheckUserUniqueness(string username, Action<bool> onFinish, Action<string> onError)
     {
-        _selviZo360LoginManager.CheckUserUniqueness(user, onFinish, onError);
+        _selviZo360LoginManager.CheckUserUniqueness(username, onFinish, onError);
     }
 
     public static void ResetPassword(string username, Action onFinish, Action<AuthErrorCode, string> onError)

@@ -107,7 +107,7 @@ class LoginManagerSelviZo360
         }, false);
     }
 
-    public void CheckUserUniqueness(string user, Action<bool> onFinish, Action<string> onError)
+    public void CheckUserUniqueness(string username, Action<bool> onFinish, Action<string> onError)
     {
         if (!LoginManager.IsInternetAvailable)
         {
@@ -118,7 +118,7 @@ class LoginManagerSelviZo360
         var serverRequest = ServerRequest.KValidateUserName;
 
         var parameters = new Dictionary<string, string>();
-        parameters.Add("username", user);
+        parameters.Add("username", username);
         parameters.Add("platform", Application.platform.ToString());
         parameters.Add("v", SoftwareVersion.Version);
         parameters.Add("dev", DeviceIdentifier);
