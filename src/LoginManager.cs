@@ -31,11 +31,7 @@ public static class LoginManager
 
     public static string Username
     {
-        get
-        {
-            var data = CurrentUserData;
-            return data?.UserName;
-        }
+        get { return CurrentUserData?.UserName; }
     }
 
     public static string TokenSelviZo360 => _selviZo360LoginManager.Token;
@@ -77,9 +73,9 @@ public static class LoginManager
         _selviZo360LoginManager.CheckEmailUniqueness(email, onFinish, onError);
     }
 
-    public static void CheckUserUniqueness(string user, Action<bool> onFinish, Action<string> onError)
+    public static void CheckUserUniqueness(string username, Action<bool> onFinish, Action<string> onError)
     {
-        _selviZo360LoginManager.CheckUserUniqueness(user, onFinish, onError);
+        _selviZo360LoginManager.CheckUserUniqueness(username, onFinish, onError);
     }
 
     public static void ResetPassword(string username, Action onFinish, Action<AuthErrorCode, string> onError)
@@ -209,9 +205,9 @@ public static class LoginManager
             () =>
             {
                 OnUpdatedNickName(user, newNickName, user.NickName);
-            }, x =>
+            }, error =>
             {
-                OnErrorUpdateNickName?.Invoke(x);
+                OnErrorUpdateNickName?.Invoke(error);
                 return;
             });
     }

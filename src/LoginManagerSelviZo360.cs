@@ -102,12 +102,12 @@ class LoginManagerSelviZo360
                 return;
             }
 
-            var isUnique = response.Data.GetField("exists").b;
-            onFinish?.Invoke(!isUnique);
+            var emailExists = response.Data.GetField("exists").b;
+            onFinish?.Invoke(!emailExists);
         }, false);
     }
 
-    public void CheckUserUniqueness(string user, Action<bool> onFinish, Action<string> onError)
+    public void CheckUserUniqueness(string username, Action<bool> onFinish, Action<string> onError)
     {
         if (!LoginManager.IsInternetAvailable)
         {
@@ -118,7 +118,7 @@ class LoginManagerSelviZo360
         var serverRequest = ServerRequest.KValidateUserName;
 
         var parameters = new Dictionary<string, string>();
-        parameters.Add("username", user);
+        parameters.Add("username", username);
         parameters.Add("platform", Application.platform.ToString());
         parameters.Add("v", SoftwareVersion.Version);
         parameters.Add("dev", DeviceIdentifier);
@@ -131,8 +131,8 @@ class LoginManagerSelviZo360
                 return;
             }
 
-            var isUnique = response.Data.GetField("doesUserExist").b;
-            onFinish?.Invoke(!isUnique);
+            var userExists = response.Data.GetField("doesUserExist").b;
+            onFinish?.Invoke(!userExists);
         }, false);
     }
 
