@@ -181,19 +181,19 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		_shotShapeTendencyLabel.text = _pointSetup.TendencyString;
 		_shotShapeTendencyImageLeft.gameObject.SetActive(_pointSetup.AvgTendency < 0f);
 		_shotShapeTendencyImageRight.gameObject.SetActive(_pointSetup.AvgTendency >= 0f);
-		float num = (isTotal ? _pointSetup.GAPTotalNextPoint : _pointSetup.GAPCarryNextPoint);
-		_gapToNextClubValue.text = (_pointSetup.HasNextPoint ? num.ToString("F1") : LocalizationManager.GetLocalizedString("Practice_NA"));
+		float nextGap = (isTotal ? _pointSetup.GAPTotalNextPoint : _pointSetup.GAPCarryNextPoint);
+		_gapToNextClubValue.text = (_pointSetup.HasNextPoint ? nextGap.ToString("F1") : LocalizationManager.GetLocalizedString("Practice_NA"));
 		_gapToNextClubUnits.text = (_pointSetup.HasNextPoint ? currentDistanceUnitsShort : string.Empty);
 		// The gap check still runs without a neighbour, but both icons stay hidden in that case.
-		bool flag = IsGapOk(num);
-		_gapToNextClubImageOk.gameObject.SetActive(_pointSetup.HasNextPoint ? flag : false);
-		_gapToNextClubImageWarn.gameObject.SetActive(_pointSetup.HasNextPoint && !flag);
-		float num2 = (isTotal ? _pointSetup.GAPTotalPrevPoint : _pointSetup.GAPCarryPrevPoint);
-		_gapToPrevClubValue.text = (_pointSetup.HasPrevPoint ? num2.ToString("F1") : LocalizationManager.GetLocalizedString("Practice_NA"));
+		bool isNextGapOk = IsGapOk(nextGap);
+		_gapToNextClubImageOk.gameObject.SetActive(_pointSetup.HasNextPoint ? isNextGapOk : false);
+		_gapToNextClubImageWarn.gameObject.SetActive(_pointSetup.HasNextPoint && !isNextGapOk);
+		float prevGap = (isTotal ? _pointSetup.GAPTotalPrevPoint : _pointSetup.GAPCarryPrevPoint);
+		_gapToPrevClubValue.text = (_pointSetup.HasPrevPoint ? prevGap.ToString("F1") : LocalizationManager.GetLocalizedString("Practice_NA"));
 		_gapToPrevClubUnits.text = (_pointSetup.HasPrevPoint ? currentDistanceUnitsShort : string.Empty);
-		bool flag2 = IsGapOk(num2);
-		_gapToPrevClubImageOk.gameObject.SetActive(_pointSetup.HasPrevPoint ? flag2 : false);
-		_gapToPrevClubImageWarn.gameObject.SetActive(_pointSetup.HasPrevPoint && !flag2);
+		bool isPrevGapOk = IsGapOk(prevGap);
+		_gapToPrevClubImageOk.gameObject.SetActive(_pointSetup.HasPrevPoint ? isPrevGapOk : false);
+		_gapToPrevClubImageWarn.gameObject.SetActive(_pointSetup.HasPrevPoint && !isPrevGapOk);
 		FillShotsTable(isTotal);
 		DrawGraph(isTotal);
 	}
@@ -214,9 +214,9 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 			bagMappingResultsShotView.ShotNumber.text = (i + 1).ToString();
 			// Carry and roll are rounded separately before summing, so total can differ by one
 			// from rounding the sum.
-			int num = Mathf.RoundToInt(UnitsConverter.Instance.GetDistance(bagMappingShotData.ShotFlightData.carry));
-			int num2 = Mathf.RoundToInt(UnitsConverter.Instance.GetDistance(bagMappingShotData.ShotFlightData.roll));
-			bagMappingResultsShotView.Distance.text = (isTotal ? (num + num2).ToString() : num.ToString());
+			int carry = Mathf.RoundToInt(UnitsConverter.Instance.GetDistance(bagMappingShotData.ShotFlightData.carry));
+			int roll = Mathf.RoundToInt(UnitsConverter.Instance.GetDistance(bagMappingShotData.ShotFlightData.roll));
+			bagMappingResultsShotView.Distance.text = (isTotal ? (carry + roll).ToString() : carry.ToString());
 			bagMappingResultsShotView.Offline.text = UnitsConverter.Instance.GetDistance(bagMappingShotData.ShotFlightData.offline).ToString("F1");
 			bagMappingResultsShotView.Shape.text = bagMappingShotData.GetTendency();
 			bagMappingResultsShotView.gameObject.SetActive(value: true);
@@ -247,9 +247,9 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 	/// </summary>
 	private bool IsGapOk(float gapValue)
 	{
-		float distance = UnitsConverter.Instance.GetDistance(_intendedGap);
-		float distance2 = UnitsConverter.Instance.GetDistance(_gapTolerance);
-		return distance + distance2 >= gapValue && gapValue >= distance - distance2;
+		float intendedGap = UnitsConverter.Instance.GetDistance(_intendedGap);
+		float gapTolerance = UnitsConverter.Instance.GetDistance(_gapTolerance);
+		return intendedGap + gapTolerance >= gapValue && gapValue >= intendedGap - gapTolerance;
 	}
 
 	/// <summary>
@@ -271,42 +271,42 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 	{
 		float shortestValue = (isTotal ? _pointSetup.ShortestShotTotal : _pointSetup.ShortestShotCarry);
 		float longestValue = (isTotal ? _pointSetup.LongestShotTotal : _pointSetup.LongestShotCarry);
-		Vector2 vector = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
-		float distance = UnitsConverter.Instance.GetDistance(vector.y);
-		float num = Mathf.Abs(distance - shortestValue);
-		float num2 = Mathf.Abs(distance - longestValue);
-		float num3 = Mathf.Max(num2, num);
+		Vector2 centerPoint = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
+		float centerDistance = UnitsConverter.Instance.GetDistance(centerPoint.y);
+		float shortestDeviation = Mathf.Abs(centerDistance - shortestValue);
+		float longestDeviation = Mathf.Abs(centerDistance - longestValue);
+		float maxDeviation = Mathf.Max(longestDeviation, shortestDeviation);
 		// Shortest and longest are compared with the converted centre, so they are taken to be in
 		// display units already.
-		int num4 = Mathf.Max((int)(distance - (num3 + 5f)), 0);
-		int num5 = (int)(distance + (num3 + 5f));
-		CorrectHighAndLowValues(ref num4, ref num5);
-		_graphYLow = num4;
-		_graphYHigh = num5;
+		int low = Mathf.Max((int)(centerDistance - (maxDeviation + 5f)), 0);
+		int high = (int)(centerDistance + (maxDeviation + 5f));
+		CorrectHighAndLowValues(ref low, ref high);
+		_graphYLow = low;
+		_graphYHigh = high;
 		yardsToPixelsKoef = _graphTransform.rect.height / (float)(_graphYHigh - _graphYLow);
 		// Aims for about eight grid lines, snapped to a multiple of 5. Example: range 40 gives
 		// 40/8 = 5, so step 5; a step that rounds to 0 is forced to 5.
-		int num6 = Mathf.RoundToInt((float)(num5 - num4) / 8f);
-		float num7 = (float)num6 / 5f;
-		num6 = Mathf.RoundToInt(num7) * 5;
-		if (num6 == 0)
+		int step = Mathf.RoundToInt((float)(high - low) / 8f);
+		float stepInFives = (float)step / 5f;
+		step = Mathf.RoundToInt(stepInFives) * 5;
+		if (step == 0)
 		{
-			num6 = 5;
+			step = 5;
 		}
-		List<int> list = new List<int>();
+		List<int> gridValues = new List<int>();
 		// First label is the next multiple of 5 strictly above the low bound, so the bottom edge
 		// is never labelled.
-		int i = num4 / 5 * 5 + 5;
-		for (; i < num5; i += num6)
+		int i = low / 5 * 5 + 5;
+		for (; i < high; i += step)
 		{
-			list.Add(i);
-			GameObject obj = UnityEngine.Object.Instantiate(((Component)_graphDistanceMarker).gameObject, ((Component)_graphDistanceMarker).transform.parent);
-			obj.GetComponent<Text>().text = i.ToString();
-			(obj.transform as RectTransform).anchoredPosition = new Vector2(10f, (float)i * yardsToPixelsKoef - (float)num4 * yardsToPixelsKoef + 10f);
-			_objectForClear.Add(obj);
-			obj.SetActive(value: true);
+			gridValues.Add(i);
+			GameObject marker = UnityEngine.Object.Instantiate(((Component)_graphDistanceMarker).gameObject, ((Component)_graphDistanceMarker).transform.parent);
+			marker.GetComponent<Text>().text = i.ToString();
+			(marker.transform as RectTransform).anchoredPosition = new Vector2(10f, (float)i * yardsToPixelsKoef - (float)low * yardsToPixelsKoef + 10f);
+			_objectForClear.Add(marker);
+			marker.SetActive(value: true);
 		}
-		_axisTexture.DrawTexture((int)_graphTransform.rect.width, (int)_graphTransform.rect.height, num4, num5, list.ToArray(), CoordinateAxisTextureUGUI.AxisDirection.Vertical, new Color(0.95f, 0.95f, 0.95f, 1f), 2);
+		_axisTexture.DrawTexture((int)_graphTransform.rect.width, (int)_graphTransform.rect.height, low, high, gridValues.ToArray(), CoordinateAxisTextureUGUI.AxisDirection.Vertical, new Color(0.95f, 0.95f, 0.95f, 1f), 2);
 	}
 
 	/// <summary>
@@ -334,10 +334,10 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 			((Component)_tendencyPoint).gameObject.SetActive(value: false);
 			return;
 		}
-		Vector2 vector = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
+		Vector2 centerPoint = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
 		// X is used unshifted, so the graph origin is taken to be at horizontal centre and at the
 		// bottom edge for y.
-		Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(vector.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(vector.y) - (float)_graphYLow) * yardsToPixelsKoef);
+		Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(centerPoint.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(centerPoint.y) - (float)_graphYLow) * yardsToPixelsKoef);
 		if (!IsPointInGraphArea(point))
 		{
 			((Component)_tendencyPoint).gameObject.SetActive(value: false);
@@ -362,14 +362,14 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 	{
 		foreach (BagMappingShotData shot in _pointSetup.Shots)
 		{
-			Vector2 vector = (isTotal ? shot.TotalBallPosition : shot.CarryBallPosition);
-			Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(vector.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(vector.y) - (float)_graphYLow) * yardsToPixelsKoef);
+			Vector2 position = (isTotal ? shot.TotalBallPosition : shot.CarryBallPosition);
+			Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(position.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(position.y) - (float)_graphYLow) * yardsToPixelsKoef);
 			if (IsPointInGraphArea(point))
 			{
-				GameObject obj = UnityEngine.Object.Instantiate(((Component)_shotPoint).gameObject, ((Component)_shotPoint).transform.parent);
-				(obj.transform as RectTransform).anchoredPosition = point;
-				obj.SetActive(value: true);
-				_objectForClear.Add(obj);
+				GameObject shotMark = UnityEngine.Object.Instantiate(((Component)_shotPoint).gameObject, ((Component)_shotPoint).transform.parent);
+				(shotMark.transform as RectTransform).anchoredPosition = point;
+				shotMark.SetActive(value: true);
+				_objectForClear.Add(shotMark);
 			}
 		}
 	}
@@ -394,18 +394,18 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		{
 			return new EllipseData(0f, 0f, 0f, Vector2.zero);
 		}
-		Vector2 vector = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
-		float num = UnitsConverter.Instance.GetDistance(vector.x) * yardsToPixelsKoef;
-		float num2 = UnitsConverter.Instance.GetDistance(vector.y) * yardsToPixelsKoef;
-		Vector2 vector2 = (isTotal ? _pointSetup.TotalEllipseCenterPoint : _pointSetup.CarryEllipseCenterPoint);
-		float num3 = (isTotal ? UnitsConverter.Instance.GetDistance(_pointSetup.TotalEllipseAYards) : UnitsConverter.Instance.GetDistance(_pointSetup.CarryEllipseAYards)) * yardsToPixelsKoef;
+		Vector2 centerPoint = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
+		float centerX = UnitsConverter.Instance.GetDistance(centerPoint.x) * yardsToPixelsKoef;
+		float centerY = UnitsConverter.Instance.GetDistance(centerPoint.y) * yardsToPixelsKoef;
+		Vector2 ellipseOffset = (isTotal ? _pointSetup.TotalEllipseCenterPoint : _pointSetup.CarryEllipseCenterPoint);
+		float ellipseA = (isTotal ? UnitsConverter.Instance.GetDistance(_pointSetup.TotalEllipseAYards) : UnitsConverter.Instance.GetDistance(_pointSetup.CarryEllipseAYards)) * yardsToPixelsKoef;
 		float distance = UnitsConverter.Instance.GetDistance(isTotal ? _pointSetup.TotalEllipseBYards : _pointSetup.CarryEllipseBYards);
 		float ellipseB = distance * yardsToPixelsKoef;
 		float ellipseAngle = (isTotal ? _pointSetup.TotalEllipseAngle : _pointSetup.CarryEllipseAngle);
 		// Ellipse position is centre point plus ellipse offset, moved down by half the graph
 		// height and by the low bound, so it sits in a centre-origin frame unlike the shot points.
-		Vector2 vector3 = new Vector2(num, num2) - new Vector2(0f, _graphTransform.rect.height * 0.5f) + new Vector2(UnitsConverter.Instance.GetDistance(vector2.x), UnitsConverter.Instance.GetDistance(vector2.y)) * yardsToPixelsKoef;
-		vector3 = new Vector2(vector3.x, vector3.y - (float)_graphYLow * yardsToPixelsKoef);
-		return new EllipseData(num3, ellipseB, ellipseAngle, vector3);
+		Vector2 ellipseCenter = new Vector2(centerX, centerY) - new Vector2(0f, _graphTransform.rect.height * 0.5f) + new Vector2(UnitsConverter.Instance.GetDistance(ellipseOffset.x), UnitsConverter.Instance.GetDistance(ellipseOffset.y)) * yardsToPixelsKoef;
+		ellipseCenter = new Vector2(ellipseCenter.x, ellipseCenter.y - (float)_graphYLow * yardsToPixelsKoef);
+		return new EllipseData(ellipseA, ellipseB, ellipseAngle, ellipseCenter);
 	}
 }
