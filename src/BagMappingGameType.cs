@@ -452,7 +452,7 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
 
         // The preset is built before GameData.Reset so it still has the current clubs and
         // settings.
-        var params_ = new BagMappingSetupPreset()
+        var preset = new BagMappingSetupPreset()
         {
             PresetName = "CurrentSetup",
             ShotsPerPoint = maxShotsPerPoint,
@@ -469,7 +469,7 @@ public class BagMappingGameType : GameImprovementBehaviour, IBagMappingGameType,
             _bagMappingSetupView.Show(false);
             // Re-init with the current game's settings so the repeat starts with the same clubs
             // and gap.
-            _bagMappingSetupView.Init(this, params_);
+            _bagMappingSetupView.Init(this, preset);
         }
 
         if (_resultsView != null)

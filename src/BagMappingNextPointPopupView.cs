@@ -53,18 +53,18 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 	/// </summary>
 	public static BagMappingNextPointPopupView Create()
 	{
-		GameObject original = Resources.Load<GameObject>("Prefabs/BagMapping/BagMappingNextClubPopup");
-		if (original == null)
+		GameObject prefab = Resources.Load<GameObject>("Prefabs/BagMapping/BagMappingNextClubPopup");
+		if (prefab == null)
 		{
 			throw new Exception("There is no prefab for path: Prefabs/BagMapping/BagMappingNextClubPopup");
 		}
-		GameObject gameObject = GameObject.FindGameObjectWithTag("MainCanvas");
-		BagMappingNextPointPopupView component = UnityEngine.Object.Instantiate(original, gameObject.transform).GetComponent<BagMappingNextPointPopupView>();
-		if (component == null)
+		GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
+		BagMappingNextPointPopupView popup = UnityEngine.Object.Instantiate(prefab, canvas.transform).GetComponent<BagMappingNextPointPopupView>();
+		if (popup == null)
 		{
 			throw new Exception("BagMappingNextPointPopupView not attached to created GameObject");
 		}
-		return component;
+		return popup;
 	}
 
 	public void Show(IGameImprovementGameType controller, BagMappingPointSetup setup, int pointNumber, int maxPoints)

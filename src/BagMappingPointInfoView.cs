@@ -32,13 +32,13 @@ public class BagMappingPointInfoView : MonoBehaviour
 	/// </summary>
 	public static BagMappingPointInfoView Create()
 	{
-		GameObject original = Resources.Load<GameObject>("Prefabs/BagMapping/BMTargetInfo");
-		if (original == null)
+		GameObject prefab = Resources.Load<GameObject>("Prefabs/BagMapping/BMTargetInfo");
+		if (prefab == null)
 		{
 			throw new Exception($"Error during loading {"Prefabs/BagMapping/BMTargetInfo"}");
 		}
 		Transform parent = GameObject.FindGameObjectWithTag("MainCanvas").transform;
-		return UnityEngine.Object.Instantiate(original, parent).GetComponent<BagMappingPointInfoView>();
+		return UnityEngine.Object.Instantiate(prefab, parent).GetComponent<BagMappingPointInfoView>();
 	}
 
 	public void ShowButtons(bool show)

@@ -777,22 +777,22 @@ public class BagMappingPointSetup
 		Vector2 totalLinePoint1 = _shots[_totalFarthestShotIndex1].GetShotOffset(_totalCenterPoint, true);
 		// This is the vector from the first farthest shot to the second, not a point; its angle
 		// gives the ellipse orientation.
-		Vector2 totalLinePoint2 =
+		Vector2 totalLineVector =
 			_shots[_totalFarthestShotIndex2].GetShotOffset(_totalCenterPoint, true) - totalLinePoint1;
 
 		Vector2 carryLinePoint1 =
 			_shots[_carryFarthestShotIndex1].GetShotOffset(_carryCenterPoint, false);
-		Vector2 carryLinePoint2 =
+		Vector2 carryLineVector =
 			_shots[_carryFarthestShotIndex2].GetShotOffset(_carryCenterPoint, false) -
 			carryLinePoint1;
 
-		_totalEllipseCenterPoint = totalLinePoint1 + (totalLinePoint2 / 2f);
-		_totalEllipseAngle = EllipseImage.CalculateAngle(totalLinePoint2);
+		_totalEllipseCenterPoint = totalLinePoint1 + (totalLineVector / 2f);
+		_totalEllipseAngle = EllipseImage.CalculateAngle(totalLineVector);
 		_totalEllipseBYards = SearchMaxEllipseB(_totalEllipseCenterPoint, _totalEllipseAYards,
 			_totalEllipseAngle, true);
 
-		_carryEllipseCenterPoint = carryLinePoint1 + (carryLinePoint2 / 2f);
-		_carryEllipseAngle = EllipseImage.CalculateAngle(carryLinePoint2);
+		_carryEllipseCenterPoint = carryLinePoint1 + (carryLineVector / 2f);
+		_carryEllipseAngle = EllipseImage.CalculateAngle(carryLineVector);
 		_carryEllipseBYards = SearchMaxEllipseB(_carryEllipseCenterPoint, _carryEllipseAYards,
 			_carryEllipseAngle, false);
 	}

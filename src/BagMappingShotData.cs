@@ -35,8 +35,8 @@ public class BagMappingShotData
 	/// </summary>
 	public Vector2 GetShotOffset(Vector2 centerPoint, bool isTotal)
 	{
-		float num = (isTotal ? TotalBallPosition.x : CarryBallPosition.x) - centerPoint.x;
-		float num2 = (isTotal ? TotalBallPosition.y : CarryBallPosition.y) - centerPoint.y;
-		return new Vector2(num, num2);
+		float offsetX = (isTotal ? TotalBallPosition.x : CarryBallPosition.x) - centerPoint.x;
+		float offsetY = (isTotal ? TotalBallPosition.y : CarryBallPosition.y) - centerPoint.y;
+		return new Vector2(offsetX, offsetY);
 	}
 }

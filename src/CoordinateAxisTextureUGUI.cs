@@ -174,9 +174,9 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
             var mode = j % 2;
             var index = Mathf.FloorToInt(j / 2f) + mode;
             var tempRadius = mode == 0 ? radius + index : radius - index;
-            float tempRadius2 = tempRadius * tempRadius;
+            float tempRadiusSquared = tempRadius * tempRadius;
             // r² / sqrt(2r²) = r/√2, the 45° point of the arc. For example, r = 100 gives 71.
-            var maxXCount = Mathf.RoundToInt(tempRadius2 / Mathf.Sqrt(tempRadius2 + tempRadius2));
+            var maxXCount = Mathf.RoundToInt(tempRadiusSquared / Mathf.Sqrt(tempRadiusSquared + tempRadiusSquared));
 
 
             float ratio = _direction != AxisDirection.Vertical ? (float)_sizeX / _sizeY : (float)_sizeY / _sizeX;
@@ -191,7 +191,7 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
                 {
                     // The fractional part of y splits the colour's alpha between two neighbouring
                     // pixels for antialiasing. The two alphas always add up to the axis alpha.
-                    float y = tempRadius * Mathf.Sqrt(1f - (x * x) / tempRadius2);
+                    float y = tempRadius * Mathf.Sqrt(1f - (x * x) / tempRadiusSquared);
 
                     int y2 = Mathf.FloorToInt(y);
                     float alpha = y - Mathf.Floor(y);
@@ -209,7 +209,7 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
             {
                 for (int y = 0; y <= maxXCount; y++)
                 {
-                    float x = tempRadius * Mathf.Sqrt(1f - (y * y) / tempRadius2);
+                    float x = tempRadius * Mathf.Sqrt(1f - (y * y) / tempRadiusSquared);
 
                     int x2 = Mathf.FloorToInt(x);
 

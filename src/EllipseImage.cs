@@ -113,9 +113,9 @@ public class EllipseImage : MonoBehaviour
     /// </summary>
     public static float CalcEllipseB(float x, float y, float h, float k, float angle, float ellipseA)
     {
-        float Rangle = Mathf.Deg2Rad * angle;
-        float numer = Mathf.Pow((y - k) * Mathf.Cos(Rangle) - (x - h) * Mathf.Sin(Rangle), 2);
-        float denum = 1 - Mathf.Pow((((x - h) * Mathf.Cos(Rangle) + (y - k) * Mathf.Sin(Rangle)) / ellipseA), 2);
+        float angleRad = Mathf.Deg2Rad * angle;
+        float numer = Mathf.Pow((y - k) * Mathf.Cos(angleRad) - (x - h) * Mathf.Sin(angleRad), 2);
+        float denum = 1 - Mathf.Pow((((x - h) * Mathf.Cos(angleRad) + (y - k) * Mathf.Sin(angleRad)) / ellipseA), 2);
 
         return Mathf.Sqrt(numer / denum);
     }
