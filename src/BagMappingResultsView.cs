@@ -26,7 +26,7 @@ public class BagMappingResultsView : MonoBehaviour
     private BagMappingGameData _gameData;
     private bool _pageIsDone;
 
-    private readonly WaitForSeconds _waitHalfOForSeconds = new WaitForSeconds(0.5f);
+    private readonly WaitForSeconds _waitHalfSecond = new WaitForSeconds(0.5f);
     private readonly WaitForSeconds _waitOneSecond = new WaitForSeconds(1f);
 
     private int _currentPage = 1;
@@ -355,7 +355,7 @@ public class BagMappingResultsView : MonoBehaviour
             // Club pages draw asynchronously and set _pageIsDone from the callback given to Init.
             // The capture must wait for it or it catches a half-drawn graph.
             OnNextPageClick();
-            yield return StartCoroutine(WaitWhilePageIsDone());
+            yield return StartCoroutine(WaitUntilPageIsDone());
             yield return StartCoroutine(MakeScreenshotOf(screenshotTool, _individualView.GraphTransform,
                 tex => screenshot = tex));
             exportImageAction(screenshot, pageNumber++, (i + 4f) / stepsCount);
@@ -364,18 +364,18 @@ public class BagMappingResultsView : MonoBehaviour
         // Return to the first page so the view ends where it was before the export started.
         ResetPageNumber();
         UpdateView();
-        yield return _waitHalfOForSeconds;
+        yield return _waitHalfSecond;
         exportController.SaveFinalDocument();
         UpdateExportProgress(1f);
         FinishExport();
         _blockPanel.SetActive(false);
     }
 
-    private IEnumerator WaitWhilePageIsDone()
+    private IEnumerator WaitUntilPageIsDone()
     {
         while (!_pageIsDone)
         {
-            yield return _waitHalfOForSeconds;
+            yield return _waitHalfSecond;
         }
     }
 

@@ -200,8 +200,8 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
 
                     Color col2 = new Color(_axisColor.r, _axisColor.g, _axisColor.b, _axisColor.a - alpha1);
 
-                    SetPixel4(x, y2, col2);
-                    SetPixel4(x, y2 + 1, col1);
+                    SetMirroredPixels(x, y2, col2);
+                    SetMirroredPixels(x, y2 + 1, col1);
                 }
             }
 
@@ -219,8 +219,8 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
 
                     Color col2 = new Color(_axisColor.r, _axisColor.g, _axisColor.b, _axisColor.a - alpha1);
 
-                    SetPixel4(x2, y, col2);
-                    SetPixel4(x2 + 1, y, col1);
+                    SetMirroredPixels(x2, y, col2);
+                    SetMirroredPixels(x2 + 1, y, col1);
                 }
             }
         }
@@ -254,7 +254,7 @@ public class CoordinateAxisTextureUGUI : MonoBehaviour
     /// Mirrors each point across the centre line: across x for vertical axes and across y for
     /// horizontal ones.
     /// </summary>
-    private void SetPixel4(int deltaX, int deltaY, Color color)
+    private void SetMirroredPixels(int deltaX, int deltaY, Color color)
     {
         if (_direction == AxisDirection.Vertical)
         {

@@ -45,7 +45,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
 
     private int _currentPage = 1;
 
-    private readonly WaitForSeconds _waitHalfOForSeconds = new WaitForSeconds(0.5f);
+    private readonly WaitForSeconds _waitHalfSecond = new WaitForSeconds(0.5f);
     private readonly WaitForSeconds _waitOneSecond = new WaitForSeconds(1f);
 
     /// <summary>
@@ -301,7 +301,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
             // gets captured again.
             OnNextButtonClick();
             // wait while page is building
-            yield return StartCoroutine(WaitWhilePageIsDone());
+            yield return StartCoroutine(WaitUntilPageIsDone());
 
             // make screenshot and export to PDF
             yield return StartCoroutine(MakeScreenshotOf(screenshotTool, _individualResults.GraphTransform, (tex) =>
@@ -316,7 +316,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
         // user was on before.
         ResetPageNumber();
         UpdateView();
-        yield return _waitHalfOForSeconds;
+        yield return _waitHalfSecond;
 
         // 3. Save final PDF doc to file. This may take some time.
         exportController.SaveFinalDocument();
@@ -326,11 +326,11 @@ public class WedgeMatrixResultsView : MonoBehaviour
         _blockPanel.SetActive(false);
     }
 
-    private IEnumerator WaitWhilePageIsDone()
+    private IEnumerator WaitUntilPageIsDone()
     {
         do
         {
-            yield return _waitHalfOForSeconds;
+            yield return _waitHalfSecond;
         }
         while (!_pageIsDone);
     }
