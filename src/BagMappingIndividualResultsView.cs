@@ -291,7 +291,7 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		step = Mathf.RoundToInt(stepInFives) * 5;
 		if (step == 0)
 		{
-			step = 5;
+			step = MinStep;
 		}
 		List<int> gridValues = new List<int>();
 		// First label is the next multiple of 5 strictly above the low bound, so the bottom edge

@@ -53,10 +53,10 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 	/// </summary>
 	public static BagMappingNextPointPopupView Create()
 	{
-		GameObject prefab = Resources.Load<GameObject>("Prefabs/BagMapping/BagMappingNextClubPopup");
+		GameObject prefab = Resources.Load<GameObject>(PathToPrefab);
 		if (prefab == null)
 		{
-			throw new Exception("There is no prefab for path: Prefabs/BagMapping/BagMappingNextClubPopup");
+			throw new Exception("There is no prefab for path: " + PathToPrefab);
 		}
 		GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
 		BagMappingNextPointPopupView popup = UnityEngine.Object.Instantiate(prefab, canvas.transform).GetComponent<BagMappingNextPointPopupView>();
@@ -117,10 +117,10 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		float startTime = Time.time;
 		float timePassed = 0f;
 		// Label shows the remaining seconds rounded, so it reads :10 down to :0.
-		while (timePassed < 10f)
+		while (timePassed < DefaultTimeInterval)
 		{
 			timePassed = Time.time - startTime;
-			_timerLabel.text = $":{10f - timePassed:F0}";
+			_timerLabel.text = $":{DefaultTimeInterval - timePassed:F0}";
 			yield return null;
 		}
 		// Auto-proceed only if still visible; Hide stops this coroutine, but the check covers a

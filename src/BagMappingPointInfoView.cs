@@ -32,10 +32,10 @@ public class BagMappingPointInfoView : MonoBehaviour
 	/// </summary>
 	public static BagMappingPointInfoView Create()
 	{
-		GameObject prefab = Resources.Load<GameObject>("Prefabs/BagMapping/BMTargetInfo");
+		GameObject prefab = Resources.Load<GameObject>(PathToPrefab);
 		if (prefab == null)
 		{
-			throw new Exception($"Error during loading {"Prefabs/BagMapping/BMTargetInfo"}");
+			throw new Exception($"Error during loading {PathToPrefab}");
 		}
 		Transform parent = GameObject.FindGameObjectWithTag("MainCanvas").transform;
 		return UnityEngine.Object.Instantiate(prefab, parent).GetComponent<BagMappingPointInfoView>();
