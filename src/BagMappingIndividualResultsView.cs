@@ -283,11 +283,11 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		CorrectHighAndLowValues(ref low, ref high);
 		_graphYLow = low;
 		_graphYHigh = high;
-		yardsToPixelsKoef = _graphTransform.rect.height / (float)(_graphYHigh - _graphYLow);
+		yardsToPixelsKoef = _graphTransform.rect.height / (_graphYHigh - _graphYLow);
 		// Aims for about eight grid lines, snapped to a multiple of 5. Example: range 40 gives
 		// 40/8 = 5, so step 5; a step that rounds to 0 is forced to 5.
-		int step = Mathf.RoundToInt((float)(high - low) / 8f);
-		float stepInFives = (float)step / 5f;
+		int step = Mathf.RoundToInt((high - low) / 8f);
+		float stepInFives = step / 5f;
 		step = Mathf.RoundToInt(stepInFives) * 5;
 		if (step == 0)
 		{
@@ -300,9 +300,9 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		for (; i < high; i += step)
 		{
 			gridValues.Add(i);
-			GameObject marker = UnityEngine.Object.Instantiate(((Component)_graphDistanceMarker).gameObject, ((Component)_graphDistanceMarker).transform.parent);
+			GameObject marker = UnityEngine.Object.Instantiate(_graphDistanceMarker.gameObject, _graphDistanceMarker.transform.parent);
 			marker.GetComponent<Text>().text = i.ToString();
-			(marker.transform as RectTransform).anchoredPosition = new Vector2(10f, (float)i * yardsToPixelsKoef - (float)low * yardsToPixelsKoef + 10f);
+			(marker.transform as RectTransform).anchoredPosition = new Vector2(10f, i * yardsToPixelsKoef - low * yardsToPixelsKoef + 10f);
 			_objectForClear.Add(marker);
 			marker.SetActive(value: true);
 		}
@@ -331,21 +331,21 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		// With no shots the centre point is left hidden.
 		if (_pointSetup.Shots.Count == 0)
 		{
-			((Component)_tendencyPoint).gameObject.SetActive(value: false);
+			_tendencyPoint.gameObject.SetActive(value: false);
 			return;
 		}
 		Vector2 centerPoint = (isTotal ? _pointSetup.TotalCenterPoint : _pointSetup.CarryCenterPoint);
 		// X is used unshifted, so the graph origin is taken to be at horizontal centre and at the
 		// bottom edge for y.
-		Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(centerPoint.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(centerPoint.y) - (float)_graphYLow) * yardsToPixelsKoef);
+		Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(centerPoint.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(centerPoint.y) - _graphYLow) * yardsToPixelsKoef);
 		if (!IsPointInGraphArea(point))
 		{
-			((Component)_tendencyPoint).gameObject.SetActive(value: false);
+			_tendencyPoint.gameObject.SetActive(value: false);
 		}
 		else
 		{
 			((_tendencyPoint.transform as RectTransform)).anchoredPosition = point;
-			((Component)_tendencyPoint).gameObject.SetActive(value: true);
+			_tendencyPoint.gameObject.SetActive(value: true);
 		}
 	}
 
@@ -363,10 +363,10 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		foreach (BagMappingShotData shot in _pointSetup.Shots)
 		{
 			Vector2 position = (isTotal ? shot.TotalBallPosition : shot.CarryBallPosition);
-			Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(position.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(position.y) - (float)_graphYLow) * yardsToPixelsKoef);
+			Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(position.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(position.y) - _graphYLow) * yardsToPixelsKoef);
 			if (IsPointInGraphArea(point))
 			{
-				GameObject shotMark = UnityEngine.Object.Instantiate(((Component)_shotPoint).gameObject, ((Component)_shotPoint).transform.parent);
+				GameObject shotMark = UnityEngine.Object.Instantiate(_shotPoint.gameObject, _shotPoint.transform.parent);
 				(shotMark.transform as RectTransform).anchoredPosition = point;
 				shotMark.SetActive(value: true);
 				_objectForClear.Add(shotMark);
@@ -381,11 +381,11 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 	{
 		if (_pointSetup.Shots.Count < 3)
 		{
-			((Component)_dispersionEllipse).gameObject.SetActive(value: false);
+			_dispersionEllipse.gameObject.SetActive(value: false);
 			return;
 		}
 		_dispersionEllipse.DrawEllipse(GetEllipseData(isTotal));
-		((Component)_dispersionEllipse).gameObject.SetActive(value: true);
+		_dispersionEllipse.gameObject.SetActive(value: true);
 	}
 
 	private EllipseData GetEllipseData(bool isTotal)
@@ -405,7 +405,7 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		// Ellipse position is centre point plus ellipse offset, moved down by half the graph
 		// height and by the low bound, so it sits in a centre-origin frame unlike the shot points.
 		Vector2 ellipseCenter = new Vector2(centerX, centerY) - new Vector2(0f, _graphTransform.rect.height * 0.5f) + new Vector2(UnitsConverter.Instance.GetDistance(ellipseOffset.x), UnitsConverter.Instance.GetDistance(ellipseOffset.y)) * yardsToPixelsKoef;
-		ellipseCenter = new Vector2(ellipseCenter.x, ellipseCenter.y - (float)_graphYLow * yardsToPixelsKoef);
+		ellipseCenter = new Vector2(ellipseCenter.x, ellipseCenter.y - _graphYLow * yardsToPixelsKoef);
 		return new EllipseData(ellipseA, ellipseB, ellipseAngle, ellipseCenter);
 	}
 }

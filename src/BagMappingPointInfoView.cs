@@ -43,8 +43,8 @@ public class BagMappingPointInfoView : MonoBehaviour
 
 	public void ShowButtons(bool show)
 	{
-		((Component)_replayButton).gameObject.SetActive(show);
-		((Component)_deleteButton).gameObject.SetActive(show);
+		_replayButton.gameObject.SetActive(show);
+		_deleteButton.gameObject.SetActive(show);
 	}
 
 	public void UpdateInfo(int currentPointNumber, int maxPointsNumber, int shotNumber, int maxShots, string clubName)

@@ -227,8 +227,8 @@ public class ShotsDispersionData
             _shotsCarryAvgPoint += new Vector2(shot.carryPosX, shot.carryPosY);
         }
 
-        _shotsTotalAvgPoint /= (float)_shotList.Count;
-        _shotsCarryAvgPoint /= (float)_shotList.Count;
+        _shotsTotalAvgPoint /= _shotList.Count;
+        _shotsCarryAvgPoint /= _shotList.Count;
     }
     
     private void SearchFarthestShots()
