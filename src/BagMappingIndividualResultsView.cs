@@ -231,7 +231,7 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 	{
 		foreach (GameObject item in _objectForClear)
 		{
-			UnityEngine.Object.Destroy(item);
+			Destroy(item);
 		}
 		_objectForClear.Clear();
 		BagMappingResultsShotView[] shotInfos = _shotInfos;
@@ -300,7 +300,7 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 		for (; i < high; i += step)
 		{
 			gridValues.Add(i);
-			GameObject marker = UnityEngine.Object.Instantiate(_graphDistanceMarker.gameObject, _graphDistanceMarker.transform.parent);
+			GameObject marker = Instantiate(_graphDistanceMarker.gameObject, _graphDistanceMarker.transform.parent);
 			marker.GetComponent<Text>().text = i.ToString();
 			(marker.transform as RectTransform).anchoredPosition = new Vector2(10f, i * yardsToPixelsKoef - low * yardsToPixelsKoef + 10f);
 			_objectForClear.Add(marker);
@@ -366,7 +366,7 @@ public class BagMappingIndividualResultsView : MonoBehaviour
 			Vector3 point = new Vector3(UnitsConverter.Instance.GetDistance(position.x) * yardsToPixelsKoef, (UnitsConverter.Instance.GetDistance(position.y) - _graphYLow) * yardsToPixelsKoef);
 			if (IsPointInGraphArea(point))
 			{
-				GameObject shotMark = UnityEngine.Object.Instantiate(_shotPoint.gameObject, _shotPoint.transform.parent);
+				GameObject shotMark = Instantiate(_shotPoint.gameObject, _shotPoint.transform.parent);
 				(shotMark.transform as RectTransform).anchoredPosition = point;
 				shotMark.SetActive(value: true);
 				_objectForClear.Add(shotMark);

@@ -59,7 +59,7 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 			throw new Exception("There is no prefab for path: " + PathToPrefab);
 		}
 		GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
-		BagMappingNextPointPopupView popup = UnityEngine.Object.Instantiate(prefab, canvas.transform).GetComponent<BagMappingNextPointPopupView>();
+		BagMappingNextPointPopupView popup = Instantiate(prefab, canvas.transform).GetComponent<BagMappingNextPointPopupView>();
 		if (popup == null)
 		{
 			throw new Exception("BagMappingNextPointPopupView not attached to created GameObject");
@@ -72,7 +72,7 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		_controller = controller;
 		// Stops a countdown still running from an earlier Show so two timers never race;
 		// coroutines cannot run on an inactive object anyway.
-		if (base.gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy)
 		{
 			StopAllCoroutines();
 		}
@@ -80,14 +80,14 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		_numberOfPointLabel.SetLocalizedTextFormat("BagMapping_Club", pointNumber.ToString());
 		_clubNameLabel.text = Club.GetLocalizedClubName(setup.ClubInfo.ClubName);
 		_clubImage.sprite = Resources.Load<Sprite>("_Textures/clubs/" + Club.GetClubHighresSpriteName(setup.ClubInfo.ClubName));
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		StartCoroutine(StartTimer());
 	}
 
 	public void Hide()
 	{
 		StopAllCoroutines();
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -125,7 +125,7 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		}
 		// Auto-proceed only if still visible; Hide stops this coroutine, but the check covers a
 		// disabled parent.
-		if (base.gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy)
 		{
 			OnProceedButtonClick();
 		}

@@ -38,7 +38,7 @@ public class BagMappingPointInfoView : MonoBehaviour
 			throw new Exception($"Error during loading {PathToPrefab}");
 		}
 		Transform parent = GameObject.FindGameObjectWithTag("MainCanvas").transform;
-		return UnityEngine.Object.Instantiate(prefab, parent).GetComponent<BagMappingPointInfoView>();
+		return Instantiate(prefab, parent).GetComponent<BagMappingPointInfoView>();
 	}
 
 	public void ShowButtons(bool show)

@@ -14,24 +14,24 @@ public class EllipseImage : MonoBehaviour
 
     public void DrawEllipse(EllipseData ellipseData)
     {
-        this.Clear();
-        this.DrawEllipseInternal(ellipseData);
+        Clear();
+        DrawEllipseInternal(ellipseData);
     }
 
     public void DrawEllipses(IEnumerable<EllipseData> ellipseDatas)
     {
-        this.Clear();
+        Clear();
         int idx = 0;
         foreach (EllipseData ellipseData in ellipseDatas)
         {
-            this.DrawEllipseInternal(ellipseData, idx);
+            DrawEllipseInternal(ellipseData, idx);
             idx++;
         }
     }
 
     public void DrawEllipseWithIndex(int idx, EllipseData ellipseData)
     {
-        this.DrawEllipseInternal(ellipseData, idx);
+        DrawEllipseInternal(ellipseData, idx);
     }
 
     public void HideEllipseWithIndex(int idx)
@@ -51,7 +51,7 @@ public class EllipseImage : MonoBehaviour
     private void DrawEllipseInternal(EllipseData data, int idx = -1)
     {
         Image ellipse = idx < 0 || _activeEllipseImages.Count <= idx
-            ? this.GetFreeEllipseImage(idx < 0 ? 0 : idx)
+            ? GetFreeEllipseImage(idx < 0 ? 0 : idx)
             : _activeEllipseImages[idx];
         ellipse.enabled = true;
         Material ellipseMaterial = ellipse.material;
@@ -86,7 +86,7 @@ public class EllipseImage : MonoBehaviour
     {
         while (_activeEllipseImages.Count <= idx)
         {
-            this.CreateNewEllipse();
+            CreateNewEllipse();
         }
         Image im = _activeEllipseImages[idx];
         im.enabled = true;

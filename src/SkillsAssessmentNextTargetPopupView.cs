@@ -51,7 +51,7 @@ public class SkillsAssessmentNextTargetPopupView : MonoBehaviour
         _controller = controller;
         // Calling Show again while the popup is visible stops the old countdown first, so that
         // only one timer runs and NextPoint is called only once.
-        if (gameObject.activeInHierarchy) { this.StopAllCoroutines(); }
+        if (gameObject.activeInHierarchy) { StopAllCoroutines(); }
          _numberOfTargetLabel.SetLocalizedTextFormat("SkillsAssessment_NextUp", targetNumber);
         _distanceLabel.text = Mathf.RoundToInt(UnitsConverter.Instance.GetDistance(setup.Distance)).ToString();
         _clubNameLabel.text = Club.GetLocalizedClubName(setup.ClubInfo.ClubName);
@@ -64,7 +64,7 @@ public class SkillsAssessmentNextTargetPopupView : MonoBehaviour
     {
         // Stopping coroutines before deactivating ensures that a countdown already stopped by a
         // button press can never advance a second time.
-        this.StopAllCoroutines();
+        StopAllCoroutines();
         gameObject.SetActive(false);
     }
 
