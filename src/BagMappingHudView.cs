@@ -28,9 +28,7 @@ public class BagMappingHudView : MonoBehaviour
 
     public void BlockSettingsButton(bool block)
     {
-        var interactable = !block;
-        // Double negation: a true block disables the button.
-        _settingsButton.SetDisabled(!interactable);
+        _settingsButton.SetDisabled(block);
     }
 
     public void SetupClicked()

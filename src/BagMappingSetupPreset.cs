@@ -17,7 +17,7 @@ using Newtonsoft.Json;
         /// </summary>
         public static BagMappingSetupPreset GetDefault()
         {
-            var preset = new BagMappingSetupPreset
+            return new BagMappingSetupPreset
             {
                 PresetName = "DEFAULT",
                 ShotsPerPoint = 5,
@@ -42,8 +42,6 @@ using Newtonsoft.Json;
                     Club.UndefinedClubInfo.UniqueId
                 }
             };
-
-            return preset;
         }
 
         /// <summary>
