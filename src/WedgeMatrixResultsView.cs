@@ -264,7 +264,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
 
         UpdateExportProgress(1f / stepsCount);
 
-        // 1. Export table data to PDF
+        // Export table data to PDF
         var exportController = new WmPdfExportController();
         yield return StartCoroutine(exportController.ExportGameData(GameData, _totalToggle.isOn));
 
@@ -287,7 +287,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
             UpdateExportProgress(progress);
         };
 
-        //2. Navigate to first page and export views
+        // Navigate to first page and export views
         if (_currentPage != 1)
         {
             _currentPage = 1;
@@ -318,7 +318,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
         UpdateView();
         yield return _waitHalfSecond;
 
-        // 3. Save final PDF doc to file. This may take some time.
+        // Save final PDF doc to file. This may take some time.
         exportController.SaveFinalDocument();
 
         UpdateExportProgress(1);
