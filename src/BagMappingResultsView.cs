@@ -276,10 +276,10 @@ public class BagMappingResultsView : MonoBehaviour
     {
         // With no controller this is a saved result and closes at once. A controller whose game is
         // completed asks through its exit popup instead.
-        var completedProperly = _controller == null || _controller != null && !_controller.IsGameCompleted;
+        var closesAtOnce = _controller == null || _controller != null && !_controller.IsGameCompleted;
 
 
-        if (completedProperly)
+        if (closesAtOnce)
         {
             Show(false);
         }
