@@ -39,7 +39,7 @@ public class WidgetScreenshotUGUI : MonoBehaviour
         }
     }
 
-    private System.Collections.IEnumerator OnPostRender()
+    private IEnumerator OnPostRender()
 	{
 		if (!_takeScreenshot)
 		{
@@ -75,9 +75,9 @@ public class WidgetScreenshotUGUI : MonoBehaviour
 	{
 		// A texture captured but not yet handed over goes to the request it was captured for first.
 		LateUpdate();
-		this._sourceTransform = rTrans;
-		this._callbackAction = callback;
-		this._takeScreenshot = true;
+		_sourceTransform = rTrans;
+		_callbackAction = callback;
+		_takeScreenshot = true;
 		enabled = true;
 	}
 }
