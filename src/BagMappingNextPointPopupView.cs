@@ -53,18 +53,18 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 	/// </summary>
 	public static BagMappingNextPointPopupView Create()
 	{
-		GameObject original = Resources.Load<GameObject>("Prefabs/BagMapping/BagMappingNextClubPopup");
-		if (original == null)
+		GameObject prefab = Resources.Load<GameObject>(PathToPrefab);
+		if (prefab == null)
 		{
-			throw new Exception("There is no prefab for path: Prefabs/BagMapping/BagMappingNextClubPopup");
+			throw new Exception("There is no prefab for path: " + PathToPrefab);
 		}
-		GameObject gameObject = GameObject.FindGameObjectWithTag("MainCanvas");
-		BagMappingNextPointPopupView component = UnityEngine.Object.Instantiate(original, gameObject.transform).GetComponent<BagMappingNextPointPopupView>();
-		if (component == null)
+		GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
+		BagMappingNextPointPopupView popup = Instantiate(prefab, canvas.transform).GetComponent<BagMappingNextPointPopupView>();
+		if (popup == null)
 		{
 			throw new Exception("BagMappingNextPointPopupView not attached to created GameObject");
 		}
-		return component;
+		return popup;
 	}
 
 	public void Show(IGameImprovementGameType controller, BagMappingPointSetup setup, int pointNumber, int maxPoints)
@@ -72,7 +72,7 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		_controller = controller;
 		// Stops a countdown still running from an earlier Show so two timers never race;
 		// coroutines cannot run on an inactive object anyway.
-		if (base.gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy)
 		{
 			StopAllCoroutines();
 		}
@@ -80,14 +80,14 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		_numberOfPointLabel.SetLocalizedTextFormat("BagMapping_Club", pointNumber.ToString());
 		_clubNameLabel.text = Club.GetLocalizedClubName(setup.ClubInfo.ClubName);
 		_clubImage.sprite = Resources.Load<Sprite>("_Textures/clubs/" + Club.GetClubHighresSpriteName(setup.ClubInfo.ClubName));
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		StartCoroutine(StartTimer());
 	}
 
 	public void Hide()
 	{
 		StopAllCoroutines();
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -117,15 +117,15 @@ public class BagMappingNextPointPopupView : MonoBehaviour
 		float startTime = Time.time;
 		float timePassed = 0f;
 		// Label shows the remaining seconds rounded, so it reads :10 down to :0.
-		while (timePassed < 10f)
+		while (timePassed < DefaultTimeInterval)
 		{
 			timePassed = Time.time - startTime;
-			_timerLabel.text = $":{10f - timePassed:F0}";
+			_timerLabel.text = $":{DefaultTimeInterval - timePassed:F0}";
 			yield return null;
 		}
 		// Auto-proceed only if still visible; Hide stops this coroutine, but the check covers a
 		// disabled parent.
-		if (base.gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy)
 		{
 			OnProceedButtonClick();
 		}

@@ -32,19 +32,19 @@ public class BagMappingPointInfoView : MonoBehaviour
 	/// </summary>
 	public static BagMappingPointInfoView Create()
 	{
-		GameObject original = Resources.Load<GameObject>("Prefabs/BagMapping/BMTargetInfo");
-		if (original == null)
+		GameObject prefab = Resources.Load<GameObject>(PathToPrefab);
+		if (prefab == null)
 		{
-			throw new Exception($"Error during loading {"Prefabs/BagMapping/BMTargetInfo"}");
+			throw new Exception($"Error during loading {PathToPrefab}");
 		}
 		Transform parent = GameObject.FindGameObjectWithTag("MainCanvas").transform;
-		return UnityEngine.Object.Instantiate(original, parent).GetComponent<BagMappingPointInfoView>();
+		return Instantiate(prefab, parent).GetComponent<BagMappingPointInfoView>();
 	}
 
 	public void ShowButtons(bool show)
 	{
-		((Component)_replayButton).gameObject.SetActive(show);
-		((Component)_deleteButton).gameObject.SetActive(show);
+		_replayButton.gameObject.SetActive(show);
+		_deleteButton.gameObject.SetActive(show);
 	}
 
 	public void UpdateInfo(int currentPointNumber, int maxPointsNumber, int shotNumber, int maxShots, string clubName)

@@ -14,24 +14,24 @@ public class EllipseImage : MonoBehaviour
 
     public void DrawEllipse(EllipseData ellipseData)
     {
-        this.Clear();
-        this.DrawEllipseInternal(ellipseData);
+        Clear();
+        DrawEllipseInternal(ellipseData);
     }
 
     public void DrawEllipses(IEnumerable<EllipseData> ellipseDatas)
     {
-        this.Clear();
+        Clear();
         int idx = 0;
         foreach (EllipseData ellipseData in ellipseDatas)
         {
-            this.DrawEllipseInternal(ellipseData, idx);
+            DrawEllipseInternal(ellipseData, idx);
             idx++;
         }
     }
 
     public void DrawEllipseWithIndex(int idx, EllipseData ellipseData)
     {
-        this.DrawEllipseInternal(ellipseData, idx);
+        DrawEllipseInternal(ellipseData, idx);
     }
 
     public void HideEllipseWithIndex(int idx)
@@ -51,7 +51,7 @@ public class EllipseImage : MonoBehaviour
     private void DrawEllipseInternal(EllipseData data, int idx = -1)
     {
         Image ellipse = idx < 0 || _activeEllipseImages.Count <= idx
-            ? this.GetFreeEllipseImage(idx < 0 ? 0 : idx)
+            ? GetFreeEllipseImage(idx < 0 ? 0 : idx)
             : _activeEllipseImages[idx];
         ellipse.enabled = true;
         Material ellipseMaterial = ellipse.material;
@@ -86,7 +86,7 @@ public class EllipseImage : MonoBehaviour
     {
         while (_activeEllipseImages.Count <= idx)
         {
-            this.CreateNewEllipse();
+            CreateNewEllipse();
         }
         Image im = _activeEllipseImages[idx];
         im.enabled = true;
@@ -113,9 +113,9 @@ public class EllipseImage : MonoBehaviour
     /// </summary>
     public static float CalcEllipseB(float x, float y, float h, float k, float angle, float ellipseA)
     {
-        float Rangle = Mathf.Deg2Rad * angle;
-        float numer = Mathf.Pow((y - k) * Mathf.Cos(Rangle) - (x - h) * Mathf.Sin(Rangle), 2);
-        float denum = 1 - Mathf.Pow((((x - h) * Mathf.Cos(Rangle) + (y - k) * Mathf.Sin(Rangle)) / ellipseA), 2);
+        float angleRad = Mathf.Deg2Rad * angle;
+        float numer = Mathf.Pow((y - k) * Mathf.Cos(angleRad) - (x - h) * Mathf.Sin(angleRad), 2);
+        float denum = 1 - Mathf.Pow((((x - h) * Mathf.Cos(angleRad) + (y - k) * Mathf.Sin(angleRad)) / ellipseA), 2);
 
         return Mathf.Sqrt(numer / denum);
     }

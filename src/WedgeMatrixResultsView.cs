@@ -45,7 +45,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
 
     private int _currentPage = 1;
 
-    private readonly WaitForSeconds _waitHalfOForSeconds = new WaitForSeconds(0.5f);
+    private readonly WaitForSeconds _waitHalfSecond = new WaitForSeconds(0.5f);
     private readonly WaitForSeconds _waitOneSecond = new WaitForSeconds(1f);
 
     /// <summary>
@@ -264,7 +264,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
 
         UpdateExportProgress(1f / stepsCount);
 
-        // 1. Export table data to PDF
+        // Export table data to PDF
         var exportController = new WmPdfExportController();
         yield return StartCoroutine(exportController.ExportGameData(GameData, _totalToggle.isOn));
 
@@ -287,7 +287,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
             UpdateExportProgress(progress);
         };
 
-        //2. Navigate to first page and export views
+        // Navigate to first page and export views
         if (_currentPage != 1)
         {
             _currentPage = 1;
@@ -301,7 +301,7 @@ public class WedgeMatrixResultsView : MonoBehaviour
             // gets captured again.
             OnNextButtonClick();
             // wait while page is building
-            yield return StartCoroutine(WaitWhilePageIsDone());
+            yield return StartCoroutine(WaitUntilPageIsDone());
 
             // make screenshot and export to PDF
             yield return StartCoroutine(MakeScreenshotOf(screenshotTool, _individualResults.GraphTransform, (tex) =>
@@ -316,9 +316,9 @@ public class WedgeMatrixResultsView : MonoBehaviour
         // user was on before.
         ResetPageNumber();
         UpdateView();
-        yield return _waitHalfOForSeconds;
+        yield return _waitHalfSecond;
 
-        // 3. Save final PDF doc to file. This may take some time.
+        // Save final PDF doc to file. This may take some time.
         exportController.SaveFinalDocument();
 
         UpdateExportProgress(1);
@@ -326,11 +326,11 @@ public class WedgeMatrixResultsView : MonoBehaviour
         _blockPanel.SetActive(false);
     }
 
-    private IEnumerator WaitWhilePageIsDone()
+    private IEnumerator WaitUntilPageIsDone()
     {
         do
         {
-            yield return _waitHalfOForSeconds;
+            yield return _waitHalfSecond;
         }
         while (!_pageIsDone);
     }
