@@ -89,7 +89,7 @@ public class ClosestToPinGameType : ChallengeGameBehaviour {
 			IList<PLAYER> rankedPlayers = scoreCard.RankedPlayers;
 
 			for (int row = 0; row < rowToUpdate; row++) {
-				string player = scoreCard.GetPlayerNameByWinningRank(row + 1);
+				string playerName = scoreCard.GetPlayerNameByWinningRank(row + 1);
 				float score = scoreCard.GetHighestScoreByPlayer(rankedPlayers [row].Index, _challengeOptions.GetScoringMode());
 				// A zero or negative score means no shot has been scored yet, so the row is left
 				// blank.
@@ -98,7 +98,7 @@ public class ClosestToPinGameType : ChallengeGameBehaviour {
 					_uiMiniScoreBoard.UpdateDataRow(row, 2, string.Empty);
 				} else {
 					string formattedScore = CGameScoreCard.GetFormattedScoreWithUnits(score, CGameScoreCard.POINTS_TYPE.INCHES);
-					_uiMiniScoreBoard.UpdateDataRow(row, 1, player);
+					_uiMiniScoreBoard.UpdateDataRow(row, 1, playerName);
 					_uiMiniScoreBoard.UpdateDataRow(row, 2, formattedScore);
 				}
 			}

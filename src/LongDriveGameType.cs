@@ -149,10 +149,10 @@ public class LongDriveGameType : ChallengeGameBehaviour
 		{
 			for( int playerNumber = 0; playerNumber < 3; playerNumber++ )
 			{
-				string playerName = scoreCard.GetDateAtLeaderboardPlace( playerNumber + 1 );
+				string playerDate = scoreCard.GetDateAtLeaderboardPlace( playerNumber + 1 );
 				
 				
-				if( playerName == "InvalidEntry" )
+				if( playerDate == "InvalidEntry" )
 				{
 					// no shots
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, string.Empty );
@@ -160,7 +160,7 @@ public class LongDriveGameType : ChallengeGameBehaviour
 					continue;
 				}
 				
-				_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, (playerNumber + 1) + ". " + playerName );
+				_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, (playerNumber + 1) + ". " + playerDate );
 				
 				float score = scoreCard.GetPlayerScoreAtLeaderboardPlace( playerNumber + 1 );
 				string playerScoreString = !score.NearEquals(0.0f, 4) ? string.Format ("{0} {1}", score, UnitsConverter.CurrentDistanceUnitsShort ) : "OB";

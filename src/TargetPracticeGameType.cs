@@ -192,8 +192,8 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 		{
 			for( int playerNumber = 0; playerNumber < 3; playerNumber++ )
 			{
-				string leaderBoardPlayerName = scoreCard.GetDateAtLeaderboardPlace( playerNumber + 1 );              
-				if( leaderBoardPlayerName == "InvalidEntry" )
+				string playerDate = scoreCard.GetDateAtLeaderboardPlace( playerNumber + 1 );              
+				if( playerDate == "InvalidEntry" )
 				{
 					// no shots
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, string.Empty );
@@ -201,7 +201,7 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 				}
 				else
 				{
-					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, leaderBoardPlayerName );
+					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, playerDate );
 					string endScoreString = scoreCard.GetPlayerScoreAtLeaderboardPlace( playerNumber + 1 ) + " " + LocalizationManager.GetLocalizedString("ChallengesMisc_Pts");
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 2, endScoreString );
 				}
