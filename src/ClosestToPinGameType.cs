@@ -107,7 +107,7 @@ public class ClosestToPinGameType : ChallengeGameBehaviour {
 				string playerDate = scoreCard.GetDateAtLeaderboardPlace(row + 1);
 				// The score card returns this marker text for a leaderboard place that has no
 				// entry.
-				if (playerDate == "InvalidEntry") {
+				if (playerDate == CGameScoreCard.invalidEntry) {
 					_uiMiniScoreBoard.UpdateDataRow(row, 1, string.Empty);
 					_uiMiniScoreBoard.UpdateDataRow(row, 2, string.Empty);
 					continue;

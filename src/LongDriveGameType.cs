@@ -152,7 +152,7 @@ public class LongDriveGameType : ChallengeGameBehaviour
 				string playerDate = scoreCard.GetDateAtLeaderboardPlace( playerNumber + 1 );
 				
 				
-				if( playerDate == "InvalidEntry" )
+				if( playerDate == CGameScoreCard.invalidEntry )
 				{
 					// no shots
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, string.Empty );

@@ -193,7 +193,7 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 			for( int playerNumber = 0; playerNumber < 3; playerNumber++ )
 			{
 				string playerDate = scoreCard.GetDateAtLeaderboardPlace( playerNumber + 1 );              
-				if( playerDate == "InvalidEntry" )
+				if( playerDate == CGameScoreCard.invalidEntry )
 				{
 					// no shots
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, string.Empty );
