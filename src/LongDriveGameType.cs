@@ -53,16 +53,16 @@ public class LongDriveGameType : ChallengeGameBehaviour
 		ktWatchWinnerScreen.OverideTimerToWaitValue( winnerScreenTimeSeconds );
 
 		// set which target meshes are visible
-		PinManager pm = pin.GetComponent<PinManager>();
-		if( pm != null )
+		PinManager pinManager = pin.GetComponent<PinManager>();
+		if( pinManager != null )
 		{
-			pm.pinAndFlag.SetActive( false );
-			pm.theGreen.SetActive( false );
-			pm.targetRings.SetActive( false );
-			pm.yardMarkers.SetActive( false );
+			pinManager.pinAndFlag.SetActive( false );
+			pinManager.theGreen.SetActive( false );
+			pinManager.targetRings.SetActive( false );
+			pinManager.yardMarkers.SetActive( false );
 			//--check to see which mesh to toggle down
-			pm.SetToggleToPin();
-			pm.SetToggleToMarkers();
+			pinManager.SetToggleToPin();
+			pinManager.SetToggleToMarkers();
 		}
 
 		_bigboardsView = LongDriveBigboardsView.Create();
@@ -117,13 +117,13 @@ public class LongDriveGameType : ChallengeGameBehaviour
 
 		if( gamePlayersType == GAME_TYPE.MULTI_PLAYER )
 		{
-			int topLoop = players.Count;
+			int rowsToUpdate = players.Count;
 			if( players.Count > 3 ) {
-				topLoop = 3;
+				rowsToUpdate = 3;
 			}
 			
 			IList<PLAYER> sortedPlayers = scoreCard.RankedPlayers;
-			for( int playerNumber = 0; playerNumber < topLoop; playerNumber++ )
+			for( int playerNumber = 0; playerNumber < rowsToUpdate; playerNumber++ )
 			{
 				string playerName = scoreCard.GetPlayerNameByWinningRank( playerNumber + 1 );
 				float playerScore = scoreCard.GetHighestScoreByPlayer( sortedPlayers[playerNumber].Index, _challengeOptions.GetScoringMode() );

@@ -70,20 +70,20 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 	public TargetPracticeGameType( float watchBallTimeSeconds, float winnerScreenTimeSeconds ) : base()
 	{		
 		// set which target meshes are visible
-		PinManager pm = pin.GetComponent<PinManager>();
-		if( pm != null )
+		PinManager pinManager = pin.GetComponent<PinManager>();
+		if( pinManager != null )
 		{
-			pm.theGreen.SetActive( false );
-			pm.yardMarkers.SetActive( false );
-			pm.pinAndFlag.SetActive( true );
-			pm.targetRings.SetActive( true );
-			pm.SetToggleToPin();
+			pinManager.theGreen.SetActive( false );
+			pinManager.yardMarkers.SetActive( false );
+			pinManager.pinAndFlag.SetActive( true );
+			pinManager.targetRings.SetActive( true );
+			pinManager.SetToggleToPin();
 		}
 		ringsNoGlow = Resources.Load("Targets/TargetEmpty", typeof(Material)) as Material;
 		ringsBullseyeGlow = Resources.Load("Targets/TargetBullseye", typeof(Material)) as Material;
 		ringsRing1Glow = Resources.Load("Targets/TargetRing01", typeof(Material)) as Material;
 		ringsRing2Glow = Resources.Load("Targets/TargetRing02", typeof(Material)) as Material;
-		targetRings = pm.targetRings;
+		targetRings = pinManager.targetRings;
 
 		ktWatchBall.OverideTimerToWaitValue( watchBallTimeSeconds );
 		ktWatchWinnerScreen.OverideTimerToWaitValue( winnerScreenTimeSeconds );
@@ -98,12 +98,12 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 		base.SetUp();
 
 		// The stored difficulty is cast to the enum. Unknown values fall back to the easy radius.
-		float distanceYards = ReturnDifficultyRadius( (TARGET_DIFFICULTY)_challengeOptions.GetDifficultyTarget() );
+		float radiusYards = ReturnDifficultyRadius( (TARGET_DIFFICULTY)_challengeOptions.GetDifficultyTarget() );
 		
-		float yards = _challengeOptions.GetYardsToPin();
-		MovePinToDistance(yards);
+		float yardsToPin = _challengeOptions.GetYardsToPin();
+		MovePinToDistance(yardsToPin);
 
-		scoreCard.SetUp( _turnController.RoundsCount, players, CGameScoreCard.POINTS_TYPE.POINTS, yards );
+		scoreCard.SetUp( _turnController.RoundsCount, players, CGameScoreCard.POINTS_TYPE.POINTS, yardsToPin );
 
 		_challengeLeaderboard.SetUp( _challengeOptions.Players.Count, 
 		                            _turnController.RoundsCount, 
@@ -116,18 +116,18 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 		                            _challengeOptions.IsEventEmailRequired());
 		
 		// these two must correspond
-		float tRadius = distanceYards * 2.0f * 0.9144f; 
+		float targetScale = radiusYards * 2.0f * 0.9144f; 
 		
 		// Resize the target in the word to match the radius of our choosing
-		targetRings.transform.localScale = new Vector3( tRadius, tRadius, tRadius );
+		targetRings.transform.localScale = new Vector3( targetScale, targetScale, targetScale );
 		
 		// clean slate; no target
 		ResetTargetRings();
 		
 		// set the target ring distances
-		bullseyeRadiusYards = distanceYards * bullseyeRadiusScalar;
-		ring01_RadiusYards = distanceYards * ring01_RadiusScalar;
-		ring02_RadiusYards = distanceYards * ring02_RadiusScalar;
+		bullseyeRadiusYards = radiusYards * bullseyeRadiusScalar;
+		ring01_RadiusYards = radiusYards * ring01_RadiusScalar;
+		ring02_RadiusYards = radiusYards * ring02_RadiusScalar;
 		
 
 		uiPillPanel.Setup( CGameManager.GAME_RULES_TYPE.Bullseye );
@@ -165,20 +165,20 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 				
 		if( gamePlayersType == GAME_TYPE.MULTI_PLAYER )
 		{
-			int topLoop = players.Count;
+			int rowsToUpdate = players.Count;
 			if( players.Count > 3 ) {
-				topLoop = 3;
+				rowsToUpdate = 3;
 			}
 			
 			IList<PLAYER> sortedPlayers = scoreCard.RankedPlayers;
-			for( int playerNumber = 0; playerNumber < topLoop; playerNumber++ )
+			for( int playerNumber = 0; playerNumber < rowsToUpdate; playerNumber++ )
 			{			
 				string playerName = scoreCard.GetPlayerNameByWinningRank( playerNumber + 1 );
 				
-				float tempScore = scoreCard.GetHighestScoreByPlayer( sortedPlayers[playerNumber].Index, ChallengeScoringModes.Cumulative );
-				string endScoreString = tempScore + " " + LocalizationManager.GetLocalizedString("ChallengesMisc_Pts");
+				float playerScore = scoreCard.GetHighestScoreByPlayer( sortedPlayers[playerNumber].Index, ChallengeScoringModes.Cumulative );
+				string endScoreString = playerScore + " " + LocalizationManager.GetLocalizedString("ChallengesMisc_Pts");
 				
-				if( !string.IsNullOrEmpty (playerName) && tempScore >= 0 ) {
+				if( !string.IsNullOrEmpty (playerName) && playerScore >= 0 ) {
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 1, playerName );
 					_uiMiniScoreBoard.UpdateDataRow( playerNumber, 2, endScoreString );
 				}
@@ -265,13 +265,13 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 				panelFade.FadeIn();
 				
 				
-				int tempScore = CalculateShotScore( distanceYards );
+				int shotScore = CalculateShotScore( distanceYards );
 				
 				if( ! isReplay )
 				{
 					lastShotScore = distanceYards;
-					scoreCard.AddTrackSheetScore( _turnController.CurrentRound-1, _turnController.CurrentPlayer-1, tempScore );
-					UpdateChallengeScore( tempScore );
+					scoreCard.AddTrackSheetScore( _turnController.CurrentRound-1, _turnController.CurrentPlayer-1, shotScore );
+					UpdateChallengeScore( shotScore );
 					_challengeLeaderboard.PopulateLeaderboard( (players.Count * (_turnController.CurrentRound-1)) + _turnController.CurrentPlayer, true, CGameScoreCard.POINTS_TYPE.POINTS );
 				}
 			}				
