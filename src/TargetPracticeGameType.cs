@@ -97,8 +97,8 @@ public class TargetPracticeGameType : ChallengeGameBehaviour
 	{		
 		base.SetUp();
 
-		// The stored difficulty is cast to the enum. Unknown values fall back to the easy radius.
-		float radiusYards = ReturnDifficultyRadius( (TARGET_DIFFICULTY)_challengeOptions.GetDifficultyTarget() );
+		// Unknown difficulty values fall back to the easy radius.
+		float radiusYards = ReturnDifficultyRadius( _challengeOptions.GetDifficultyTarget() );
 		
 		float yardsToPin = _challengeOptions.GetYardsToPin();
 		MovePinToDistance(yardsToPin);
