@@ -342,7 +342,7 @@ public class ChallengeLeaderboard : MonoBehaviour
         _historyActivityId = activityId;
         // A history view is closed by destroying it instead of hiding or exiting the game.
         _closeBtn.onClick.RemoveAllListeners();
-        _closeBtn.onClick.AddListener(() => { Destroy(this.gameObject); });
+        _closeBtn.onClick.AddListener(() => { Destroy(gameObject); });
 
         var gameModeFlag = DatabaseManager.GetActivityGameModeFlag(activityId);
         var activityFlag = (GameModeFlags) gameModeFlag;

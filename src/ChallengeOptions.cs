@@ -115,7 +115,7 @@ public class ChallengeOptions : MonoBehaviour {
     public static ChallengeOptions Create()
     {
         // load prefab Resources/Prefabs/Challenge/ChallengeSettings
-        var prefab = Resources.Load<GameObject>(ChallengeOptions.PathToPrefab);
+        var prefab = Resources.Load<GameObject>(PathToPrefab);
         if (prefab == null)
         {
             Debug.LogError( $"There is no prefab on path: {PathToPrefab}" );
@@ -131,7 +131,7 @@ public class ChallengeOptions : MonoBehaviour {
         }
 
         // creates ChallengeOptions GameObject, set parent transform and find ChallengeOptions component
-        var ui = UnityEngine.Object.Instantiate( prefab, canvasGO.transform );
+        var ui = Instantiate( prefab, canvasGO.transform );
         return ui.GetComponent<ChallengeOptions>();
     }
 
