@@ -90,9 +90,7 @@ public class CGameScoreCard
 			score *= 36f;
 			int feet = (int)score / 12;
 			int insAfterFeet = (int)score - feet * 12;
-			string str = string.Empty;
-			str += feet.ToString() + "\'" + insAfterFeet.ToString() + "\"";
-			return str;
+			return feet.ToString() + "\'" + insAfterFeet.ToString() + "\"";
 		default:
 			break;
 		}
