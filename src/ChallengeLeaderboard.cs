@@ -557,7 +557,7 @@ public class ChallengeLeaderboard : MonoBehaviour
 
     private void DoPopulateLeaderboardMP(int entriesToDisplay)
     {
-        IList<PLAYER> thePlayers = _scoreCard.RankedPlayers;
+        IList<PLAYER> rankedPlayers = _scoreCard.RankedPlayers;
 
         // Records
         for (int i = 0; i < _dataEntries; i++)
@@ -566,13 +566,13 @@ public class ChallengeLeaderboard : MonoBehaviour
                 break;
 
             float highestScore =
-                _scoreCard.GetHighestScoreByPlayer(thePlayers[i].Index, _scoringMode);
+                _scoreCard.GetHighestScoreByPlayer(rankedPlayers[i].Index, _scoringMode);
             _rankItemsList[i].SetRank(i + 1);
             if (highestScore < 0)
                 _rankItemsList[i].Reset();
             else
             {
-                _rankItemsList[i].SetPlayerName(thePlayers[i].Name);
+                _rankItemsList[i].SetPlayerName(rankedPlayers[i].Name);
                 var formattedHighestScore =
                     CGameScoreCard.GetFormattedScoreWithUnits(highestScore, _scoreCard.pointsType);
                 _rankItemsList[i].SetPinDistance(formattedHighestScore);
@@ -759,7 +759,7 @@ public class ChallengeLeaderboard : MonoBehaviour
         IList<PLAYER> orderedPlayers = _scoreCard.RankedPlayers;
         // Ranked players are assumed to be sorted already and non-empty, and index 0 is taken as
         // the leader.
-        float theBest = _scoreCard.GetHighestScoreByPlayer(orderedPlayers[0].Index, _scoringMode);
+        float leaderScore = _scoreCard.GetHighestScoreByPlayer(orderedPlayers[0].Index, _scoringMode);
         bool areThereEqualScores = false;
 
         for (int i = 0; i < _dataEntries; i++)
@@ -781,7 +781,7 @@ public class ChallengeLeaderboard : MonoBehaviour
             var formattedHighestScore = CGameScoreCard.GetFormattedScoreWithUnits(highestScore, _scoreCard.pointsType);
 
             // Check if there are some players with the same score as a first one
-            if (highestScore == theBest && i > 0)
+            if (highestScore == leaderScore && i > 0)
             {
                 if (i == 1)
                 {
@@ -812,10 +812,10 @@ public class ChallengeLeaderboard : MonoBehaviour
         _recordsPanel.offsetMax = new Vector2(0, 0);
     }
 
-    private string GetScoreByPlayerIndex(IList<PLAYER> thePlayers, int id)
+    private string GetScoreByPlayerIndex(IList<PLAYER> rankedPlayers, int id)
     {
         return CGameScoreCard.GetFormattedScoreWithUnits(
-            _scoreCard.GetHighestScoreByPlayer(thePlayers[id].Index, _scoringMode),
+            _scoreCard.GetHighestScoreByPlayer(rankedPlayers[id].Index, _scoringMode),
             _scoreCard.pointsType);
     }
 
@@ -984,15 +984,15 @@ public class ChallengeLeaderboard : MonoBehaviour
 
 #region EventMode
 
-    private void OnEventPlayerNameChanged(string pName)
+    private void OnEventPlayerNameChanged(string playerName)
     {
         var players = _scoreCard.RankedPlayers;
         // Names must be unique among the players already registered, and the comparison is exact
         // and case-sensitive.
-        bool nameExists = players.Any(p => p.Name == pName);
+        bool nameExists = players.Any(p => p.Name == playerName);
 
         _startNewEventPlayer.interactable = !nameExists &&
-                                            Validator.IsNameValid(pName);
+                                            Validator.IsNameValid(playerName);
     }
 
     private void OnEventPlayerEmailChange(string email)
