@@ -26,7 +26,7 @@ public class DistanceSlider : Slider
     private const float ChangingSpeed = 20;
 
     private float _startChangingTime;
-    private float _value;
+    private float _repeatProgress;
 
     public int CurrentDistance => _currentDistance;
 
@@ -67,12 +67,12 @@ public class DistanceSlider : Slider
             return;
         }
 
-        // _value builds up to 1 at 20 per second, giving about one step every 0.05 seconds, at
+        // _repeatProgress builds up to 1 at 20 per second, giving about one step every 0.05 seconds, at
         // most one per frame.
-        _value += Time.deltaTime * ChangingSpeed;
-        if (_value >= 1)
+        _repeatProgress += Time.deltaTime * ChangingSpeed;
+        if (_repeatProgress >= 1)
         {
-            _value = 0;
+            _repeatProgress = 0;
             if (_decreaseBtnPressed)
             {
                 OnDecreaseDistanceBtnClicked();
@@ -111,24 +111,24 @@ public class DistanceSlider : Slider
         _distSlider.value = Mathf.Clamp(newVal, MinMaxDistance.x, MinMaxDistance.y);
     }
 
-    private void OnIncreaseBtnPointerUp(BaseEventData arg0)
+    private void OnIncreaseBtnPointerUp(BaseEventData eventData)
     {
         _increaseBtnPressed = false;
     }
 
-    private void OnDecreaseBtnPointerUp(BaseEventData arg0)
+    private void OnDecreaseBtnPointerUp(BaseEventData eventData)
     {
         _decreaseBtnPressed = false;
     }
 
-    private void OnIncreaseBtnPointerDown(BaseEventData arg0)
+    private void OnIncreaseBtnPointerDown(BaseEventData eventData)
     {
         _increaseBtnPressed = true;
         OnIncreaseDistanceBtnClicked();
         _startChangingTime = Time.time;
     }
 
-    private void OnDecreaseBtnPointerDown(BaseEventData arg0)
+    private void OnDecreaseBtnPointerDown(BaseEventData eventData)
     {
         _decreaseBtnPressed = true;
         OnDecreaseDistanceBtnClicked();
