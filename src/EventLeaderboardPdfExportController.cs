@@ -105,16 +105,16 @@ public class EventLeaderboardPdfExportController : ExportController
             var eventPlayer = flightData.eventPlayer;
             // Groups by player and club pair; a linear search per shot, so the cost grows with
             // shots times groups.
-            var globalSortedData = _globalSortedData.FirstOrDefault(data =>
+            var playerClubGroup = _globalSortedData.FirstOrDefault(data =>
                 data.eventPlayer.Equals(eventPlayer) && data.clubInfo.Equals(flightData.ClubInfo));
-            if (globalSortedData is null)
+            if (playerClubGroup is null)
             {
-                globalSortedData = new SessionDataSort(flightData.ClubInfo, flightData.flightColor,
+                playerClubGroup = new SessionDataSort(flightData.ClubInfo, flightData.flightColor,
                     SwingTypes.Full, eventPlayer);
-                _globalSortedData.Add(globalSortedData);
+                _globalSortedData.Add(playerClubGroup);
             }
 
-            globalSortedData.dataListTFlightData.Add(flightData);
+            playerClubGroup.dataListTFlightData.Add(flightData);
         }
 
         CalcDispersion();
@@ -169,7 +169,7 @@ public class EventLeaderboardPdfExportController : ExportController
             page.Add(DistanceFieldTemplate,
                 LocalizationManager.GetLocalizedString("ChallengesMisc_PinDistance"));
 
-            var jIndex = 0;
+            var rowOnPage = 0;
             // Row keys restart at 0 on every page, since each page fills its own template copy; j
             // walks the global row index.
             for (var j = (i - 1) * RowsOnPage; j < (i - 1) * RowsOnPage + RowsOnPage; j++)
@@ -177,14 +177,14 @@ public class EventLeaderboardPdfExportController : ExportController
                 // Stops early on the last, partly filled page.
                 if (j > eventLeaderboardData.EventItems.Count - 1) break;
 
-                page.Add(string.Format(RankFieldTemplate, jIndex), eventLeaderboardData.EventItems[j].Rank);
+                page.Add(string.Format(RankFieldTemplate, rowOnPage), eventLeaderboardData.EventItems[j].Rank);
 
-                page.Add(string.Format(PlayerNameFieldTemplate, jIndex),
+                page.Add(string.Format(PlayerNameFieldTemplate, rowOnPage),
                     eventLeaderboardData.EventItems[j].PlayerName.ToUpper());
                 
-                page.Add(string.Format(DistanceFieldTemplate, jIndex),
+                page.Add(string.Format(DistanceFieldTemplate, rowOnPage),
                     eventLeaderboardData.EventItems[j].PinDistance);
-                jIndex++;
+                rowOnPage++;
             }
 
             exportData.Add(page);
