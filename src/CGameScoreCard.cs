@@ -315,7 +315,7 @@ public class CGameScoreCard
 			}
 			else
 			{
-				sortedPlayerTotals = sortedPlayerTotals.OrderByDescending(arg1 => arg1.score).ToList();
+				sortedPlayerTotals = sortedPlayerTotals.OrderByDescending(entry => entry.score).ToList();
 			}
 
 			foreach (var entry in sortedPlayerTotals)

@@ -450,9 +450,9 @@ public class ChallengeOptions : MonoBehaviour {
             {
                 // Hide every row first, then show only one row per player. Players must not
                 // outnumber the name labels or switches.
-                foreach (var handness in _customHandednessSwitches)
+                foreach (var handednessSwitch in _customHandednessSwitches)
                 {
-                    handness.transform.parent.gameObject.SetActive( false );
+                    handednessSwitch.transform.parent.gameObject.SetActive( false );
                 }
 
                 for (int i = 0; i < _challengePlayers.Count; i++)
