@@ -120,14 +120,14 @@ public abstract class ChallengeGameBehaviour : BaseGameBehaviour {
 			if (activity != null) {
 				// Multi player is flagged 2 and event 1; the same value is copied into the extra
 				// data below.
-				activity.GameModeFlag = 2;
+				activity.GameModeFlag = (int)GameModeFlags.MPChallenge;
 			}
 			break;
 		case GAME_TYPE.EVENT:
 			// Set Up Event Game.
 
 			if (activity != null) {
-				activity.GameModeFlag = 1;
+				activity.GameModeFlag = (int)GameModeFlags.Event;
 				activity.EventName = _challengeOptions.GetEventName();
 			}
 			break;
