@@ -370,7 +370,7 @@ public class ChallengeOptions : MonoBehaviour {
 
                 // Panels are compared by name, so panel names must be unique. An invalid event
                 // name disables Next when its panel appears.
-                if(_panelListEvent[_panelListIterator].name == _eventNamePanel.name && Validator.IsNameValid(_inputFieldEventName.text) == false)
+                if(_panelListEvent[_panelListIterator].name == _eventNamePanel.name && !Validator.IsNameValid(_inputFieldEventName.text))
                 {
                     _commonBtnsState.EnableNextButton( false );
                 }
