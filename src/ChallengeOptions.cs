@@ -115,7 +115,7 @@ public class ChallengeOptions : MonoBehaviour {
     public static ChallengeOptions Create()
     {
         // load prefab Resources/Prefabs/Challenge/ChallengeSettings
-        var prefab = Resources.Load<GameObject>(ChallengeOptions.PathToPrefab);
+        var prefab = Resources.Load<GameObject>(PathToPrefab);
         if (prefab == null)
         {
             Debug.LogError( $"There is no prefab on path: {PathToPrefab}" );
@@ -131,7 +131,7 @@ public class ChallengeOptions : MonoBehaviour {
         }
 
         // creates ChallengeOptions GameObject, set parent transform and find ChallengeOptions component
-        var ui = UnityEngine.Object.Instantiate( prefab, canvasGO.transform );
+        var ui = Instantiate( prefab, canvasGO.transform );
         return ui.GetComponent<ChallengeOptions>();
     }
 
@@ -370,7 +370,7 @@ public class ChallengeOptions : MonoBehaviour {
 
                 // Panels are compared by name, so panel names must be unique. An invalid event
                 // name disables Next when its panel appears.
-                if(_panelListEvent[_panelListIterator].name == _eventNamePanel.name && Validator.IsNameValid(_inputFieldEventName.text) == false)
+                if(_panelListEvent[_panelListIterator].name == _eventNamePanel.name && !Validator.IsNameValid(_inputFieldEventName.text))
                 {
                     _commonBtnsState.EnableNextButton( false );
                 }
@@ -450,9 +450,9 @@ public class ChallengeOptions : MonoBehaviour {
             {
                 // Hide every row first, then show only one row per player. Players must not
                 // outnumber the name labels or switches.
-                foreach (var handness in _customHandednessSwitches)
+                foreach (var handednessSwitch in _customHandednessSwitches)
                 {
-                    handness.transform.parent.gameObject.SetActive( false );
+                    handednessSwitch.transform.parent.gameObject.SetActive( false );
                 }
 
                 for (int i = 0; i < _challengePlayers.Count; i++)
