@@ -42,17 +42,17 @@ public class ClubSelectionButton : MonoBehaviour
 	/// </summary>
 	public void SetClub(ClubInfo club)
 	{
-		int num = club.ClubName.IndexOf("#");
+		int hashIndex = club.ClubName.IndexOf("#");
 		string clubName = club.ClubName;
-		if (num >= 0)
+		if (hashIndex >= 0)
 		{
-			clubName = club.ClubName.Substring(0, num);
+			clubName = club.ClubName.Substring(0, hashIndex);
 		}
 		Club.ClubIconType iconType = Club.GetIconType(clubName);
 		_clubName.ResetLocalization();
-		string text = Club.GetLocalizedClubName(clubName) + ((num < 0) ? string.Empty : club.ClubName.Substring(num));
+		string displayName = Club.GetLocalizedClubName(clubName) + ((hashIndex < 0) ? string.Empty : club.ClubName.Substring(hashIndex));
 		// An Undefined icon type replaces the name with the localized undefined label.
-		_clubName.text = ((iconType == Club.ClubIconType.Undefined) ? LocalizationManager.GetLocalizedString("ClubSelection_Undefined") : text);
+		_clubName.text = ((iconType == Club.ClubIconType.Undefined) ? LocalizationManager.GetLocalizedString("ClubSelection_Undefined") : displayName);
 		if (iconType != Club.ClubIconType.Undefined)
 		{
 			_clubIcon.sprite = Resources.Load<Sprite>("_Textures/clubs/" + Club.GetClubHighresSpriteName(clubName));

@@ -114,9 +114,9 @@ public class ClubSelectionToggle : MonoBehaviour
         if (enable)
         {
             // A compare slot's name ends in "#n", which follows the localized club name.
-            int num = ClubInfo.ClubName.IndexOf("#");
-            _clubName.text = num < 0 ? Club.GetLocalizedClubName(ClubInfo.ClubName)
-                : Club.GetLocalizedClubName(ClubInfo.ClubName.Substring(0, num)) + ClubInfo.ClubName.Substring(num);
+            int hashIndex = ClubInfo.ClubName.IndexOf("#");
+            _clubName.text = hashIndex < 0 ? Club.GetLocalizedClubName(ClubInfo.ClubName)
+                : Club.GetLocalizedClubName(ClubInfo.ClubName.Substring(0, hashIndex)) + ClubInfo.ClubName.Substring(hashIndex);
         }
         else
         {
