@@ -167,10 +167,10 @@ public class ClubSelectionPopup : MonoBehaviour
             toggle.EnableCompareButton(false);
         }
 
-        foreach (var toggle in _userBagClubItems)
+        foreach (var item in _userBagClubItems)
         {
-            toggle.ClubToggle.UnfixColors();
-            toggle.ClubToggle.UnSelectButton();
+            item.ClubToggle.UnfixColors();
+            item.ClubToggle.UnSelectButton();
         }
 
         _currentSelectedToggle = null;
@@ -304,7 +304,7 @@ public class ClubSelectionPopup : MonoBehaviour
             // Toggles not yet fixed preview the tracer colour the selected club would get.
             _clubToggles.Where(toggle => !toggle.IsFixed).ForEach(toggle => toggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
             _clubCompareToggles.Where(toggle => !toggle.IsFixed).ForEach(toggle => toggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
-            _userBagClubItems.Where(toggle => !toggle.ClubToggle.IsFixed).ForEach(toggle => toggle.ClubToggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
+            _userBagClubItems.Where(item => !item.ClubToggle.IsFixed).ForEach(item => item.ClubToggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
         }
     }
 
@@ -369,10 +369,10 @@ public class ClubSelectionPopup : MonoBehaviour
             _currentSelectedToggle.SelectButton(true);
         }
 
-        var userClubToggle = _userBagClubItems.FirstOrDefault(toggle => curClub.Equals(toggle.ClubInfo));
-        if (userClubToggle != null)
+        var userClubItem = _userBagClubItems.FirstOrDefault(item => curClub.Equals(item.ClubInfo));
+        if (userClubItem != null)
         {
-            _currentSelectedToggle = userClubToggle.ClubToggle;
+            _currentSelectedToggle = userClubItem.ClubToggle;
             _currentSelectedToggle.SelectButton(true);
         }
     }
