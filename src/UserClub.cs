@@ -57,7 +57,7 @@ public class UserClub : DataEntry
                 // Name, type, brand, model and id always come from this entry; club id, loft, mass
                 // and order come from the lookup only when it finds a match, otherwise they stay
                 // default.
-                var clubInfoFromDB = Club.GetClubInfoByName(ClubName);
+                var catalogueClubInfo = Club.GetClubInfoByName(ClubName);
             
                 _clubInfo.ClubName = ClubName;
                 _clubInfo.ClubType = ClubType;
@@ -65,12 +65,12 @@ public class UserClub : DataEntry
                 _clubInfo.ClubModel = Model;
                 _clubInfo.UserClubId = Id;
                 
-                if (!clubInfoFromDB.Equals(default(ClubInfo)))
+                if (!catalogueClubInfo.Equals(default(ClubInfo)))
                 {
-                    _clubInfo.ClubId = clubInfoFromDB.ClubId;
-                    _clubInfo.ClubLoft = clubInfoFromDB.ClubLoft;
-                    _clubInfo.ClubMass = clubInfoFromDB.ClubMass;
-                    _clubInfo.ClubOrder = clubInfoFromDB.ClubOrder;
+                    _clubInfo.ClubId = catalogueClubInfo.ClubId;
+                    _clubInfo.ClubLoft = catalogueClubInfo.ClubLoft;
+                    _clubInfo.ClubMass = catalogueClubInfo.ClubMass;
+                    _clubInfo.ClubOrder = catalogueClubInfo.ClubOrder;
                 }
             }
 
