@@ -462,10 +462,10 @@ internal static class EquipmentSyncManager
     /// The local copy of an online club: the one that holds its server id (an edited club keeps it),
     /// else one equal to it.
     /// </summary>
-    private static T FindLocal<T>(List<T> localClubs, Func<T, UserClub> club, OldApiClubModel onlineClub) where T : class
+    private static T FindLocal<T>(List<T> localClubs, Func<T, UserClub> clubOf, OldApiClubModel onlineClub) where T : class
     {
-        return localClubs.FirstOrDefault(c => club(c).ServerId == onlineClub.id) ??
-               localClubs.FirstOrDefault(c => club(c).EqualsTo(onlineClub));
+        return localClubs.FirstOrDefault(c => clubOf(c).ServerId == onlineClub.id) ??
+               localClubs.FirstOrDefault(c => clubOf(c).EqualsTo(onlineClub));
     }
 
     #endregion
