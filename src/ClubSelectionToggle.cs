@@ -25,7 +25,7 @@ public class ClubSelectionToggle : MonoBehaviour
 
     public Action<ClubSelectionToggle> OnClubSelected;
 
-    private Button _toggle;
+    private Button _button;
     private GameObject _circleObj;
     private Color _unselectedDefaultColor;
 
@@ -72,9 +72,9 @@ public class ClubSelectionToggle : MonoBehaviour
         this.ClubInfo = clubInfo;
         _clubName.text = Club.GetLocalizedClubName(ClubInfo.ClubName);
 
-        _toggle = GetComponent<Button>();
-        _toggle.onClick.RemoveListener(OnToggled);
-        _toggle.onClick.AddListener(OnToggled);
+        _button = GetComponent<Button>();
+        _button.onClick.RemoveListener(OnToggled);
+        _button.onClick.AddListener(OnToggled);
         _circleObj = transform.Find("Background").Find("Circle").gameObject;
 
         IsFixed = false;
@@ -108,7 +108,7 @@ public class ClubSelectionToggle : MonoBehaviour
     public void EnableCompareButton(bool enable, ClubInfo clubInfo = new ClubInfo(), int compareNumber = 0)
     {
         _circleObj.SetActive(enable);
-        _toggle.interactable = enable;
+        _button.interactable = enable;
         ClubInfo = clubInfo;
 
         if (enable)
@@ -133,7 +133,7 @@ public class ClubSelectionToggle : MonoBehaviour
             return;
 
         _selectedImage.enabled = select;
-        _toggle.colors = select ? SelectedColorBlock : UnselectedColorBlock;
+        _button.colors = select ? SelectedColorBlock : UnselectedColorBlock;
 
         IsOn = select;
         _togleGroup.OnToggled(this, IsOn);
@@ -146,8 +146,8 @@ public class ClubSelectionToggle : MonoBehaviour
     public void UnSelectButton()
     {
         _selectedImage.enabled = false;
-        if (_toggle != null)
-            _toggle.colors = UnselectedColorBlock;
+        if (_button != null)
+            _button.colors = UnselectedColorBlock;
 
         IsOn = false;
     }
