@@ -35,13 +35,13 @@ public class ClubSelectionPopup : MonoBehaviour
     private UserClubSelectionItem[] _userBagClubItems;
 
     [SerializeField]
-    private UnityEngine.UI.Toggle _clubMatrixTabToggle;
+    private Toggle _clubMatrixTabToggle;
     [SerializeField]
     private GameObject _clubMatrixContent;
 
     [Header("Custom Bag")]
     [SerializeField]
-    private UnityEngine.UI.Toggle _customBagToggle;
+    private Toggle _customBagToggle;
     [SerializeField]
     private GameObject _customBagContent;
     [SerializeField]

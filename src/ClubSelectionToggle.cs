@@ -69,7 +69,7 @@ public class ClubSelectionToggle : MonoBehaviour
     /// </summary>
     public void Init(ClubInfo clubInfo)
     {
-        this.ClubInfo = clubInfo;
+        ClubInfo = clubInfo;
         _clubName.text = Club.GetLocalizedClubName(ClubInfo.ClubName);
 
         _button = GetComponent<Button>();
