@@ -196,12 +196,11 @@ public class ClubSelectionPopup : MonoBehaviour
         // there are toggles.
         var clubInfos = Club.ClubInfoList;
 
-        var clubToggles = _clubToggles;
-        for (int i = 0; i < clubToggles.Length; i++)
+        for (int i = 0; i < _clubToggles.Length; i++)
         {
-            clubToggles[i].Init(clubInfos.ElementAt(i));
-            clubToggles[i].OnClubSelected = OnClubSelected;
-            clubToggles[i].SetSelectionColor(Club.GetClubColorByIndex(0));
+            _clubToggles[i].Init(clubInfos.ElementAt(i));
+            _clubToggles[i].OnClubSelected = OnClubSelected;
+            _clubToggles[i].SetSelectionColor(Club.GetClubColorByIndex(0));
         }
     }
 

@@ -211,7 +211,7 @@ public static class EquipmentApi
             });
         }
 
-        var apiBag = new OldApiBagModel()
+        return new OldApiBagModel()
         {
             name = name,
             id = id,
@@ -219,8 +219,6 @@ public static class EquipmentApi
             is_default = 1,
             clubs = clubs
         };
-
-        return apiBag;
     }
 }
 
