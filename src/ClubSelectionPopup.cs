@@ -257,7 +257,7 @@ public class ClubSelectionPopup : MonoBehaviour
         // Compare needs practice mode, a selected club that has already been hit, and a free slot
         // among the five (ClubCompareIdx below 5).
         _compareButton.interactable = CGameManager.instance.currentGameType == CGameManager.GAME_RULES_TYPE.Practice 
-            && _currentSelectedToggle != null && _clubPopUpManager.WasClubUsed(_currentSelectedToggle.ClubInfo) && _clubPopUpManager.ClubCompareIdx < 5;
+            && _currentSelectedToggle != null && _clubPopUpManager.WasClubUsed(_currentSelectedToggle.ClubInfo) && _clubPopUpManager.ClubCompareIdx < _clubPopUpManager.CompareClubNames.Length;
     }
 
     private void UpdateCompareToggles()
