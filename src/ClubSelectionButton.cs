@@ -56,8 +56,8 @@ public class ClubSelectionButton : MonoBehaviour
 		if (iconType != Club.ClubIconType.Undefined)
 		{
 			_clubIcon.sprite = Resources.Load<Sprite>("_Textures/clubs/" + Club.GetClubHighresSpriteName(clubName));
-			_clubNoneIcon.SetActive(value: false);
-			_clubIcon.gameObject.SetActive(value: true);
+			_clubNoneIcon.SetActive(false);
+			_clubIcon.gameObject.SetActive(true);
 			// _button and _strokeCircle are optional, while the icon, none icon and name must be
 			// assigned.
 			if (_button != null)
@@ -72,8 +72,8 @@ public class ClubSelectionButton : MonoBehaviour
 		}
 		else
 		{
-			_clubNoneIcon.SetActive(value: true);
-			_clubIcon.gameObject.SetActive(value: false);
+			_clubNoneIcon.SetActive(true);
+			_clubIcon.gameObject.SetActive(false);
 			if (_button != null)
 			{
 				_button.colors = _blueColorBlock;
