@@ -22,7 +22,7 @@ public class ClubSelectionButton : MonoBehaviour
 	{
 		colorMultiplier = 1f,
 		normalColor = new Color32(0, 196, 66, 116),
-		highlightedColor = new Color32(128, byte.MaxValue, 0, 150),
+		highlightedColor = new Color32(128, 255, 0, 150),
 		pressedColor = new Color32(0, 158, 53, 190),
 		disabledColor = new Color32(200, 200, 200, 128)
 	};
