@@ -22,7 +22,7 @@ public class ClubSelectionButton : MonoBehaviour
 	{
 		colorMultiplier = 1f,
 		normalColor = new Color32(0, 196, 66, 116),
-		highlightedColor = new Color32(128, byte.MaxValue, 0, 150),
+		highlightedColor = new Color32(128, 255, 0, 150),
 		pressedColor = new Color32(0, 158, 53, 190),
 		disabledColor = new Color32(200, 200, 200, 128)
 	};
@@ -42,22 +42,22 @@ public class ClubSelectionButton : MonoBehaviour
 	/// </summary>
 	public void SetClub(ClubInfo club)
 	{
-		int num = club.ClubName.IndexOf("#");
+		int hashIndex = club.ClubName.IndexOf("#");
 		string clubName = club.ClubName;
-		if (num >= 0)
+		if (hashIndex >= 0)
 		{
-			clubName = club.ClubName.Substring(0, num);
+			clubName = club.ClubName.Substring(0, hashIndex);
 		}
 		Club.ClubIconType iconType = Club.GetIconType(clubName);
 		_clubName.ResetLocalization();
-		string text = Club.GetLocalizedClubName(clubName) + ((num < 0) ? string.Empty : club.ClubName.Substring(num));
+		string displayName = Club.GetLocalizedClubName(clubName) + ((hashIndex < 0) ? string.Empty : club.ClubName.Substring(hashIndex));
 		// An Undefined icon type replaces the name with the localized undefined label.
-		_clubName.text = ((iconType == Club.ClubIconType.Undefined) ? LocalizationManager.GetLocalizedString("ClubSelection_Undefined") : text);
+		_clubName.text = ((iconType == Club.ClubIconType.Undefined) ? LocalizationManager.GetLocalizedString("ClubSelection_Undefined") : displayName);
 		if (iconType != Club.ClubIconType.Undefined)
 		{
 			_clubIcon.sprite = Resources.Load<Sprite>("_Textures/clubs/" + Club.GetClubHighresSpriteName(clubName));
-			_clubNoneIcon.SetActive(value: false);
-			_clubIcon.gameObject.SetActive(value: true);
+			_clubNoneIcon.SetActive(false);
+			_clubIcon.gameObject.SetActive(true);
 			// _button and _strokeCircle are optional, while the icon, none icon and name must be
 			// assigned.
 			if (_button != null)
@@ -72,8 +72,8 @@ public class ClubSelectionButton : MonoBehaviour
 		}
 		else
 		{
-			_clubNoneIcon.SetActive(value: true);
-			_clubIcon.gameObject.SetActive(value: false);
+			_clubNoneIcon.SetActive(true);
+			_clubIcon.gameObject.SetActive(false);
 			if (_button != null)
 			{
 				_button.colors = _blueColorBlock;

@@ -35,13 +35,13 @@ public class ClubSelectionPopup : MonoBehaviour
     private UserClubSelectionItem[] _userBagClubItems;
 
     [SerializeField]
-    private UnityEngine.UI.Toggle _clubMatrixTabToggle;
+    private Toggle _clubMatrixTabToggle;
     [SerializeField]
     private GameObject _clubMatrixContent;
 
     [Header("Custom Bag")]
     [SerializeField]
-    private UnityEngine.UI.Toggle _customBagToggle;
+    private Toggle _customBagToggle;
     [SerializeField]
     private GameObject _customBagContent;
     [SerializeField]
@@ -167,10 +167,10 @@ public class ClubSelectionPopup : MonoBehaviour
             toggle.EnableCompareButton(false);
         }
 
-        foreach (var toggle in _userBagClubItems)
+        foreach (var item in _userBagClubItems)
         {
-            toggle.ClubToggle.UnfixColors();
-            toggle.ClubToggle.UnSelectButton();
+            item.ClubToggle.UnfixColors();
+            item.ClubToggle.UnSelectButton();
         }
 
         _currentSelectedToggle = null;
@@ -196,12 +196,11 @@ public class ClubSelectionPopup : MonoBehaviour
         // there are toggles.
         var clubInfos = Club.ClubInfoList;
 
-        var clubToggles = _clubToggles;
-        for (int i = 0; i < clubToggles.Length; i++)
+        for (int i = 0; i < _clubToggles.Length; i++)
         {
-            clubToggles[i].Init(clubInfos.ElementAt(i));
-            clubToggles[i].OnClubSelected = OnClubSelected;
-            clubToggles[i].SetSelectionColor(Club.GetClubColorByIndex(0));
+            _clubToggles[i].Init(clubInfos.ElementAt(i));
+            _clubToggles[i].OnClubSelected = OnClubSelected;
+            _clubToggles[i].SetSelectionColor(Club.GetClubColorByIndex(0));
         }
     }
 
@@ -258,7 +257,7 @@ public class ClubSelectionPopup : MonoBehaviour
         // Compare needs practice mode, a selected club that has already been hit, and a free slot
         // among the five (ClubCompareIdx below 5).
         _compareButton.interactable = CGameManager.instance.currentGameType == CGameManager.GAME_RULES_TYPE.Practice 
-            && _currentSelectedToggle != null && _clubPopUpManager.WasClubUsed(_currentSelectedToggle.ClubInfo) && _clubPopUpManager.ClubCompareIdx < 5;
+            && _currentSelectedToggle != null && _clubPopUpManager.WasClubUsed(_currentSelectedToggle.ClubInfo) && _clubPopUpManager.ClubCompareIdx < _clubPopUpManager.CompareClubNames.Length;
     }
 
     private void UpdateCompareToggles()
@@ -304,7 +303,7 @@ public class ClubSelectionPopup : MonoBehaviour
             // Toggles not yet fixed preview the tracer colour the selected club would get.
             _clubToggles.Where(toggle => !toggle.IsFixed).ForEach(toggle => toggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
             _clubCompareToggles.Where(toggle => !toggle.IsFixed).ForEach(toggle => toggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
-            _userBagClubItems.Where(toggle => !toggle.ClubToggle.IsFixed).ForEach(toggle => toggle.ClubToggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
+            _userBagClubItems.Where(item => !item.ClubToggle.IsFixed).ForEach(item => item.ClubToggle.SetSelectionColor(Club.GetClubColorByIndex(colorIndex)));
         }
     }
 
@@ -369,10 +368,10 @@ public class ClubSelectionPopup : MonoBehaviour
             _currentSelectedToggle.SelectButton(true);
         }
 
-        var userClubToggle = _userBagClubItems.FirstOrDefault(toggle => curClub.Equals(toggle.ClubInfo));
-        if (userClubToggle != null)
+        var userClubItem = _userBagClubItems.FirstOrDefault(item => curClub.Equals(item.ClubInfo));
+        if (userClubItem != null)
         {
-            _currentSelectedToggle = userClubToggle.ClubToggle;
+            _currentSelectedToggle = userClubItem.ClubToggle;
             _currentSelectedToggle.SelectButton(true);
         }
     }

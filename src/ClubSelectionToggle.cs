@@ -25,7 +25,7 @@ public class ClubSelectionToggle : MonoBehaviour
 
     public Action<ClubSelectionToggle> OnClubSelected;
 
-    private Button _toggle;
+    private Button _button;
     private GameObject _circleObj;
     private Color _unselectedDefaultColor;
 
@@ -69,12 +69,12 @@ public class ClubSelectionToggle : MonoBehaviour
     /// </summary>
     public void Init(ClubInfo clubInfo)
     {
-        this.ClubInfo = clubInfo;
+        ClubInfo = clubInfo;
         _clubName.text = Club.GetLocalizedClubName(ClubInfo.ClubName);
 
-        _toggle = GetComponent<Button>();
-        _toggle.onClick.RemoveListener(OnToggled);
-        _toggle.onClick.AddListener(OnToggled);
+        _button = GetComponent<Button>();
+        _button.onClick.RemoveListener(OnToggled);
+        _button.onClick.AddListener(OnToggled);
         _circleObj = transform.Find("Background").Find("Circle").gameObject;
 
         IsFixed = false;
@@ -108,15 +108,15 @@ public class ClubSelectionToggle : MonoBehaviour
     public void EnableCompareButton(bool enable, ClubInfo clubInfo = new ClubInfo(), int compareNumber = 0)
     {
         _circleObj.SetActive(enable);
-        _toggle.interactable = enable;
+        _button.interactable = enable;
         ClubInfo = clubInfo;
 
         if (enable)
         {
             // A compare slot's name ends in "#n", which follows the localized club name.
-            int num = ClubInfo.ClubName.IndexOf("#");
-            _clubName.text = num < 0 ? Club.GetLocalizedClubName(ClubInfo.ClubName)
-                : Club.GetLocalizedClubName(ClubInfo.ClubName.Substring(0, num)) + ClubInfo.ClubName.Substring(num);
+            int hashIndex = ClubInfo.ClubName.IndexOf("#");
+            _clubName.text = hashIndex < 0 ? Club.GetLocalizedClubName(ClubInfo.ClubName)
+                : Club.GetLocalizedClubName(ClubInfo.ClubName.Substring(0, hashIndex)) + ClubInfo.ClubName.Substring(hashIndex);
         }
         else
         {
@@ -133,7 +133,7 @@ public class ClubSelectionToggle : MonoBehaviour
             return;
 
         _selectedImage.enabled = select;
-        _toggle.colors = select ? SelectedColorBlock : UnselectedColorBlock;
+        _button.colors = select ? SelectedColorBlock : UnselectedColorBlock;
 
         IsOn = select;
         _togleGroup.OnToggled(this, IsOn);
@@ -146,8 +146,8 @@ public class ClubSelectionToggle : MonoBehaviour
     public void UnSelectButton()
     {
         _selectedImage.enabled = false;
-        if (_toggle != null)
-            _toggle.colors = UnselectedColorBlock;
+        if (_button != null)
+            _button.colors = UnselectedColorBlock;
 
         IsOn = false;
     }
