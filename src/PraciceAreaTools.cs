@@ -55,16 +55,16 @@ public static class PraciceAreaTools
     {
         var performanceList = new List<PerformanceData>();
 
-        List<Shot> shotOldMode = activities.Where(a => a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
+        List<Shot> fixedDistanceShots = activities.Where(a => a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
                                         .SelectMany(a => a.Shots)
                                         .ToList();
 
-        FillPerformanceForStandardMode(shotOldMode, performanceList);
+        FillPerformanceForStandardMode(fixedDistanceShots, performanceList);
         
-        List<Shot> newModeShotList = activities.Where(a => !a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
+        List<Shot> randomizerShots = activities.Where(a => !a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
                                          .SelectMany(a => a.Shots)
                                          .ToList();
-        FillPerformanceForRandomizerMode(newModeShotList, performanceList);
+        FillPerformanceForRandomizerMode(randomizerShots, performanceList);
         return performanceList;
     }
 
@@ -89,17 +89,17 @@ public static class PraciceAreaTools
             //split by target field
             List<List<Shot>> groupedList = SplitShotsByTargetField(gameType.Value, activitySubTypeToIndexMap);
             //split by club name
-            foreach (List<Shot> groupedByClubName in groupedList)
+            foreach (List<Shot> groupedByTargetField in groupedList)
             {
                 // A null slot means no shots were made on that field.
-                if (groupedByClubName == null) continue;
+                if (groupedByTargetField == null) continue;
 
-                Dictionary<string, List<Shot>> shotsSplitByClubName = SplitShotsByClubName(groupedByClubName);
+                Dictionary<string, List<Shot>> shotsSplitByClubName = SplitShotsByClubName(groupedByTargetField);
 
                 //split by distance
-                foreach (var shotsSplitByDistance in shotsSplitByClubName)
+                foreach (var shotsOfClub in shotsSplitByClubName)
                 {
-                    Dictionary<int, List<Shot>> shotsSplitByDistanceAndClub = SplitShotsByDistance(shotsSplitByDistance.Value);
+                    Dictionary<int, List<Shot>> shotsSplitByDistanceAndClub = SplitShotsByDistance(shotsOfClub.Value);
 
                     foreach (var shotsByDistanceGroup in shotsSplitByDistanceAndClub)
                     {
