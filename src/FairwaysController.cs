@@ -12,7 +12,7 @@ public class FairwaysController
     public const string GameModeName = "Practice_Fairways";
 
     private FairwaysSettingsView _settingsView;
-    private FairwaysOfflineView _offlinePanelTargetView;
+    private FairwaysOfflineView _offlineView;
     private HitMissView _hitMissView;
 
     private GolfFieldFairwaysView _golfFieldFairways;
@@ -29,7 +29,7 @@ public class FairwaysController
     public void Setup(IPracticeAreaController mainController)
     {
         _mainController = mainController;
-        _offlinePanelTargetView = CGameManager.instance.UiHolder.FairwaysOfflineView;
+        _offlineView = CGameManager.instance.UiHolder.FairwaysOfflineView;
         
         _hitMissView = CGameManager.instance.UiHolder.HitMissView;
         _golfFieldFairways = CGameManager.instance.UiHolder.FairwaysFieldView;
@@ -76,7 +76,7 @@ public class FairwaysController
         _isFairwayTurnedOn = false;
 
         _golfFieldFairways.ShowFairways(false);
-        _offlinePanelTargetView.Show(false);
+        _offlineView.Show(false);
         _hitMissView.HideAll();
         // Clears the settings so a later ApplySettings with the same values is not rejected as
         // unchanged.
@@ -113,9 +113,9 @@ public class FairwaysController
         // 182.88 m.
         _golfFieldFairways.SetDogTargetParams(settings.Width * 0.9144f, settings.Distance * 0.9144f, _settings.Angle);
         // The panel gets width and distance in the player's display units.
-        _offlinePanelTargetView.SetDogTargetParams(UnitsConverter.Instance.GetDistance(settings.Width), UnitsConverter.Instance.GetDistance(settings.Distance), _settings.Angle);
+        _offlineView.SetDogTargetParams(UnitsConverter.Instance.GetDistance(settings.Width), UnitsConverter.Instance.GetDistance(settings.Distance), _settings.Angle);
         _golfFieldFairways.ShowFairways(true);
-        _offlinePanelTargetView.Show(true);
+        _offlineView.Show(true);
 
         CGameManager.instance.UiHolder.GameSettings.EnableCenterline(false, false);
         return true;

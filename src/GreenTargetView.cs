@@ -51,23 +51,23 @@ public class GreenTargetView : MonoBehaviour
         string prefabName = GetPrefabNameFromType(greenField);
         // The spawn position is overwritten below. A failed load or a non-GameObject asset leaves
         // this null.
-        var greenTargetPrefab = Instantiate(Resources.Load(prefabName), new Vector3(118, 0.05f, 60), Quaternion.identity) as GameObject;
+        var greenTarget = Instantiate(Resources.Load(prefabName), new Vector3(118, 0.05f, 60), Quaternion.identity) as GameObject;
 
-        if (greenTargetPrefab == null)
+        if (greenTarget == null)
         {
             throw new Exception("Target prefab not created");
         }
 
         // The 90° rotation about X lays the flat target on the ground.
-        greenTargetPrefab.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+        greenTarget.transform.eulerAngles = new Vector3(90f, 0f, 0f);
         // The yard distance is converted to meters along +Z from the pin. A y of 0.01 keeps the
         // target just above the ground.
-        greenTargetPrefab.transform.position = new Vector3(_drivingPin.transform.position.x,
+        greenTarget.transform.position = new Vector3(_drivingPin.transform.position.x,
                                                           0.01f,
                                                           _drivingPin.transform.position.z + distance * 0.9144f);
-        greenTargetPrefab.transform.localScale = size;
+        greenTarget.transform.localScale = size;
 
-        _practiceTargetView = greenTargetPrefab.GetComponent<PracticeGreensTargetView>();
+        _practiceTargetView = greenTarget.GetComponent<PracticeGreensTargetView>();
         _practiceTargetView.Init(hitResultReceiver);
     }
 

@@ -321,10 +321,10 @@ public class PracticeAreaController : IPracticeAreaController
             {
                 // Field type and target info are taken from the first remaining shot's activity,
                 // not from the current settings.
-                var lastShot = shots[0];
-                var fieldType = (PracticeAreaFieldType)lastShot.Activity.SubTypeId;
+                var firstShot = shots[0];
+                var fieldType = (PracticeAreaFieldType)firstShot.Activity.SubTypeId;
                 var fieldIndex = fieldType.ToIndex();
-                var firstTargetInfo = lastShot.Activity.AdditionalData;
+                var firstTargetInfo = firstShot.Activity.AdditionalData;
 
                 _generalPerfomance = PraciceAreaTools.GetPerformance(shots, fieldIndex, firstTargetInfo);
             }

@@ -11,7 +11,7 @@ public class PracticeGreensController : ITargetHitResultReceiver
 {
     public const string GameModeName = "Practice_PracticeGreens";
 
-    private PracticeGreensSettingsView _targetPracticeSettingsView;
+    private PracticeGreensSettingsView _settingsView;
     private OfflinePanelTargetView _offlinePanelTargetView;
     private GreenTargetView _greenTargetView;
     private HitMissView _hitMissView;
@@ -41,8 +41,8 @@ public class PracticeGreensController : ITargetHitResultReceiver
         _hitMissView = CGameManager.instance.UiHolder.HitMissView;
         _distanceToTargetView = CGameManager.instance.UiHolder.DistanceToTargetView;
         _golfFieldFairways = CGameManager.instance.UiHolder.FairwaysFieldView;
-        _targetPracticeSettingsView = CGameManager.instance.UiHolder.PracticeGreensSettingsView;
-        _targetPracticeSettingsView.Setup(mainController);
+        _settingsView = CGameManager.instance.UiHolder.PracticeGreensSettingsView;
+        _settingsView.Setup(mainController);
 
         IsTurnedOn = false;
     }
