@@ -34,7 +34,7 @@ public class DistanceSelectionDropdown : MonoBehaviour
 	private const float ChangingSpeed = 20f;
 
 	private float _startChangingTime;
-	private float _value;
+	private float _repeatAccumulator;
 	
 	public float Value
 	{
@@ -93,11 +93,11 @@ public class DistanceSelectionDropdown : MonoBehaviour
 			return;
 
 		// The remainder past 1 is discarded, so at most one step happens per frame.
-		_value += Time.deltaTime * ChangingSpeed;
+		_repeatAccumulator += Time.deltaTime * ChangingSpeed;
 
-		if (_value >= 1f)
+		if (_repeatAccumulator >= 1f)
 		{
-			_value = 0f;
+			_repeatAccumulator = 0f;
 
 			// With both buttons held, the two steps cancel out.
 			if (_decreaseBtnPressed)
@@ -174,10 +174,10 @@ public class DistanceSelectionDropdown : MonoBehaviour
 		rect.anchorMax = Vector3.one;
 		rect.sizeDelta = Vector2.zero;
 
-		Canvas can = blocker.AddComponent<Canvas>();
-		can.overrideSorting = true;
-		can.sortingLayerID = selfCanvas.sortingLayerID;
-		can.sortingOrder = selfCanvas.sortingOrder - 1;
+		Canvas blockerCanvas = blocker.AddComponent<Canvas>();
+		blockerCanvas.overrideSorting = true;
+		blockerCanvas.sortingLayerID = selfCanvas.sortingLayerID;
+		blockerCanvas.sortingOrder = selfCanvas.sortingOrder - 1;
 		blocker.AddComponent<GraphicRaycaster>();
 		// A clear colour keeps the blocker invisible while still acting as a raycast target.
 		blocker.AddComponent<Image>().color = Color.clear;

@@ -173,8 +173,8 @@ public class PracticeGreensSettingsView : MonoBehaviour
         PracticeAreaFieldType targetType = GetCurrentFieldType();
         // In standard mode both ends take the slider value, so MinDistance equals MaxDistance. In
         // randomizer mode the dropdown pair is used.
-        float distance = !_isRandomizerActive ? distanceSlider.value : _minDistance.Value;
-        float distance2 = !_isRandomizerActive ? distanceSlider.value : _maxDistance.Value;
+        float minDistance = !_isRandomizerActive ? distanceSlider.value : _minDistance.Value;
+        float maxDistance = !_isRandomizerActive ? distanceSlider.value : _maxDistance.Value;
         // All three distances are saved in either mode, so the mode not in use keeps its values
         // for the next session.
         PlayerPrefs.SetFloat(DistanceKey, distanceSlider.value);
@@ -191,11 +191,11 @@ public class PracticeGreensSettingsView : MonoBehaviour
         {
             FieldType = targetType,
             MinDistance = !UnitsConverter.Instance.IsMetricsEnabled
-                ? Mathf.Min(distance, distance2)
-                : UnitsConverter.Instance.ConvertToYards(Mathf.Min(distance, distance2)),
+                ? Mathf.Min(minDistance, maxDistance)
+                : UnitsConverter.Instance.ConvertToYards(Mathf.Min(minDistance, maxDistance)),
             MaxDistance = !UnitsConverter.Instance.IsMetricsEnabled
-                ? Mathf.Max(distance, distance2)
-                : UnitsConverter.Instance.ConvertToYards(Mathf.Max(distance, distance2)),
+                ? Mathf.Max(minDistance, maxDistance)
+                : UnitsConverter.Instance.ConvertToYards(Mathf.Max(minDistance, maxDistance)),
             IsRandomizerActive = _isRandomizerActive
         };
         _controller.ApplyPracticeGreensSettings(settings);
