@@ -34,7 +34,7 @@ public class DogTargetHelper : MonoBehaviour
         float straightLineStartX = ShootX;
         float straightLineStartY = ShootY;
         // 0.5 is the horizontal centreline along which the first segment runs.
-        float straightLineStartZ = 0.5f;
+        float centerLineX = 0.5f;
         // Length of the angled second segment, sized to reach the top limit. It is shortened below
         // if its sideways reach would pass the horizontal limit.
         float secondBone = (1 - firstbone - distance - width/2 - borderwidth - verticalLimit)/Mathf.Cos(Mathf.Deg2Rad*angle);
@@ -46,12 +46,12 @@ public class DogTargetHelper : MonoBehaviour
         
         // Squared distances from the shot to the two segment end points. A value within
         // halfWidthSquared counts as inside a round cap.
-        float pointOneDist = (straightLineStartX - straightLineStartZ) * (straightLineStartX - straightLineStartZ) +
+        float pointOneDist = (straightLineStartX - centerLineX) * (straightLineStartX - centerLineX) +
                              (straightLineStartY - distance) * (straightLineStartY - distance);
 
-        float pointTwoDist = (straightLineStartX - straightLineStartZ -
+        float pointTwoDist = (straightLineStartX - centerLineX -
                               Mathf.Sin(Mathf.Deg2Rad * angle) * secondBone) *
-                             (straightLineStartX - straightLineStartZ -
+                             (straightLineStartX - centerLineX -
                               Mathf.Sin(Mathf.Deg2Rad * angle) * secondBone) +
                              (straightLineStartY - distance - firstbone -
                               Mathf.Cos(Mathf.Deg2Rad*angle) * secondBone) *
@@ -62,15 +62,15 @@ public class DogTargetHelper : MonoBehaviour
         
         float topBorderUpperHalf =
            distance + firstbone + secondBone * Mathf.Cos(Mathf.Deg2Rad * angle) -
-           (straightLineStartX - straightLineStartZ - secondBone * Mathf.Sin(Mathf.Deg2Rad * angle)) * Mathf.Tan(Mathf.Deg2Rad*angle);
+           (straightLineStartX - centerLineX - secondBone * Mathf.Sin(Mathf.Deg2Rad * angle)) * Mathf.Tan(Mathf.Deg2Rad*angle);
 
         float topBorderLowerHalf = distance + firstbone -
-                                   (straightLineStartX - straightLineStartZ) *
+                                   (straightLineStartX - centerLineX) *
                                    Mathf.Tan(Mathf.Deg2Rad * angle / 2);
-        float leftBorder = (straightLineStartX -straightLineStartZ - Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
+        float leftBorder = (straightLineStartX -centerLineX - Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
                            distance + firstbone - Mathf.Sin(Mathf.Deg2Rad*angle)*width/2;
 
-        float rightBorder = (straightLineStartX - straightLineStartZ + Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
+        float rightBorder = (straightLineStartX - centerLineX + Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
                            distance + firstbone + Mathf.Sin(Mathf.Deg2Rad*angle)*width/2;
 
         float isPointInBounds = -1;
@@ -83,8 +83,8 @@ public class DogTargetHelper : MonoBehaviour
            ShootY * Mathf.Abs(angle) / angle < rightBorder * Mathf.Abs(angle) / angle &&
            ShootY < topBorderUpperHalf &&
            ShootY > topBorderLowerHalf) ||
-           (ShootX > straightLineStartZ - width/2 &&
-            ShootX < straightLineStartZ + width/2 &&
+           (ShootX > centerLineX - width/2 &&
+            ShootX < centerLineX + width/2 &&
             ShootY > distance &&
             ShootY < topBorderLowerHalf))
         {
