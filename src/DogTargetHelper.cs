@@ -31,8 +31,6 @@ public class DogTargetHelper : MonoBehaviour
         distance += width / 2 + borderwidth;
         
         
-        float straightLineStartX = ShootX;
-        float straightLineStartY = ShootY;
         // 0.5 is the horizontal centreline along which the first segment runs.
         float centerLineX = 0.5f;
         // Length of the angled second segment, sized to reach the top limit. It is shortened below
@@ -46,35 +44,33 @@ public class DogTargetHelper : MonoBehaviour
         
         // Squared distances from the shot to the two segment end points. A value within
         // halfWidthSquared counts as inside a round cap.
-        float pointOneDist = (straightLineStartX - centerLineX) * (straightLineStartX - centerLineX) +
-                             (straightLineStartY - distance) * (straightLineStartY - distance);
+        float pointOneDist = (ShootX - centerLineX) * (ShootX - centerLineX) +
+                             (ShootY - distance) * (ShootY - distance);
 
-        float pointTwoDist = (straightLineStartX - centerLineX -
+        float pointTwoDist = (ShootX - centerLineX -
                               Mathf.Sin(Mathf.Deg2Rad * angle) * secondBone) *
-                             (straightLineStartX - centerLineX -
+                             (ShootX - centerLineX -
                               Mathf.Sin(Mathf.Deg2Rad * angle) * secondBone) +
-                             (straightLineStartY - distance - firstbone -
+                             (ShootY - distance - firstbone -
                               Mathf.Cos(Mathf.Deg2Rad*angle) * secondBone) *
-                             (straightLineStartY - distance - firstbone -
+                             (ShootY - distance - firstbone -
                               Mathf.Cos(Mathf.Deg2Rad*angle) * secondBone);
 
         float halfWidthSquared = width / 2 * (width / 2);
         
         float topBorderUpperHalf =
            distance + firstbone + secondBone * Mathf.Cos(Mathf.Deg2Rad * angle) -
-           (straightLineStartX - centerLineX - secondBone * Mathf.Sin(Mathf.Deg2Rad * angle)) * Mathf.Tan(Mathf.Deg2Rad*angle);
+           (ShootX - centerLineX - secondBone * Mathf.Sin(Mathf.Deg2Rad * angle)) * Mathf.Tan(Mathf.Deg2Rad*angle);
 
         float topBorderLowerHalf = distance + firstbone -
-                                   (straightLineStartX - centerLineX) *
+                                   (ShootX - centerLineX) *
                                    Mathf.Tan(Mathf.Deg2Rad * angle / 2);
-        float leftBorder = (straightLineStartX -centerLineX - Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
+        float leftBorder = (ShootX -centerLineX - Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
                            distance + firstbone - Mathf.Sin(Mathf.Deg2Rad*angle)*width/2;
 
-        float rightBorder = (straightLineStartX - centerLineX + Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
+        float rightBorder = (ShootX - centerLineX + Mathf.Cos(Mathf.Deg2Rad*angle) * width/2) * Mathf.Tan(Mathf.Deg2Rad*(90-angle)) +
                            distance + firstbone + Mathf.Sin(Mathf.Deg2Rad*angle)*width/2;
 
-        float isPointInBounds = -1;
-        
         // Abs(angle) / angle is the sign of the angle and flips the border comparisons for left
         // and right bends. An angle of exactly 0 makes it NaN, so that branch is false.
         if(pointOneDist <= halfWidthSquared || 
