@@ -250,8 +250,7 @@ public class PracticeAreaController : IPracticeAreaController
 
     List<PerformanceData> IPracticeAreaController.GetPerfomanceList()
     {
-        var performanceList = PraciceAreaTools.GetPerformanceDatas(_activitiesList);
-        return performanceList;
+        return PraciceAreaTools.GetPerformanceDatas(_activitiesList);
     }
 
     void IPracticeAreaController.ShutDown()

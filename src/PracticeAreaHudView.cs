@@ -141,9 +141,8 @@ public class PracticeAreaHudView : MonoBehaviour
 
     public void BlockButtons(bool block)
     {
-        bool blockInverted = !block;
         // block=true disables both the settings and close buttons.
-        SettingsButton.SetDisabled(!blockInverted);
-        _closeButton.interactable = blockInverted;
+        SettingsButton.SetDisabled(block);
+        _closeButton.interactable = !block;
     }
 }
