@@ -3,16 +3,16 @@ using UnityEngine;
 
 public class GreensDetectService : MonoBehaviour
 {
-    [UnityEngine.SerializeField]
+    [SerializeField]
     private float _detectHeight;
 
-    [UnityEngine.SerializeField]
+    [SerializeField]
     private CameraFairwayDetect _fairwayDetect;
 
-    [UnityEngine.SerializeField]
+    [SerializeField]
     private DogTargetHelper _dogTargetHelper;
 
-    [UnityEngine.SerializeField]
+    [SerializeField]
     private Vector3 _ballZeroPos = new Vector3(118.5399f, 0.06167692f, 0f);
 
     private const float DogTargetXZeroPos = -64.34f;
@@ -67,7 +67,7 @@ public class GreensDetectService : MonoBehaviour
         // The ray starts at _detectHeight and only reaches 3 units down, so the environment
         // surface must lie within that span.
         _lastRay =
-            new Ray(new Vector3(pos.x, this._detectHeight, pos.z),
+            new Ray(new Vector3(pos.x, _detectHeight, pos.z),
             Vector3.down);
         RaycastHit hitInfo;
         if (Physics.Raycast(_lastRay, out hitInfo, 3f, LayerMask.GetMask("Driving Range Environment")))
