@@ -43,7 +43,7 @@ public static class PraciceAreaTools
 
     public static List<Shot> WithoutDeletedShots(IEnumerable<Shot> shotList)
     {
-        return shotList.Where(shotData => shotData.IsDeleted == false).ToList();
+        return shotList.Where(shotData => !shotData.IsDeleted).ToList();
     }
 
     /// <summary>
@@ -158,7 +158,7 @@ public static class PraciceAreaTools
                 key = shot.Activity.AdditionalData.Replace("\\\"", "\"");
             }
 
-            if (output.ContainsKey(key) == false)
+            if (!output.ContainsKey(key))
             {
                 output.Add(key, new List<Shot>());
             }
@@ -202,7 +202,7 @@ public static class PraciceAreaTools
         Dictionary<string, List<Shot>> output = new Dictionary<string, List<Shot>>();
         foreach (Shot shot in shotList)
         {
-            if (output.ContainsKey(shot.ClubName) == false)
+            if (!output.ContainsKey(shot.ClubName))
             {
                 output.Add(shot.ClubName, new List<Shot>() { shot });
             }
@@ -221,7 +221,7 @@ public static class PraciceAreaTools
         {
             // The distance is truncated, not rounded, so 49.2 and 49.9 both fall into group 49.
             int distance = (int)shot.Activity.DistanceToTarget;
-            if (output.ContainsKey(distance) == false)
+            if (!output.ContainsKey(distance))
             {
                 output.Add(distance, new List<Shot>() { shot });
             }
