@@ -3,6 +3,6 @@
 /// </summary>
 public interface IPerformaceItem
 {
-    void FillData(PerformanceData greenPerfomanceData);
+    void FillData(PerformanceData performanceData);
     void DestroyItem();
 }

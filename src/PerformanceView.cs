@@ -18,16 +18,16 @@ public class PerformanceView : MonoBehaviour
         gameObject.SetActive(show);
     }
     
-    public void UpdatePerformance(List<PerformanceData> greenPerfomanceData, string activityDate = null)
+    public void UpdatePerformance(List<PerformanceData> performanceList, string header = null)
     {
-        if (_performancePracticeNameLabel != null && activityDate != null)
+        if (_performancePracticeNameLabel != null && header != null)
         {
-            _performancePracticeNameLabel.text = activityDate;
+            _performancePracticeNameLabel.text = header;
         }
         
         // Earlier rows are removed first, so repeated calls do not stack duplicates.
         RemoveOldPerformanceItems();
-        foreach(var perfomance in greenPerfomanceData)
+        foreach(var perfomance in performanceList)
         {
             // Rows whose min and max distances differ use the random-distance prefab.
             var isRandom = !perfomance.MinDistance.NearEquals(perfomance.MaxDistance);
