@@ -107,7 +107,7 @@ public class PracticeGreensSettingsView : MonoBehaviour
                 PlayerPrefs.GetString(FieldComplexityKey, FieldComplexity.Easy.ToString()));
         }
         // If PlayerPrefs has not this field settings
-        catch(ArgumentException exception)
+        catch(ArgumentException)
         {
             // If the field name fails first, complexity is still Easy here. The throw skips the
             // field toggle and the distance restore below.
