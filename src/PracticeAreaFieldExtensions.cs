@@ -8,11 +8,11 @@ public static class PracticeAreaFieldExtensions
     /// </summary>
     public static int ToIndex(this PracticeAreaFieldType targetGreenField)
     {
-        return (int)targetGreenField - 201;
+        return (int)targetGreenField - (int)PracticeAreaFieldType.Easy1;
     }
 
     public static PracticeAreaFieldType FromIndexToPracticeAreaField(this int greensFieldIdx)
     {
-        return (PracticeAreaFieldType)greensFieldIdx + 201;
+        return (PracticeAreaFieldType)greensFieldIdx + (int)PracticeAreaFieldType.Easy1;
     }
 }
