@@ -147,9 +147,9 @@ public class DistanceSelectionDropdown : MonoBehaviour
 	/// <summary>
 	/// The slider clamps the new value to its range.
 	/// </summary>
-	public void OnDistanceIncrement(float val)
+	public void OnDistanceIncrement(float step)
 	{
-		_distanceSlider.value += val;
+		_distanceSlider.value += step;
 		OnDistanceValueChanged();
 	}
 
