@@ -98,7 +98,7 @@ public class FairwaysSettingsView : MonoBehaviour
 	
 	private void LoadLastUsedField()
 	{
-		var fieldComexity = FieldComplexity.Easy;
+		var fieldComplexity = FieldComplexity.Easy;
 		var practiceAreaFieldType = PracticeAreaFieldType.Easy1;
 
 		try
@@ -107,18 +107,18 @@ public class FairwaysSettingsView : MonoBehaviour
 			// from whatever complexity was read so far (Easy if that read failed), and a plain
 			// Exception is thrown before any layout toggle is set.
 			practiceAreaFieldType = (PracticeAreaFieldType)Enum.Parse(typeof(PracticeAreaFieldType), PlayerPrefs.GetString(SelectedFieldKey, PracticeAreaFieldType.Easy1.ToString()));
-			fieldComexity = (FieldComplexity) Enum.Parse(typeof(FieldComplexity), PlayerPrefs.GetString(FieldComplexityKey, FieldComplexity.Easy.ToString()));
+			fieldComplexity = (FieldComplexity) Enum.Parse(typeof(FieldComplexity), PlayerPrefs.GetString(FieldComplexityKey, FieldComplexity.Easy.ToString()));
             // The saved distance is restored, 200 before any was saved.
             distanceSlider.value = PlayerPrefs.GetFloat(DistanceKey, 200.0f);
 		}
 		catch (ArgumentException)
 		{
-			ChangeComplexityTooglesState(fieldComexity);
+			ChangeComplexityTooglesState(fieldComplexity);
 			throw new Exception("Target Greens, field loaded incorrectly from PlayerPrefs");
 		}
 
 		// The tab is set first, then the layout toggle within it.
-		ChangeComplexityTooglesState(fieldComexity);
+		ChangeComplexityTooglesState(fieldComplexity);
 
 		switch (practiceAreaFieldType)
 		{
@@ -152,9 +152,9 @@ public class FairwaysSettingsView : MonoBehaviour
 		}
 	}
 
-	private void ChangeComplexityTooglesState(FieldComplexity compexity)
+	private void ChangeComplexityTooglesState(FieldComplexity complexity)
 	{
-		switch (compexity)
+		switch (complexity)
 		{
 			case FieldComplexity.Easy:
 				_easyTabToggle.isOn = true;

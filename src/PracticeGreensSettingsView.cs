@@ -146,9 +146,9 @@ public class PracticeGreensSettingsView : MonoBehaviour
         _maxDistance.Value = PlayerPrefs.GetFloat(MaxDistanceKey, DefaultMaxDistance);
     }
 
-    private void ChangeComplexityTooglesState(FieldComplexity compexity)
+    private void ChangeComplexityTooglesState(FieldComplexity complexity)
     {
-        switch (compexity)
+        switch (complexity)
         {
             case FieldComplexity.Easy: _easyTargetSizeToggle.isOn = true;
                 break;
