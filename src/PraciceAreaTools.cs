@@ -43,7 +43,7 @@ public static class PraciceAreaTools
 
     public static List<Shot> WithoutDeletedShots(IEnumerable<Shot> shotList)
     {
-        return shotList.Where(shotData => shotData.IsDeleted == false).ToList();
+        return shotList.Where(shotData => !shotData.IsDeleted).ToList();
     }
 
     /// <summary>
@@ -55,16 +55,16 @@ public static class PraciceAreaTools
     {
         var performanceList = new List<PerformanceData>();
 
-        List<Shot> shotOldMode = activities.Where(a => a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
+        List<Shot> fixedDistanceShots = activities.Where(a => a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
                                         .SelectMany(a => a.Shots)
                                         .ToList();
 
-        FillPerformanceForStandardMode(shotOldMode, performanceList);
+        FillPerformanceForStandardMode(fixedDistanceShots, performanceList);
         
-        List<Shot> newModeShotList = activities.Where(a => !a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
+        List<Shot> randomizerShots = activities.Where(a => !a.MinTargetDistance.NearEquals(a.MaxTargetDistance, 4))
                                          .SelectMany(a => a.Shots)
                                          .ToList();
-        FillPerformanceForRandomizerMode(newModeShotList, performanceList);
+        FillPerformanceForRandomizerMode(randomizerShots, performanceList);
         return performanceList;
     }
 
@@ -89,17 +89,17 @@ public static class PraciceAreaTools
             //split by target field
             List<List<Shot>> groupedList = SplitShotsByTargetField(gameType.Value, activitySubTypeToIndexMap);
             //split by club name
-            foreach (List<Shot> groupedByClubName in groupedList)
+            foreach (List<Shot> groupedByTargetField in groupedList)
             {
                 // A null slot means no shots were made on that field.
-                if (groupedByClubName == null) continue;
+                if (groupedByTargetField == null) continue;
 
-                Dictionary<string, List<Shot>> shotsSplitByClubName = SplitShotsByClubName(groupedByClubName);
+                Dictionary<string, List<Shot>> shotsSplitByClubName = SplitShotsByClubName(groupedByTargetField);
 
                 //split by distance
-                foreach (var shotsSplitByDistance in shotsSplitByClubName)
+                foreach (var shotsOfClub in shotsSplitByClubName)
                 {
-                    Dictionary<int, List<Shot>> shotsSplitByDistanceAndClub = SplitShotsByDistance(shotsSplitByDistance.Value);
+                    Dictionary<int, List<Shot>> shotsSplitByDistanceAndClub = SplitShotsByDistance(shotsOfClub.Value);
 
                     foreach (var shotsByDistanceGroup in shotsSplitByDistanceAndClub)
                     {
@@ -158,7 +158,7 @@ public static class PraciceAreaTools
                 key = shot.Activity.AdditionalData.Replace("\\\"", "\"");
             }
 
-            if (output.ContainsKey(key) == false)
+            if (!output.ContainsKey(key))
             {
                 output.Add(key, new List<Shot>());
             }
@@ -202,7 +202,7 @@ public static class PraciceAreaTools
         Dictionary<string, List<Shot>> output = new Dictionary<string, List<Shot>>();
         foreach (Shot shot in shotList)
         {
-            if (output.ContainsKey(shot.ClubName) == false)
+            if (!output.ContainsKey(shot.ClubName))
             {
                 output.Add(shot.ClubName, new List<Shot>() { shot });
             }
@@ -221,7 +221,7 @@ public static class PraciceAreaTools
         {
             // The distance is truncated, not rounded, so 49.2 and 49.9 both fall into group 49.
             int distance = (int)shot.Activity.DistanceToTarget;
-            if (output.ContainsKey(distance) == false)
+            if (!output.ContainsKey(distance))
             {
                 output.Add(distance, new List<Shot>() { shot });
             }
