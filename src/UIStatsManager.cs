@@ -128,7 +128,7 @@ public class UIStatsManager : MonoBehaviour
 
     public void OpenStats()
     {
-        KillsStuff();
+        DestroySpawnedObjects();
         // Only the two ends of the slider spawn a graph. A value strictly between them leaves
         // nothing drawn.
         if (_sliderStatsView.value <= 0)
@@ -293,7 +293,7 @@ public class UIStatsManager : MonoBehaviour
         graph.CreateGraph(points, start2, maxYAxisValue);
     }
 
-    private void KillsStuff()
+    private void DestroySpawnedObjects()
     {
         foreach (GameObject go in objectList)
         {
