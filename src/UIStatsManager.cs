@@ -157,7 +157,7 @@ public class UIStatsManager : MonoBehaviour
         {
             // Start is inclusive and end is exclusive, so a session on a boundary is counted in
             // exactly one period.
-            int num = GetCountOfActivitiesForPeriod(start, end);
+            int activityCount = GetCountOfActivitiesForPeriod(start, end);
 
             // If no panel exists, make one
             if (DateInfoPanels.Count <= i)
@@ -176,7 +176,7 @@ public class UIStatsManager : MonoBehaviour
             DateInfoPanels[i].GetComponentInChildren<Text>().text = LocalizationManager.GetLocalizedString(months[start.Month - 1]) + " " + start.Day;
 
             // Tell the graph comp to plot this point (x: week number, y: count)
-            graphPoints.Add(new Vector2(i + 1, num));
+            graphPoints.Add(new Vector2(i + 1, activityCount));
 
             end = start;
             start = start.AddDays(-7);
@@ -217,7 +217,7 @@ public class UIStatsManager : MonoBehaviour
         for (int i = 0; i < numMonths; i++)
         {
 
-            int num = GetCountOfActivitiesForPeriod(start, end);
+            int activityCount = GetCountOfActivitiesForPeriod(start, end);
 
             // If no panel exists, make one
             if (DateInfoPanels.Count <= i)
@@ -234,7 +234,7 @@ public class UIStatsManager : MonoBehaviour
             DateInfoPanels[i].GetComponentInChildren<Text>().text = LocalizationManager.GetLocalizedString(months[start.Month - 1]) + " " + start.Year;
 
             // Tell the graph comp to plot this point (x: month number, y: count)
-            graphPoints.Add(new Vector2(i + 1, num));
+            graphPoints.Add(new Vector2(i + 1, activityCount));
 
             end = start;
             start = start.AddMonths(-1);
@@ -282,15 +282,15 @@ public class UIStatsManager : MonoBehaviour
             start = GetStartDateMonths();
         }
 
-        var start2 = new TimeSpan();
+        var timeSpan = new TimeSpan();
 
-        start2 = DateTime.Today - start;
+        timeSpan = DateTime.Today - start;
 
         var maxYAxisValue = GetMaxYAxisValue(points);
 
         UpdateYAxisLabels(maxYAxisValue);
 
-        graph.CreateGraph(points, start2, maxYAxisValue);
+        graph.CreateGraph(points, timeSpan, maxYAxisValue);
     }
 
     private void DestroySpawnedObjects()
