@@ -143,7 +143,6 @@ public class UIStatsManager : MonoBehaviour
 
     public void SpawnWeeks()
     {
-        int numWeeks = numWeeksToShow;
         List<Vector2> graphPoints = new List<Vector2>();
         DateTime end = DateTime.Now;
         // The first period is the current partial week, from start up to now. Each later period
@@ -153,7 +152,7 @@ public class UIStatsManager : MonoBehaviour
         // Disable existing DateInfoPanels, otherwise on country presses, things double up
         DateInfoPanels.ForEach(g => g.SetActive(false));
 
-        for (int i = 0; i < numWeeks; i++)
+        for (int i = 0; i < numWeeksToShow; i++)
         {
             // Start is inclusive and end is exclusive, so a session on a boundary is counted in
             // exactly one period.
@@ -205,7 +204,6 @@ public class UIStatsManager : MonoBehaviour
 
     public void SpawnMonths()
     {
-        int numMonths = numMonthsToDisplay;
         DateInfoPanels.ForEach(g => g.SetActive(false)); // Disable existing DateInfoPanels, otherwise on country presses, things double up
 
         List<Vector2> graphPoints = new List<Vector2>(); // X|Y
@@ -214,7 +212,7 @@ public class UIStatsManager : MonoBehaviour
         // runs from its 1st to the next month's 1st.
         DateTime start = new DateTime(end.Year, end.Month, 1);
 
-        for (int i = 0; i < numMonths; i++)
+        for (int i = 0; i < numMonthsToDisplay; i++)
         {
 
             int activityCount = GetCountOfActivitiesForPeriod(start, end);
@@ -282,9 +280,7 @@ public class UIStatsManager : MonoBehaviour
             start = GetStartDateMonths();
         }
 
-        var timeSpan = new TimeSpan();
-
-        timeSpan = DateTime.Today - start;
+        var timeSpan = DateTime.Today - start;
 
         var maxYAxisValue = GetMaxYAxisValue(points);
 
@@ -308,9 +304,7 @@ public class UIStatsManager : MonoBehaviour
         // Eight months are approximated as 8 × 30 = 240 days before today.
         TimeSpan t = new TimeSpan(8 * daysInaMonth, 0, 0, 0);
 
-        var dt = DateTime.Today.Subtract(t);
-
-        return dt;
+        return DateTime.Today.Subtract(t);
     }
 
     private DateTime GetStartDateWeeks() // for weeks
@@ -321,7 +315,6 @@ public class UIStatsManager : MonoBehaviour
         int todayOfTheWeek =(int)DateTime.Today.DayOfWeek + 1;
 
         TimeSpan t = new TimeSpan(4 * daysInaWeek + todayOfTheWeek, 0, 0, 0);
-        var dt = DateTime.Today.Subtract(t);
-        return dt;
+        return DateTime.Today.Subtract(t);
     }
 }
