@@ -302,7 +302,7 @@ public class UIStatsManager : MonoBehaviour
     {
         int daysInaMonth = 30;
         // Eight months are approximated as 8 × 30 = 240 days before today.
-        TimeSpan t = new TimeSpan(8 * daysInaMonth, 0, 0, 0);
+        TimeSpan t = new TimeSpan(numMonthsToDisplay * daysInaMonth, 0, 0, 0);
 
         return DateTime.Today.Subtract(t);
     }
