@@ -59,10 +59,10 @@ namespace UnityEngine.UI
 
             // Line breaks are counted by splitting on '\n' only, so wrapped lines are not seen as
             // separate lines.
-            string[] strings = text.text.Split('\n');
+            string[] lines = text.text.Split('\n');
             // Spacing is in hundredths of the font size: spacing 10 at size 30 adds 3 units
             // between letters.
-            float verticalOffset = spacing * text.fontSize / 100;
+            float letterOffset = spacing * text.fontSize / 100;
 
             float horizontalFactor = 0;
             int childQuadCounter = 0;
@@ -86,14 +86,14 @@ namespace UnityEngine.UI
                     break;
             }
 
-            for (int i = 0; i < strings.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string s = strings[i];
+                string line = lines[i];
                 // Moves the line back by a share of its added width so centre and right alignment
                 // hold; 5 letters, 3 units, centred gives (5-1)*3*0.5 = 6.
-                float horizontalOffset = (s.Length - 1) * verticalOffset * horizontalFactor;
+                float horizontalOffset = (line.Length - 1) * letterOffset * horizontalFactor;
 
-                for (int j = 0; j < s.Length; j++)
+                for (int j = 0; j < line.Length; j++)
                 {
                     int index = childQuadCounter * 6;
                     int index1 = childQuadCounter * 6 + 1;
@@ -115,7 +115,7 @@ namespace UnityEngine.UI
                     UIVertex v4 = verts[index4];
                     UIVertex v5 = verts[index5];
 
-                    curentPos = Vector3.right * (verticalOffset * j - horizontalOffset);
+                    curentPos = Vector3.right * (letterOffset * j - horizontalOffset);
 
                     v.position += curentPos;
                     v1.position += curentPos;
