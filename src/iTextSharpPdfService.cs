@@ -553,7 +553,7 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
 
         var font = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 7, Font.BOLD,
             BaseColor.WHITE);
-        var clubPharasre = new Paragraph(clubString, font)
+        var clubParagraph = new Paragraph(clubString, font)
         {
             Alignment = Element.ALIGN_CENTER,
         };
@@ -570,7 +570,7 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             PaddingTop = 5 - 6,
         };
 
-        headerCell.AddElement(clubPharasre);
+        headerCell.AddElement(clubParagraph);
         _currentTable.AddCell(headerCell);
 
         font = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8, Font.NORMAL,
@@ -944,10 +944,10 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             // An empty placeholder is placed on each page now, because the total page count is
             // unknown until the document closes.
             var template = cb.CreateTemplate(120, 30);
-            var image2 = Image.GetInstance(template);
+            var pageNumberImage = Image.GetInstance(template);
 
-            image2.SetAbsolutePosition(0, document.PageSize.Height - 60);
-            cb.AddImage(image2);
+            pageNumberImage.SetAbsolutePosition(0, document.PageSize.Height - 60);
+            cb.AddImage(pageNumberImage);
 
             _pageNumsList.Add(template);
         }
