@@ -25,16 +25,16 @@ public class MultiImageButton : Button
 		Color tintColor;
 		switch (state)
 		{
-		case Selectable.SelectionState.Normal:
+		case SelectionState.Normal:
 			tintColor = colors.normalColor;
 			break;
-		case Selectable.SelectionState.Highlighted:
+		case SelectionState.Highlighted:
 			tintColor = colors.highlightedColor;
 			break;
-		case Selectable.SelectionState.Pressed:
+		case SelectionState.Pressed:
 			tintColor = colors.pressedColor;
 			break;
-		case Selectable.SelectionState.Disabled:
+		case SelectionState.Disabled:
 			tintColor = colors.disabledColor;
 			break;
 		default:

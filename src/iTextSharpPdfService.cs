@@ -907,11 +907,11 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             
             cb.AddImage(image);
 
-            var regularFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var regularFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.NORMAL,
                 BaseColor.BLACK);
 
-            var boldFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var boldFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.BOLD,
                 BaseColor.BLACK);
             
@@ -954,11 +954,11 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
 
         public override void OnCloseDocument(PdfWriter writer, Document document)
         {
-            var regularFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var regularFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.NORMAL,
                 BaseColor.DARK_GRAY);
 
-            var boldFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var boldFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.BOLD,
                 BaseColor.DARK_GRAY);
             
