@@ -93,7 +93,7 @@ public class LimitedScrollRectView : MonoBehaviour
             }
             _index = i;
             var sourcePrefab = _isVertical ? _itemVerticalPrefab : _itemHorizontalPrefab;
-            var itemGO = Instantiate(sourcePrefab, _scrollRect.content) as GameObject;
+            var itemGO = Instantiate(sourcePrefab, _scrollRect.content);
             itemGO.SetActive(true);
             var dataItem = itemGO.GetComponent<IScrollableItemData<T>>();
             dataItem.Initialization(scrollRectCollection, i);
