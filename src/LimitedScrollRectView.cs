@@ -162,12 +162,12 @@ public class LimitedScrollRectView : MonoBehaviour
     {
         if (_isMoveUp && _isVertical || _isMoveLeft && !_isVertical)
         {
-            var itemGO = _scrollableRects[0];
-            if (itemGO.UpdateItemView(index))
+            var firstItem = _scrollableRects[0];
+            if (firstItem.UpdateItemView(index))
             {
                 _scrollableRects.RemoveAt(0);
-                _scrollableRects.Add(itemGO);
-                itemGO.Transform.localPosition = GetNewLocalPosition(itemGO);
+                _scrollableRects.Add(firstItem);
+                firstItem.Transform.localPosition = GetNewLocalPosition(firstItem);
                 return true;
             }
             return false;
