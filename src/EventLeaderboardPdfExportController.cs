@@ -114,7 +114,7 @@ public class EventLeaderboardPdfExportController : ExportController
                 _globalSortedData.Add(globalSortedData);
             }
 
-            globalSortedData.dataListTFlightData.Add(flightData);
+            globalSortedData.shots.Add(flightData);
         }
 
         CalcDispersion();
@@ -127,7 +127,7 @@ public class EventLeaderboardPdfExportController : ExportController
             // A fresh dispersion object per group, so repeated calls do not accumulate shots
             // twice.
             sessionDataSort.HistoryDispersionData.FullDispersionData = new ShotsDispersionData();
-            foreach (var flightData in sessionDataSort.dataListTFlightData)
+            foreach (var flightData in sessionDataSort.shots)
             {
                 sessionDataSort.HistoryDispersionData.FullDispersionData.AddShot(flightData);
             }

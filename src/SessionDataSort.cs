@@ -8,7 +8,7 @@ public class SessionDataSort
 {
     public readonly ClubInfo clubInfo;
     public readonly string eventPlayer;
-    public readonly List<TFlightData> dataListTFlightData = new List<TFlightData>();
+    public readonly List<TFlightData> shots = new List<TFlightData>();
     public readonly HistoryDispersionData HistoryDispersionData = new HistoryDispersionData();
 
     public SessionDataSort(ClubInfo clubInfo, Color color, SwingTypes swingType, string eventPlayer)

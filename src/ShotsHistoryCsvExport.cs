@@ -74,7 +74,7 @@ public class ShotsHistoryCsvExport : ExportController
             new[] { L("ProfileHistory_Club") }.Concat(Headers.Select(h => h.Value == "" ? h.Key : h.Key + " (" + h.Value + ")"))
         };
         foreach (var group in sessionDataSort)
-            lines.AddRange(group.dataListTFlightData.Select((shot, i) => new[] { Title(group) }.Concat(Row(i + 1, shot))));
+            lines.AddRange(group.shots.Select((shot, i) => new[] { Title(group) }.Concat(Row(i + 1, shot))));
         File.WriteAllLines(path, lines.Select(line => string.Join(",", line.Select(Field))));
         FinalizeExport(path);
     }

@@ -66,7 +66,7 @@ public class ShotsHistoryExportView : MonoBehaviour
 		var groups = Data.DatabaseManager.GetHistoryShotsAsFlightData(activity.Id).GroupBy(f => f.ClubInfo).Select(shots =>
 		{
 			var group = new SessionDataSort(shots.Key, Color.white, SwingTypes.Full, null);
-			group.dataListTFlightData.AddRange(shots);
+			group.shots.AddRange(shots);
 			return group;
 		}).ToList();
 		Show(CGameManager.instance.currentGameType.ToString().ToUpper(), activity.StartDate.ToString("MM/dd/yyyy HH:mm"), activity.User.NickName.ToUpper(), groups);

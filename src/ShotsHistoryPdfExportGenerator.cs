@@ -26,8 +26,8 @@ public static class ShotsHistoryPdfExportGenerator
                 ? string.Format("{0} {1:0.#} {2}", LocalizationManager.GetLocalizedString("ProfileHistory_Dispersion"),
                     UnitsConverter.Instance.GetDistance(dispersion.ShotTotalDispersion), UnitsConverter.CurrentDistanceUnitsShort)
                 : string.Empty);
-            for (var i = 0; i < group.dataListTFlightData.Count; i++)
-                service.AddRow(ShotsHistoryCsvExport.Row(i + 1, group.dataListTFlightData[i]), BaseColor.BLACK, Font.NORMAL, BaseColor.WHITE, separators);
+            for (var i = 0; i < group.shots.Count; i++)
+                service.AddRow(ShotsHistoryCsvExport.Row(i + 1, group.shots[i]), BaseColor.BLACK, Font.NORMAL, BaseColor.WHITE, separators);
             service.CloseCurrentTable();
         }
 
