@@ -278,14 +278,12 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             yield break;
         }
 
-        byte[] bytes = null;
-
         var fPath = "file://" + Application.streamingAssetsPath + "/" + subPath + "/" + name;
 
         var www = new WWW(fPath);
         yield return www;
 
-        bytes = www.bytes;
+        byte[] bytes = www.bytes;
 
         try
         {
