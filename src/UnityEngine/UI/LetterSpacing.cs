@@ -107,7 +107,7 @@ namespace UnityEngine.UI
                     if (index5 > verts.Count - 1)
                         return;
 
-                    Vector3 curentPos;
+                    Vector3 letterShift;
                     UIVertex v = verts[index];
                     UIVertex v1 = verts[index1];
                     UIVertex v2 = verts[index2];
@@ -115,14 +115,14 @@ namespace UnityEngine.UI
                     UIVertex v4 = verts[index4];
                     UIVertex v5 = verts[index5];
 
-                    curentPos = Vector3.right * (letterOffset * j - horizontalOffset);
+                    letterShift = Vector3.right * (letterOffset * j - horizontalOffset);
 
-                    v.position += curentPos;
-                    v1.position += curentPos;
-                    v2.position += curentPos;
-                    v3.position += curentPos;
-                    v4.position += curentPos;
-                    v5.position += curentPos;
+                    v.position += letterShift;
+                    v1.position += letterShift;
+                    v2.position += letterShift;
+                    v3.position += letterShift;
+                    v4.position += letterShift;
+                    v5.position += letterShift;
 
                     verts[index] = v;
                     verts[index1] = v1;
