@@ -128,7 +128,7 @@ public class UIStatsManager : MonoBehaviour
 
     public void OpenStats()
     {
-        KillsStuff();
+        DestroySpawnedObjects();
         // Only the two ends of the slider spawn a graph. A value strictly between them leaves
         // nothing drawn.
         if (_sliderStatsView.value <= 0)
@@ -143,7 +143,6 @@ public class UIStatsManager : MonoBehaviour
 
     public void SpawnWeeks()
     {
-        int numWeeks = numWeeksToShow;
         List<Vector2> graphPoints = new List<Vector2>();
         DateTime end = DateTime.Now;
         // The first period is the current partial week, from start up to now. Each later period
@@ -153,11 +152,11 @@ public class UIStatsManager : MonoBehaviour
         // Disable existing DateInfoPanels, otherwise on country presses, things double up
         DateInfoPanels.ForEach(g => g.SetActive(false));
 
-        for (int i = 0; i < numWeeks; i++)
+        for (int i = 0; i < numWeeksToShow; i++)
         {
             // Start is inclusive and end is exclusive, so a session on a boundary is counted in
             // exactly one period.
-            int num = GetCountOfActivitiesForPeriod(start, end);
+            int activityCount = GetCountOfActivitiesForPeriod(start, end);
 
             // If no panel exists, make one
             if (DateInfoPanels.Count <= i)
@@ -176,7 +175,7 @@ public class UIStatsManager : MonoBehaviour
             DateInfoPanels[i].GetComponentInChildren<Text>().text = LocalizationManager.GetLocalizedString(months[start.Month - 1]) + " " + start.Day;
 
             // Tell the graph comp to plot this point (x: week number, y: count)
-            graphPoints.Add(new Vector2(i + 1, num));
+            graphPoints.Add(new Vector2(i + 1, activityCount));
 
             end = start;
             start = start.AddDays(-7);
@@ -205,7 +204,6 @@ public class UIStatsManager : MonoBehaviour
 
     public void SpawnMonths()
     {
-        int numMonths = numMonthsToDisplay;
         DateInfoPanels.ForEach(g => g.SetActive(false)); // Disable existing DateInfoPanels, otherwise on country presses, things double up
 
         List<Vector2> graphPoints = new List<Vector2>(); // X|Y
@@ -214,10 +212,10 @@ public class UIStatsManager : MonoBehaviour
         // runs from its 1st to the next month's 1st.
         DateTime start = new DateTime(end.Year, end.Month, 1);
 
-        for (int i = 0; i < numMonths; i++)
+        for (int i = 0; i < numMonthsToDisplay; i++)
         {
 
-            int num = GetCountOfActivitiesForPeriod(start, end);
+            int activityCount = GetCountOfActivitiesForPeriod(start, end);
 
             // If no panel exists, make one
             if (DateInfoPanels.Count <= i)
@@ -234,7 +232,7 @@ public class UIStatsManager : MonoBehaviour
             DateInfoPanels[i].GetComponentInChildren<Text>().text = LocalizationManager.GetLocalizedString(months[start.Month - 1]) + " " + start.Year;
 
             // Tell the graph comp to plot this point (x: month number, y: count)
-            graphPoints.Add(new Vector2(i + 1, num));
+            graphPoints.Add(new Vector2(i + 1, activityCount));
 
             end = start;
             start = start.AddMonths(-1);
@@ -282,18 +280,16 @@ public class UIStatsManager : MonoBehaviour
             start = GetStartDateMonths();
         }
 
-        var start2 = new TimeSpan();
-
-        start2 = DateTime.Today - start;
+        var timeSpan = DateTime.Today - start;
 
         var maxYAxisValue = GetMaxYAxisValue(points);
 
         UpdateYAxisLabels(maxYAxisValue);
 
-        graph.CreateGraph(points, start2, maxYAxisValue);
+        graph.CreateGraph(points, timeSpan, maxYAxisValue);
     }
 
-    private void KillsStuff()
+    private void DestroySpawnedObjects()
     {
         foreach (GameObject go in objectList)
         {
@@ -306,11 +302,9 @@ public class UIStatsManager : MonoBehaviour
     {
         int daysInaMonth = 30;
         // Eight months are approximated as 8 × 30 = 240 days before today.
-        TimeSpan t = new TimeSpan(8 * daysInaMonth, 0, 0, 0);
+        TimeSpan t = new TimeSpan(numMonthsToDisplay * daysInaMonth, 0, 0, 0);
 
-        var dt = DateTime.Today.Subtract(t);
-
-        return dt;
+        return DateTime.Today.Subtract(t);
     }
 
     private DateTime GetStartDateWeeks() // for weeks
@@ -321,7 +315,6 @@ public class UIStatsManager : MonoBehaviour
         int todayOfTheWeek =(int)DateTime.Today.DayOfWeek + 1;
 
         TimeSpan t = new TimeSpan(4 * daysInaWeek + todayOfTheWeek, 0, 0, 0);
-        var dt = DateTime.Today.Subtract(t);
-        return dt;
+        return DateTime.Today.Subtract(t);
     }
 }

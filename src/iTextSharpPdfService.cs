@@ -278,14 +278,12 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             yield break;
         }
 
-        byte[] bytes = null;
-
         var fPath = "file://" + Application.streamingAssetsPath + "/" + subPath + "/" + name;
 
         var www = new WWW(fPath);
         yield return www;
 
-        bytes = www.bytes;
+        byte[] bytes = www.bytes;
 
         try
         {
@@ -553,7 +551,7 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
 
         var font = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 7, Font.BOLD,
             BaseColor.WHITE);
-        var clubPharasre = new Paragraph(clubString, font)
+        var clubParagraph = new Paragraph(clubString, font)
         {
             Alignment = Element.ALIGN_CENTER,
         };
@@ -570,7 +568,7 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             PaddingTop = 5 - 6,
         };
 
-        headerCell.AddElement(clubPharasre);
+        headerCell.AddElement(clubParagraph);
         _currentTable.AddCell(headerCell);
 
         font = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8, Font.NORMAL,
@@ -907,11 +905,11 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             
             cb.AddImage(image);
 
-            var regularFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var regularFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.NORMAL,
                 BaseColor.BLACK);
 
-            var boldFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var boldFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.BOLD,
                 BaseColor.BLACK);
             
@@ -944,21 +942,21 @@ public class iTextSharpPdfService : IGameExport, IShotHistoryExport
             // An empty placeholder is placed on each page now, because the total page count is
             // unknown until the document closes.
             var template = cb.CreateTemplate(120, 30);
-            var image2 = Image.GetInstance(template);
+            var pageNumberImage = Image.GetInstance(template);
 
-            image2.SetAbsolutePosition(0, document.PageSize.Height - 60);
-            cb.AddImage(image2);
+            pageNumberImage.SetAbsolutePosition(0, document.PageSize.Height - 60);
+            cb.AddImage(pageNumberImage);
 
             _pageNumsList.Add(template);
         }
 
         public override void OnCloseDocument(PdfWriter writer, Document document)
         {
-            var regularFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var regularFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.NORMAL,
                 BaseColor.DARK_GRAY);
 
-            var boldFont = FontFactory.GetFont(iTextSharpPdfService.ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
+            var boldFont = FontFactory.GetFont(ArialUniFontName, BaseFont.IDENTITY_H, true, 8,
                 Font.BOLD,
                 BaseColor.DARK_GRAY);
             

@@ -59,10 +59,10 @@ namespace UnityEngine.UI
 
             // Line breaks are counted by splitting on '\n' only, so wrapped lines are not seen as
             // separate lines.
-            string[] strings = text.text.Split('\n');
+            string[] lines = text.text.Split('\n');
             // Spacing is in hundredths of the font size: spacing 10 at size 30 adds 3 units
             // between letters.
-            float verticalOffset = spacing * text.fontSize / 100;
+            float letterOffset = spacing * text.fontSize / 100;
 
             float horizontalFactor = 0;
             int childQuadCounter = 0;
@@ -86,14 +86,14 @@ namespace UnityEngine.UI
                     break;
             }
 
-            for (int i = 0; i < strings.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string s = strings[i];
+                string line = lines[i];
                 // Moves the line back by a share of its added width so centre and right alignment
                 // hold; 5 letters, 3 units, centred gives (5-1)*3*0.5 = 6.
-                float horizontalOffset = (s.Length - 1) * verticalOffset * horizontalFactor;
+                float horizontalOffset = (line.Length - 1) * letterOffset * horizontalFactor;
 
-                for (int j = 0; j < s.Length; j++)
+                for (int j = 0; j < line.Length; j++)
                 {
                     int index = childQuadCounter * 6;
                     int index1 = childQuadCounter * 6 + 1;
@@ -107,7 +107,7 @@ namespace UnityEngine.UI
                     if (index5 > verts.Count - 1)
                         return;
 
-                    Vector3 curentPos;
+                    Vector3 letterShift;
                     UIVertex v = verts[index];
                     UIVertex v1 = verts[index1];
                     UIVertex v2 = verts[index2];
@@ -115,14 +115,14 @@ namespace UnityEngine.UI
                     UIVertex v4 = verts[index4];
                     UIVertex v5 = verts[index5];
 
-                    curentPos = Vector3.right * (verticalOffset * j - horizontalOffset);
+                    letterShift = Vector3.right * (letterOffset * j - horizontalOffset);
 
-                    v.position += curentPos;
-                    v1.position += curentPos;
-                    v2.position += curentPos;
-                    v3.position += curentPos;
-                    v4.position += curentPos;
-                    v5.position += curentPos;
+                    v.position += letterShift;
+                    v1.position += letterShift;
+                    v2.position += letterShift;
+                    v3.position += letterShift;
+                    v4.position += letterShift;
+                    v5.position += letterShift;
 
                     verts[index] = v;
                     verts[index1] = v1;
