@@ -11,8 +11,8 @@ public static class ExtensionsMethods
 	/// </summary>
 	public static bool NearEquals(this float a, float b, int decimalPlaces = 4)
 	{
-		var equal = 1f / Mathf.Pow(10, decimalPlaces);
-		return Math.Abs(a - b) < equal;
+		var tolerance = 1f / Mathf.Pow(10, decimalPlaces);
+		return Math.Abs(a - b) < tolerance;
 	}
 
 	/// <summary>
@@ -20,12 +20,12 @@ public static class ExtensionsMethods
 	/// </summary>
 	public static bool NearEquals(this Color a, Color b, int decimalPlaces = 4)
 	{
-		var equal = 1f / Mathf.Pow(10, decimalPlaces);
+		var tolerance = 1f / Mathf.Pow(10, decimalPlaces);
 
-		return Math.Abs(a.r - b.r) < equal &&
-			Math.Abs(a.g - b.g) < equal &&
-			Math.Abs(a.b - b.b) < equal &&
-			Math.Abs(a.a - b.a) < equal;
+		return Math.Abs(a.r - b.r) < tolerance &&
+			Math.Abs(a.g - b.g) < tolerance &&
+			Math.Abs(a.b - b.b) < tolerance &&
+			Math.Abs(a.a - b.a) < tolerance;
 	}
 
 	/// <summary>
@@ -35,17 +35,17 @@ public static class ExtensionsMethods
 		Func<T, float> selector)
 	{
 		var currentMax = float.MinValue;
-		T maxx = default(T);
+		T max = default(T);
 		foreach (var item in collection)
 		{
 			var value = selector(item);
 			if (value > currentMax)
 			{
 				currentMax = value;
-				maxx = item;
+				max = item;
 			}
 		}
-		return maxx;
+		return max;
 	}
 
 	/// <summary>
@@ -54,18 +54,18 @@ public static class ExtensionsMethods
 	public static T MinBy<T>(this IEnumerable<T> collection,
 		Func<T, float> selector)
 	{
-		var currentMax = float.MaxValue;
-		T minn = default(T);
+		var currentMin = float.MaxValue;
+		T min = default(T);
 		foreach (var item in collection)
 		{
 			var value = selector(item);
-			if (value < currentMax)
+			if (value < currentMin)
 			{
-				currentMax = value;
-				minn = item;
+				currentMin = value;
+				min = item;
 			}
 		}
-		return minn;
+		return min;
 	}
 
 	public static T[] SubArray<T>(this T[] data, int index, int length)
