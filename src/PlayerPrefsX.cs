@@ -19,7 +19,7 @@ public class PlayerPrefsX
 	{
 		if (PlayerPrefs.HasKey(name))
 		{
-			return PlayerPrefs.GetInt(name) == 1 ? true : false;
+			return PlayerPrefs.GetInt(name) == 1;
 		}
 		return defaultValue;
 	}
