@@ -7,11 +7,11 @@ using UnityEngine;
 public class SecurityWrapperInitializer : MonoBehaviour
 {
 	static SecurityWrapperInitializer _instance;
-	Security.SecurityWrapperService _securityWrapperService;
+	SecurityWrapperService _securityWrapperService;
 
 	public static SecurityWrapperInitializer Instance { get { return _instance; } }
 
-	public Security.SecurityWrapperService WrapperInstance { get { return _securityWrapperService; } }
+	public SecurityWrapperService WrapperInstance { get { return _securityWrapperService; } }
 
 
 	
@@ -27,7 +27,7 @@ public class SecurityWrapperInitializer : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		_instance = this;
 
-		_securityWrapperService = new Security.SecurityWrapperService();
+		_securityWrapperService = new SecurityWrapperService();
 	}
 
 	void OnEnable()
