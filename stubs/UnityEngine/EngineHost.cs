@@ -40,7 +40,6 @@ namespace UnityEngine
             {
                 var go = new GameObject(name, typeof(RectTransform).IsAssignableFrom(type) || Serializer.IsUi(type)) { _isAsset = asset };
                 if (parent != null) go.transform.SetParent(parent, false);
-                go._isAsset = asset;
                 if (!typeof(Transform).IsAssignableFrom(type)) go.AddComponent(type);
                 foreach (var c in go.GetComponents<Component>()) Serializer.Fill(c, arrayLengths, 0);
                 return go;
