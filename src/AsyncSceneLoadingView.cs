@@ -24,8 +24,8 @@ public class AsyncSceneLoadingView : MonoBehaviour
         GameObject canvas = GameObject.FindGameObjectWithTag("MainCanvas");
         GameObject asyncSceneLoader = Instantiate(Resources.Load(PrefabName), canvas.transform) as GameObject;
 
-        AsyncSceneLoadingView asyncSceneLoadingScene = asyncSceneLoader.GetComponent<AsyncSceneLoadingView>();
-        asyncSceneLoadingScene.InitLoadingScene(sceneName, loadignTime);
+        AsyncSceneLoadingView loadingView = asyncSceneLoader.GetComponent<AsyncSceneLoadingView>();
+        loadingView.InitLoadingScene(sceneName, loadignTime);
     }
 
     /// <summary>
