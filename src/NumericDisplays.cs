@@ -242,8 +242,8 @@ public class NumericDisplays : MonoBehaviour
         
         if(CFlightDataStorage.instance != null && _selectedShot > 0)
         {
-            TFlightData mrf =  CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
-            UpdateDistanceDisplay(mrf);
+            TFlightData selectedFlight =  CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
+            UpdateDistanceDisplay(selectedFlight);
         }
 
         siblingNumericDisplay.OnMainDistanceSettingChanged(isTotal);
@@ -484,8 +484,8 @@ public class NumericDisplays : MonoBehaviour
 
     public void DeleteSelectedShot()
     {
-        TFlightData f = CFlightDataStorage.instance.GetFlightData(_selectedShot-1);
-        CGameManager.instance.DeleteShot(f);
+        TFlightData selectedFlight = CFlightDataStorage.instance.GetFlightData(_selectedShot-1);
+        CGameManager.instance.DeleteShot(selectedFlight);
     }
 
     public void ResetDisplayAfterDeleteShot()
@@ -528,13 +528,13 @@ public class NumericDisplays : MonoBehaviour
         sideSpin.gameObject.SetActive(!spinAxisOn);
         // Both spin pairs are refreshed even when hidden, so switching back shows the selected
         // shot's values.
-        TFlightData mrf = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
-        if (mrf != null)
+        TFlightData selectedFlight = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
+        if (selectedFlight != null)
         {
-            backSpin.AnimateData(mrf.backSpin, SpinMaxCap, defColor);
-            sideSpin.AnimateData(mrf.sideSpin, 5000, defColor, 200f, true);
-            spinAxis.AnimateData(mrf.spinAxis, 360, defColor, 3, true);
-            totalSpin.AnimateData(mrf.totalSpin, SpinMaxCap, defColor);
+            backSpin.AnimateData(selectedFlight.backSpin, SpinMaxCap, defColor);
+            sideSpin.AnimateData(selectedFlight.sideSpin, 5000, defColor, 200f, true);
+            spinAxis.AnimateData(selectedFlight.spinAxis, 360, defColor, 3, true);
+            totalSpin.AnimateData(selectedFlight.totalSpin, SpinMaxCap, defColor);
         }
     }
 
@@ -590,29 +590,29 @@ public class NumericDisplays : MonoBehaviour
 
     private void UpdateShotDials()
     {
-        TFlightData mrf = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
-        if (mrf != null)
+        TFlightData selectedFlight = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
+        if (selectedFlight != null)
         {
-            backSpin.UpdateData(mrf.backSpin, SpinMaxCap, defColor);
-            launchAngle.UpdateData(mrf.launchAngle, launchAngleEuler, defColor);
-            ballSpeed.UpdateData(UnitsConverter.Instance.GetSpeed(mrf.totalSpeedMPH), SpeedMaxCap, defColor);
-            sideAngle.UpdateData(mrf.side, sideAngleEuler, defColor, 1.5f, true);
-            sideSpin.UpdateData(mrf.sideSpin, 5000, defColor, 200f, true);
-            spinAxis.UpdateData(mrf.spinAxis, 360, defColor, 3, true);
-            totalSpin.UpdateData(mrf.totalSpin, SpinMaxCap, defColor);
+            backSpin.UpdateData(selectedFlight.backSpin, SpinMaxCap, defColor);
+            launchAngle.UpdateData(selectedFlight.launchAngle, launchAngleEuler, defColor);
+            ballSpeed.UpdateData(UnitsConverter.Instance.GetSpeed(selectedFlight.totalSpeedMPH), SpeedMaxCap, defColor);
+            sideAngle.UpdateData(selectedFlight.side, sideAngleEuler, defColor, 1.5f, true);
+            sideSpin.UpdateData(selectedFlight.sideSpin, 5000, defColor, 200f, true);
+            spinAxis.UpdateData(selectedFlight.spinAxis, 360, defColor, 3, true);
+            totalSpin.UpdateData(selectedFlight.totalSpin, SpinMaxCap, defColor);
 
-            float offlineDistance = UnitsConverter.Instance.GetDistance(mrf.offline);
+            float offlineDistance = UnitsConverter.Instance.GetDistance(selectedFlight.offline);
             offline.UpdateData(offlineDistance, OfflineMaxCap, defColor);
 
-            float distanceHeight = UnitsConverter.Instance.GetDistance(mrf.maxHeight);
+            float distanceHeight = UnitsConverter.Instance.GetDistance(selectedFlight.maxHeight);
             _shotHeight.UpdateData(distanceHeight, HeightMaxCap, defColor);
-            _shotDescentAngle.UpdateData(mrf.descentAngle, launchAngleEuler, defColor);
+            _shotDescentAngle.UpdateData(selectedFlight.descentAngle, launchAngleEuler, defColor);
 
-            Color32 color3p = ClubData3pSettings.GetTextColorByPartnerId(mrf.partnerId3p);
-            float clubSpd = UnitsConverter.Instance.GetSpeed(mrf.clubHeadSpeed3p ?? mrf.clubSpeed);
-            clubSpeed.UpdateData(clubSpd, SpeedMaxCap, mrf.clubHeadSpeed3p != null ? color3p : defColor);
+            Color32 color3p = ClubData3pSettings.GetTextColorByPartnerId(selectedFlight.partnerId3p);
+            float clubSpd = UnitsConverter.Instance.GetSpeed(selectedFlight.clubHeadSpeed3p ?? selectedFlight.clubSpeed);
+            clubSpeed.UpdateData(clubSpd, SpeedMaxCap, selectedFlight.clubHeadSpeed3p != null ? color3p : defColor);
 
-            UpdateDistanceDisplay(mrf);
+            UpdateDistanceDisplay(selectedFlight);
         }
     }
 
