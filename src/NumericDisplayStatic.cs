@@ -240,17 +240,17 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
         // Each part is rounded before adding, so the total can differ by one from the rounded sum.
         // Carry 150.6 and roll 12.6 give 151 + 13 = 164, not 163.
         var carryDistance = Mathf.RoundToInt(carry);
-        var totalDistance = Mathf.RoundToInt(roll);
+        var rollDistance = Mathf.RoundToInt(roll);
 
         if (isMainDistanceTotalDistance)
         {
-            mainDistanceDisplay.UpdateData(carryDistance + totalDistance, maxYardage, defColor);
+            mainDistanceDisplay.UpdateData(carryDistance + rollDistance, maxYardage, defColor);
             secondaryDistanceDisplay.UpdateData(carryDistance, maxYardage, defColor);
         }
         else
         {
             mainDistanceDisplay.UpdateData(carryDistance, maxYardage, defColor);
-            secondaryDistanceDisplay.UpdateData(carryDistance + totalDistance, maxYardage, defColor);
+            secondaryDistanceDisplay.UpdateData(carryDistance + rollDistance, maxYardage, defColor);
         }
     }
 

@@ -151,8 +151,8 @@ public class NumericDisplays : MonoBehaviour
         totalSpin.AnimateData(mostRecentFlight.totalSpin, SpinMaxCap, defColor);
         launchAngle.AnimateData(mostRecentFlight.launchAngle, launchAngleEuler, defColor);
 
-        float distance = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
-        ballSpeed.AnimateData(distance, SpeedMaxCap, defColor);
+        float speed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
+        ballSpeed.AnimateData(speed, SpeedMaxCap, defColor);
 
         sideAngle.AnimateData(mostRecentFlight.side, sideAngleEuler, defColor, 1.5f, true);
         // Side spin uses a 5000 scale rather than SpinMaxCap, matching UpdateShotDials and
@@ -217,20 +217,20 @@ public class NumericDisplays : MonoBehaviour
         // adding, so 150.4 carry and 10.4 roll show 150 and 160, not 161.
         float carry = data == null ? 0 : UnitsConverter.Instance.GetDistance(data.carry);
         float roll = data == null ? 0 : UnitsConverter.Instance.GetDistance(data.roll);
-        float testCarry = Mathf.RoundToInt(carry);
-        float testRoll = Mathf.RoundToInt(roll);
+        float roundedCarry = Mathf.RoundToInt(carry);
+        float roundedRoll = Mathf.RoundToInt(roll);
         
         // Main and secondary swap roles with the setting: total/carry when true, carry/total when
         // false.
         if (isMainDistanceTotalDistance)
         {
-            mainDistanceDisplay.UpdateData(testCarry + testRoll, maxYardage, defColor);
-            secondaryDistanceDisplay.UpdateData(testCarry, maxYardage, defColor);
+            mainDistanceDisplay.UpdateData(roundedCarry + roundedRoll, maxYardage, defColor);
+            secondaryDistanceDisplay.UpdateData(roundedCarry, maxYardage, defColor);
         }
         else
         {
-            mainDistanceDisplay.UpdateData(testCarry, maxYardage, defColor);
-            secondaryDistanceDisplay.UpdateData(testCarry + testRoll, maxYardage, defColor);
+            mainDistanceDisplay.UpdateData(roundedCarry, maxYardage, defColor);
+            secondaryDistanceDisplay.UpdateData(roundedCarry + roundedRoll, maxYardage, defColor);
         }
     }
     private void OnMainDistanceSettingChanged(bool isTotal)
@@ -262,8 +262,8 @@ public class NumericDisplays : MonoBehaviour
 
         if (mostRecentFlight != null)
         {
-            float distance = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
-            ballSpeed.AnimateData(distance, SpeedMaxCap, defColor);
+            float speed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
+            ballSpeed.AnimateData(speed, SpeedMaxCap, defColor);
 
             if (_clubDataCoroutine != null)
                 StopCoroutine(_clubDataCoroutine);
