@@ -154,13 +154,13 @@ public class SkyProBLEManager
 	private static void BleValuesReadHandler(List<BLEValue> values)
 	{
 		StringBuilder strBuilder = new StringBuilder ("SKYPRO VALUES: [");
-		StringBuilder rowDataStrBuilder = new StringBuilder ("RAW SKYPRO VALUES: [");
+		StringBuilder rawDataStrBuilder = new StringBuilder ("RAW SKYPRO VALUES: [");
 
 		var clubData = new SkyProClubData ();
 
 		for (int i = 0; i < values.Count; i++) 
 		{
-			rowDataStrBuilder.AppendFormat ("{0} : {1}", values[i].guid, values[i].val);
+			rawDataStrBuilder.AppendFormat ("{0} : {1}", values[i].guid, values[i].val);
 
 			// The constants are upper case, so the GUID is upper-cased before matching.
 			switch(values[i].guid.ToUpper())
@@ -250,14 +250,14 @@ public class SkyProBLEManager
 			if(i != values.Count-1)
 			{
 				strBuilder.Append (", ");
-				rowDataStrBuilder.Append (", ");
+				rawDataStrBuilder.Append (", ");
 			}
 		}
 
 		strBuilder.Append ("]");
-		rowDataStrBuilder.Append ("]");
+		rawDataStrBuilder.Append ("]");
 
-		AppLog.Log (rowDataStrBuilder.ToString ());
+		AppLog.Log (rawDataStrBuilder.ToString ());
 		AppLog.Log (strBuilder.ToString ());
 
 		IsReadInProgress = false;
