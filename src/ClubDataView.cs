@@ -116,7 +116,7 @@ public class ClubDataView : MonoBehaviour, IShowable
         _skyProButton.onClick.AddListener(OnSkyProButtonClick);
         CGameManager.instance.UiHolder.ClubPopUpManager.OnClubWasChanged += OnClubWasChanged;
 
-        _instructionsView.RegisterDalviRelEnablingCallback(OnSkyProEnableStatusChanged);
+        _instructionsView.RegisterSkyProEnablingCallback(OnSkyProEnableStatusChanged);
         UpdateReadyStatus();
         _skyProButton.interactable = true;
     }

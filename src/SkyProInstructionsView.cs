@@ -44,7 +44,7 @@ public class SkyProInstructionsView : MonoBehaviour
     #endregion
 
     #region Public Methods
-    public void RegisterDalviRelEnablingCallback(Action<bool> callback) => _callback = callback;
+    public void RegisterSkyProEnablingCallback(Action<bool> callback) => _callback = callback;
     public void SetReadyStatus(bool ready) => _conectionIndicator.SetActive(ready);
 
     #endregion
