@@ -745,14 +745,14 @@ public class DebugPanelData
         // The int overload of Random.Range never returns the max value. When min equals max it
         // returns that value, so the default 45/45 speed and 15/15 launch angle always give 45 and
         // 15.
-        var dspp = new DalviRelWrapper.RIPESpeedParamsType
+        var speedParams = new DalviRelWrapper.RIPESpeedParamsType
         {
             horizontalAngle = UnityEngine.Random.Range(minHorizontalAngle, maxHorizontalAngle),
             launchAngle = UnityEngine.Random.Range(minLaunchAngle, maxLaunchAngle),
             totalSpeed = UnityEngine.Random.Range(minShotSpeed, maxShotSpeed)
         };
 
-        var sppp = new DalviRelWrapper.RIPESpinParamsType
+        var spinParams = new DalviRelWrapper.RIPESpinParamsType
         {
             backSpin = UnityEngine.Random.Range(minBackSpin, maxBackSpin),
             sideSpin = UnityEngine.Random.Range(minSideSpin, maxSideSpin),
@@ -761,7 +761,7 @@ public class DebugPanelData
         };
 
         // Carry and max height are passed as zero.
-        var playerShotData = new DalviRelWrapper.RIPEFlightParamsType
+        var flightParams = new DalviRelWrapper.RIPEFlightParamsType
         {
             carry = 0f,
             maxHeight = 0f
@@ -769,7 +769,7 @@ public class DebugPanelData
 
         // The shot is sent before the bounds are stored. If MakeTestShot throws, the entered
         // bounds are not persisted.
-        securityWrapper.MakeTestShot(dspp, sppp, playerShotData);
+        securityWrapper.MakeTestShot(speedParams, spinParams, flightParams);
 
         // Storing the bounds only after a shot means the fields are remembered only once a shot
         // has been made with them.
