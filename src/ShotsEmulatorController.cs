@@ -188,11 +188,11 @@ public static class ShotsEmulatorController
     {
         _readyToMakeShots = true;
 
-        var temp = new GameObject().AddComponent<CoroutinesTool>();
+        var host = new GameObject().AddComponent<CoroutinesTool>();
         
         // The host is destroyed only from the finish callback, because destroying it earlier would
         // stop the coroutine mid-list.
-        temp.StartCoroutine(CycleShotsProcess(shotsList, delegate { UnityEngine.Object.Destroy(temp.gameObject, 0.5f); }));
+        host.StartCoroutine(CycleShotsProcess(shotsList, delegate { UnityEngine.Object.Destroy(host.gameObject, 0.5f); }));
 
     }
     
