@@ -26,17 +26,17 @@ public class BatteryPanelUI : MonoBehaviour
 
     private void OnEnable()
     {
-        SkyProBLEManager.OnStatusChanged += this.OnSkyProStatusChanged;
+        SkyProBLEManager.OnStatusChanged += OnSkyProStatusChanged;
         // Takes the current state on enable, because status changes that happened while disabled
         // were missed.
-        this.OnSkyProStatusChanged(SkyProBLEManager.IsRunning && SkyProBLEManager.IsReady);
+        OnSkyProStatusChanged(SkyProBLEManager.IsRunning && SkyProBLEManager.IsReady);
     }
 
     private void OnDisable()
     {
         // Unsubscribes to match OnEnable, so the static event keeps no handler for a disabled
         // panel.
-        SkyProBLEManager.OnStatusChanged -= this.OnSkyProStatusChanged;
+        SkyProBLEManager.OnStatusChanged -= OnSkyProStatusChanged;
     }
 
     public void SetLightStyle()
@@ -65,7 +65,7 @@ public class BatteryPanelUI : MonoBehaviour
         if (_canvas != null)
         {
             _canvas.sortingLayerName = onTop ? "Forest" : "Default";
-            _canvas.sortingOrder = onTop ? BatteryPanelUI.OnTopSortingOrder : BatteryPanelUI.DefaultSortingOrder;
+            _canvas.sortingOrder = onTop ? OnTopSortingOrder : DefaultSortingOrder;
         }
     }
 

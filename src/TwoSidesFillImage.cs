@@ -30,7 +30,7 @@ public class TwoSidesFillImage : MonoBehaviour
     public void Play()
     {
         // Linear curve from 0.5 at time 0 to 0 at time 1.
-        this.PlayFillAnimation(Color.blue, AnimationCurve.Linear(0f, 0.5f, 1f, 0f));
+        PlayFillAnimation(Color.blue, AnimationCurve.Linear(0f, 0.5f, 1f, 0f));
     }
 
     public void PlayFillAnimation(Color fillColor, AnimationCurve curve)
@@ -47,7 +47,7 @@ public class TwoSidesFillImage : MonoBehaviour
         // Stops a running fill, so a new call restarts it instead of running two coroutines at
         // once.
         StopAllCoroutines();
-        StartCoroutine(this.PlayAnimation(fillColor, curve));
+        StartCoroutine(PlayAnimation(fillColor, curve));
     }
 
     private IEnumerator PlayAnimation(Color fillColor, AnimationCurve curve)
