@@ -277,8 +277,8 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
         if (mostRecentFlight == null) { return; }
         backSpin.AnimateData(mostRecentFlight.backSpin, 10000, defColor);
         launchAngle.AnimateData(mostRecentFlight.launchAngle, 90, defColor);
-        var ballSpeed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
-        this.ballSpeed.AnimateData(ballSpeed, 250, defColor);
+        var speed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
+        ballSpeed.AnimateData(speed, 250, defColor);
         sideAngle.AnimateData(mostRecentFlight.side, 60, defColor, 1.5f, true);
         sideSpin.AnimateData(mostRecentFlight.sideSpin, 5000, defColor, 200, true);
         totalSpin.AnimateData(mostRecentFlight.totalSpin, 10000, defColor);
