@@ -430,8 +430,7 @@ public class NumericDisplays : MonoBehaviour
         avgCarry.Initialize(0, maxYardage, LocalizationManager.GetLocalizedString(sAvgCarry), string.Empty);
         SetDisplayForAvg();
 
-        // Offline is set up on a 200 range here; the dial cap OfflineMaxCap has the same value.
-        offline.Initialize(0, 200, UnitsConverter.Instance.GetUnits("OFFLINE (yd)"));
+        offline.Initialize(0, OfflineMaxCap, UnitsConverter.Instance.GetUnits("OFFLINE (yd)"));
         _shotHeight.Initialize(0, HeightMaxCap);
         _shotDescentAngle.Initialize(0, launchAngleEuler);
         _shotNumber.text = string.Format(ShotNumberTemplate, 0, 0);
