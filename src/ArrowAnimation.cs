@@ -79,7 +79,7 @@ public class ArrowAnimation : MonoBehaviour
 		}
 		// Values strictly inside ±|centeredValue| hide the arrow. With centeredValue 2, the value
 		// 1.5 hides it but 2 shows it.
-		if (canCenter && currentDataAmount > 0f - Mathf.Abs(centeredValue) && currentDataAmount < Mathf.Abs(centeredValue))
+		if (canCenter && currentDataAmount > -Mathf.Abs(centeredValue) && currentDataAmount < Mathf.Abs(centeredValue))
 		{
 			SetArrowAlpha(0f);
 		}
@@ -109,7 +109,7 @@ public class ArrowAnimation : MonoBehaviour
 			_arrowTransform.anchoredPosition = new Vector2(_leftXPos, _arrowTransform.anchoredPosition.y);
 			_arrowTransform.localScale = new Vector3(1f, -1f, 1f);
 		}
-		if (canCenter && currentDataAmount > 0f - Mathf.Abs(centeredValue) && currentDataAmount < Mathf.Abs(centeredValue))
+		if (canCenter && currentDataAmount > -Mathf.Abs(centeredValue) && currentDataAmount < Mathf.Abs(centeredValue))
 		{
 			SetArrowAlpha(0f);
 		}
