@@ -414,16 +414,16 @@ public class NumericData : MonoBehaviour
         }
     }
 
-    private void UpdateRollObject(float dataAmount)
+    private void UpdateRollObject(float value)
     {
         if (rollObject != null)
         {
             // The value is used as degrees and negated, so 15 turns the object to -15 around Z.
-            rollObject.transform.localEulerAngles = new Vector3(0, 0, -dataAmount);
+            rollObject.transform.localEulerAngles = new Vector3(0, 0, -value);
         }
     }
 
-    private void UpdateBarGraph(float dataAmount, int maxAmount)
+    private void UpdateBarGraph(float value, int maxAmount)
     {
         if (barGraph != null)
         {
@@ -431,16 +431,16 @@ public class NumericData : MonoBehaviour
             {
                 barGraph.maxValue = maxAmount;
             }
-            barGraph.value = dataAmount;
+            barGraph.value = value;
         }
     }
 
-    private System.Collections.IEnumerator UpdateArrowSprite(float dataAmount)
+    private System.Collections.IEnumerator UpdateArrowSprite(float value)
     {
         if (arrowSprite != null)
         {
             // Zero points the same way as negative values.
-            arrowSprite.transform.localEulerAngles = isVerticalArrow ? new Vector3(0, 0, dataAmount > 0 ? 90 : -90) : new Vector3(0, 0, dataAmount > 0 ? 180 : 0);
+            arrowSprite.transform.localEulerAngles = isVerticalArrow ? new Vector3(0, 0, value > 0 ? 90 : -90) : new Vector3(0, 0, value > 0 ? 180 : 0);
 
             // Waits as long as the count-up takes, then fades in over roughly one second of
             // smoothed frame time.
