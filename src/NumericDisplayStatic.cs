@@ -346,11 +346,11 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
     /// Resets the dials and can first show fresh averages without animation. It then animates the
     /// latest flight.
     /// </summary>
-    public void ResetDials(bool resetAvglDisplays)
+    public void ResetDials(bool resetAvgDisplays)
     {
         ResetDials();
 
-        if (resetAvglDisplays)
+        if (resetAvgDisplays)
         {
             lastKnownGoodAvgDistance = CFlightDataStorage.instance.GetAVGTotalDistance();
             lastKnownGoodAvgCarry = CFlightDataStorage.instance.GetAVGTotalCarry();

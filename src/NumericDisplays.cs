@@ -290,12 +290,12 @@ public class NumericDisplays : MonoBehaviour
         lineGraphManager.DrawLines(_selectedShot);
     }
 
-    public void ResetDials(bool resetAvglDisplays)
+    public void ResetDials(bool resetAvgDisplays)
     {
         // The parameterless reset clears _isNewSession and every dial, then the averages are
         // refreshed from storage without animation before AnimateData replays the selected shot.
         ResetDials();
-        if (resetAvglDisplays)
+        if (resetAvgDisplays)
         {
             lastKnownGoodAvgDistance = CFlightDataStorage.instance.GetAVGTotalDistance();
             lastKnownGoodAvgCarry = CFlightDataStorage.instance.GetAVGTotalCarry();
