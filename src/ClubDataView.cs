@@ -643,11 +643,11 @@ public class ClubDataView : MonoBehaviour, IShowable
 
         if (flightData == null)
         {
-            ClubInfo ci = CGameManager.instance.GetCurrentClub();
-            if (!ci.Equals(default(ClubInfo)))
+            ClubInfo currentClub = CGameManager.instance.GetCurrentClub();
+            if (!currentClub.Equals(default(ClubInfo)))
             {
-                _leftGraphView.SetClub(ci, false);
-                _rightGraphView.SetClub(ci, false);
+                _leftGraphView.SetClub(currentClub, false);
+                _rightGraphView.SetClub(currentClub, false);
             }
         }
     }
