@@ -615,8 +615,8 @@ public class DebugPanelData
     /// </summary>
     private int ConvertToInt(string value)
     {
-        var result = int.TryParse(value, out var i);
-        return !result ? 0 : i;
+        var parsed = int.TryParse(value, out var i);
+        return !parsed ? 0 : i;
     }
 
     /// <summary>
