@@ -110,18 +110,18 @@ public class UI_NeedleAnimator : MonoBehaviour
 
 	private void BiDirectionalUpdate( float currentValue )
 	{
-		float deltaValue = deltaAnglesEuler / 2;
+		float halfSweepEuler = deltaAnglesEuler / 2;
 
 		// The needle sits currentValue degrees from the middle, so the value is kept within half the
 		// sweep either way.
-		currentValue = Mathf.Clamp(currentValue, -Mathf.Abs(deltaValue), Mathf.Abs(deltaValue));
+		currentValue = Mathf.Clamp(currentValue, -Mathf.Abs(halfSweepEuler), Mathf.Abs(halfSweepEuler));
 
 		// The ratio cancels, so the needle sits currentValue degrees below the middle. For
 		// example, middle 90 and value 30 give 60.
-		float ratio = currentValue/deltaValue;
+		float ratio = currentValue/halfSweepEuler;
 
 		needlePositionEuler = midPositionEuler;
-		needlePositionEuler -= deltaValue * ratio;
+		needlePositionEuler -= halfSweepEuler * ratio;
 
 		transform.localEulerAngles = new Vector3(0,0,needlePositionEuler);
 	}
