@@ -240,17 +240,17 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
         // Each part is rounded before adding, so the total can differ by one from the rounded sum.
         // Carry 150.6 and roll 12.6 give 151 + 13 = 164, not 163.
         var carryDistance = Mathf.RoundToInt(carry);
-        var totalDistance = Mathf.RoundToInt(roll);
+        var rollDistance = Mathf.RoundToInt(roll);
 
         if (isMainDistanceTotalDistance)
         {
-            mainDistanceDisplay.UpdateData(carryDistance + totalDistance, maxYardage, defColor);
+            mainDistanceDisplay.UpdateData(carryDistance + rollDistance, maxYardage, defColor);
             secondaryDistanceDisplay.UpdateData(carryDistance, maxYardage, defColor);
         }
         else
         {
             mainDistanceDisplay.UpdateData(carryDistance, maxYardage, defColor);
-            secondaryDistanceDisplay.UpdateData(carryDistance + totalDistance, maxYardage, defColor);
+            secondaryDistanceDisplay.UpdateData(carryDistance + rollDistance, maxYardage, defColor);
         }
     }
 
@@ -277,8 +277,8 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
         if (mostRecentFlight == null) { return; }
         backSpin.AnimateData(mostRecentFlight.backSpin, 10000, defColor);
         launchAngle.AnimateData(mostRecentFlight.launchAngle, 90, defColor);
-        var ballSpeed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
-        this.ballSpeed.AnimateData(ballSpeed, 250, defColor);
+        var speed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
+        ballSpeed.AnimateData(speed, 250, defColor);
         sideAngle.AnimateData(mostRecentFlight.side, 60, defColor, 1.5f, true);
         sideSpin.AnimateData(mostRecentFlight.sideSpin, 5000, defColor, 200, true);
         totalSpin.AnimateData(mostRecentFlight.totalSpin, 10000, defColor);
@@ -346,11 +346,11 @@ public class NumericDisplayStatic : MonoBehaviour, IShowable
     /// Resets the dials and can first show fresh averages without animation. It then animates the
     /// latest flight.
     /// </summary>
-    public void ResetDials(bool resetAvglDisplays)
+    public void ResetDials(bool resetAvgDisplays)
     {
         ResetDials();
 
-        if (resetAvglDisplays)
+        if (resetAvgDisplays)
         {
             lastKnownGoodAvgDistance = CFlightDataStorage.instance.GetAVGTotalDistance();
             lastKnownGoodAvgCarry = CFlightDataStorage.instance.GetAVGTotalCarry();

@@ -151,8 +151,8 @@ public class NumericDisplays : MonoBehaviour
         totalSpin.AnimateData(mostRecentFlight.totalSpin, SpinMaxCap, defColor);
         launchAngle.AnimateData(mostRecentFlight.launchAngle, launchAngleEuler, defColor);
 
-        float distance = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
-        ballSpeed.AnimateData(distance, SpeedMaxCap, defColor);
+        float speed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
+        ballSpeed.AnimateData(speed, SpeedMaxCap, defColor);
 
         sideAngle.AnimateData(mostRecentFlight.side, sideAngleEuler, defColor, 1.5f, true);
         // Side spin uses a 5000 scale rather than SpinMaxCap, matching UpdateShotDials and
@@ -217,20 +217,20 @@ public class NumericDisplays : MonoBehaviour
         // adding, so 150.4 carry and 10.4 roll show 150 and 160, not 161.
         float carry = data == null ? 0 : UnitsConverter.Instance.GetDistance(data.carry);
         float roll = data == null ? 0 : UnitsConverter.Instance.GetDistance(data.roll);
-        float testCarry = Mathf.RoundToInt(carry);
-        float testRoll = Mathf.RoundToInt(roll);
+        float roundedCarry = Mathf.RoundToInt(carry);
+        float roundedRoll = Mathf.RoundToInt(roll);
         
         // Main and secondary swap roles with the setting: total/carry when true, carry/total when
         // false.
         if (isMainDistanceTotalDistance)
         {
-            mainDistanceDisplay.UpdateData(testCarry + testRoll, maxYardage, defColor);
-            secondaryDistanceDisplay.UpdateData(testCarry, maxYardage, defColor);
+            mainDistanceDisplay.UpdateData(roundedCarry + roundedRoll, maxYardage, defColor);
+            secondaryDistanceDisplay.UpdateData(roundedCarry, maxYardage, defColor);
         }
         else
         {
-            mainDistanceDisplay.UpdateData(testCarry, maxYardage, defColor);
-            secondaryDistanceDisplay.UpdateData(testCarry + testRoll, maxYardage, defColor);
+            mainDistanceDisplay.UpdateData(roundedCarry, maxYardage, defColor);
+            secondaryDistanceDisplay.UpdateData(roundedCarry + roundedRoll, maxYardage, defColor);
         }
     }
     private void OnMainDistanceSettingChanged(bool isTotal)
@@ -242,8 +242,8 @@ public class NumericDisplays : MonoBehaviour
         
         if(CFlightDataStorage.instance != null && _selectedShot > 0)
         {
-            TFlightData mrf =  CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
-            UpdateDistanceDisplay(mrf);
+            TFlightData selectedFlight =  CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
+            UpdateDistanceDisplay(selectedFlight);
         }
 
         siblingNumericDisplay.OnMainDistanceSettingChanged(isTotal);
@@ -262,8 +262,8 @@ public class NumericDisplays : MonoBehaviour
 
         if (mostRecentFlight != null)
         {
-            float distance = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
-            ballSpeed.AnimateData(distance, SpeedMaxCap, defColor);
+            float speed = UnitsConverter.Instance.GetSpeed(mostRecentFlight.totalSpeedMPH);
+            ballSpeed.AnimateData(speed, SpeedMaxCap, defColor);
 
             if (_clubDataCoroutine != null)
                 StopCoroutine(_clubDataCoroutine);
@@ -290,12 +290,12 @@ public class NumericDisplays : MonoBehaviour
         lineGraphManager.DrawLines(_selectedShot);
     }
 
-    public void ResetDials(bool resetAvglDisplays)
+    public void ResetDials(bool resetAvgDisplays)
     {
         // The parameterless reset clears _isNewSession and every dial, then the averages are
         // refreshed from storage without animation before AnimateData replays the selected shot.
         ResetDials();
-        if (resetAvglDisplays)
+        if (resetAvgDisplays)
         {
             lastKnownGoodAvgDistance = CFlightDataStorage.instance.GetAVGTotalDistance();
             lastKnownGoodAvgCarry = CFlightDataStorage.instance.GetAVGTotalCarry();
@@ -430,8 +430,7 @@ public class NumericDisplays : MonoBehaviour
         avgCarry.Initialize(0, maxYardage, LocalizationManager.GetLocalizedString(sAvgCarry), string.Empty);
         SetDisplayForAvg();
 
-        // Offline is set up on a 200 range here; the dial cap OfflineMaxCap has the same value.
-        offline.Initialize(0, 200, UnitsConverter.Instance.GetUnits("OFFLINE (yd)"));
+        offline.Initialize(0, OfflineMaxCap, UnitsConverter.Instance.GetUnits("OFFLINE (yd)"));
         _shotHeight.Initialize(0, HeightMaxCap);
         _shotDescentAngle.Initialize(0, launchAngleEuler);
         _shotNumber.text = string.Format(ShotNumberTemplate, 0, 0);
@@ -484,8 +483,8 @@ public class NumericDisplays : MonoBehaviour
 
     public void DeleteSelectedShot()
     {
-        TFlightData f = CFlightDataStorage.instance.GetFlightData(_selectedShot-1);
-        CGameManager.instance.DeleteShot(f);
+        TFlightData selectedFlight = CFlightDataStorage.instance.GetFlightData(_selectedShot-1);
+        CGameManager.instance.DeleteShot(selectedFlight);
     }
 
     public void ResetDisplayAfterDeleteShot()
@@ -528,13 +527,13 @@ public class NumericDisplays : MonoBehaviour
         sideSpin.gameObject.SetActive(!spinAxisOn);
         // Both spin pairs are refreshed even when hidden, so switching back shows the selected
         // shot's values.
-        TFlightData mrf = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
-        if (mrf != null)
+        TFlightData selectedFlight = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
+        if (selectedFlight != null)
         {
-            backSpin.AnimateData(mrf.backSpin, SpinMaxCap, defColor);
-            sideSpin.AnimateData(mrf.sideSpin, 5000, defColor, 200f, true);
-            spinAxis.AnimateData(mrf.spinAxis, 360, defColor, 3, true);
-            totalSpin.AnimateData(mrf.totalSpin, SpinMaxCap, defColor);
+            backSpin.AnimateData(selectedFlight.backSpin, SpinMaxCap, defColor);
+            sideSpin.AnimateData(selectedFlight.sideSpin, 5000, defColor, 200f, true);
+            spinAxis.AnimateData(selectedFlight.spinAxis, 360, defColor, 3, true);
+            totalSpin.AnimateData(selectedFlight.totalSpin, SpinMaxCap, defColor);
         }
     }
 
@@ -590,29 +589,29 @@ public class NumericDisplays : MonoBehaviour
 
     private void UpdateShotDials()
     {
-        TFlightData mrf = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
-        if (mrf != null)
+        TFlightData selectedFlight = CFlightDataStorage.instance.GetFlightData(_selectedShot - 1);
+        if (selectedFlight != null)
         {
-            backSpin.UpdateData(mrf.backSpin, SpinMaxCap, defColor);
-            launchAngle.UpdateData(mrf.launchAngle, launchAngleEuler, defColor);
-            ballSpeed.UpdateData(UnitsConverter.Instance.GetSpeed(mrf.totalSpeedMPH), SpeedMaxCap, defColor);
-            sideAngle.UpdateData(mrf.side, sideAngleEuler, defColor, 1.5f, true);
-            sideSpin.UpdateData(mrf.sideSpin, 5000, defColor, 200f, true);
-            spinAxis.UpdateData(mrf.spinAxis, 360, defColor, 3, true);
-            totalSpin.UpdateData(mrf.totalSpin, SpinMaxCap, defColor);
+            backSpin.UpdateData(selectedFlight.backSpin, SpinMaxCap, defColor);
+            launchAngle.UpdateData(selectedFlight.launchAngle, launchAngleEuler, defColor);
+            ballSpeed.UpdateData(UnitsConverter.Instance.GetSpeed(selectedFlight.totalSpeedMPH), SpeedMaxCap, defColor);
+            sideAngle.UpdateData(selectedFlight.side, sideAngleEuler, defColor, 1.5f, true);
+            sideSpin.UpdateData(selectedFlight.sideSpin, 5000, defColor, 200f, true);
+            spinAxis.UpdateData(selectedFlight.spinAxis, 360, defColor, 3, true);
+            totalSpin.UpdateData(selectedFlight.totalSpin, SpinMaxCap, defColor);
 
-            float offlineDistance = UnitsConverter.Instance.GetDistance(mrf.offline);
+            float offlineDistance = UnitsConverter.Instance.GetDistance(selectedFlight.offline);
             offline.UpdateData(offlineDistance, OfflineMaxCap, defColor);
 
-            float distanceHeight = UnitsConverter.Instance.GetDistance(mrf.maxHeight);
+            float distanceHeight = UnitsConverter.Instance.GetDistance(selectedFlight.maxHeight);
             _shotHeight.UpdateData(distanceHeight, HeightMaxCap, defColor);
-            _shotDescentAngle.UpdateData(mrf.descentAngle, launchAngleEuler, defColor);
+            _shotDescentAngle.UpdateData(selectedFlight.descentAngle, launchAngleEuler, defColor);
 
-            Color32 color3p = ClubData3pSettings.GetTextColorByPartnerId(mrf.partnerId3p);
-            float clubSpd = UnitsConverter.Instance.GetSpeed(mrf.clubHeadSpeed3p ?? mrf.clubSpeed);
-            clubSpeed.UpdateData(clubSpd, SpeedMaxCap, mrf.clubHeadSpeed3p != null ? color3p : defColor);
+            Color32 color3p = ClubData3pSettings.GetTextColorByPartnerId(selectedFlight.partnerId3p);
+            float clubSpd = UnitsConverter.Instance.GetSpeed(selectedFlight.clubHeadSpeed3p ?? selectedFlight.clubSpeed);
+            clubSpeed.UpdateData(clubSpd, SpeedMaxCap, selectedFlight.clubHeadSpeed3p != null ? color3p : defColor);
 
-            UpdateDistanceDisplay(mrf);
+            UpdateDistanceDisplay(selectedFlight);
         }
     }
 
