@@ -92,7 +92,7 @@ public class BagSyncTests : AccountTest
         DatabaseManager.Update(driver);
 
         LogIn();
-        Until(() => driver.IsSynchronized);
+        Until(() => !driver.IsDirty && driver.IsSynchronized);
         Assert.Equal(new[] { "1 PW", "2 DR", "15 7i" },
             ServerBag()["clubs"].list.Select(c => $"{c["slot"].intgr} {Club.GetClubInfoById(c["type"].str).ClubName}"));
         Assert.Equal(new[] { "1 PW", "2 DR" }, bag.Clubs.OrderBy(c => c.cellNum).Select(c => $"{c.cellNum} {c.Club.ClubName}"));
